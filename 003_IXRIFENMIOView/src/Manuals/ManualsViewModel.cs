@@ -1,0 +1,14 @@
+using GalaSoft.MvvmLight;
+
+namespace IXRIFEN.MIO.View.Manuals
+{
+   /// <summary>
+   /// Placeholder view model for manuals.
+   /// </summary>
+   public class ManualsViewModel
+    {
+        public ManualsViewModel()
+        {
+        }
+     }
+}

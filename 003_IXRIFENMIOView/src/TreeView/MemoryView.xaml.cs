@@ -1,0 +1,11 @@
+using System.Windows;
+using System.Windows.Controls;
+using GalaSoft.MvvmLight.CommandWpf;
+using IXRIFEN.MIO.View.ViewModel;
+using GalaSoft.MvvmLight.Messaging;
+using IXRIFEN.MIO.Infrastructure.Messages;
+
+namespace IXRIFEN.MIO.View.TreeView
+{
+    public partial class MemoryView { }
+}

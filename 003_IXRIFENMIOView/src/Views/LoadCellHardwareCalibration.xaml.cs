@@ -1,0 +1,22 @@
+using C1.WPF.Excel;
+using IXRIFEN.MIO.View.Properties;
+using IXRIFEN.MIO.View.ViewModel;
+using System.Windows;
+using System.Windows.Controls;
+
+namespace IXRIFEN.MIO.View.Views
+{
+    /// <summary>
+    /// Interaction logic for LoadCellHardwareCalibration.xaml
+    /// </summary>
+    public partial class LoadCellHardwareCalibration : UserControl
+    {
+        /// <summary>
+        /// Step panels are defined in XAML; DataContext comes from the hosting control.
+        /// </summary>
+        public LoadCellHardwareCalibration()
+        {
+            InitializeComponent();
+        }
+    }
+}

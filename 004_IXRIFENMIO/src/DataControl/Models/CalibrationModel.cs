@@ -1,0 +1,9 @@
+namespace IXRIFEN.MIO.DataControl.Models
+{
+    /// <summary>
+    /// Carries no state or behaviour; any members added here start from nothing.
+    /// </summary>
+    public class CalibrationModel
+    {
+    }
+}

@@ -1,0 +1,226 @@
+using System.ComponentModel;
+
+namespace IXRIFEN.MIO.Infrastructure
+{
+    /// <summary>
+    /// Backed by byte, so each mode fits in one byte; the values run 0 to 4 and 0 turns the port
+    /// off.
+    /// </summary>
+    public enum OperatingMode : byte
+    {
+        Deactivate = 0,
+        DI = 1,
+        DO = 2,
+        IO_Link_Manual = 3,
+        IO_Link_AutoStart = 4
+    }
+
+    public enum InspectionLevel : byte
+    {
+        No_Check = 0,
+        Type_Compatible = 1
+    }
+
+    /// <summary>
+    /// Numbering starts at 1, so a zeroed byte matches no memory area.
+    /// </summary>
+    public enum MemoryType : byte
+    {
+        Header_Diagnostic_Information = 1,
+        Slot_Diagnostic_Information = 2,
+        Input_Bit_Data_IX = 3,
+        Input_Word_Data_IW = 4,
+        Output_Bit_Data_QX = 5,
+        Output_Word_Data_QW = 6,
+        Direct_Physical_Memory = 7,
+        Status_Bytes = 8,
+        Output_Bit_Data_QX_Actual_Value = 9,
+        Output_Word_Data_QW_Actual_Value = 10,
+        Error_Codes = 11,
+        Security_Information = 12,
+        Header_Diagnostic_Information_H2 = 13,
+        Slot_Error_Code = 14
+    };
+
+    /// <summary>
+    /// Value 0 addresses the IO-Link master itself rather than a device; channels 1 to 4 map one to
+    /// one onto their numbers.
+    /// </summary>
+    public enum IOLinkSlaveChannel : byte
+    {
+        IOLinkMaster = 0,
+        Channel_1 = 1,
+        Channel_2 = 2,
+        Channel_3 = 3,
+        Channel_4 = 4
+    };
+
+    public enum Operation
+    {
+        Write,
+        Read,
+    }
+
+    public enum OperandType
+    {
+        Address,
+        Parameter,
+        Number,
+        SizeInWord,
+        SizeInByte,
+        StartAddr
+    }
+
+    public enum ModuleOperation 
+    {
+        Delete,
+        MoveUp,
+        MoveDown,
+        Add
+    }
+
+    /// <summary>
+    /// Each Description holds the short service name, which differs from the member name for
+    /// several services, so look names up by attribute, not by ToString.
+    /// </summary>
+    public enum IOLinkServices
+    {
+        [Description("MasterIdent")]
+         MasterIdentification,
+        [Description("PortConfig")]
+         PortConfiguration,
+        [Description("ReadBackPortConfig")]
+         ReadbackPortConfiguration,
+        [Description("PortStatus")]
+         PortStatus,
+        [Description("PortEvent")]
+         PortEvent,
+        [Description("DSToParServ")]
+         DSToParServ,
+        [Description("ParServToDS")]
+         ParServToDS,
+        [Description("DeviceWrite")]
+         DeviceWrite,
+        [Description("DeviceRead")]
+         DeviceRead,
+        [Description("ParamReadBatch")]
+         ParamReadBatch,
+        [Description("ParamWriteBatch")]
+         ParamWriteBatch,
+        [Description("PortPowerOFFOn")]
+         PortPowerOFFOn,
+        [Description("DeviceEvent")]
+         DeviceEvent,
+        /// <summary>
+        /// The description spells this one "PDin" with a lower-case i, unlike the member PDIn.
+        /// </summary>
+        [Description("PDin")]
+         PDIn,
+        [Description("PDOut")]
+         PDOut,
+         [Description("PQIBitStatus")]
+         PQIBitStatus,
+         [Description("OEBitStatus")]
+         OEBitStatus
+    }
+
+    /// <summary>
+    /// NoError has no Description, so code reading descriptions must handle a member without one.
+    /// </summary>
+    public enum ServiceAcknowledgement
+    {
+        NoError,
+        [Description("Failed to transfer data to header")]
+        TransferError,
+        [Description("Device is disconnected")]
+        DeviceDisconnected,
+        [Description("Error in scanning")]
+        ScanError,
+        [Description("Error in scanning. Module absent or not matching with configuration")]
+        ModuleAbsent,
+        [Description("Error in scanning. Module version not matching with configuration")]
+        ModuleMismatch
+    }
+
+    public enum WriteValueState
+    {
+        None,
+        WritePending,
+        WriteSuccess,
+        WriteFail
+    }
+
+    /// <summary>
+    /// Starts at 1, so 0 is not a defined access.
+    /// </summary>
+    public enum ParameterAccess
+    {
+        ReadOnly = 1,
+        ReadAndWrite = 2
+    };
+
+    public enum ShowValueOptions
+    {
+        Decimal = 0,
+        Hex = 1,
+        Binary = 2
+    }
+
+    /// <summary>
+    /// Starts at 1; Never is 3, not 0, so a default of 0 is not Never.
+    /// </summary>
+    public enum ParameterDownloadEvent
+    {
+        Always = 1,
+        OnChange = 2,
+        Never = 3
+    }
+
+    public enum ProductViewOptions
+    {
+        UserNameView = 0,
+        ModuleOrderingCodeView = 1
+    }
+
+    public enum SubsetType
+    {
+        Text=0,
+        Calculated=1,
+        MasterMemType=2,
+    }
+
+    public enum MessageTypes
+    {
+        Info,
+        Error,
+        Warning
+    }
+
+    public enum MIOMessageBoxButtons
+    {
+        Ok = 0,
+        OkCancel,
+        YesNo,
+        YesCancel,
+        YesNoCancel
+    }
+
+    public enum SecurityUserType
+    {
+        StandardUser = 0,
+        AdminUser = 1
+    }
+
+    /// <summary>
+    /// The names match NLog's level names, so a value can be mapped to an NLog level by name.
+    /// </summary>
+    public enum LogLevel
+    {
+        Trace,
+        Debug,
+        Info,
+        Warn,
+        Error,
+        Fatal
+    }
+}
