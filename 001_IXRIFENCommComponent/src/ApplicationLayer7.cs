@@ -1,4 +1,3 @@
-using IXRIFEN.CommComponent.Exceptions;
 using System;
 using System.Collections.Generic;
 using System.Linq;

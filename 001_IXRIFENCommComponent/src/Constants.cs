@@ -1,6 +1,6 @@
 namespace IXRIFEN.CommComponent
 {
-	public class Constants
+	internal class Constants
 	{
 		/// <summary>
 		/// Block Size for splitting service data into blocks.

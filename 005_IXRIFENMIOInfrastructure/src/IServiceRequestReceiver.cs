@@ -5,7 +5,7 @@ namespace IXRIFEN.MIO.Infrastructure
     /// <summary>
     /// IOLink Services
     /// </summary>
-    public enum IOLinkServices
+    public enum IOLinkDeviceServices
     {
         /// <summary>
         /// GetParam Service 
@@ -33,7 +33,7 @@ namespace IXRIFEN.MIO.Infrastructure
         /// <summary>
         /// Service Command Id
         /// </summary>
-        public IOLinkServices CmdId;
+        public IOLinkDeviceServices CmdId;
 
         /// <summary>
         /// Port No
@@ -79,7 +79,7 @@ namespace IXRIFEN.MIO.Infrastructure
         /// <summary>
         /// Command Id
         /// </summary>
-        public IOLinkServices CmdId;
+        public IOLinkDeviceServices CmdId;
 
         /// <summary>
         /// Port No
@@ -115,7 +115,7 @@ namespace IXRIFEN.MIO.Infrastructure
         /// <summary>
         /// Command ID
         /// </summary>
-        public IOLinkServices CmdId;
+        public IOLinkDeviceServices CmdId;
 
         /// <summary>
         /// PortNo
