@@ -9,5 +9,10 @@ namespace IXRIFEN.CommComponent
         EthernetDirect,
         EthernetViaHub,
         Serial,
+        /// <summary>
+        /// No link chosen yet
+        /// </summary>
+        None,
+        SerialPort = Serial,
     }
 }

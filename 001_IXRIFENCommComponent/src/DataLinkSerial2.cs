@@ -26,15 +26,13 @@ namespace IXRIFEN.CommComponent
 
         public bool Connected { get; set; }
 
-        /// <summary>
-        /// The explicit interface members throw, so a caller holding IDataLinkLayer2 cannot read
-        /// Disposed or Connected, or subscribe to PortClosed. Only the public class members work.
-        /// </summary>
+        public event EventHandler PortClosed;
+
         bool IDataLinkLayer2.Disposed
         {
             get
             {
-                throw new NotImplementedException();
+                return this.Disposed;
             }
         }
 
@@ -42,11 +40,11 @@ namespace IXRIFEN.CommComponent
         {
             get
             {
-                throw new NotImplementedException();
+                return this.Connected;
             }
             set
             {
-                throw new NotImplementedException();
+                this.Connected = value;
             }
         }
 
@@ -54,11 +52,11 @@ namespace IXRIFEN.CommComponent
         {
             add
             {
-                throw new NotImplementedException();
+                this.PortClosed += value;
             }
             remove
             {
-                throw new NotImplementedException();
+                this.PortClosed -= value;
             }
         }
 
@@ -160,9 +158,7 @@ namespace IXRIFEN.CommComponent
         {
             try
             {
-                // Throws NullReferenceException if Initialize or OpenConnection never created the
-                // port.
-                if (this.serialPort.IsOpen)
+                if (this.serialPort != null && this.serialPort.IsOpen)
                 {
                     this.serialPort.Close();
                 }

@@ -28,7 +28,32 @@
         /// <summary>
         /// SB
         /// </summary>
-        SB
+        SB,
+
+        /// <summary>
+        /// Input area (the header's IX size)
+        /// </summary>
+        INPUT,
+
+        /// <summary>
+        /// Output area (the header's QX size)
+        /// </summary>
+        OUTPUT,
+
+        /// <summary>
+        /// Data record area (the header's IW size)
+        /// </summary>
+        DATARECORD,
+
+        /// <summary>
+        /// Flag area (the header's QW size)
+        /// </summary>
+        FLAG,
+
+        /// <summary>
+        /// Temporary area (the header's SB size)
+        /// </summary>
+        TEMP
     }
 
     /// <summary>
@@ -104,6 +129,12 @@
         /// <summary>
         /// NOP operation
         /// </summary>
-        NOP
+        NOP,
+
+        NONE = LOAD,
+
+        SUBT = SUB,
+
+        FLOORR = TRUNCATE
     }
 }

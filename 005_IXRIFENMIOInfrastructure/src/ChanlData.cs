@@ -77,7 +77,15 @@ namespace IXRIFEN.MIO.Infrastructure
         /// <summary>
         /// Indicates that an entry is an array of WORD data. Typically used for HART data.
         /// </summary>
-        ARRAY_OF_WORD = 0x0104
+        ARRAY_OF_WORD = 0x0104,
+        /// <summary>
+        /// Indicates that an entry is an array of bits packed in a WORD.
+        /// </summary>
+        BITARRAY = 10,
+        /// <summary>
+        /// Indicates that an entry is an array of BOOL data.
+        /// </summary>
+        ARRAY_OF_BIT = 0x0101
     }
 
     /// <summary>
@@ -119,6 +127,43 @@ namespace IXRIFEN.MIO.Infrastructure
         /// Actual Output channel for Y_12_QW_1
         /// </summary>
         QW1,
+
+        /// <summary>
+        /// Input channel of a catalogue entry
+        /// </summary>
+        INPUT,
+
+        /// <summary>
+        /// Input and output channel
+        /// </summary>
+        INOUT,
+
+        /// <summary>
+        /// Special block channel
+        /// </summary>
+        SpecialBlock,
+
+        /// <summary>
+        /// Macro output channel
+        /// </summary>
+        MACRO_OUTPUT,
+
+        /// <summary>
+        /// Macro virtual channel
+        /// </summary>
+        MACRO_VIRTUAL,
+
+        /// <summary>
+        /// Bit channel of a base rack header
+        /// </summary>
+        Bit,
+
+        /// <summary>
+        /// Word channel of a base rack header
+        /// </summary>
+        Word,
+
+        Input = INPUT,
     }
 
     /// <summary>
@@ -203,7 +248,35 @@ namespace IXRIFEN.MIO.Infrastructure
         /// <summary>
         /// ARRAY_OF_WORD
         /// </summary>
-        ARRAY_OF_WORD
+        ARRAY_OF_WORD,
+        /// <summary>
+        /// Bit array
+        /// </summary>
+        BITARRAY,
+        /// <summary>
+        /// String
+        /// </summary>
+        STRING,
+        /// <summary>
+        /// 2 B signed
+        /// </summary>
+        INT16,
+        /// <summary>
+        /// 2 B unsigned
+        /// </summary>
+        UINT16,
+        /// <summary>
+        /// 4 B signed
+        /// </summary>
+        INT32,
+        /// <summary>
+        /// 4 B unsigned
+        /// </summary>
+        UINT32,
+        /// <summary>
+        /// Data type name "word", as the Modbus module's analog channels spell it
+        /// </summary>
+        word
     }
 
     /// <summary>

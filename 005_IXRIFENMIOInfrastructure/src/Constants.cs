@@ -157,6 +157,11 @@ namespace IXRIFEN.MIO.Infrastructure
         public const int ProjectNumber = 0;
 
         /// <summary>
+        /// Zero, for position and offset fields that are always 0
+        /// </summary>
+        public const int ZERO = 0;
+
+        /// <summary>
         /// Configuration file version
         /// </summary>
         public const int ConfigFileVersion = 1;

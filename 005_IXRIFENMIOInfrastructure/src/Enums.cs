@@ -68,7 +68,13 @@ namespace IXRIFEN.MIO.Infrastructure
         Number,
         SizeInWord,
         SizeInByte,
-        StartAddr
+        StartAddr,
+        CONSTANT = Number,
+        PARAMETER = Parameter,
+        LOCALBASEADDR = Address,
+        LOCALSTARTADDR = StartAddr,
+        HEADERBYTESIZE = SizeInByte,
+        HEADERWORDSIZE = SizeInWord
     }
 
     public enum ModuleOperation 
@@ -147,7 +153,15 @@ namespace IXRIFEN.MIO.Infrastructure
         None,
         WritePending,
         WriteSuccess,
-        WriteFail
+        WriteFail,
+        NONE = None,
+        NotSet = None,
+        READ = None,
+        WRITING = WritePending,
+        Modified = WritePending,
+        WRITE = WritePending,
+        WRITTEN = WriteSuccess,
+        SameAsDevice = WriteSuccess
     }
 
     /// <summary>
@@ -187,6 +201,8 @@ namespace IXRIFEN.MIO.Infrastructure
         Text=0,
         Calculated=1,
         MasterMemType=2,
+        Address = Calculated,
+        MDMName = MasterMemType,
     }
 
     public enum MessageTypes
@@ -222,5 +238,81 @@ namespace IXRIFEN.MIO.Infrastructure
         Warn,
         Error,
         Fatal
+    }
+
+    /// <summary>
+    /// Field sizes of the configuration image, in bytes.
+    /// </summary>
+    public enum BufferSize
+    {
+        OneByte = 1,
+        TwoBytes = 2,
+        FourBytes = 4,
+        TenBytes = 10,
+        FifteenBytes = 15,
+        SixteenBytes = 16,
+        ThirtyTwoBytes = 32
+    }
+
+    /// <summary>
+    /// Data type names of an edit method, as the catalogue writes them in upper case.
+    /// </summary>
+    public static class EditMethodName
+    {
+        public const string BOOL = "BOOL";
+        public const string BYTE = "BYTE";
+        public const string WORD = "WORD";
+        public const string DWORD = "DWORD";
+        public const string INT = "INT";
+        public const string DINT = "DINT";
+        public const string REAL = "REAL";
+        public const string STRING = "STRING";
+        public const string BYTEARRAY = "BYTEARRAY";
+        public const string ARRAY_OF_BYTE = "ARRAY_OF_BYTE";
+    }
+
+    /// <summary>
+    /// Edit method types whose value is an IP address (see Constants.IpAddressEditMethodType and its neighbours).
+    /// </summary>
+    public enum EditMethodType
+    {
+        IpAddress,
+        SubnetMask,
+        GatewayAddress
+    }
+
+    /// <summary>
+    /// Kind of a forced-value record; the device reports bit records as 1 and word records as 2.
+    /// </summary>
+    public enum ForceType : byte
+    {
+        INPUT_FORCE = 1,
+        OUTPUT_FORCE = 2
+    }
+
+    /// <summary>
+    /// Channel kind of a forced-value record read back from a base rack header.
+    /// </summary>
+    public enum PLCDataType : byte
+    {
+        Bit = 1,
+        Word = 2
+    }
+
+    /// <summary>
+    /// Process status update mode of a port.
+    /// </summary>
+    public enum PSUMode
+    {
+        PSUNotUsed = 0
+    }
+
+    /// <summary>
+    /// The device's status word (see the table in OnlineOperationsService).
+    /// </summary>
+    public enum ErrorType : byte
+    {
+        NoError = 0,
+        AlreadyConnectedOrDisconnected = 1
     }
 }

@@ -5,6 +5,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
+using Operation = IXRIFEN.MIO.DataControl.Models.Operation;
 
 namespace IXRIFEN.MIO.DataControl
 {

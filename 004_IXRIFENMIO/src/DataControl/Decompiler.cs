@@ -126,16 +126,16 @@ namespace IXRIFEN.MIO.DataControl
                     // unassigned.
                     switch (datatype)
                     {
-                        case 0: parameter.DataType = ChannelAndParameterDataType.Bool.ToString(); break;
-                        case 2: parameter.DataType = ChannelAndParameterDataType.Byte.ToString(); break;
-                        case 3: parameter.DataType = ChannelAndParameterDataType.Int.ToString(); break;
-                        case 4: parameter.DataType = ChannelAndParameterDataType.Word.ToString(); break;
-                        case 5: parameter.DataType = ChannelAndParameterDataType.DInt.ToString(); break;
-                        case 6: parameter.DataType = ChannelAndParameterDataType.DWord.ToString(); break;
-                        case 7: parameter.DataType = ChannelAndParameterDataType.Real.ToString(); break;
-                        case 8: parameter.DataType = ChannelAndParameterDataType.String.ToString(); break;
-                        case 9: parameter.DataType = ChannelAndParameterDataType.ByteArray.ToString(); break;
-                        case 258: parameter.DataType = ChannelAndParameterDataType.Array_Of_Byte.ToString(); break;
+                        case 0: parameter.DataType = ChannelAndParameterDataType.BOOL.ToString(); break;
+                        case 2: parameter.DataType = ChannelAndParameterDataType.BYTE.ToString(); break;
+                        case 3: parameter.DataType = ChannelAndParameterDataType.INT.ToString(); break;
+                        case 4: parameter.DataType = ChannelAndParameterDataType.WORD.ToString(); break;
+                        case 5: parameter.DataType = ChannelAndParameterDataType.DINT.ToString(); break;
+                        case 6: parameter.DataType = ChannelAndParameterDataType.DWORD.ToString(); break;
+                        case 7: parameter.DataType = ChannelAndParameterDataType.REAL.ToString(); break;
+                        case 8: parameter.DataType = ChannelAndParameterDataType.STRING.ToString(); break;
+                        case 9: parameter.DataType = ChannelAndParameterDataType.BYTEARRAY.ToString(); break;
+                        case 258: parameter.DataType = ChannelAndParameterDataType.ARRAY_OF_BYTE.ToString(); break;
                     }
 
                     var size = ByteArrayToInt(configData.Skip(startIndexForParameters + 9).Take(4).ToArray());
@@ -246,16 +246,16 @@ namespace IXRIFEN.MIO.DataControl
                     var datatype = ByteArrayToInt(configData.Skip(startIndexForParameters + 11).Take(2).ToArray());
                     switch (datatype)
                     {
-                        case 0: channel.DataType = ChannelAndParameterDataType.Bool.ToString(); break;
-                        case 2: channel.DataType = ChannelAndParameterDataType.Byte.ToString(); break;
-                        case 3: channel.DataType = ChannelAndParameterDataType.Int.ToString(); break;
-                        case 4: channel.DataType = ChannelAndParameterDataType.Word.ToString(); break;
-                        case 5: channel.DataType = ChannelAndParameterDataType.DInt.ToString(); break;
-                        case 6: channel.DataType = ChannelAndParameterDataType.DWord.ToString(); break;
-                        case 7: channel.DataType = ChannelAndParameterDataType.Real.ToString(); break;
-                        case 8: channel.DataType = ChannelAndParameterDataType.String.ToString(); break;
-                        case 9: channel.DataType = ChannelAndParameterDataType.ByteArray.ToString(); break;
-                        case 260: channel.DataType = ChannelAndParameterDataType.AllDataTypesExceptStructure.ToString(); break;
+                        case 0: channel.DataType = ChannelAndParameterDataType.BOOL.ToString(); break;
+                        case 2: channel.DataType = ChannelAndParameterDataType.BYTE.ToString(); break;
+                        case 3: channel.DataType = ChannelAndParameterDataType.INT.ToString(); break;
+                        case 4: channel.DataType = ChannelAndParameterDataType.WORD.ToString(); break;
+                        case 5: channel.DataType = ChannelAndParameterDataType.DINT.ToString(); break;
+                        case 6: channel.DataType = ChannelAndParameterDataType.DWORD.ToString(); break;
+                        case 7: channel.DataType = ChannelAndParameterDataType.REAL.ToString(); break;
+                        case 8: channel.DataType = ChannelAndParameterDataType.STRING.ToString(); break;
+                        case 9: channel.DataType = ChannelAndParameterDataType.BYTEARRAY.ToString(); break;
+                        case 260: channel.DataType = ChannelAndParameterDataType.ARRAY_OF_WORD.ToString(); break;
                         default:
                             // Any channel data-type code outside this list aborts the whole
                             // configuration parse with an exception.
@@ -388,16 +388,16 @@ namespace IXRIFEN.MIO.DataControl
                         var datatype = ByteArrayToInt(configData.Skip(startIndexForParameters + 7).Take(2).ToArray());
                         switch (datatype)
                         {
-                            case 0: parameter.DataType = ChannelAndParameterDataType.Bool.ToString(); break;
-                            case 2: parameter.DataType = ChannelAndParameterDataType.Byte.ToString(); break;
-                            case 3: parameter.DataType = ChannelAndParameterDataType.Int.ToString(); break;
-                            case 4: parameter.DataType = ChannelAndParameterDataType.Word.ToString(); break;
-                            case 5: parameter.DataType = ChannelAndParameterDataType.DInt.ToString(); break;
-                            case 6: parameter.DataType = ChannelAndParameterDataType.DWord.ToString(); break;
-                            case 7: parameter.DataType = ChannelAndParameterDataType.Real.ToString(); break;
-                            case 8: parameter.DataType = ChannelAndParameterDataType.String.ToString(); break;
-                            case 9: parameter.DataType = ChannelAndParameterDataType.ByteArray.ToString(); break;
-                            case 258: parameter.DataType = ChannelAndParameterDataType.Array_Of_Byte.ToString(); break;
+                            case 0: parameter.DataType = ChannelAndParameterDataType.BOOL.ToString(); break;
+                            case 2: parameter.DataType = ChannelAndParameterDataType.BYTE.ToString(); break;
+                            case 3: parameter.DataType = ChannelAndParameterDataType.INT.ToString(); break;
+                            case 4: parameter.DataType = ChannelAndParameterDataType.WORD.ToString(); break;
+                            case 5: parameter.DataType = ChannelAndParameterDataType.DINT.ToString(); break;
+                            case 6: parameter.DataType = ChannelAndParameterDataType.DWORD.ToString(); break;
+                            case 7: parameter.DataType = ChannelAndParameterDataType.REAL.ToString(); break;
+                            case 8: parameter.DataType = ChannelAndParameterDataType.STRING.ToString(); break;
+                            case 9: parameter.DataType = ChannelAndParameterDataType.BYTEARRAY.ToString(); break;
+                            case 258: parameter.DataType = ChannelAndParameterDataType.ARRAY_OF_BYTE.ToString(); break;
                             // Unlike the station-level parse, an unknown parameter data-type code
                             // in a module aborts the whole parse with an exception.
                             default:
@@ -485,16 +485,16 @@ namespace IXRIFEN.MIO.DataControl
                         var datatype = ByteArrayToInt(configData.Skip(startIndexForParameters + 11).Take(2).ToArray());
                         switch (datatype)
                         {
-                            case 0: channel.DataType = ChannelAndParameterDataType.Bool.ToString(); break;
-                            case 2: channel.DataType = ChannelAndParameterDataType.Byte.ToString(); break;
-                            case 3: channel.DataType = ChannelAndParameterDataType.Int.ToString(); break;
-                            case 4: channel.DataType = ChannelAndParameterDataType.Word.ToString(); break;
-                            case 5: channel.DataType = ChannelAndParameterDataType.DInt.ToString(); break;
-                            case 6: channel.DataType = ChannelAndParameterDataType.DWord.ToString(); break;
-                            case 7: channel.DataType = ChannelAndParameterDataType.Real.ToString(); break;
-                            case 8: channel.DataType = ChannelAndParameterDataType.String.ToString(); break;
-                            case 9: channel.DataType = ChannelAndParameterDataType.ByteArray.ToString(); break;
-                            case 260: channel.DataType = ChannelAndParameterDataType.AllDataTypesExceptStructure.ToString(); break;
+                            case 0: channel.DataType = ChannelAndParameterDataType.BOOL.ToString(); break;
+                            case 2: channel.DataType = ChannelAndParameterDataType.BYTE.ToString(); break;
+                            case 3: channel.DataType = ChannelAndParameterDataType.INT.ToString(); break;
+                            case 4: channel.DataType = ChannelAndParameterDataType.WORD.ToString(); break;
+                            case 5: channel.DataType = ChannelAndParameterDataType.DINT.ToString(); break;
+                            case 6: channel.DataType = ChannelAndParameterDataType.DWORD.ToString(); break;
+                            case 7: channel.DataType = ChannelAndParameterDataType.REAL.ToString(); break;
+                            case 8: channel.DataType = ChannelAndParameterDataType.STRING.ToString(); break;
+                            case 9: channel.DataType = ChannelAndParameterDataType.BYTEARRAY.ToString(); break;
+                            case 260: channel.DataType = ChannelAndParameterDataType.ARRAY_OF_WORD.ToString(); break;
                             default:
                                 throw new ArgumentNullException();
 
@@ -984,34 +984,34 @@ namespace IXRIFEN.MIO.DataControl
                         {
                             var valueBytesForSlotH1 = slotH1Info.Skip(diagnosticParameter.DiagOffset).Take(diagnosticParameter.Size).ToArray();
                             var valueBytesForSlotH2 = slotH2Info.Skip(diagnosticParameter.DiagOffset).Take(diagnosticParameter.Size).ToArray();
-                            if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.Int.ToString().ToLower())
+                            if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.INT.ToString().ToLower())
                             {
                                 diagnosticInfoH1.Vendor = BitConverter.ToInt16(valueBytesForSlotH1, 0).ToString();
                                 diagnosticInfoH2.Vendor = BitConverter.ToInt16(valueBytesForSlotH2, 0).ToString();
                             }
-                            else if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.DInt.ToString().ToLower())
+                            else if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.DINT.ToString().ToLower())
                             {
                                 diagnosticInfoH1.Vendor = BitConverter.ToInt32(valueBytesForSlotH1, 0).ToString();
                                 diagnosticInfoH2.Vendor = BitConverter.ToInt32(valueBytesForSlotH2, 0).ToString();
                             }
-                            else if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.Word.ToString().ToLower())
+                            else if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.WORD.ToString().ToLower())
                             {
                                 diagnosticInfoH1.Vendor = BitConverter.ToUInt16(valueBytesForSlotH1, 0).ToString();
                                 diagnosticInfoH2.Vendor = BitConverter.ToUInt16(valueBytesForSlotH2, 0).ToString();
                             }
-                            else if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.DWord.ToString().ToLower())
+                            else if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.DWORD.ToString().ToLower())
                             {
                                 diagnosticInfoH1.Vendor = BitConverter.ToUInt32(valueBytesForSlotH1, 0).ToString();
                                 diagnosticInfoH2.Vendor = BitConverter.ToUInt32(valueBytesForSlotH2, 0).ToString();
                             }
-                            else if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.String.ToString().ToLower())
+                            else if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.STRING.ToString().ToLower())
                             {
                                 var text1 = Encoding.UTF8.GetString(valueBytesForSlotH1);
                                 diagnosticInfoH1.Vendor = text1.Replace("\0", string.Empty);
                                 var text2 = Encoding.UTF8.GetString(valueBytesForSlotH2);
                                 diagnosticInfoH2.Vendor = text2.Replace("\0", string.Empty);
                             }
-                            else if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.Byte.ToString().ToLower())
+                            else if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.BYTE.ToString().ToLower())
                             {
                                 diagnosticInfoH1.Vendor = Convert.ToInt32(valueBytesForSlotH1[0]).ToString();
                                 diagnosticInfoH2.Vendor = Convert.ToInt32(valueBytesForSlotH2[0]).ToString();
@@ -1021,34 +1021,34 @@ namespace IXRIFEN.MIO.DataControl
                         {
                             var valueBytesForSlotH1 = slotH1Info.Skip(diagnosticParameter.DiagOffset).Take(diagnosticParameter.Size).ToArray();
                             var valueBytesForSlotH2 = slotH2Info.Skip(diagnosticParameter.DiagOffset).Take(diagnosticParameter.Size).ToArray();
-                            if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.Int.ToString().ToLower())
+                            if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.INT.ToString().ToLower())
                             {
                                 diagnosticInfoH1.ConfiguredModule = BitConverter.ToInt16(valueBytesForSlotH1, 0).ToString();
                                 diagnosticInfoH2.ConfiguredModule = BitConverter.ToInt16(valueBytesForSlotH2, 0).ToString();
                             }
-                            else if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.DInt.ToString().ToLower())
+                            else if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.DINT.ToString().ToLower())
                             {
                                 diagnosticInfoH1.ConfiguredModule = BitConverter.ToInt32(valueBytesForSlotH1, 0).ToString();
                                 diagnosticInfoH2.ConfiguredModule = BitConverter.ToInt32(valueBytesForSlotH2, 0).ToString();
                             }
-                            else if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.Word.ToString().ToLower())
+                            else if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.WORD.ToString().ToLower())
                             {
                                 diagnosticInfoH1.ConfiguredModule = BitConverter.ToUInt16(valueBytesForSlotH1, 0).ToString();
                                 diagnosticInfoH2.ConfiguredModule = BitConverter.ToUInt16(valueBytesForSlotH2, 0).ToString();
                             }
-                            else if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.DWord.ToString().ToLower())
+                            else if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.DWORD.ToString().ToLower())
                             {
                                 diagnosticInfoH1.ConfiguredModule = BitConverter.ToUInt32(valueBytesForSlotH1, 0).ToString();
                                 diagnosticInfoH2.ConfiguredModule = BitConverter.ToUInt32(valueBytesForSlotH2, 0).ToString();
                             }
-                            else if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.String.ToString().ToLower())
+                            else if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.STRING.ToString().ToLower())
                             {
                                 var text1 = Encoding.UTF8.GetString(valueBytesForSlotH1);
                                 diagnosticInfoH1.ConfiguredModule = text1.Replace("\0", string.Empty);
                                 var text2 = Encoding.UTF8.GetString(valueBytesForSlotH2);
                                 diagnosticInfoH2.ConfiguredModule = text2.Replace("\0", string.Empty);
                             }
-                            else if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.Byte.ToString().ToLower())
+                            else if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.BYTE.ToString().ToLower())
                             {
                                 diagnosticInfoH1.ConfiguredModule = Convert.ToInt32(valueBytesForSlotH1[0]).ToString();
                                 diagnosticInfoH2.ConfiguredModule = Convert.ToInt32(valueBytesForSlotH2[0]).ToString();
@@ -1123,28 +1123,28 @@ namespace IXRIFEN.MIO.DataControl
                     if (diagnosticParameter1.Name.DefaultText.ToString() == "Vendor")
                     {
                         var valueBytes = slotDiagnosticBytesPerSlot.Skip(diagnosticParameter1.DiagOffset).Take(diagnosticParameter1.Size).ToArray();
-                        if (diagnosticParameter1.DataType.ToLower() == ChannelAndParameterDataType.Int.ToString().ToLower())
+                        if (diagnosticParameter1.DataType.ToLower() == ChannelAndParameterDataType.INT.ToString().ToLower())
                         {
                             diagnosticInfo.Vendor = BitConverter.ToInt16(valueBytes, 0).ToString();
                         }
-                        else if (diagnosticParameter1.DataType.ToLower() == ChannelAndParameterDataType.DInt.ToString().ToLower())
+                        else if (diagnosticParameter1.DataType.ToLower() == ChannelAndParameterDataType.DINT.ToString().ToLower())
                         {
                             diagnosticInfo.Vendor = BitConverter.ToInt32(valueBytes, 0).ToString();
                         }
-                        else if (diagnosticParameter1.DataType.ToLower() == ChannelAndParameterDataType.Word.ToString().ToLower())
+                        else if (diagnosticParameter1.DataType.ToLower() == ChannelAndParameterDataType.WORD.ToString().ToLower())
                         {
                             diagnosticInfo.Vendor = BitConverter.ToUInt16(valueBytes, 0).ToString();
                         }
-                        else if (diagnosticParameter1.DataType.ToLower() == ChannelAndParameterDataType.DWord.ToString().ToLower())
+                        else if (diagnosticParameter1.DataType.ToLower() == ChannelAndParameterDataType.DWORD.ToString().ToLower())
                         {
                             diagnosticInfo.Vendor = BitConverter.ToUInt32(valueBytes, 0).ToString();
                         }
-                        else if (diagnosticParameter1.DataType.ToLower() == ChannelAndParameterDataType.String.ToString().ToLower())
+                        else if (diagnosticParameter1.DataType.ToLower() == ChannelAndParameterDataType.STRING.ToString().ToLower())
                         {
                             var text1 = Encoding.UTF8.GetString(valueBytes);
                             diagnosticInfo.Vendor = text1.Replace("\0", string.Empty);
                         }
-                        else if (diagnosticParameter1.DataType.ToLower() == ChannelAndParameterDataType.Byte.ToString().ToLower())
+                        else if (diagnosticParameter1.DataType.ToLower() == ChannelAndParameterDataType.BYTE.ToString().ToLower())
                         {
                             diagnosticInfo.Vendor = Convert.ToInt32(valueBytes[0]).ToString();
                         }
@@ -1152,28 +1152,28 @@ namespace IXRIFEN.MIO.DataControl
                     else if (diagnosticParameter1.Name.DefaultText.ToString() == "Configured module")
                     {
                         var valueBytes = slotDiagnosticBytesPerSlot.Skip(diagnosticParameter1.DiagOffset).Take(diagnosticParameter1.Size).ToArray();
-                        if (diagnosticParameter1.DataType.ToLower() == ChannelAndParameterDataType.Int.ToString().ToLower())
+                        if (diagnosticParameter1.DataType.ToLower() == ChannelAndParameterDataType.INT.ToString().ToLower())
                         {
                             diagnosticInfo.ConfiguredModule = BitConverter.ToInt16(valueBytes, 0).ToString();
                         }
-                        else if (diagnosticParameter1.DataType.ToLower() == ChannelAndParameterDataType.DInt.ToString().ToLower())
+                        else if (diagnosticParameter1.DataType.ToLower() == ChannelAndParameterDataType.DINT.ToString().ToLower())
                         {
                             diagnosticInfo.ConfiguredModule = BitConverter.ToInt32(valueBytes, 0).ToString();
                         }
-                        else if (diagnosticParameter1.DataType.ToLower() == ChannelAndParameterDataType.Word.ToString().ToLower())
+                        else if (diagnosticParameter1.DataType.ToLower() == ChannelAndParameterDataType.WORD.ToString().ToLower())
                         {
                             diagnosticInfo.ConfiguredModule = BitConverter.ToUInt16(valueBytes, 0).ToString();
                         }
-                        else if (diagnosticParameter1.DataType.ToLower() == ChannelAndParameterDataType.DWord.ToString().ToLower())
+                        else if (diagnosticParameter1.DataType.ToLower() == ChannelAndParameterDataType.DWORD.ToString().ToLower())
                         {
                             diagnosticInfo.ConfiguredModule = BitConverter.ToUInt32(valueBytes, 0).ToString();
                         }
-                        else if (diagnosticParameter1.DataType.ToLower() == ChannelAndParameterDataType.String.ToString().ToLower())
+                        else if (diagnosticParameter1.DataType.ToLower() == ChannelAndParameterDataType.STRING.ToString().ToLower())
                         {
                             var text1 = Encoding.UTF8.GetString(valueBytes);
                             diagnosticInfo.ConfiguredModule = text1.Replace("\0", string.Empty);
                         }
-                        else if (diagnosticParameter1.DataType.ToLower() == ChannelAndParameterDataType.Byte.ToString().ToLower())
+                        else if (diagnosticParameter1.DataType.ToLower() == ChannelAndParameterDataType.BYTE.ToString().ToLower())
                         {
                             diagnosticInfo.ConfiguredModule = Convert.ToInt32(valueBytes[0]).ToString();
                         }
@@ -1181,28 +1181,28 @@ namespace IXRIFEN.MIO.DataControl
                     else if (diagnosticParameter1.Name.DefaultText.ToString() == "Present Module")
                     {
                         var valueBytes = slotDiagnosticBytesPerSlot.Skip(diagnosticParameter1.DiagOffset).Take(diagnosticParameter1.Size).ToArray();
-                        if (diagnosticParameter1.DataType.ToLower() == ChannelAndParameterDataType.Int.ToString().ToLower())
+                        if (diagnosticParameter1.DataType.ToLower() == ChannelAndParameterDataType.INT.ToString().ToLower())
                         {
                             diagnosticInfo.PresentdModule = BitConverter.ToInt16(valueBytes, 0).ToString();
                         }
-                        else if (diagnosticParameter1.DataType.ToLower() == ChannelAndParameterDataType.DInt.ToString().ToLower())
+                        else if (diagnosticParameter1.DataType.ToLower() == ChannelAndParameterDataType.DINT.ToString().ToLower())
                         {
                             diagnosticInfo.PresentdModule = BitConverter.ToInt32(valueBytes, 0).ToString();
                         }
-                        else if (diagnosticParameter1.DataType.ToLower() == ChannelAndParameterDataType.Word.ToString().ToLower())
+                        else if (diagnosticParameter1.DataType.ToLower() == ChannelAndParameterDataType.WORD.ToString().ToLower())
                         {
                             diagnosticInfo.PresentdModule = BitConverter.ToUInt16(valueBytes, 0).ToString();
                         }
-                        else if (diagnosticParameter1.DataType.ToLower() == ChannelAndParameterDataType.DWord.ToString().ToLower())
+                        else if (diagnosticParameter1.DataType.ToLower() == ChannelAndParameterDataType.DWORD.ToString().ToLower())
                         {
                             diagnosticInfo.PresentdModule = BitConverter.ToUInt32(valueBytes, 0).ToString();
                         }
-                        else if (diagnosticParameter1.DataType.ToLower() == ChannelAndParameterDataType.String.ToString().ToLower())
+                        else if (diagnosticParameter1.DataType.ToLower() == ChannelAndParameterDataType.STRING.ToString().ToLower())
                         {
                             var text1 = Encoding.UTF8.GetString(valueBytes);
                             diagnosticInfo.PresentdModule = text1.Replace("\0", string.Empty);
                         }
-                        else if (diagnosticParameter1.DataType.ToLower() == ChannelAndParameterDataType.Byte.ToString().ToLower())
+                        else if (diagnosticParameter1.DataType.ToLower() == ChannelAndParameterDataType.BYTE.ToString().ToLower())
                         {
                             diagnosticInfo.PresentdModule = Convert.ToInt32(valueBytes[0]).ToString();
                         }
@@ -1255,28 +1255,28 @@ namespace IXRIFEN.MIO.DataControl
                     else if (diagnosticParameter1.Name.DefaultText.ToString() == "Error")
                     {
                         var valueBytes = slotDiagnosticBytesPerSlot.Skip(diagnosticParameter1.DiagOffset).Take(diagnosticParameter1.Size).ToArray();
-                        if (diagnosticParameter1.DataType.ToLower() == ChannelAndParameterDataType.Int.ToString().ToLower())
+                        if (diagnosticParameter1.DataType.ToLower() == ChannelAndParameterDataType.INT.ToString().ToLower())
                         {
                             diagnosticInfo.SlotErrorCode = BitConverter.ToInt16(valueBytes, 0).ToString();
                         }
-                        else if (diagnosticParameter1.DataType.ToLower() == ChannelAndParameterDataType.DInt.ToString().ToLower())
+                        else if (diagnosticParameter1.DataType.ToLower() == ChannelAndParameterDataType.DINT.ToString().ToLower())
                         {
                             diagnosticInfo.SlotErrorCode = BitConverter.ToInt32(valueBytes, 0).ToString();
                         }
-                        else if (diagnosticParameter1.DataType.ToLower() == ChannelAndParameterDataType.Word.ToString().ToLower())
+                        else if (diagnosticParameter1.DataType.ToLower() == ChannelAndParameterDataType.WORD.ToString().ToLower())
                         {
                             diagnosticInfo.SlotErrorCode = BitConverter.ToUInt16(valueBytes, 0).ToString();
                         }
-                        else if (diagnosticParameter1.DataType.ToLower() == ChannelAndParameterDataType.DWord.ToString().ToLower())
+                        else if (diagnosticParameter1.DataType.ToLower() == ChannelAndParameterDataType.DWORD.ToString().ToLower())
                         {
                             diagnosticInfo.SlotErrorCode = BitConverter.ToUInt32(valueBytes, 0).ToString();
                         }
-                        else if (diagnosticParameter1.DataType.ToLower() == ChannelAndParameterDataType.String.ToString().ToLower())
+                        else if (diagnosticParameter1.DataType.ToLower() == ChannelAndParameterDataType.STRING.ToString().ToLower())
                         {
                             var text1 = Encoding.UTF8.GetString(valueBytes);
                             diagnosticInfo.SlotErrorCode = text1.Replace("\0", string.Empty);
                         }
-                        else if (diagnosticParameter1.DataType.ToLower() == ChannelAndParameterDataType.Byte.ToString().ToLower())
+                        else if (diagnosticParameter1.DataType.ToLower() == ChannelAndParameterDataType.BYTE.ToString().ToLower())
                         {
                             diagnosticInfo.SlotErrorCode = Convert.ToInt32(valueBytes[0]).ToString();
                         }
@@ -1315,34 +1315,34 @@ namespace IXRIFEN.MIO.DataControl
                         {
                             var valueBytesForSlotH1 = slotA.Skip(diagnosticParameter.DiagOffset).Take(diagnosticParameter.Size).ToArray();
                             var valueBytesForSlotH2 = slotAdp.Skip(diagnosticParameter.DiagOffset).Take(diagnosticParameter.Size).ToArray();
-                            if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.Int.ToString().ToLower())
+                            if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.INT.ToString().ToLower())
                             {
                                 diagnosticInfoA.Vendor = BitConverter.ToInt16(valueBytesForSlotH1, 0).ToString();
                                 diagnosticInfoADP.Vendor = BitConverter.ToInt16(valueBytesForSlotH2, 0).ToString();
                             }
-                            else if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.DInt.ToString().ToLower())
+                            else if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.DINT.ToString().ToLower())
                             {
                                 diagnosticInfoA.Vendor = BitConverter.ToInt32(valueBytesForSlotH1, 0).ToString();
                                 diagnosticInfoADP.Vendor = BitConverter.ToInt32(valueBytesForSlotH2, 0).ToString();
                             }
-                            else if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.Word.ToString().ToLower())
+                            else if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.WORD.ToString().ToLower())
                             {
                                 diagnosticInfoA.Vendor = BitConverter.ToUInt16(valueBytesForSlotH1, 0).ToString();
                                 diagnosticInfoADP.Vendor = BitConverter.ToUInt16(valueBytesForSlotH2, 0).ToString();
                             }
-                            else if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.DWord.ToString().ToLower())
+                            else if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.DWORD.ToString().ToLower())
                             {
                                 diagnosticInfoA.Vendor = BitConverter.ToUInt32(valueBytesForSlotH1, 0).ToString();
                                 diagnosticInfoADP.Vendor = BitConverter.ToUInt32(valueBytesForSlotH2, 0).ToString();
                             }
-                            else if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.String.ToString().ToLower())
+                            else if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.STRING.ToString().ToLower())
                             {
                                 var text1 = Encoding.UTF8.GetString(valueBytesForSlotH1);
                                 diagnosticInfoA.Vendor = text1.Replace("\0", string.Empty);
                                 var text2 = Encoding.UTF8.GetString(valueBytesForSlotH2);
                                 diagnosticInfoADP.Vendor = text2.Replace("\0", string.Empty);
                             }
-                            else if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.Byte.ToString().ToLower())
+                            else if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.BYTE.ToString().ToLower())
                             {
                                 diagnosticInfoA.Vendor = Convert.ToInt32(valueBytesForSlotH1[0]).ToString();
                                 diagnosticInfoADP.Vendor = Convert.ToInt32(valueBytesForSlotH2[0]).ToString();
@@ -1352,34 +1352,34 @@ namespace IXRIFEN.MIO.DataControl
                         {
                             var valueBytesForSlotH1 = slotA.Skip(diagnosticParameter.DiagOffset).Take(diagnosticParameter.Size).ToArray();
                             var valueBytesForSlotH2 = slotAdp.Skip(diagnosticParameter.DiagOffset).Take(diagnosticParameter.Size).ToArray();
-                            if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.Int.ToString().ToLower())
+                            if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.INT.ToString().ToLower())
                             {
                                 diagnosticInfoA.ConfiguredModule = BitConverter.ToInt16(valueBytesForSlotH1, 0).ToString();
                                 diagnosticInfoADP.ConfiguredModule = BitConverter.ToInt16(valueBytesForSlotH2, 0).ToString();
                             }
-                            else if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.DInt.ToString().ToLower())
+                            else if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.DINT.ToString().ToLower())
                             {
                                 diagnosticInfoA.ConfiguredModule = BitConverter.ToInt32(valueBytesForSlotH1, 0).ToString();
                                 diagnosticInfoADP.ConfiguredModule = BitConverter.ToInt32(valueBytesForSlotH2, 0).ToString();
                             }
-                            else if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.Word.ToString().ToLower())
+                            else if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.WORD.ToString().ToLower())
                             {
                                 diagnosticInfoA.ConfiguredModule = BitConverter.ToUInt16(valueBytesForSlotH1, 0).ToString();
                                 diagnosticInfoADP.ConfiguredModule = BitConverter.ToUInt16(valueBytesForSlotH2, 0).ToString();
                             }
-                            else if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.DWord.ToString().ToLower())
+                            else if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.DWORD.ToString().ToLower())
                             {
                                 diagnosticInfoA.ConfiguredModule = BitConverter.ToUInt32(valueBytesForSlotH1, 0).ToString();
                                 diagnosticInfoADP.ConfiguredModule = BitConverter.ToUInt32(valueBytesForSlotH2, 0).ToString();
                             }
-                            else if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.String.ToString().ToLower())
+                            else if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.STRING.ToString().ToLower())
                             {
                                 var text1 = Encoding.UTF8.GetString(valueBytesForSlotH1);
                                 diagnosticInfoA.ConfiguredModule = text1.Replace("\0", string.Empty);
                                 var text2 = Encoding.UTF8.GetString(valueBytesForSlotH2);
                                 diagnosticInfoADP.ConfiguredModule = text2.Replace("\0", string.Empty);
                             }
-                            else if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.Byte.ToString().ToLower())
+                            else if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.BYTE.ToString().ToLower())
                             {
                                 diagnosticInfoA.ConfiguredModule = Convert.ToInt32(valueBytesForSlotH1[0]).ToString();
                                 diagnosticInfoADP.ConfiguredModule = Convert.ToInt32(valueBytesForSlotH2[0]).ToString();
@@ -1388,28 +1388,28 @@ namespace IXRIFEN.MIO.DataControl
                         else if (diagnosticParameter.Name.DefaultText.ToString() == "Present Module")
                         {
                             var valueBytes = slotA.Skip(diagnosticParameter.DiagOffset).Take(diagnosticParameter.Size).ToArray();
-                            if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.Int.ToString().ToLower())
+                            if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.INT.ToString().ToLower())
                             {
                                 diagnosticInfoA.PresentdModule = BitConverter.ToInt16(valueBytes, 0).ToString();
                             }
-                            else if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.DInt.ToString().ToLower())
+                            else if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.DINT.ToString().ToLower())
                             {
                                 diagnosticInfoA.PresentdModule = BitConverter.ToInt32(valueBytes, 0).ToString();
                             }
-                            else if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.Word.ToString().ToLower())
+                            else if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.WORD.ToString().ToLower())
                             {
                                 diagnosticInfoA.PresentdModule = BitConverter.ToUInt16(valueBytes, 0).ToString();
                             }
-                            else if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.DWord.ToString().ToLower())
+                            else if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.DWORD.ToString().ToLower())
                             {
                                 diagnosticInfoA.PresentdModule = BitConverter.ToUInt32(valueBytes, 0).ToString();
                             }
-                            else if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.String.ToString().ToLower())
+                            else if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.STRING.ToString().ToLower())
                             {
                                 var text1 = Encoding.UTF8.GetString(valueBytes);
                                 diagnosticInfoA.PresentdModule = text1.Replace("\0", string.Empty);
                             }
-                            else if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.Byte.ToString().ToLower())
+                            else if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.BYTE.ToString().ToLower())
                             {
                                 diagnosticInfoA.PresentdModule = Convert.ToInt32(valueBytes[0]).ToString();
                             }
@@ -1469,28 +1469,28 @@ namespace IXRIFEN.MIO.DataControl
                         else if (diagnosticParameter.Name.DefaultText.ToString() == "Error")
                         {
                             var valueBytes = slotA.Skip(diagnosticParameter.DiagOffset).Take(diagnosticParameter.Size).ToArray();
-                            if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.Int.ToString().ToLower())
+                            if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.INT.ToString().ToLower())
                             {
                                 diagnosticInfoA.SlotErrorCode = BitConverter.ToInt16(valueBytes, 0).ToString();
                             }
-                            else if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.DInt.ToString().ToLower())
+                            else if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.DINT.ToString().ToLower())
                             {
                                 diagnosticInfoA.SlotErrorCode = BitConverter.ToInt32(valueBytes, 0).ToString();
                             }
-                            else if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.Word.ToString().ToLower())
+                            else if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.WORD.ToString().ToLower())
                             {
                                 diagnosticInfoA.SlotErrorCode = BitConverter.ToUInt16(valueBytes, 0).ToString();
                             }
-                            else if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.DWord.ToString().ToLower())
+                            else if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.DWORD.ToString().ToLower())
                             {
                                 diagnosticInfoA.SlotErrorCode = BitConverter.ToUInt32(valueBytes, 0).ToString();
                             }
-                            else if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.String.ToString().ToLower())
+                            else if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.STRING.ToString().ToLower())
                             {
                                 var text1 = Encoding.UTF8.GetString(valueBytes);
                                 diagnosticInfoA.SlotErrorCode = text1.Replace("\0", string.Empty);
                             }
-                            else if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.Byte.ToString().ToLower())
+                            else if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.BYTE.ToString().ToLower())
                             {
                                 diagnosticInfoA.SlotErrorCode = Convert.ToInt32(valueBytes[0]).ToString();
                             }
@@ -1548,96 +1548,96 @@ namespace IXRIFEN.MIO.DataControl
                             var valueBytes = slotDiagnosticBytes.Skip(moduleStartIndex + diagnosticParameter.DiagOffset).Take(diagnosticParameter.Size).ToArray();
                             if (diagnosticParameter.Name.DefaultText.ToString() == "Vendor")
                             {
-                                if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.Int.ToString().ToLower())
+                                if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.INT.ToString().ToLower())
                                 {
                                     diagnosticInfoIO.Vendor = BitConverter.ToInt16(valueBytes, 0).ToString();
                                 }
-                                else if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.DInt.ToString().ToLower())
+                                else if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.DINT.ToString().ToLower())
                                 {
                                     diagnosticInfoIO.Vendor = BitConverter.ToInt32(valueBytes, 0).ToString();
                                 }
-                                else if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.Word.ToString().ToLower())
+                                else if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.WORD.ToString().ToLower())
                                 {
                                     diagnosticInfoIO.Vendor = BitConverter.ToUInt16(valueBytes, 0).ToString();
                                 }
-                                else if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.DWord.ToString().ToLower())
+                                else if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.DWORD.ToString().ToLower())
                                 {
                                     diagnosticInfoIO.Vendor = BitConverter.ToUInt32(valueBytes, 0).ToString();
                                 }
-                                else if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.String.ToString().ToLower())
+                                else if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.STRING.ToString().ToLower())
                                 {
                                     var text1 = Encoding.UTF8.GetString(valueBytes);
                                     diagnosticInfoIO.Vendor = text1.Replace("\0", string.Empty);
                                 }
-                                else if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.Byte.ToString().ToLower())
+                                else if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.BYTE.ToString().ToLower())
                                 {
                                     diagnosticInfoIO.Vendor = Convert.ToInt32(valueBytes[0]).ToString();
                                 }
-                                else if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.Real.ToString().ToLower())
+                                else if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.REAL.ToString().ToLower())
                                 {
                                     diagnosticInfoIO.Vendor = BitConverter.ToSingle(valueBytes, 0).ToString();
                                 }
                             }
                             else if (diagnosticParameter.Name.DefaultText.ToString() == "Configured module")
                             {
-                                if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.Int.ToString().ToLower())
+                                if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.INT.ToString().ToLower())
                                 {
                                     diagnosticInfoIO.ConfiguredModule = BitConverter.ToInt16(valueBytes, 0).ToString();
                                 }
-                                else if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.DInt.ToString().ToLower())
+                                else if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.DINT.ToString().ToLower())
                                 {
                                     diagnosticInfoIO.ConfiguredModule = BitConverter.ToInt32(valueBytes, 0).ToString();
                                 }
-                                else if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.Word.ToString().ToLower())
+                                else if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.WORD.ToString().ToLower())
                                 {
                                     diagnosticInfoIO.ConfiguredModule = BitConverter.ToUInt16(valueBytes, 0).ToString();
                                 }
-                                else if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.DWord.ToString().ToLower())
+                                else if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.DWORD.ToString().ToLower())
                                 {
                                     diagnosticInfoIO.ConfiguredModule = BitConverter.ToUInt32(valueBytes, 0).ToString();
                                 }
-                                else if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.String.ToString().ToLower())
+                                else if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.STRING.ToString().ToLower())
                                 {
                                     var text1 = Encoding.UTF8.GetString(valueBytes);
                                     diagnosticInfoIO.ConfiguredModule = text1.Replace("\0", string.Empty);
                                 }
-                                else if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.Byte.ToString().ToLower())
+                                else if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.BYTE.ToString().ToLower())
                                 {
                                     diagnosticInfoIO.ConfiguredModule = Convert.ToInt32(valueBytes[0]).ToString();
                                 }
-                                else if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.Real.ToString().ToLower())
+                                else if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.REAL.ToString().ToLower())
                                 {
                                     diagnosticInfoIO.ConfiguredModule = BitConverter.ToSingle(valueBytes, 0).ToString();
                                 }
                             }
                             else if (diagnosticParameter.Name.DefaultText.ToString() == "Present Module")
                             {
-                                if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.Int.ToString().ToLower())
+                                if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.INT.ToString().ToLower())
                                 {
                                     diagnosticInfoIO.PresentdModule = BitConverter.ToInt16(valueBytes, 0).ToString();
                                 }
-                                else if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.DInt.ToString().ToLower())
+                                else if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.DINT.ToString().ToLower())
                                 {
                                     diagnosticInfoIO.PresentdModule = BitConverter.ToInt32(valueBytes, 0).ToString();
                                 }
-                                else if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.Word.ToString().ToLower())
+                                else if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.WORD.ToString().ToLower())
                                 {
                                     diagnosticInfoIO.PresentdModule = BitConverter.ToUInt16(valueBytes, 0).ToString();
                                 }
-                                else if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.DWord.ToString().ToLower())
+                                else if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.DWORD.ToString().ToLower())
                                 {
                                     diagnosticInfoIO.PresentdModule = BitConverter.ToUInt32(valueBytes, 0).ToString();
                                 }
-                                else if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.String.ToString().ToLower())
+                                else if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.STRING.ToString().ToLower())
                                 {
                                     var text1 = Encoding.UTF8.GetString(valueBytes);
                                     diagnosticInfoIO.PresentdModule = text1.Replace("\0", string.Empty);
                                 }
-                                else if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.Byte.ToString().ToLower())
+                                else if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.BYTE.ToString().ToLower())
                                 {
                                     diagnosticInfoIO.PresentdModule = Convert.ToInt32(valueBytes[0]).ToString();
                                 }
-                                else if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.Real.ToString().ToLower())
+                                else if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.REAL.ToString().ToLower())
                                 {
                                     diagnosticInfoIO.PresentdModule = BitConverter.ToSingle(valueBytes, 0).ToString();
                                 }
@@ -1684,28 +1684,28 @@ namespace IXRIFEN.MIO.DataControl
                             }
                             else if (diagnosticParameter.Name.DefaultText.ToString() == "Error")
                             {
-                                if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.Int.ToString().ToLower())
+                                if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.INT.ToString().ToLower())
                                 {
                                     diagnosticInfoIO.SlotErrorCode = BitConverter.ToInt16(valueBytes, 0).ToString();
                                 }
-                                else if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.DInt.ToString().ToLower())
+                                else if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.DINT.ToString().ToLower())
                                 {
                                     diagnosticInfoIO.SlotErrorCode = BitConverter.ToInt32(valueBytes, 0).ToString();
                                 }
-                                else if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.Word.ToString().ToLower())
+                                else if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.WORD.ToString().ToLower())
                                 {
                                     diagnosticInfoIO.SlotErrorCode = BitConverter.ToUInt16(valueBytes, 0).ToString();
                                 }
-                                else if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.DWord.ToString().ToLower())
+                                else if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.DWORD.ToString().ToLower())
                                 {
                                     diagnosticInfoIO.SlotErrorCode = BitConverter.ToUInt32(valueBytes, 0).ToString();
                                 }
-                                else if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.String.ToString().ToLower())
+                                else if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.STRING.ToString().ToLower())
                                 {
                                     var text1 = Encoding.UTF8.GetString(valueBytes);
                                     diagnosticInfoIO.SlotErrorCode = text1.Replace("\0", string.Empty);
                                 }
-                                else if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.Byte.ToString().ToLower())
+                                else if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.BYTE.ToString().ToLower())
                                 {
                                     diagnosticInfoIO.SlotErrorCode = Convert.ToInt32(valueBytes[0]).ToString();
                                 }
@@ -1820,7 +1820,7 @@ namespace IXRIFEN.MIO.DataControl
                     {
                         if (diagnosticParameter.Name.DefaultText.ToString() == "Error")
                         {
-                            if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.Int.ToString().ToLower())
+                            if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.INT.ToString().ToLower())
                             {
                                 // For P1, P2, H2 and ADP every numeric type is read as a signed
                                 // Int16 from the two bytes. Wider types therefore never read
@@ -1828,27 +1828,27 @@ namespace IXRIFEN.MIO.DataControl
                                 text1 = BitConverter.ToInt16(errorCodeH1, 0).ToString();
                                 text2 = BitConverter.ToInt16(errorCodeH2, 0).ToString();
                             }
-                            else if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.DInt.ToString().ToLower())
+                            else if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.DINT.ToString().ToLower())
                             {
                                 text1 = BitConverter.ToInt16(errorCodeH1, 0).ToString();
                                 text2 = BitConverter.ToInt16(errorCodeH2, 0).ToString();
                             }
-                            else if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.Word.ToString().ToLower())
+                            else if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.WORD.ToString().ToLower())
                             {
                                 text1 = BitConverter.ToInt16(errorCodeH1, 0).ToString();
                                 text2 = BitConverter.ToInt16(errorCodeH2, 0).ToString();
                             }
-                            else if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.DWord.ToString().ToLower())
+                            else if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.DWORD.ToString().ToLower())
                             {
                                 text1 = BitConverter.ToInt16(errorCodeH1, 0).ToString();
                                 text2 = BitConverter.ToInt16(errorCodeH2, 0).ToString();
                             }
-                            else if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.String.ToString().ToLower())
+                            else if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.STRING.ToString().ToLower())
                             {
                                 text1 = Encoding.UTF8.GetString(errorCodeH1).Replace("\0", string.Empty);
                                 text2 = Encoding.UTF8.GetString(errorCodeH2).Replace("\0", string.Empty);
                             }
-                            else if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.Byte.ToString().ToLower())
+                            else if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.BYTE.ToString().ToLower())
                             {
                                 text1 = Convert.ToInt32(errorCodeH1[0]).ToString();
                                 text2 = Convert.ToInt32(errorCodeH2[0]).ToString();
@@ -1888,29 +1888,29 @@ namespace IXRIFEN.MIO.DataControl
                 {
                     if (diagnosticParameter1.Name.DefaultText.ToString() == "Error")
                     {
-                        if (diagnosticParameter1.DataType.ToLower() == ChannelAndParameterDataType.Int.ToString().ToLower())
+                        if (diagnosticParameter1.DataType.ToLower() == ChannelAndParameterDataType.INT.ToString().ToLower())
                         {
                             text = BitConverter.ToInt16(slotDiagnosticBytesPerSlot, 0).ToString();
                         }
-                        else if (diagnosticParameter1.DataType.ToLower() == ChannelAndParameterDataType.DInt.ToString().ToLower())
+                        else if (diagnosticParameter1.DataType.ToLower() == ChannelAndParameterDataType.DINT.ToString().ToLower())
                         {
                             // Int32 and UInt32 need four bytes, but this slot holds only two, so
                             // those types throw here.
                             text = BitConverter.ToInt32(slotDiagnosticBytesPerSlot, 0).ToString();
                         }
-                        else if (diagnosticParameter1.DataType.ToLower() == ChannelAndParameterDataType.Word.ToString().ToLower())
+                        else if (diagnosticParameter1.DataType.ToLower() == ChannelAndParameterDataType.WORD.ToString().ToLower())
                         {
                             text = BitConverter.ToUInt16(slotDiagnosticBytesPerSlot, 0).ToString();
                         }
-                        else if (diagnosticParameter1.DataType.ToLower() == ChannelAndParameterDataType.DWord.ToString().ToLower())
+                        else if (diagnosticParameter1.DataType.ToLower() == ChannelAndParameterDataType.DWORD.ToString().ToLower())
                         {
                             text = BitConverter.ToUInt32(slotDiagnosticBytesPerSlot, 0).ToString();
                         }
-                        else if (diagnosticParameter1.DataType.ToLower() == ChannelAndParameterDataType.String.ToString().ToLower())
+                        else if (diagnosticParameter1.DataType.ToLower() == ChannelAndParameterDataType.STRING.ToString().ToLower())
                         {
                             text = Encoding.UTF8.GetString(slotDiagnosticBytesPerSlot).Replace("\0", string.Empty);
                         }
-                        else if (diagnosticParameter1.DataType.ToLower() == ChannelAndParameterDataType.Byte.ToString().ToLower())
+                        else if (diagnosticParameter1.DataType.ToLower() == ChannelAndParameterDataType.BYTE.ToString().ToLower())
                         {
                             text = Convert.ToInt32(slotDiagnosticBytesPerSlot[0]).ToString();
                         }
@@ -1933,32 +1933,32 @@ namespace IXRIFEN.MIO.DataControl
                     {
                         if (diagnosticParameter.Name.DefaultText.ToString() == "Error")
                         {
-                            if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.Int.ToString().ToLower())
+                            if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.INT.ToString().ToLower())
                             {
                                 text5 = BitConverter.ToInt16(errorValueForSlotH2, 0).ToString();
                                 text6 = BitConverter.ToInt16(errorValueForAdapSlot, 0).ToString();
                             }
-                            else if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.DInt.ToString().ToLower())
+                            else if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.DINT.ToString().ToLower())
                             {
                                 text5 = BitConverter.ToInt16(errorValueForSlotH2, 0).ToString();
                                 text6 = BitConverter.ToInt16(errorValueForAdapSlot, 0).ToString();
                             }
-                            else if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.Word.ToString().ToLower())
+                            else if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.WORD.ToString().ToLower())
                             {
                                 text5 = BitConverter.ToInt16(errorValueForSlotH2, 0).ToString();
                                 text6 = BitConverter.ToInt16(errorValueForAdapSlot, 0).ToString();
                             }
-                            else if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.DWord.ToString().ToLower())
+                            else if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.DWORD.ToString().ToLower())
                             {
                                 text5 = BitConverter.ToInt16(errorValueForSlotH2, 0).ToString();
                                 text6 = BitConverter.ToInt16(errorValueForAdapSlot, 0).ToString();
                             }
-                            else if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.String.ToString().ToLower())
+                            else if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.STRING.ToString().ToLower())
                             {
                                 text5 = Encoding.UTF8.GetString(errorValueForSlotH2).Replace("\0", string.Empty);
                                 text6 = Encoding.UTF8.GetString(errorValueForAdapSlot).Replace("\0", string.Empty);
                             }
-                            else if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.Byte.ToString().ToLower())
+                            else if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.BYTE.ToString().ToLower())
                             {
                                 text5 = Convert.ToInt32(errorValueForSlotH2[0]).ToString();
                                 text6 = Convert.ToInt32(errorValueForAdapSlot[0]).ToString();
@@ -1993,27 +1993,27 @@ namespace IXRIFEN.MIO.DataControl
                                 // entries (counter slots) in order of decoding. Modules without an
                                 // ID, and reserved ones, take no slot.
                                 var valueBytes = errorCodeBytes.Skip(byteSize * counter + byteSize * iterations).Take(byteSize).ToArray();
-                                if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.Int.ToString().ToLower())
+                                if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.INT.ToString().ToLower())
                                 {
                                     text = BitConverter.ToInt16(valueBytes, 0).ToString();
                                 }
-                                else if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.DInt.ToString().ToLower())
+                                else if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.DINT.ToString().ToLower())
                                 {
                                     text = BitConverter.ToInt32(valueBytes, 0).ToString();
                                 }
-                                else if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.Word.ToString().ToLower())
+                                else if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.WORD.ToString().ToLower())
                                 {
                                     text = BitConverter.ToUInt16(valueBytes, 0).ToString();
                                 }
-                                else if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.DWord.ToString().ToLower())
+                                else if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.DWORD.ToString().ToLower())
                                 {
                                     text = BitConverter.ToUInt32(valueBytes, 0).ToString();
                                 }
-                                else if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.String.ToString().ToLower())
+                                else if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.STRING.ToString().ToLower())
                                 {
                                     text = Encoding.UTF8.GetString(valueBytes).Replace("\0", string.Empty);
                                 }
-                                else if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.Byte.ToString().ToLower())
+                                else if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.BYTE.ToString().ToLower())
                                 {
                                     text = Convert.ToInt32(valueBytes[0]).ToString();
                                 }

@@ -2,11 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using IXRIFEN.MIO.DataControl.Infrastructure;
 using IXRIFEN.MIO.DataControl.Models;
 using IXRIFEN.MIO.DataControlLogic.Models;
 using System.IO;
-using IXRIFEN.MIO.DataControl.ViewModels;
 using ModuleModel = IXRIFEN.MIO.DataControlLogic.Models.ModuleModel;
 using IXRIFEN.MIO.Infrastructure;
 
@@ -456,21 +454,21 @@ namespace IXRIFEN.MIO.DataControl
                     ChannelAndParameterDataType DataType = ((ChannelAndParameterDataType)Enum.Parse(typeof(ChannelAndParameterDataType), Para.DataType.ToUpper()));
                     switch (DataType)
                     {
-                        case ChannelAndParameterDataType.UNSIGNED8:
+                        case ChannelAndParameterDataType.BYTE:
                             channelDataTypeBytes = BuildByteArray(0, 2); break;
-                        case ChannelAndParameterDataType.Unsigned16:
+                        case ChannelAndParameterDataType.WORD:
                             channelDataTypeBytes = BuildByteArray(2, 2); break;
-                        case ChannelAndParameterDataType.UNSIGNED32:
+                        case ChannelAndParameterDataType.DWORD:
                             channelDataTypeBytes = BuildByteArray(4, 2); break;
-                        case ChannelAndParameterDataType.Float:
+                        case ChannelAndParameterDataType.REAL:
                             channelDataTypeBytes = BuildByteArray(6, 2); break;
                         case ChannelAndParameterDataType.BOOL:
                             channelDataTypeBytes = BuildByteArray(3, 2); break;
-                        case ChannelAndParameterDataType.Integer16:
+                        case ChannelAndParameterDataType.INT:
                             channelDataTypeBytes = BuildByteArray(5, 2); break;
-                        case ChannelAndParameterDataType.INTEGER32:
+                        case ChannelAndParameterDataType.DINT:
                             channelDataTypeBytes = BuildByteArray(8, 2); break;
-                        case ChannelAndParameterDataType.String:
+                        case ChannelAndParameterDataType.STRING:
                             channelDataTypeBytes = BuildByteArray(7, 2); break;
 
                         default:
@@ -593,21 +591,21 @@ namespace IXRIFEN.MIO.DataControl
                     ChannelAndParameterDataType DataType = ((ChannelAndParameterDataType)Enum.Parse(typeof(ChannelAndParameterDataType), channelData.DataType.ToUpper()));
                     switch (DataType)
                     {
-                        case ChannelAndParameterDataType.UNSIGNED8:
+                        case ChannelAndParameterDataType.BYTE:
                             channelDataTypeBytes = BuildByteArray(0, 2); break;
-                        case ChannelAndParameterDataType.Unsigned16:
+                        case ChannelAndParameterDataType.WORD:
                             channelDataTypeBytes = BuildByteArray(2, 2); break;
-                        case ChannelAndParameterDataType.UNSIGNED32:
+                        case ChannelAndParameterDataType.DWORD:
                             channelDataTypeBytes = BuildByteArray(4, 2); break;
-                        case ChannelAndParameterDataType.Float:
+                        case ChannelAndParameterDataType.REAL:
                             channelDataTypeBytes = BuildByteArray(6, 2); break;
                         case ChannelAndParameterDataType.BOOL:
                             channelDataTypeBytes = BuildByteArray(3, 2); break;
-                        case ChannelAndParameterDataType.Integer16:
+                        case ChannelAndParameterDataType.INT:
                             channelDataTypeBytes = BuildByteArray(5, 2); break;
-                        case ChannelAndParameterDataType.String:
+                        case ChannelAndParameterDataType.STRING:
                             channelDataTypeBytes = BuildByteArray(7, 2); break;
-                        case ChannelAndParameterDataType.INTEGER32:
+                        case ChannelAndParameterDataType.DINT:
                             channelDataTypeBytes = BuildByteArray(8, 2); break;
                         default:
                             throw (new ArgumentNullException());

@@ -216,7 +216,7 @@ namespace IXRIFEN.MIO.DataControl
                     // then falls to its default, and the parameter is kept with no value.
                     switch (dataType)
                     {
-                        case 0: param.DataType = ChannelAndParameterDataType.Bool.ToString(); break;
+                        case 0: param.DataType = ChannelAndParameterDataType.BOOL.ToString(); break;
                         case 2: param.DataType = ChannelAndParameterDataType.BYTE.ToString(); break;
                         case 3: param.DataType = ChannelAndParameterDataType.WORD.ToString(); break;
                         case 4: param.DataType = ChannelAndParameterDataType.INT.ToString(); break;
@@ -331,7 +331,7 @@ namespace IXRIFEN.MIO.DataControl
                     // An unknown channel type code throws, and the whole upload fails.
                     switch (dType)
                     {
-                        case 0: c.DataType = ChannelAndParameterDataType.Bool.ToString(); break;
+                        case 0: c.DataType = ChannelAndParameterDataType.BOOL.ToString(); break;
                         case 2: c.DataType = ChannelAndParameterDataType.BYTE.ToString(); break;
                         case 3: c.DataType = ChannelAndParameterDataType.WORD.ToString(); break;
                         case 4: c.DataType = ChannelAndParameterDataType.INT.ToString(); break;
@@ -554,7 +554,7 @@ namespace IXRIFEN.MIO.DataControl
 
                             switch (dataType)
                             {
-                                case 0: param.DataType = ChannelAndParameterDataType.Bool.ToString(); break;
+                                case 0: param.DataType = ChannelAndParameterDataType.BOOL.ToString(); break;
                                 case 2: param.DataType = ChannelAndParameterDataType.BYTE.ToString(); break;
                                 case 3: param.DataType = ChannelAndParameterDataType.WORD.ToString(); break;
                                 case 4: param.DataType = ChannelAndParameterDataType.INT.ToString(); break;
@@ -664,7 +664,7 @@ namespace IXRIFEN.MIO.DataControl
                             int dType = ByteArrayToInt(d_dataType);
                             switch (dType)
                             {
-                                case 0: c.DataType = ChannelAndParameterDataType.Bool.ToString(); break;
+                                case 0: c.DataType = ChannelAndParameterDataType.BOOL.ToString(); break;
                                 case 2: c.DataType = ChannelAndParameterDataType.BYTE.ToString(); break;
                                 case 3: c.DataType = ChannelAndParameterDataType.WORD.ToString(); break;
                                 case 4: c.DataType = ChannelAndParameterDataType.INT.ToString(); break;
@@ -675,7 +675,7 @@ namespace IXRIFEN.MIO.DataControl
                                 case 9: c.DataType = ChannelAndParameterDataType.BYTEARRAY.ToString(); break;
                                 // 0x104 is accepted only by this reader. The assembly readers
                                 // throw on it.
-                                case 0x104: c.DataType = ChannelAndParameterDataType.Channel.ToString(); break;
+                                case 0x104: c.DataType = ChannelAndParameterDataType.ARRAY_OF_WORD.ToString(); break;
                                 default:
                                     throw new ArgumentNullException();
                             }
@@ -841,7 +841,7 @@ namespace IXRIFEN.MIO.DataControl
                         // aborts the upload.
                         switch (dataType)
                         {
-                            case 0: param.DataType = ChannelAndParameterDataType.Bool.ToString(); break;
+                            case 0: param.DataType = ChannelAndParameterDataType.BOOL.ToString(); break;
                             case 2: param.DataType = ChannelAndParameterDataType.BYTE.ToString(); break;
                             case 3: param.DataType = ChannelAndParameterDataType.WORD.ToString(); break;
                             case 4: param.DataType = ChannelAndParameterDataType.INT.ToString(); break;
@@ -935,7 +935,7 @@ namespace IXRIFEN.MIO.DataControl
                         int dType = ByteArrayToInt(d_dataType);
                         switch (dType)
                         {
-                            case 0: c.DataType = ChannelAndParameterDataType.Bool.ToString(); break;
+                            case 0: c.DataType = ChannelAndParameterDataType.BOOL.ToString(); break;
                             case 2: c.DataType = ChannelAndParameterDataType.BYTE.ToString(); break;
                             case 3: c.DataType = ChannelAndParameterDataType.WORD.ToString(); break;
                             case 4: c.DataType = ChannelAndParameterDataType.INT.ToString(); break;

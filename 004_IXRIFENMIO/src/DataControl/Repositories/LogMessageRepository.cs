@@ -1,5 +1,4 @@
 using IXRIFEN.MIO.DataControlLogic.Model;
-using IXRIFEN.MIO.DataControlLogic.Repositories;
 using IXRIFEN.MIO.Infrastructure;
 using System;
 using System.Collections.ObjectModel;

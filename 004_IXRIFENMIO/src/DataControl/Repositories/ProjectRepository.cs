@@ -117,7 +117,7 @@ namespace IXRIFEN.MIO.DataControl.Repositories
         {
             try
             {
-                if (projects?.Count <= 0)
+                if ((projects?.Count ?? 0) <= 0)
                     return;
                 ProjectModel projectModel = projects[0];
                 if (projectModel == null || projectModel.Project == null)
@@ -136,7 +136,7 @@ namespace IXRIFEN.MIO.DataControl.Repositories
                 {
                     messageLogRepository.AddNewMessage(Resources.ProjectIsSavedWithNewerVersion, MessageTypes.Warning);
                     projectModel.Project.ProjectVersion = "0.0.0.2";
-                    projectModel.Project.ToolVersion = FileVersionInfo.GetVersionInfo(Assembly.GetExecutingAssembly().Location).FileVersion;
+                    projectModel.Project.ToolVersion = FileVersionInfo.GetVersionInfo(System.Reflection.Assembly.GetExecutingAssembly().Location).FileVersion;
                 }
 
                 // Decision to build the path is based on where the user would has select on saving the project.
@@ -163,7 +163,7 @@ namespace IXRIFEN.MIO.DataControl.Repositories
         {
             try
             {
-                if (projects?.Count <= 0)
+                if ((projects?.Count ?? 0) <= 0)
                     return;
                 ProjectModel projectModel = projects[0];
                 if (projectModel == null || projectModel.Project == null)
@@ -244,7 +244,7 @@ namespace IXRIFEN.MIO.DataControl.Repositories
         {
             try
             {
-                if (projects?.Count <= 0)
+                if ((projects?.Count ?? 0) <= 0)
                     return;
                 // The header must match on ordering code, version and user name. More than one
                 // match makes SingleOrDefault throw, and a header with a null UserName makes
@@ -270,7 +270,7 @@ namespace IXRIFEN.MIO.DataControl.Repositories
         {
             try
             {
-                if (projects?.Count <= 0)
+                if ((projects?.Count ?? 0) <= 0)
                     return;
                 // For a base rack, BaseRack and Header both point at the rack, so code that
                 // reaches through Header still resolves.
@@ -882,9 +882,7 @@ namespace IXRIFEN.MIO.DataControl.Repositories
                             // so it occupies the same spot.
                             ioModuleModel.UserName = ioModule1.UserName;
                             ioModuleModel.Header = ioModule1.BaseRack;
-                            // BaseRack comes from the selected module, while Header comes from
-                            // each replaced module.
-                            ioModuleModel.BaseRack = ioModule.BaseRack;
+                            ioModuleModel.BaseRack = ioModule1.BaseRack;
                             ioModuleModel.Position = ioModule1.Position;
                             ioModuleModel.SlotNo = ioModule1.SlotNo;
                             ioModuleModel.SystemModuleSlotNo = ioModule1.SystemModuleSlotNo;
@@ -948,7 +946,7 @@ namespace IXRIFEN.MIO.DataControl.Repositories
 
                             ioModuleModel.UserName = ioModule1.UserName;
                             ioModuleModel.Header = ioModule1.Header;
-                            ioModuleModel.BaseRack = ioModule.BaseRack;
+                            ioModuleModel.BaseRack = ioModule1.BaseRack;
                             ioModuleModel.Position = ioModule1.Position;
                             ioModuleModel.SlotNo = ioModule1.SlotNo;
                             ioModuleModel.SystemModuleSlotNo = ioModule1.SystemModuleSlotNo;

@@ -58,7 +58,7 @@ namespace IXRIFEN.MIO.DataControl.Services
         /// Here length is a short, so one read is capped at 32767 bytes, while the synchronous
         /// ReadMemoryService takes an int.
         /// </summary>
-        Task<byte[]> ReadMemoryServiceAsync(MemoryType memoryType, int offset, short length);
+        Task<byte[]> ReadMemoryServiceAsync(IXRIFEN.MIO.Infrastructure.MemoryType memoryType, int offset, short length);
 
         Task<byte[]> GetForcedOutputListServiceAsync();
 
@@ -78,12 +78,12 @@ namespace IXRIFEN.MIO.DataControl.Services
 
         Task<byte[]> SwitchHeaderStatus();
 
-        byte[] ReadMemoryService(MemoryType memoryType, int offset, int length);
+        byte[] ReadMemoryService(IXRIFEN.MIO.Infrastructure.MemoryType memoryType, int offset, int length);
 
         /// <summary>
         /// Length is a short, so a single write is capped at 32767 bytes.
         /// </summary>
-        byte[] WriteMemoryService(MemoryType memoryType, int offset, short length, byte[] data);
+        byte[] WriteMemoryService(IXRIFEN.MIO.Infrastructure.MemoryType memoryType, int offset, short length, byte[] data);
 
         /// <summary>
         /// Raised when the communication port closes, so listeners can react to losing the

@@ -828,7 +828,7 @@ namespace IXRIFEN.MIO.DataControl.Services
             {
                 // The infrastructure memory type is assigned straight to the communication layer
                 // type, relying on a conversion between them.
-                IXRIFEN.CommComponent.MemoryType memType = memoryType;
+                IXRIFEN.CommComponent.MemoryType memType = (IXRIFEN.CommComponent.MemoryType)memoryType;
 
                 var data = await this.applicationLayer7.ReadMemoryServiceAsync(memType, offset, length);
 
@@ -863,7 +863,7 @@ namespace IXRIFEN.MIO.DataControl.Services
         {
             try
             {
-                IXRIFEN.CommComponent.MemoryType memType = memoryType;
+                IXRIFEN.CommComponent.MemoryType memType = (IXRIFEN.CommComponent.MemoryType)memoryType;
 
                 var data = this.applicationLayer7.ReadMemoryService(memType, offset, length);
 
@@ -896,7 +896,7 @@ namespace IXRIFEN.MIO.DataControl.Services
         {
             try
             {
-                IXRIFEN.CommComponent.MemoryType memType = memoryType;
+                IXRIFEN.CommComponent.MemoryType memType = (IXRIFEN.CommComponent.MemoryType)memoryType;
 
                 var response = this.applicationLayer7.WriteMemoryService(memType, offset, length, data);
 

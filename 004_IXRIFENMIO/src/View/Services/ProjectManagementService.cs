@@ -45,7 +45,7 @@ namespace IXRIFEN.MIO.View.Services
                     CreatedOn = DateTime.Now,
                     Headers = new List<Header>(),
                     ProjectVersion = "0.0.0.2",
-                    ToolVersion = FileVersionInfo.GetVersionInfo(Assembly.GetExecutingAssembly().Location).FileVersion
+                    ToolVersion = FileVersionInfo.GetVersionInfo(System.Reflection.Assembly.GetExecutingAssembly().Location).FileVersion
                 });
                 projectModel.FilePath = filePath;
                 // Marked dirty because the project exists only in memory until a save writes it to

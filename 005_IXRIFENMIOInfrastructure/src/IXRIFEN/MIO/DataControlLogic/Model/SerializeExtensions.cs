@@ -9,7 +9,7 @@ namespace IXRIFEN.MIO.DataControlLogic.Model
     /// <summary>
     /// extension method class for serialization
     /// </summary>
-    public static class SerializeExtensions1
+    public static class SerializeExtensions
     {
         /// <summary>
         /// Add serialize method operation to any of object
@@ -108,7 +108,7 @@ namespace IXRIFEN.MIO.DataControlLogic.Model
         /// <typeparam name="T">Object type argument</typeparam>
         /// <param name="path">relative/absolute path</param>
         /// <returns>instance of object type</returns>
-        public static T DeSerialize<T>(string path)
+        public static T DeSerialize<T>(this string path)
         {
             try
             {
@@ -166,6 +166,20 @@ namespace IXRIFEN.MIO.DataControlLogic.Model
                 throw;
             }
 
+        }
+
+        /// <summary>
+        /// Deserialization of a file written by <see cref="Serialize{T}(T, string)"/>
+        /// </summary>
+        /// <typeparam name="T">Object type argument</typeparam>
+        /// <param name="path">relative/absolute path</param>
+        /// <returns>instance of object type</returns>
+        public static T ReadObject<T>(string path)
+        {
+            using (var reader = XmlReader.Create(path))
+            {
+                return (T)new DataContractSerializer(typeof(T)).ReadObject(reader);
+            }
         }
     }
 }
