@@ -1306,10 +1306,8 @@ namespace IXRIFEN.MIO.DataControlLogic
                     byte[] requiredDirection = BuildByteArray(item.Direction, (int)BufferSize.FourBytes);
                     byte[] requireDataType;
 
-                    // The module channel type is not upper-cased, so the stored name must match
-                    // the enum member's case exactly. BYTEARRAY and BITARRAY are also accepted
-                    // here.
-                    ChannelAndParameterDataType dataType = (ChannelAndParameterDataType)Enum.Parse(typeof(ChannelAndParameterDataType), item.DataType);
+                    // BYTEARRAY and BITARRAY are also accepted here.
+                    ChannelAndParameterDataType dataType = (ChannelAndParameterDataType)Enum.Parse(typeof(ChannelAndParameterDataType), item.DataType, true);
                     switch (dataType)
                     {
                         case ChannelAndParameterDataType.BOOL:

@@ -55,6 +55,7 @@ namespace IXRIFEN.MIO.DataControl.Models
             {
                 case NotifyCollectionChangedAction.Add:
                     (e.NewItems[0] as ModuleModel).PropertyChanged += Module_PropertyChanged;
+                    baseRack.AssemblyModules.Insert(e.NewStartingIndex, (e.NewItems[0] as HeaderModel)?.Header ?? (GenericModule)(e.NewItems[0] as IOModuleModel).IOModule);
                     break;
 
                 case NotifyCollectionChangedAction.Replace:

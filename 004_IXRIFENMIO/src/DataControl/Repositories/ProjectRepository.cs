@@ -278,7 +278,7 @@ namespace IXRIFEN.MIO.DataControl.Repositories
                 ioModuleModel.Header = parent;
                 parent.AddIOModule(ioModuleModel, pos);
                 RecalculateModbusQueryAddressinParameters(parent);
-                messageLogRepository.AddNewMessage(string.Format(Resources.NewIOModuleAddedToHeaderAssembly, ioModuleModel.UserName, ioModuleModel.Header.UserName), MessageTypes.Info);
+                messageLogRepository.AddNewMessage(string.Format(Resources.NewIOModuleAddedToHeaderAssembly, parent.UserName, parent.PrimaryHeader?.UserName, ioModuleModel.SlotNo, ioModuleModel.OrderingCode, ioModuleModel.Position), MessageTypes.Info);
             }
             catch (Exception)
             {
@@ -552,12 +552,11 @@ namespace IXRIFEN.MIO.DataControl.Repositories
         /// <param name="checkStatus"></param>
         public void FieldPowerDistributionCheckBeforeAdding(HeaderModel selectedHeader, IOModuleModel iOModuleToBeAdded, ref bool checkStatus, ref int errorAtSlotNo)
         {
-            // checkStatus and errorAtSlotNo are set by the header. Only the generic isolator
-            // warning is logged, without the slot number.
+            // checkStatus and errorAtSlotNo are set by the header.
             selectedHeader.FieldPowerDistributionCheckBeforeAdding(selectedHeader, iOModuleToBeAdded, ref checkStatus, ref errorAtSlotNo);
             if (!checkStatus)
             {
-                messageLogRepository.AddNewMessage(string.Format(Resources.FieldPowerMismatchEnterPowerIsolatorModule), MessageTypes.Warning);
+                messageLogRepository.AddNewMessage(string.Format(Resources.FieldPowerMismatchEnterPowerIsolatorModule, errorAtSlotNo, selectedHeader.UserName), MessageTypes.Warning);
             }
         }/// <summary>
          /// Field Power Configuration Check .
@@ -569,7 +568,7 @@ namespace IXRIFEN.MIO.DataControl.Repositories
             selectedHeader.FieldPowerDistributionCheckBeforeAdding(selectedHeader, iOModuleToBeAdded, ref checkStatus, ref errorAtSlotNo);
             if (!checkStatus)
             {
-                messageLogRepository.AddNewMessage(string.Format(Resources.FieldPowerMismatchEnterPowerIsolatorModule), MessageTypes.Warning);
+                messageLogRepository.AddNewMessage(string.Format(Resources.FieldPowerMismatchEnterPowerIsolatorModule, errorAtSlotNo, selectedHeader.UserName), MessageTypes.Warning);
             }
         }
 
@@ -583,7 +582,7 @@ namespace IXRIFEN.MIO.DataControl.Repositories
             selectedModule.Header.FieldPowerDistributionCheckBeforeAdding(selectedModule, iOModuleToBeAdded, ref checkStatus, ref errorAtSlotNo);
             if (!checkStatus)
             {
-                messageLogRepository.AddNewMessage(string.Format(Resources.FieldPowerMismatchEnterPowerIsolatorModule), MessageTypes.Warning);
+                messageLogRepository.AddNewMessage(string.Format(Resources.FieldPowerMismatchEnterPowerIsolatorModule, errorAtSlotNo, selectedModule.Header.UserName), MessageTypes.Warning);
             }
         }
 
@@ -1129,7 +1128,7 @@ namespace IXRIFEN.MIO.DataControl.Repositories
             if (projects?.Count > 0)
             {
                 projects[0]?.ReplaceBaseRack(baseRackModel, index);
-                messageLogRepository.AddNewMessage(string.Format(Resources.BaseRackConfigurationHasBeenChanged), MessageTypes.Info);
+                messageLogRepository.AddNewMessage(string.Format(Resources.BaseRackConfigurationHasBeenChanged, baseRackModel.NumberOfRackSlots), MessageTypes.Info);
             }
         }
 
