@@ -31,29 +31,14 @@
         SB,
 
         /// <summary>
-        /// Input area (the header's IX size)
+        /// Names of the mapping files for the same areas: input (IX), output (QX), data record (IW),
+        /// flag (QW) and temporary (SB).
         /// </summary>
-        INPUT,
-
-        /// <summary>
-        /// Output area (the header's QX size)
-        /// </summary>
-        OUTPUT,
-
-        /// <summary>
-        /// Data record area (the header's IW size)
-        /// </summary>
-        DATARECORD,
-
-        /// <summary>
-        /// Flag area (the header's QW size)
-        /// </summary>
-        FLAG,
-
-        /// <summary>
-        /// Temporary area (the header's SB size)
-        /// </summary>
-        TEMP
+        INPUT = IX,
+        OUTPUT = QX,
+        DATARECORD = IW,
+        FLAG = QW,
+        TEMP = SB
     }
 
     /// <summary>

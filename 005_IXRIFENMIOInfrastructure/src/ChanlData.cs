@@ -258,25 +258,13 @@ namespace IXRIFEN.MIO.Infrastructure
         /// </summary>
         STRING,
         /// <summary>
-        /// 2 B signed
-        /// </summary>
-        INT16,
-        /// <summary>
-        /// 2 B unsigned
-        /// </summary>
-        UINT16,
-        /// <summary>
-        /// 4 B signed
-        /// </summary>
-        INT32,
-        /// <summary>
-        /// 4 B unsigned
-        /// </summary>
-        UINT32,
-        /// <summary>
         /// Data type name "word", as the Modbus module's analog channels spell it
         /// </summary>
-        word
+        word,
+        INT16 = INT,
+        UINT16 = WORD,
+        INT32 = DINT,
+        UINT32 = DWORD
     }
 
     /// <summary>

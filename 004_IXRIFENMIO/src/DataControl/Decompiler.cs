@@ -533,7 +533,7 @@ namespace IXRIFEN.MIO.DataControl
         public static bool CompareConfigStartTag(byte[] configDataReceived)
         {
             var startTag = ByteArrayToString(configDataReceived.Take(9).ToArray());
-            if (startTag == "IXRIFENConfg")
+            if (startTag == "IXRIFENConfg".Substring(0, 9))
                 return true;
             else
                 return false;

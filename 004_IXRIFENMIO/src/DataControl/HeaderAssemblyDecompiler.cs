@@ -981,7 +981,7 @@ namespace IXRIFEN.MIO.DataControl
         /// <returns></returns>
         public static bool CompareConfigStartTag(byte[] configDataReceived)
         {
-            if (Decompiler.ByteArrayToString(configDataReceived.Take(9).ToArray()) == "IXRIFENConfg")
+            if (Decompiler.ByteArrayToString(configDataReceived.Take(9).ToArray()) == "IXRIFENConfg".Substring(0, 9))
             {
                 return true;
             }

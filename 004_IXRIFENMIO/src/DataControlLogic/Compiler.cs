@@ -124,10 +124,9 @@ namespace IXRIFEN.MIO.DataControlLogic
                         //Value
                         byte[] sampleSize = BuildByteArray(parameter.Size, (int)BufferSize.OneByte);
                         parameterCollection.AddRange(sampleSize);
-                        // The value is written as the UTF-8 text of OnlineValue, cut or padded to
-                        // four bytes, not as a number. Empty text is sent as the single character
-                        // "0".
-                        byte[] sampleValue = BuildByteArray(!string.IsNullOrEmpty(parameter.OnlineValue) ? parameter.OnlineValue : "0", (int)BufferSize.FourBytes);
+                        // The value is written as a number in four bytes; text that is not a number is sent as 0.
+                        long.TryParse(parameter.OnlineValue, out long onlineValue);
+                        byte[] sampleValue = BuildByteArray(onlineValue, (int)BufferSize.FourBytes);
                         parameterCollection.AddRange(sampleValue);
                     }
                 }
@@ -1395,9 +1394,9 @@ namespace IXRIFEN.MIO.DataControlLogic
                     //Value
                     byte[] sampleSize = BuildByteArray(parameter.Size, (int)BufferSize.OneByte);
                     parameterCollection.AddRange(sampleSize);
-                    // As in the list overload, the value is the text of OnlineValue in four bytes,
-                    // with "0" used when empty.
-                    byte[] sampleValue = BuildByteArray(!string.IsNullOrEmpty(parameter.OnlineValue) ? parameter.OnlineValue : "0", (int)BufferSize.FourBytes);
+                    // As in the list overload, the value is a number in four bytes.
+                    long.TryParse(parameter.OnlineValue, out long onlineValue);
+                    byte[] sampleValue = BuildByteArray(onlineValue, (int)BufferSize.FourBytes);
                     parameterCollection.AddRange(sampleValue);
                 }
                 return parameterCollection.ToArray();

@@ -332,7 +332,7 @@ namespace IXRIFEN.MIO.DataControl.Models
             }
         }
 
-        public int NumberOfRackSlots { get; set; }
+        public int NumberOfRackSlots { get { return baseRack.NumberOfSlots; } set { baseRack.NumberOfSlots = value; } }
 
         public ObservableCollection<ModuleModel> AssemblyModules { get; set; }
 
