@@ -218,7 +218,10 @@ namespace IXRIFEN.MIO.Infrastructure
         OkCancel,
         YesNo,
         YesCancel,
-        YesNoCancel
+        YesNoCancel,
+        RetryOK,
+        OK = Ok,
+        OKCancel = OkCancel
     }
 
     public enum SecurityUserType

@@ -1,4 +1,4 @@
-namespace IXRIFEN.CALTEVIA.ModbusQueryEditor.Properties
+namespace IXRIFEN.MIO.ModbusQueryEditor.Properties
 {
     using System;
     
@@ -29,7 +29,7 @@ namespace IXRIFEN.CALTEVIA.ModbusQueryEditor.Properties
         public static global::System.Resources.ResourceManager ResourceManager {
             get {
                 if (object.ReferenceEquals(resourceMan, null)) {
-                    global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager("IXRIFEN.CALTEVIA.ModbusQueryEditor.Properties.Resources", typeof(Resources).Assembly);
+                    global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager("IXRIFEN.MIO.ModbusQueryEditor.Properties.Resources", typeof(Resources).Assembly);
                     resourceMan = temp;
                 }
                 return resourceMan;
@@ -582,7 +582,7 @@ namespace IXRIFEN.CALTEVIA.ModbusQueryEditor.Properties
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Please provide a valid station id. Min: {0}, Max: {1}.
+        ///   Looks up a localized string similar to Paste Group {0} all queries info ?.
         /// </summary>
         public static string ErrorMessageContent_M020 {
             get {
@@ -960,7 +960,7 @@ namespace IXRIFEN.CALTEVIA.ModbusQueryEditor.Properties
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to I/O Mapping Selection.
+        ///   Looks up a localized string similar to Query.
         /// </summary>
         public static string IOMapQuery {
             get {
@@ -1779,7 +1779,7 @@ namespace IXRIFEN.CALTEVIA.ModbusQueryEditor.Properties
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Showing {0} of {1} queries.
+        ///   Looks up a localized string similar to Showing {0} queries.
         /// </summary>
         public static string TotalQueriesDisplayFormat {
             get {

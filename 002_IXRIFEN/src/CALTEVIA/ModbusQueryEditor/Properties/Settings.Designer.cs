@@ -1,4 +1,4 @@
-namespace IXRIFEN.CALTEVIA.ModbusQueryEditor.Properties {
+namespace IXRIFEN.MIO.ModbusQueryEditor.Properties {
     
     
     [global::System.Runtime.CompilerServices.CompilerGeneratedAttribute()]

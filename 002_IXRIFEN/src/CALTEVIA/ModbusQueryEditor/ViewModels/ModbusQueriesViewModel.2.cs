@@ -4,15 +4,15 @@ using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight.Messaging;
 using MahApps.Metro.Controls;
 using MahApps.Metro.Controls.Dialogs;
-using IXRIFEN.CALTEVIA.DataControl.Models;
-using IXRIFEN.CALTEVIA.DataControl.Models.ModbusEditor;
-using IXRIFEN.CALTEVIA.DataControlLogic.Models;
+using IXRIFEN.MIO.DataControl.Models;
+using IXRIFEN.MIO.DataControl.Models.ModbusEditor;
+using IXRIFEN.MIO.DataControlLogic.Models;
 using System;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows;
 
-namespace IXRIFEN.CALTEVIA.ModbusQueryEditor.ViewModels
+namespace IXRIFEN.MIO.ModbusQueryEditor.ViewModels
 {
     public partial class ModbusQueriesViewModel : ViewModelBase
     {

@@ -1,12 +1,13 @@
 #region Namespace
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Messaging;
-using IXRIFEN.CALTEVIA.DataControl.Models.ModbusEditor;
-using IXRIFEN.CALTEVIA.Infrastructure;
-using IXRIFEN.CALTEVIA.ModbusQueryEditor.Properties;
-using IXRIFEN.CALTEVIA.ModbusQueryEditor.Services;
-using IXRIFEN.CALTEVIA.ModbusQueryEditor.Utilities;
-using IXRIFEN.CALTEVIA.ModbusQueryEditor.Views;
+using IXRIFEN.MIO.DataControl.Models.ModbusEditor;
+using IXRIFEN.MIO.Infrastructure;
+using IXRIFEN.MIO.ModbusQueryEditor.Properties;
+using IXRIFEN.MIO.ModbusQueryEditor.Services;
+using IXRIFEN.MIO.ModbusQueryEditor.Utilities;
+using Constants = IXRIFEN.MIO.ModbusQueryEditor.Utilities.Constants;
+using IXRIFEN.MIO.ModbusQueryEditor.Views;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -14,7 +15,7 @@ using System.Linq;
 using System.Windows.Input;
 #endregion
 
-namespace IXRIFEN.CALTEVIA.ModbusQueryEditor.ViewModels
+namespace IXRIFEN.MIO.ModbusQueryEditor.ViewModels
 {
     public partial class ModbusQueriesViewModel : ViewModelBase
     {
@@ -24,17 +25,16 @@ namespace IXRIFEN.CALTEVIA.ModbusQueryEditor.ViewModels
             try
             {
                 int currentQueryNo = queryNo;
-                if (customDialogService.ShowMessageBox(Resources.TextDeleteQuery, Resources.Warning, CALTEVIAMessageBoxButtons.YesNo) == true)
+                if (customDialogService.ShowMessageBox(Resources.TextDeleteQuery, Resources.Warning, MIOMessageBoxButtons.YesNo) == true)
                 {
                     //checking number of queries in group
                     List<ModbusQuery> queryData = new List<ModbusQuery>();
-                    // Grouping by GroupNo after filtering on one GroupNo leaves at most one group,
-                    // so count is 1 whenever the group has any query and 0 when it has none.
-                    var count = ModbusQueries.Where(x => x.GroupNo == groupNo).GroupBy(q => q.GroupNo).Count();
+                    // count is the number of queries in the group, the deleted one included.
+                    var count = ModbusQueries.Where(x => x.GroupNo == groupNo).GroupBy(q => q.QueryNo).Count();
 
-                    var queries = (from modbus in ModbusQueries where modbus.GroupNo == groupNo select modbus);
+                    var queries = (from modbus in ModbusQueries where modbus.GroupNo == groupNo && modbus.QueryNo == queryNo select modbus);
 
-                    // The group's rows are copied into new objects first, because the removals
+                    // The query's rows are copied into new objects first, because the removals
                     // below change ModbusQueries while the query over it is still being
                     // enumerated.
                     foreach (var query in queries)
@@ -48,17 +48,17 @@ namespace IXRIFEN.CALTEVIA.ModbusQueryEditor.ViewModels
 
                     foreach (ModbusQuery query in queryData)
                     {
-                        // Removal matches on Name only, so it removes the first query anywhere in
-                        // ModbusQueries with that name, not necessarily the one in this group.
-                        if (ModbusQueries.Any(x => x.Name == query.Name))
+                        // A row is matched on group, query and name together, because every query
+                        // has rows of the same names.
+                        if (ModbusQueries.Any(x => x.GroupNo == query.GroupNo && x.QueryNo == query.QueryNo && x.Name == query.Name))
                         {
-                            ModbusQuery selectedQuery = ModbusQueries.Where(x => x.Name == query.Name).FirstOrDefault();
+                            ModbusQuery selectedQuery = ModbusQueries.Where(x => x.GroupNo == query.GroupNo && x.QueryNo == query.QueryNo && x.Name == query.Name).FirstOrDefault();
                             ModbusQueries.Remove(selectedQuery);
                         }
                     }
 
-                    // Every query in the group has now been removed, so an empty placeholder
-                    // (QueryNo 0) is added back to keep the group visible in the grid.
+                    // When the group's only query has been removed, an empty placeholder (QueryNo
+                    // 0) is added back to keep the group visible in the grid.
                     if (count == 1)
                     {
                         var newQuery = new ModbusQuery();

@@ -1,7 +1,7 @@
 using MahApps.Metro.Controls;
-using IXRIFEN.CALTEVIA.ModbusQueryEditor.ViewModels;
+using IXRIFEN.MIO.ModbusQueryEditor.ViewModels;
 
-namespace IXRIFEN.CALTEVIA.ModbusQueryEditor.Views
+namespace IXRIFEN.MIO.ModbusQueryEditor.Views
 {
     /// <summary>
     /// Interaction logic for EditGroupNo.xaml
@@ -13,6 +13,14 @@ namespace IXRIFEN.CALTEVIA.ModbusQueryEditor.Views
             InitializeComponent();
             // The caller supplies the view model; this window never creates its own.
             this.DataContext = EditGroupNo;
+            // The view model closes the dialog by raising CloseSignal once the new number is accepted.
+            EditGroupNo.PropertyChanged += (sender, e) =>
+            {
+                if (e.PropertyName == nameof(EditGroupNoViewModel.CloseSignal) && EditGroupNo.CloseSignal)
+                {
+                    Close();
+                }
+            };
         }
     }
 }

@@ -1,8 +1,8 @@
-using IXRIFEN.CALTEVIA.ModbusQueryEditor.ViewModels;
+using IXRIFEN.MIO.ModbusQueryEditor.ViewModels;
 using MahApps.Metro.Controls;
 using System.Windows;
 
-namespace IXRIFEN.CALTEVIA.ModbusQueryEditor.Views
+namespace IXRIFEN.MIO.ModbusQueryEditor.Views
 {
     /// <summary>
     /// Interaction logic for IOMappingModbus.xaml
@@ -13,6 +13,13 @@ namespace IXRIFEN.CALTEVIA.ModbusQueryEditor.Views
         {
             InitializeComponent();
             this.DataContext = IOMappingViewModel;
+            IOMappingViewModel.PropertyChanged += (sender, e) =>
+            {
+                if (e.PropertyName == nameof(ModbusIOMappingViewModel.CloseSignal) && IOMappingViewModel.CloseSignal)
+                {
+                    Close();
+                }
+            };
         }
 
         private void MetroWindow_Loaded(object sender, RoutedEventArgs e)

@@ -4,10 +4,8 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using C1.WPF.DataGrid;
-using IXRIFEN.MIO.DataControl.Bootstrap;
-using IXRIFEN.MIO.DataControl.Utilities;
 using IXRIFEN.MIO.ModbusQueryEditor.Utilities;
-using IXRIFEN.MIO.DataControl.ViewModels;
+using Constants = IXRIFEN.MIO.ModbusQueryEditor.Utilities.Constants;
 using GalaSoft.MvvmLight;
 using IXRIFEN.MIO.DataControl.Models.ModbusEditor;
 using IXRIFEN.MIO.ModbusQueryEditor.Services;
@@ -17,8 +15,6 @@ using IXRIFEN.MIO.ModbusQueryEditor.Properties;
 using GalaSoft.MvvmLight.Messaging;
 using IXRIFEN.MIO.Infrastructure;
 using GalaSoft.MvvmLight.Ioc;
-using IXRIFEN.MIO.Infrastructure.DependencyResolver;
-using IXRIFEN.MIO.Infrastructure.Entites;
 using IXRIFEN.MIO.DataControl.Services;
 
 namespace IXRIFEN.MIO.ModbusQueryEditor.ViewModels

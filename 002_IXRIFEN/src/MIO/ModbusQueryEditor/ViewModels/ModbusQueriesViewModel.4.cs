@@ -1,7 +1,6 @@
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
 using IXRIFEN.MIO.DataControl.Models.ModbusEditor;
-using IXRIFEN.MIO.ModbusQueryEditor.Main;
 using IXRIFEN.MIO.ModbusQueryEditor.Services;
 using System;
 using System.Collections.Generic;

@@ -14,6 +14,7 @@ namespace IXRIFEN.MIO.ModbusQueryEditor.ViewModels
     using IXRIFEN.MIO.ModbusQueryEditor.Properties;
     using IXRIFEN.MIO.ModbusQueryEditor.Services;
     using IXRIFEN.MIO.ModbusQueryEditor.Utilities;
+    using Constants = IXRIFEN.MIO.ModbusQueryEditor.Utilities.Constants;
     using Microsoft.Win32;
 
     public partial class ModbusQueriesViewModel : ViewModelBase

@@ -340,9 +340,8 @@ namespace IXRIFEN.MIO.ModbusQueryEditor.ViewModels
                         }
                         if (Query.Name == "Selective mapping")
                         {
-                            // Only the stored value "01" counts as selective mapping on. Any other
-                            // value counts as off.
-                            ModbusIOMappingQuery.IsMappingYes = Query.Value == "01" ? true : false;
+                            // The stored value "Yes" means selective mapping is on.
+                            ModbusIOMappingQuery.IsMappingYes = Query.Value == "Yes" ? true : false;
                         }
                     }
                     ModbusIOMappingQuery.QueryDetail = "Stn ID:" +ModbusIOMappingQuery.SlaveDevice + ",FC:" + ModbusIOMappingQuery.Functioncode +

@@ -5,11 +5,11 @@ using IXRIFEN.MIO.DataControl;
 using IXRIFEN.MIO.DataControlLogic;
 using IXRIFEN.MIO.DataControl.Models.ModbusEditor;
 using IXRIFEN.MIO.DataControlLogic.Model;
-using IXRIFEN.MIO.DataControlLogic.Services;
 using IXRIFEN.MIO.Infrastructure;
 using IXRIFEN.MIO.ModbusQueryEditor.Properties;
 using IXRIFEN.MIO.ModbusQueryEditor.Services;
 using IXRIFEN.MIO.ModbusQueryEditor.Utilities;
+using Constants = IXRIFEN.MIO.ModbusQueryEditor.Utilities.Constants;
 using System;
 using System.Collections.ObjectModel;
 using System.IO;
@@ -119,6 +119,8 @@ namespace IXRIFEN.MIO.ModbusQueryEditor.ViewModels
                                         var tempMapping = new SelectingMapping
                                         {
                                             Address = mapping.Address,
+                                            GroupNo = item.GroupNo,
+                                            QueryNo = item.QueryNo,
                                             IsEnabled = mapping.IsEnabled,
                                             IsSelectable = mapping.IsSelectable,
                                             IsSelected = mapping.IsSelected
@@ -173,7 +175,7 @@ namespace IXRIFEN.MIO.ModbusQueryEditor.ViewModels
                             MessengerInstance.Send(new NotificationMessage<ObservableCollection<ModbusSetting>>(ModbusSettingParameter, "LoadSettingParameter"), "LoadSettingParameter");
 
                             //Send notification with the updated Slave device list
-                            MessengerInstance.Send(new NotificationMessage<ObservableCollection<SlaveDevice>>(tempSlaveDevices, Resources.LoadSlaveDevices), Resources.LoadSlaveDevices);
+                            MessengerInstance.Send(new NotificationMessage<ObservableCollection<SlaveDevice>>(tempSlaveDevices, Constants.LoadSlaveDevices), Constants.LoadSlaveDevices);
 
                             //Send notification with the updated Slave device list to Modbus Queries
                             MessengerInstance.Send(new NotificationMessage<ObservableCollection<SlaveDevice>>(tempSlaveDevices, "Update SlaveDevices for Modbus Queries"), "Update SlaveDevices for Modbus Queries");

@@ -9,18 +9,15 @@ using IXRIFEN.MIO.DataControl.Models.ModbusEditor;
 using IXRIFEN.MIO.DataControl.Repositories;
 using IXRIFEN.MIO.ModbusQueryEditor.Properties;
 using IXRIFEN.MIO.ModbusQueryEditor.Utilities;
+using Constants = IXRIFEN.MIO.ModbusQueryEditor.Utilities.Constants;
 using IXRIFEN.MIO.DataControlLogic.Models;
-using IXRIFEN.MIO.DataControlLogic.Repositories;
 using C1.WPF;
 using C1.WPF.DataGrid;
 using System.Data;
 using IXRIFEN.MIO.ModbusQueryEditor.Services;
-using IXRIFEN.MIO.DataControl.CommonTools.CommonLogic;
 using IXRIFEN.MIO.Infrastructure;
 using MahApps.Metro.Controls;
 using System.Windows.Controls;
-using MIO.SharedResource.Tools;
-using IXRIFEN.MIO.DataControl.Models.ModbusEditor.JsonPacket;
 
 namespace IXRIFEN.MIO.ModbusQueryEditor.ViewModels
 {

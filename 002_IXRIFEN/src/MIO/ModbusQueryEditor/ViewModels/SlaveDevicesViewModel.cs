@@ -9,6 +9,7 @@ using IXRIFEN.MIO.ModbusQueryEditor.Core;
 using IXRIFEN.MIO.ModbusQueryEditor.Properties;
 using IXRIFEN.MIO.ModbusQueryEditor.Services;
 using IXRIFEN.MIO.ModbusQueryEditor.Utilities;
+using Constants = IXRIFEN.MIO.ModbusQueryEditor.Utilities.Constants;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -235,7 +236,7 @@ namespace IXRIFEN.MIO.ModbusQueryEditor.ViewModels
                     newDevice = slaveDeviceOperationService.GetNextSlaveDevice(null);
                     SlaveDevices.Add(newDevice);
                     MessengerInstance.Send(new NotificationMessage<SlaveDevice>(newDevice, "InsertOrUpdateSlaveDeviceValues"), "InsertOrUpdateSlaveDeviceValues");
-                    logMessageRepository.AddNewMessage(string.Format(Resources.SlaveDeviceAddMessage, newDevice.StationName, name), MessageTypes.PortDisabled);
+                    logMessageRepository.AddNewMessage(string.Format(Resources.SlaveDeviceAddMessage, newDevice.StationName, name), MessageTypes.Info);
                     return;
                 }
                 var slaveDeviceList = SlaveDevices.ToList().AsReadOnly();
@@ -259,7 +260,7 @@ namespace IXRIFEN.MIO.ModbusQueryEditor.ViewModels
 
                     SlaveDevices.Insert(slaveDeviceIndex, newDevice);
                     MessengerInstance.Send(new NotificationMessage<SlaveDevice>(newDevice, "InsertOrUpdateSlaveDeviceValues"), "InsertOrUpdateSlaveDeviceValues");
-                    logMessageRepository.AddNewMessage(string.Format(Resources.SlaveDeviceAddMessage, newDevice.StationName, name), MessageTypes.PortDisabled);
+                    logMessageRepository.AddNewMessage(string.Format(Resources.SlaveDeviceAddMessage, newDevice.StationName, name), MessageTypes.Info);
                 }
             }
             catch (Exception)
@@ -323,7 +324,7 @@ namespace IXRIFEN.MIO.ModbusQueryEditor.ViewModels
                     {
                         // Single throws if a name is missing or appears more than once.
                         SlaveDevices.Remove(SlaveDevices.Where(i => i.StationName == StationName).Single());
-                        logMessageRepository.AddNewMessage(string.Format(Resources.SlaveDeviceDeleteMessage, StationName, name), MessageTypes.PortDisabled);
+                        logMessageRepository.AddNewMessage(string.Format(Resources.SlaveDeviceDeleteMessage, StationName, name), MessageTypes.Info);
                     }
                 }
 
@@ -420,7 +421,7 @@ namespace IXRIFEN.MIO.ModbusQueryEditor.ViewModels
                         // the ID really changed, but listeners are updated either way.
                         editingSlaveDevice.StationID = NewStationID;
                         // Log the edit message
-                        logMessageRepository.AddNewMessage(Resources.SlaveDeviceEditMessage + editingSlaveDevice.StationName, MessageTypes.PortDisabled);
+                        logMessageRepository.AddNewMessage(Resources.SlaveDeviceEditMessage + editingSlaveDevice.StationName, MessageTypes.Info);
                     }
                     MessengerInstance.Send(new NotificationMessage<SlaveDevice>(editingSlaveDevice, "InsertOrUpdateSlaveDeviceValues"), "InsertOrUpdateSlaveDeviceValues");
                 }

@@ -5,6 +5,7 @@ using IXRIFEN.MIO.Infrastructure;
 using IXRIFEN.MIO.ModbusQueryEditor.Properties;
 using IXRIFEN.MIO.ModbusQueryEditor.Services;
 using IXRIFEN.MIO.ModbusQueryEditor.Utilities;
+using Constants = IXRIFEN.MIO.ModbusQueryEditor.Utilities.Constants;
 using IXRIFEN.MIO.ModbusQueryEditor.ViewModels;
 using System;
 using System.Linq;
@@ -26,6 +27,7 @@ namespace IXRIFEN.MIO.ModbusQueryEditor.Views
         private C1.WPF.DataGrid.C1DataGrid MappingData = new C1.WPF.DataGrid.C1DataGrid();
         private C1.WPF.DataGrid.C1DataGrid MappingDataCopy = new C1.WPF.DataGrid.C1DataGrid();
         private bool flag;
+        private bool numberEdited;
         /// <summary>
         /// It is used to save the last data item for group.
         /// </summary>
@@ -179,6 +181,51 @@ namespace IXRIFEN.MIO.ModbusQueryEditor.Views
                 }
             }
         }
+        /// <summary>
+        /// A choice the user picks in a parameter's combo box goes to the view model; the selection that the
+        /// binding makes when the row is shown does not.
+        /// </summary>
+        private void OptionEditor_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            ComboBox optionBox = (ComboBox)sender;
+            if ((optionBox.IsKeyboardFocusWithin || optionBox.IsDropDownOpen) && optionBox.SelectedItem != null)
+            {
+                Messenger.Default.Send(new NotificationMessage<object>(optionBox.SelectedItem, "RowDataChanged"), "RowDataChanged");
+            }
+        }
+
+        private void OptionEditor_GotKeyboardFocus(object sender, KeyboardFocusChangedEventArgs e)
+        {
+            ComboBox optionBox = (ComboBox)sender;
+            if (optionBox.Items.Count > 0)
+            {
+                Messenger.Default.Send(new NotificationMessage<object>(optionBox.Items[0], "ComboBoxGotControl"), "ComboBoxGotControl");
+            }
+        }
+
+        private void NumberEditor_GotKeyboardFocus(object sender, KeyboardFocusChangedEventArgs e)
+        {
+            Messenger.Default.Send(new NotificationMessage<object>(((ModbusQuery)((FrameworkElement)sender).DataContext).EditMethod.Rule, "NumericBoxGotControl"), "NumericBoxGotControl");
+        }
+
+        /// <summary>
+        /// A number typed into a parameter's box goes to the view model once the box is left, so that the value
+        /// is checked against its rule when the user has finished it.
+        /// </summary>
+        private void NumberEditor_ValueChanged(object sender, C1.WPF.PropertyChangedEventArgs<double> e)
+        {
+            numberEdited |= ((UIElement)sender).IsKeyboardFocusWithin;
+        }
+
+        private void NumberEditor_LostKeyboardFocus(object sender, KeyboardFocusChangedEventArgs e)
+        {
+            if (numberEdited)
+            {
+                numberEdited = false;
+                Messenger.Default.Send(new NotificationMessage<object>(((ModbusQuery)((FrameworkElement)sender).DataContext).EditMethod, "NumericTextValueChanged"), "NumericTextValueChanged");
+            }
+        }
+
         void Grid_UnloadedRowPresenter(object sender, DataGridRowEventArgs e)
         {
             // Group row presenters are recycled, so the highlight is cleared on unload to keep it

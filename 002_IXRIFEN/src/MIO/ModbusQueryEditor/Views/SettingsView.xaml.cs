@@ -2,7 +2,6 @@ using System.Windows;
 using System.Windows.Input;
 using C1.WPF.DataGrid;
 using GalaSoft.MvvmLight.Messaging;
-using IXRIFEN.MIO.ModbusQueryEditor.Helpers;
 using IXRIFEN.MIO.ModbusQueryEditor.Utilities;
 using IXRIFEN.MIO.ModbusQueryEditor.ViewModels;
 using IXRIFEN.MIO.ModbusQueryEditor.Views;
