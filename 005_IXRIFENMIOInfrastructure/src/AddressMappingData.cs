@@ -42,7 +42,8 @@
     }
 
     /// <summary>
-    /// Address Mapping Operation
+    /// Address Mapping Operation. Each other name stands right after the member it names, so that ToString gives
+    /// the member's own name.
     /// </summary>
     public enum AddressMappingOpeartion
     {
@@ -50,6 +51,7 @@
         /// Load operation
         /// </summary>
         LOAD,
+        NONE = LOAD,
 
         /// <summary>
         /// Add operation
@@ -60,6 +62,7 @@
         /// sub operation
         /// </summary>
         SUB,
+        SUBT = SUB,
 
         /// <summary>
         /// multiply operation
@@ -75,6 +78,7 @@
         /// truncate operation
         /// </summary>
         TRUNCATE,
+        FLOORR = TRUNCATE,
 
         /// <summary>
         /// modulo operation
@@ -114,12 +118,6 @@
         /// <summary>
         /// NOP operation
         /// </summary>
-        NOP,
-
-        NONE = LOAD,
-
-        SUBT = SUB,
-
-        FLOORR = TRUNCATE
+        NOP
     }
 }

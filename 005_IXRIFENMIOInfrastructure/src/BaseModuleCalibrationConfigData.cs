@@ -15,7 +15,14 @@ namespace IXRIFEN.MIO.Infrastructure
         /// <summary>
         /// CH1
         /// </summary>
-        CH1
+        CH1,
+
+        /// <summary>
+        /// No channel chosen
+        /// </summary>
+        NONE = 0,
+
+        CH_1 = CH0
     }
 
     /// <summary>
@@ -41,7 +48,13 @@ namespace IXRIFEN.MIO.Infrastructure
         /// <summary>
         /// RestoreFactoryCalibration
         /// </summary>
-        RestoreFactoryCalibration
+        RestoreFactoryCalibration,
+
+        CalibrationWithStandardWeightAfterConfiguringTwoPoints = WithStdWGT2PTs,
+        TwoPoint = WithStdWGT2PTs,
+        CalibrationWithStandardWeightAfterConfiguringThreePoints = WithStdWGT3PTs,
+        ThreePoint = WithStdWGT3PTs,
+        CalibrationWithoutWeight = WithoutWeight
     }
 
     /// <summary>

@@ -85,7 +85,19 @@ namespace IXRIFEN.MIO.Infrastructure
         /// <summary>
         /// Indicates that an entry is an array of BOOL data.
         /// </summary>
-        ARRAY_OF_BIT = 0x0101
+        ARRAY_OF_BIT = 0x0101,
+        /// <summary>
+        /// Type names that catalogues and diagnostics use beside the ones above.
+        /// </summary>
+        UINT = 11,
+        UDINT = 12,
+        INT8 = 13,
+        BIT16 = 14,
+        USINT_8 = 15,
+        INT_16 = 16,
+        UINT_16 = 17,
+        INT_32 = 18,
+        UINT_32 = 19
     }
 
     /// <summary>
@@ -184,7 +196,21 @@ namespace IXRIFEN.MIO.Infrastructure
         /// <summary>
         /// All Outputs Of All Modules Of Selected Header
         /// </summary>
-        AllOutputsOfAllModulesOfSelectedHeader
+        AllOutputsOfAllModulesOfSelectedHeader,
+
+        /// <summary>
+        /// Forced outputs that no channel of the project uses any more
+        /// </summary>
+        UnusedForcedOutputs,
+
+        /// <summary>
+        /// All forced inputs
+        /// </summary>
+        AllForcedInputs,
+
+        SelectedForcedOutput = SelectedOutput,
+        SelectedModule = AllOutputsOfSelectedModule,
+        AllForcedOutputs = AllOutputsOfAllModulesOfSelectedHeader
     }
 
     /// <summary>
@@ -205,7 +231,15 @@ namespace IXRIFEN.MIO.Infrastructure
         /// <summary>
         /// All Parameters Of All Modules Of Selected Header
         /// </summary>
-        AllParametersOfAllModulesOfSelectedHeader
+        AllParametersOfAllModulesOfSelectedHeader,
+
+        /// <summary>
+        /// Parameters that are written on every start-up of the header
+        /// </summary>
+        OnEveryStartup,
+
+        AllParametersInModule = AllParametersOfSelectedModel,
+        AllParametersInDevice = AllParametersOfAllModulesOfSelectedHeader
     }
 
     /// <summary>
@@ -217,6 +251,7 @@ namespace IXRIFEN.MIO.Infrastructure
         /// Data Type BOOL
         /// </summary>
         BOOL,
+        Boolean = BOOL,
         /// <summary>
         /// Data Type BYTE
         /// </summary>
@@ -225,18 +260,22 @@ namespace IXRIFEN.MIO.Infrastructure
         /// Data Type WORD
         /// </summary>
         WORD,
+        UINT16 = WORD,
         /// <summary>
         /// Data Type INT
         /// </summary>
         INT,
+        INT16 = INT,
         /// <summary>
         /// Data Type DWORD
         /// </summary>
         DWORD,
+        UINT32 = DWORD,
         /// <summary>
         /// Data Type DINT
         /// </summary>
         DINT,
+        INT32 = DINT,
         /// <summary>
         /// Data Type REAL
         /// </summary>
@@ -257,14 +296,11 @@ namespace IXRIFEN.MIO.Infrastructure
         /// String
         /// </summary>
         STRING,
+        Text = STRING,
         /// <summary>
         /// Data type name "word", as the Modbus module's analog channels spell it
         /// </summary>
-        word,
-        INT16 = INT,
-        UINT16 = WORD,
-        INT32 = DINT,
-        UINT32 = DWORD
+        word
     }
 
     /// <summary>
@@ -300,6 +336,18 @@ namespace IXRIFEN.MIO.Infrastructure
         /// <summary>
         /// Reserved
         /// </summary>
-        Reserved
+        Reserved,
+
+        /// <summary>
+        /// No status read from the header, which is not online
+        /// </summary>
+        Offline,
+
+        /// <summary>
+        /// The header reports itself as a plain header, outside a redundant pair
+        /// </summary>
+        Header,
+
+        Standby = Stand_By
     }
 }

@@ -27,19 +27,39 @@ namespace IXRIFEN.MIO.Infrastructure
     public enum MemoryType : byte
     {
         Header_Diagnostic_Information = 1,
+        READ_WRITE = Header_Diagnostic_Information,
         Slot_Diagnostic_Information = 2,
+        SAVED_MODULE_CONFIG = Slot_Diagnostic_Information,
         Input_Bit_Data_IX = 3,
+        InputBitData = Input_Bit_Data_IX,
+        ProcessInMemory = Input_Bit_Data_IX,
+        ProcessDataMemory = Input_Bit_Data_IX,
+        ProcessDataOut = Input_Bit_Data_IX,
         Input_Word_Data_IW = 4,
+        InputWordData = Input_Word_Data_IW,
+        Input = Input_Word_Data_IW,
         Output_Bit_Data_QX = 5,
+        OutputBitData = Output_Bit_Data_QX,
+        Output = Output_Bit_Data_QX,
         Output_Word_Data_QW = 6,
+        OutputWordData = Output_Word_Data_QW,
         Direct_Physical_Memory = 7,
         Status_Bytes = 8,
+        StatusByte = Status_Bytes,
         Output_Bit_Data_QX_Actual_Value = 9,
+        OutputActualBitData = Output_Bit_Data_QX_Actual_Value,
         Output_Word_Data_QW_Actual_Value = 10,
+        OutputActualWordData = Output_Word_Data_QW_Actual_Value,
         Error_Codes = 11,
+        SystemMemory = Error_Codes,
         Security_Information = 12,
+        File = Security_Information,
+        USER1 = Security_Information,
+        ApplicationDefinedSpecification = Security_Information,
         Header_Diagnostic_Information_H2 = 13,
-        Slot_Error_Code = 14
+        READ_OR_WRITE = Header_Diagnostic_Information_H2,
+        Slot_Error_Code = 14,
+        UserMemory = Slot_Error_Code
     };
 
     /// <summary>
@@ -59,6 +79,8 @@ namespace IXRIFEN.MIO.Infrastructure
     {
         Write,
         Read,
+        WriteToPLCSDCard = Write,
+        ReadFromPLCSDCard = Read,
     }
 
     public enum OperandType
@@ -82,7 +104,10 @@ namespace IXRIFEN.MIO.Infrastructure
         Delete,
         MoveUp,
         MoveDown,
-        Add
+        Add,
+        DELETE = Delete,
+        MOVEUP = MoveUp,
+        MOVEDOWN = MoveDown
     }
 
     /// <summary>
@@ -148,20 +173,35 @@ namespace IXRIFEN.MIO.Infrastructure
         ModuleMismatch
     }
 
+    /// <summary>
+    /// Each other name stands right after the member it names, so that ToString gives the member's own name.
+    /// </summary>
     public enum WriteValueState
     {
         None,
-        WritePending,
-        WriteSuccess,
-        WriteFail,
         NONE = None,
         NotSet = None,
         READ = None,
+        Default = None,
+        Normal = None,
+        Nulll = None,
+        WritePending,
         WRITING = WritePending,
         Modified = WritePending,
         WRITE = WritePending,
+        Pending = WritePending,
+        Inprogress = WritePending,
+        WriteSuccess,
         WRITTEN = WriteSuccess,
-        SameAsDevice = WriteSuccess
+        SameAsDevice = WriteSuccess,
+        Success = WriteSuccess,
+        WriteFail,
+        Error = WriteFail,
+        WriteFailed = WriteFail,
+        /// <summary>
+        /// A forced value waiting to be cleared on the device
+        /// </summary>
+        ClearRequest
     }
 
     /// <summary>
@@ -177,7 +217,8 @@ namespace IXRIFEN.MIO.Infrastructure
     {
         Decimal = 0,
         Hex = 1,
-        Binary = 2
+        Binary = 2,
+        Continuously = 3
     }
 
     /// <summary>
@@ -193,7 +234,12 @@ namespace IXRIFEN.MIO.Infrastructure
     public enum ProductViewOptions
     {
         UserNameView = 0,
-        ModuleOrderingCodeView = 1
+        ModuleOrderingCodeView = 1,
+        UserName = UserNameView,
+        UserView = UserNameView,
+        UserEditable = UserNameView,
+        NormalView = UserNameView,
+        OrderingCode = ModuleOrderingCodeView
     }
 
     public enum SubsetType
@@ -209,7 +255,17 @@ namespace IXRIFEN.MIO.Infrastructure
     {
         Info,
         Error,
-        Warning
+        Warning,
+        Information = Info,
+        INFO = Info,
+        info = Info,
+        Normal = Info,
+        Success = Info,
+        System = Info,
+        DESCRIPTIVEHINTMESSAGE = Info,
+        ERROR = Error,
+        error = Error,
+        Failed = Error
     }
 
     public enum MIOMessageBoxButtons
@@ -227,7 +283,10 @@ namespace IXRIFEN.MIO.Infrastructure
     public enum SecurityUserType
     {
         StandardUser = 0,
-        AdminUser = 1
+        AdminUser = 1,
+        Standard = StandardUser,
+        Admin = AdminUser,
+        Ixrifen = 2
     }
 
     /// <summary>
@@ -240,7 +299,11 @@ namespace IXRIFEN.MIO.Infrastructure
         Info,
         Warn,
         Error,
-        Fatal
+        Fatal,
+        ERR = Error,
+        ERROR = Error,
+        Critical = Fatal,
+        CRITICAL = Fatal
     }
 
     /// <summary>
