@@ -56,6 +56,7 @@ namespace IXRIFEN.MIO.Infrastructure
         File = Security_Information,
         USER1 = Security_Information,
         ApplicationDefinedSpecification = Security_Information,
+        EEPROM = Security_Information,
         Header_Diagnostic_Information_H2 = 13,
         READ_OR_WRITE = Header_Diagnostic_Information_H2,
         Slot_Error_Code = 14,

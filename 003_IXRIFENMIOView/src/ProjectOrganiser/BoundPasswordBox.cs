@@ -1,4 +1,3 @@
-using IXRIFEN.MIO.View.Commands;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;

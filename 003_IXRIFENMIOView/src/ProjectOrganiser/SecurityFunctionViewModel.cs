@@ -5,7 +5,6 @@ using IXRIFEN.MIO.View.TreeView;
 using System;
 using System.Windows.Input;
 using IXRIFEN.MIO.DataControl.Repositories;
-using IXRIFEN.MIO.DataControlLogic.CommunicationDriver;
 using GalaSoft.MvvmLight.Messaging;
 using System.IO;
 using System.Text.RegularExpressions;

@@ -1,12 +1,9 @@
 using IXRIFEN.CommComponent;
 using IXRIFEN.MIO.Infrastructure;
-using IXRIFEN.MIO.ProjectSettings;
-using IXRIFEN.MIO.View.Commands;
 using IXRIFEN.MIO.View.ProjectOrganiser;
 using IXRIFEN.MIO.View.Properties;
 using IXRIFEN.MIO.View.Services;
 using IXRIFEN.MIO.View.TreeView;
-using IXRIFEN.MIO.View.Utilities;
 using System;
 using System.Security.Cryptography;
 using System.Windows;
@@ -118,8 +115,8 @@ namespace IXRIFEN.MIO.View.SecuritySetting
             {
                 // Reads 8 bytes at offset 16 of USER1 for the special settings, and 16 bytes at
                 // offset 0 for the stored password.
-                var mUserSetting = SecurityFunctionViewModel.ReadMemoryService(MemoryType.USER1, 16, 8, SpecialSettingFilePath);
-                var mPassword = SecurityFunctionViewModel.ReadMemoryService(MemoryType.USER1, 0, 16, SecurityPasswordFilePath);
+                var mUserSetting = SecurityFunctionViewModel.ReadMemoryService(Infrastructure.MemoryType.USER1, 16, 8, SpecialSettingFilePath);
+                var mPassword = SecurityFunctionViewModel.ReadMemoryService(Infrastructure.MemoryType.USER1, 0, 16, SecurityPasswordFilePath);
 
 
 

@@ -92,9 +92,10 @@ namespace IXRIFEN.MIO.View.Services
             }
         }
 
-        public bool? ShowMessageBox(string message, string title, MIOMessageBoxButtons messageBoxButtons = MIOMessageBoxButtons.Ok, bool bDoNotShowMsg = false)
+        // No caller sets isInformationOnlyMessageBox; the box shows the buttons it is given.
+        public bool? ShowMessageBox(string message, string title, MIOMessageBoxButtons buttons = MIOMessageBoxButtons.Ok, bool isCheckboxVisible = false, bool isInformationOnlyMessageBox = false)
         {
-            var messageBoxViewModel = new MessageBoxViewModel(title, message, messageBoxButtons, bDoNotShowMsg);
+            var messageBoxViewModel = new MessageBoxViewModel(title, message, buttons, isCheckboxVisible);
 
             try
             {

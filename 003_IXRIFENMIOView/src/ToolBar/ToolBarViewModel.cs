@@ -220,8 +220,8 @@ namespace IXRIFEN.MIO.View.ToolBar
                 {
                     this.productViewOptions = new Dictionary<ProductViewOptions, string>()
                     {
-                        { ProductViewOptions.OrderingCode, Properties.Resources.OrderingCodeView },
-                        { ProductViewOptions.UserName, Properties.Resources.UserNameView }
+                        { Infrastructure.ProductViewOptions.OrderingCode, Properties.Resources.OrderingCodeView },
+                        { Infrastructure.ProductViewOptions.UserName, Properties.Resources.UserNameView }
                     };
                 }
 
@@ -820,7 +820,7 @@ namespace IXRIFEN.MIO.View.ToolBar
                     }
                     catch (InvalidDeploymentException)
                     {
-                        ClickOnceVersion = Assembly.GetExecutingAssembly().GetName().Version.ToString();
+                        ClickOnceVersion = System.Reflection.Assembly.GetExecutingAssembly().GetName().Version.ToString();
                     }
 
                     var aboutVM = new AboutViewModel(ClickOnceVersion);
@@ -948,7 +948,7 @@ namespace IXRIFEN.MIO.View.ToolBar
                    if (this.status)
                    {
                        var sdOperationsVM = new ReadWriteSDCardViewModel(
-                       Operation.WriteToPLCSDCard.ToString(),
+                       Infrastructure.Operation.WriteToPLCSDCard.ToString(),
                        this.projectOrganiserViewModel,
                        this.customDialogService,
                        this.projectManagementService,
@@ -976,7 +976,7 @@ namespace IXRIFEN.MIO.View.ToolBar
                    // Reading passes whatever configuration data is currently held in the field;
                    // before any validation that is an empty array.
                    var sdOperationsVM = new ReadWriteSDCardViewModel(
-                   Operation.ReadFromPLCSDCard.ToString(),
+                   Infrastructure.Operation.ReadFromPLCSDCard.ToString(),
                    this.projectOrganiserViewModel,
                    this.customDialogService,
                    this.projectManagementService,
@@ -1565,8 +1565,8 @@ namespace IXRIFEN.MIO.View.ToolBar
                 {
                     this.diaplayProductViewOptions = new Dictionary<ProductViewOptions, string>()
                     {
-                        {ProductViewOptions.UserName, Properties.Resources.UserNameView},
-                        { ProductViewOptions.OrderingCode, Properties.Resources.ModuleOrderingCodeView }
+                        {Infrastructure.ProductViewOptions.UserName, Properties.Resources.UserNameView},
+                        { Infrastructure.ProductViewOptions.OrderingCode, Properties.Resources.ModuleOrderingCodeView }
                     };
                 }
 
@@ -1594,8 +1594,8 @@ namespace IXRIFEN.MIO.View.ToolBar
                     };
             this.DisplayProductViewOptions = new Dictionary<ProductViewOptions, string>()
                     {
-                        {ProductViewOptions.UserName, Properties.Resources.UserNameView},
-                        { ProductViewOptions.OrderingCode, Properties.Resources.ModuleOrderingCodeView }
+                        {Infrastructure.ProductViewOptions.UserName, Properties.Resources.UserNameView},
+                        { Infrastructure.ProductViewOptions.OrderingCode, Properties.Resources.ModuleOrderingCodeView }
                     };
         }
     }

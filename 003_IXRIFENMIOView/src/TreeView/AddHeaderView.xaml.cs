@@ -1,7 +1,6 @@
 using C1.WPF;
 using GalaSoft.MvvmLight.Messaging;
 using MahApps.Metro.Controls;
-using IXRIFEN.MIO.Infrastructure.Messages;
 using IXRIFEN.MIO.View.ViewModel;
 
 namespace IXRIFEN.MIO.View.TreeView

@@ -13,7 +13,7 @@ using IXRIFEN.MIO.DataControl.Repositories;
 using IXRIFEN.MIO.Infrastructure;
 using IXRIFEN.MIO.DataControlLogic;
 using IXRIFEN.MIO.DataControlLogic.Models;
-using IXRIFEN.MIO.DataControlLogic.SystemSettings;
+using static IXRIFEN.MIO.DataControlLogic.SystemSettings;
 using IXRIFEN.MIO.View.Properties;
 using IXRIFEN.MIO.View.Services;
 using IXRIFEN.MIO.View.ViewModel;

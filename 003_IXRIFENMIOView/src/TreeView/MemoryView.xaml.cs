@@ -3,7 +3,6 @@ using System.Windows.Controls;
 using GalaSoft.MvvmLight.CommandWpf;
 using IXRIFEN.MIO.View.ViewModel;
 using GalaSoft.MvvmLight.Messaging;
-using IXRIFEN.MIO.Infrastructure.Messages;
 
 namespace IXRIFEN.MIO.View.TreeView
 {

@@ -213,9 +213,9 @@ namespace IXRIFEN.MIO.View.TreeView
                     }
                 }
             }
-            else if (type == typeof(Image))
+            else if (type == typeof(System.Windows.Controls.Image))
             {
-                var image = (Image)e.OriginalSource;
+                var image = (System.Windows.Controls.Image)e.OriginalSource;
                 if (image.DataContext == null)
                 {
                     return;

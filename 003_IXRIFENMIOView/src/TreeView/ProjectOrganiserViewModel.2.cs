@@ -3,15 +3,12 @@ using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight.Messaging;
 using MahApps.Metro.Controls.Dialogs;
-using IXRIFEN.MIO.DatabaseAPIs;
 using IXRIFEN.MIO.DataControl;
 using IXRIFEN.MIO.DataControl.Models;
 using IXRIFEN.MIO.DataControl.Repositories;
 using IXRIFEN.MIO.DataControlLogic;
 using IXRIFEN.MIO.DataControlLogic.Models;
-using IXRIFEN.MIO.DataControlLogic.Models.HardwareConfigModels;
 using IXRIFEN.MIO.Infrastructure;
-using IXRIFEN.MIO.View.Controller;
 using IXRIFEN.MIO.View.Properties;
 using IXRIFEN.MIO.View.Services;
 using IXRIFEN.MIO.View.ViewModel;
@@ -296,7 +293,7 @@ namespace IXRIFEN.MIO.View.TreeView
                 return;
             }
             //Edit wizard
-            customDialogService?.ShowDialog(typeof(IXRIFEN.MIO.View.Views.AddModuleView), new object[] { new IXRIFEN.MIO.View.ViewModel.AddModuleViewModel(ioModule, messageDialogService, customDialogService, projectManagementService, ChosenHeader, true) });
+            customDialogService?.ShowDialog(typeof(IXRIFEN.MIO.View.TreeView.AddModuleView), new object[] { new IXRIFEN.MIO.View.ViewModel.AddModuleViewModel(ioModule, messageDialogService, customDialogService, projectManagementService, ChosenHeader, true) });
         }
         #endregion
 

@@ -3,8 +3,6 @@ using C1.WPF;
 using GalaSoft.MvvmLight;
 using IXRIFEN.MIO.DataControlLogic;
 using IXRIFEN.MIO.DataControlLogic.Models;
-using IXRIFEN.MIO.Infrastructure.Messages;
-using IXRIFEN.MIO.View.Operational;
 using IXRIFEN.MIO.View.ViewModel;
 using GalaSoft.MvvmLight.CommandWpf;
 using GalaSoft.MvvmLight.Messaging;

@@ -9,32 +9,12 @@ using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.CommandWpf;
 using IXRIFEN.MIO.DataControl.Repositories;
 using IXRIFEN.MIO.DataControl.Services;
-using IXRIFEN.MIO.PresetConfiguration;
-using IXRIFEN.MIO.Projects;
 using IXRIFEN.MIO.Infrastructure;
 using IXRIFEN.MIO.View.Services;
 using IXRIFEN.MIO.View.ViewModel;
-using IXRIFEN.MIO.View.Utilities;
-using IXRIFEN.CommComponent.Logger;
 using IXRIFEN.MIO.DataControlLogic.Models;
-using IXRIFEN.MIO.DataControlLogic.Repositories;
-using IXRIFEN.MIO.View.ErrorHandling.Service;
-using IXRIFEN.MIO.View.ErrorHandling.Models;
-using IXRIFEN.MIO.View.ErrorHandling.ViewModels;
-using IXRIFEN.MIO.View.SequenceCheck.ViewModels;
-using IXRIFEN.MIO.View.SequenceCheck.Views;
-using IXRIFEN.MIO.View.Verification;
 using IXRIFEN.MIO.DataControl.Models;
-using IXRIFEN.MIO.View.AddModules.ViewModels;
-using IXRIFEN.MIO.View.Common.Service;
-using IXRIFEN.MIO.View.ModbusManager.Models;
-using IXRIFEN.MIO.View.ModbusManager.Services;
-using IXRIFEN.MIO.View.ModbusManager.ViewModels;
-using IXRIFEN.MIO.View.ModbusManager.Views;
-using IXRIFEN.MIO.View.Configuration;
 using IXRIFEN.MIO.View.Properties;
-using IXRIFEN.MIO.ImportExport.Services;
-using IXRIFEN.MIO.View.ImportExport;
 
 namespace IXRIFEN.MIO.View.TreeView
 {
@@ -793,24 +773,24 @@ namespace IXRIFEN.MIO.View.TreeView
 		/// </summary>
 		private void InitializeCommands()
 		{
-			this.SelectionChangedCommand = new RelayCommand<System.Windows.Controls.SelectionChangedEventArgs>(this.ExecuteSelectionChanged);
-			this.MouseDoubleClickCommand = new RelayCommand<MouseButtonEventArgs>(this.ExecuteMouseDoubleClick);
-			this.MouseRightButtonUpCommand = new RelayCommand<MouseButtonEventArgs>(this.ExecuteMouseRightButtonUp);
-			this.AddHeaderCommand = new RelayCommand<TreeNodeViewModel>(this.ExecuteAddHeader, this.CanAddHeader);
-			this.EditHeaderCommand = new RelayCommand<HeaderViewModel>(this.ExecuteEditHeader, this.CanEditHeader);
-			this.AddIOModuleCommand = new RelayCommand<TreeNodeViewModel>(this.ExecuteAddIOModule, this.CanAddIOModule);
-			this.EditIOModuleCommand = new RelayCommand<IOModuleViewModel>(this.ExecuteEditIOModule, this.CanEditIOModule);
-			this.DeleteCommand = new RelayCommand<TreeNodeViewModel>(this.ExecuteDelete, this.CanDelete);
-			this.ChangeVersionCommand = new RelayCommand<ModuleViewModel>(this.ExecuteChangeVersion, this.CanChangeVersion);
-			this.MoveUpCommand = new RelayCommand<TreeNodeViewModel>(this.ExecuteMoveUp, this.CanMoveUp);
-			this.MoveDownCommand = new RelayCommand<TreeNodeViewModel>(this.ExecuteMoveDown, this.CanMoveDown);
-			this.ConfigurationCheckCommand = new RelayCommand<TreeNodeViewModel>(this.ExecuteConfigurationCheck, this.CanCheckHeader);
-			this.MarkAsReservedCommand = new RelayCommand<ModuleViewModel>(this.ExecuteMarkAsReserved, this.CanMarkAsReserved);
-			this.SecuritySettingCommand = new RelayCommand<TreeNodeViewModel>(this.ExecuteSecuritySetting, this.CanExecuteSecuritySetting);
-			this.ResetToDefaultCommand = new RelayCommand<ModuleViewModel>(this.ExecuteResetToDefault, this.CanResetToDefault);
-			this.CommSettingCommand = new RelayCommand<ModuleViewModel>(this.ExecuteCommSetting, this.CanOpenCommunicationDiag);
-			this.ExportIOModuleCommand = new RelayCommand<ModuleViewModel>(this.ExecuteExportIOModule, this.CanExportIOModuleDiag);
-			this.ImportIOmodulesCommand = new RelayCommand<ModuleViewModel>(this.ExecuteImportIOModules, this.CanImportIOModuleDiag);
+			this.SelectionChangedCommand = new RelayCommand<System.Windows.Controls.SelectionChangedEventArgs>(this.SelectionChangedExecute);
+			this.MouseDoubleClickCommand = new RelayCommand<MouseButtonEventArgs>(this.MouseDoubleClickExecute);
+			this.MouseRightButtonUpCommand = new RelayCommand<MouseButtonEventArgs>(this.RightClickExecute);
+			this.AddHeaderCommand = new RelayCommand<TreeNodeViewModel>(this.AddHeader, this.CanAddHeader);
+			this.EditHeaderCommand = new RelayCommand<HeaderViewModel>(this.EditHeaderDetails, this.CanEditHeaderDetails);
+			this.AddIOModuleCommand = new RelayCommand<TreeNodeViewModel>(this.AddIOModule, this.CanAddIOModule);
+			this.EditIOModuleCommand = new RelayCommand<IOModuleViewModel>(this.EditIOModuleDetails, this.CanEditIOModuleDetails);
+			this.DeleteCommand = new RelayCommand<TreeNodeViewModel>(this.DeleteIOModule, this.CanDeleteIOModule);
+			this.ChangeVersionCommand = new RelayCommand<ModuleViewModel>(this.ChangeVersion, this.CanChangeVersion);
+			this.MoveUpCommand = new RelayCommand<TreeNodeViewModel>(this.MoveUp, this.CanMoveUp);
+			this.MoveDownCommand = new RelayCommand<TreeNodeViewModel>(this.MoveDown, this.CanMoveDown);
+			this.ConfigurationCheckCommand = new RelayCommand<TreeNodeViewModel>(this.CheckHeader, this.CanCheckHeader);
+			this.MarkAsReservedCommand = new RelayCommand<ModuleViewModel>(this.ToggleModuleReserve, this.CanToggleModuleReserve);
+			this.SecuritySettingCommand = new RelayCommand<TreeNodeViewModel>(this.AddSecuritSetting, this.CanAddSecuritSetting);
+			this.ResetToDefaultCommand = new RelayCommand<ModuleViewModel>(this.ResetToDefault, this.CanResetToDefault);
+			this.CommSettingCommand = new RelayCommand<ModuleViewModel>(this.HardwareSwitchButton, this.CanOpenCommunicationDiag);
+			this.ExportIOModuleCommand = new RelayCommand<ModuleViewModel>(this.DownloadIO, this.CanExportIOModuleDiag);
+			this.ImportIOmodulesCommand = new RelayCommand<ModuleViewModel>(this.Import, this.CanImportIOModuleDiag);
 		}
 
 		/// <summary>

@@ -3,7 +3,6 @@ using System.Windows.Input;
 using GalaSoft.MvvmLight;
 using MahApps.Metro.Controls;
 using MahApps.Metro.Controls.Dialogs;
-using IXRIFEN.MIO.View.Business;
 using System.Windows;
 using IXRIFEN.MIO.View.Services;
 using GalaSoft.MvvmLight.CommandWpf;

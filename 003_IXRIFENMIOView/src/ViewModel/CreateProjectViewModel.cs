@@ -1,5 +1,5 @@
 using IXRIFEN.MIO.DataControlLogic;
-using IXRIFEN.MIO.DataControlLogic.SystemSettings;
+using static IXRIFEN.MIO.DataControlLogic.SystemSettings;
 using IXRIFEN.MIO.Infrastructure;
 using IXRIFEN.MIO.View.Services;
 using GalaSoft.MvvmLight;

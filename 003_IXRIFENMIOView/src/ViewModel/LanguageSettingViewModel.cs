@@ -3,7 +3,7 @@ using GalaSoft.MvvmLight.Command;
 using IXRIFEN.MIO.DataControl.Repositories;
 using IXRIFEN.MIO.DataControlLogic;
 using IXRIFEN.MIO.DataControlLogic.Models;
-using IXRIFEN.MIO.DataControlLogic.SystemSettings;
+using static IXRIFEN.MIO.DataControlLogic.SystemSettings;
 using IXRIFEN.MIO.Infrastructure;
 using IXRIFEN.MIO.View.Localization;
 using IXRIFEN.MIO.View.Properties;
@@ -50,7 +50,7 @@ namespace IXRIFEN.MIO.View.ViewModel
             try
             {
                 var localizesString = AppLanguage.GetLanguageStringForModule("SystemSettings.xml", string.Empty);
-                SystemSetting.UpdateSupportedLanguageName(this.SelectedLanguage, localizesString);
+                SystemSettings.UpdateSupportedLanguageName(this.SelectedLanguage, localizesString);
             }
             catch (Exception)
             {

@@ -1,12 +1,10 @@
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.CommandWpf;
 using GalaSoft.MvvmLight.Messaging;
-using IXRIFEN.MIO.Core.ViewModel;
 using IXRIFEN.MIO.DataControl.Models;
 using IXRIFEN.MIO.DataControl.Repositories;
 using IXRIFEN.MIO.DataControl.Services;
 using IXRIFEN.MIO.DataControlLogic.Models;
-using IXRIFEN.MIO.DataControlLogic.Services;
 using IXRIFEN.MIO.Infrastructure;
 using IXRIFEN.MIO.View;
 using IXRIFEN.MIO.View.Services;

@@ -23,7 +23,6 @@ using IXRIFEN.MIO.View.Properties;
 using IXRIFEN.MIO.View.Localization;
 using System.Windows.Input;
 using System.Windows.Controls;
-using IXRIFEN.MIO.DataControl.ExceptionHandling;
 using IXRIFEN.MIO.View.SecuritySetting;
 using IXRIFEN.MIO.View.ProjectOrganiser;
 using IXRIFEN.MIO.View.SecuritySetting.Views;
@@ -1390,7 +1389,7 @@ namespace IXRIFEN.MIO.View.ViewModel
                             if (result != null && (bool)result)
                             {
                                 //stop forcing of outputs                            
-                                await onlineOperationsService.ClearForcedOutputListService();
+                                await onlineOperationsService.ClearForcedOutputListService(0, null);
                             }
                         }
                         if (onlineHeader.OutputTestModeEnabled)
@@ -1403,7 +1402,7 @@ namespace IXRIFEN.MIO.View.ViewModel
                             if (result != null && (bool)result)
                             {
                                 //stop dynamically changing online parameters
-                                await onlineOperationsService.ClearOnlineWriteParameterListService();
+                                await onlineOperationsService.ClearOnlineWriteParameterListService(0, null);
                             }
                         }
 
@@ -1420,7 +1419,7 @@ namespace IXRIFEN.MIO.View.ViewModel
                             if (result != null && (bool)result)
                             {
                                 //stop forcing of outputs                            
-                                await onlineOperationsService.ClearForcedOutputListService();
+                                await onlineOperationsService.ClearForcedOutputListService(0, null);
                             }
                         }
                         if (onlineHeader.OutputTestModeEnabled)
@@ -1434,7 +1433,7 @@ namespace IXRIFEN.MIO.View.ViewModel
                             {
 
                                 //stop dynamically changing online parameters
-                                await onlineOperationsService.ClearOnlineWriteParameterListService();
+                                await onlineOperationsService.ClearOnlineWriteParameterListService(0, null);
                             }
                         }
                     }
@@ -1931,7 +1930,7 @@ namespace IXRIFEN.MIO.View.ViewModel
                 // to 1 means password protection is on. A reply of one byte or less falls back to
                 // the Enable flag of the first special setting of the first device description
                 // that has security settings.
-                var securityResult = SecurityFunctionViewModel.ReadMemoryService(MemoryType.File, 15, 8, SpecialSettingFilePath);
+                var securityResult = SecurityFunctionViewModel.ReadMemoryService(Infrastructure.MemoryType.File, 15, 8, SpecialSettingFilePath);
                 // With a remembered password, the login dialog and the warning are both skipped.
                 if(ProjectOrganiserViewModel?.ChosenProject.Project.RememberPassword == true) //need to return from here so that login dialog does not open
                 {

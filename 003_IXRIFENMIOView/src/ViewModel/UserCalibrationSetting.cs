@@ -64,11 +64,11 @@ namespace IXRIFEN.MIO.View.ViewModel
         /// The constructor writes the backing fields directly, so no change notifications are
         /// raised while the object is being built.
         /// </summary>
-        public UserCalibrationSetting(int settingsNumber, string setting, string settingValue, string unit)
+        public UserCalibrationSetting(int index, string title, string value, string unit)
         {
-            this.settingsNumber = settingsNumber;
-            this.setting = setting;
-            this.settingValue = settingValue;
+            this.settingsNumber = index;
+            this.setting = title;
+            this.settingValue = value;
             this.unit = unit;
         }
     }

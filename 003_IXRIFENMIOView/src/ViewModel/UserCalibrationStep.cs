@@ -52,13 +52,13 @@ namespace IXRIFEN.MIO.View.ViewModel
         /// here goes through its property setter, so each raises a change notification during
         /// construction.
         /// </summary>
-        public UserCalibrationStep(int stepIndex, string stepName, bool selected, string headerText = "", string footerText = "")
+        public UserCalibrationStep(int index, string title, bool isEnabled, string action = "", string info = "")
         {
-            StepIndex = stepIndex;
-            StepName = stepName;
-            Selected = selected;
-            HeaderText = headerText;
-            FooterText = footerText;
+            StepIndex = index;
+            StepName = title;
+            Selected = isEnabled;
+            HeaderText = action;
+            FooterText = info;
         }
         /// <summary>
         /// This backing store is a private auto-property rather than a field; it holds the value

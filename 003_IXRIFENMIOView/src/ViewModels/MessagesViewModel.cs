@@ -1,3 +1,4 @@
+using GalaSoft.MvvmLight.CommandWpf;
 using GalaSoft.MvvmLight.Messaging;
 using IXRIFEN.MIO.DataControl;
 using IXRIFEN.MIO.DataControl.Repositories;
@@ -17,6 +18,14 @@ namespace IXRIFEN.MIO.View.ViewModels
         private ILogMessageRepository messageRepository;
       
         private ObservableCollection<MessageModel> messageList;
+
+        public MessagesViewModel(ILogMessageRepository messageRepository)
+        {
+            this.messageRepository = messageRepository;
+            ClearLogCommand = new RelayCommand(messageRepository.ClearMessageLog, CanClear);
+            SaveLogCommand = new RelayCommand(SaveMessageLog, CanSave);
+            MouseDoubleClickCommand = new RelayCommand<System.Windows.Input.MouseButtonEventArgs>(MouseDoubleClickCommandAction);
+        }
     
         public ObservableCollection<MessageModel> MessageList
         {

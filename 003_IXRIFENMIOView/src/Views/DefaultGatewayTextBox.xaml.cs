@@ -174,7 +174,7 @@ namespace IXRIFEN.MIO.View.Views
                         if (key < 1 || key > 223)
                         {
                             e.Handled = true;
-                            this.customDialogService.ShowMessageBox(Resources.ValueBetween1_223, string.Empty, MIOMessageBoxButtons.Ok, false);
+                            this.customDialogService.ShowMessageBox(Properties.Resources.ValueBetween1_223, string.Empty, MIOMessageBoxButtons.Ok, false);
                             return;
                         }
                         // This check only runs for values already inside 1..223, so 127 reaches it
@@ -182,7 +182,7 @@ namespace IXRIFEN.MIO.View.Views
                         if (key == 127)
                         {
                             e.Handled = true;
-                            this.customDialogService.ShowMessageBox(Resources.IPAddressNotValid, string.Empty, MIOMessageBoxButtons.Ok, false);
+                            this.customDialogService.ShowMessageBox(Properties.Resources.IPAddressNotValid, string.Empty, MIOMessageBoxButtons.Ok, false);
                             return;
                         }
                     }
@@ -191,7 +191,7 @@ namespace IXRIFEN.MIO.View.Views
                         if (key < 0 || key > 255)
                         {
                             e.Handled = true;
-                            this.customDialogService.ShowMessageBox(Resources.ValueBetween0_255, string.Empty, MIOMessageBoxButtons.Ok, false);
+                            this.customDialogService.ShowMessageBox(Properties.Resources.ValueBetween0_255, string.Empty, MIOMessageBoxButtons.Ok, false);
                             return;
                         }
                     }
@@ -200,7 +200,7 @@ namespace IXRIFEN.MIO.View.Views
                         if (key < 0 || key > 255)
                         {
                             e.Handled = true;
-                            this.customDialogService.ShowMessageBox(Resources.ValueBetween0_255, string.Empty, MIOMessageBoxButtons.Ok, false);
+                            this.customDialogService.ShowMessageBox(Properties.Resources.ValueBetween0_255, string.Empty, MIOMessageBoxButtons.Ok, false);
                             return;
                         }
                     }
@@ -209,7 +209,7 @@ namespace IXRIFEN.MIO.View.Views
                         if (key < 0 || key > 255)
                         {
                             e.Handled = true;
-                            this.customDialogService.ShowMessageBox(Resources.ValueBetween1_254, string.Empty, MIOMessageBoxButtons.Ok, false);
+                            this.customDialogService.ShowMessageBox(Properties.Resources.ValueBetween1_254, string.Empty, MIOMessageBoxButtons.Ok, false);
                             return;
                         }
                     }
@@ -406,7 +406,7 @@ namespace IXRIFEN.MIO.View.Views
                     // focus still leaves.
                     if (currentTextBox.Value == string.Empty)
                     {
-                        this.customDialogService.ShowMessageBox(Resources.OctetCannotBeLeftBlank, string.Empty,
+                        this.customDialogService.ShowMessageBox(Properties.Resources.OctetCannotBeLeftBlank, string.Empty,
                         MIOMessageBoxButtons.Ok, false);
                         return;
                     }
@@ -416,7 +416,7 @@ namespace IXRIFEN.MIO.View.Views
                     {
                         e.Handled = true;
                         currentTextBox.Value = string.Empty;                        
-                        this.customDialogService.ShowMessageBox(Resources.ValueBetween1_254, string.Empty, MIOMessageBoxButtons.Ok, false);
+                        this.customDialogService.ShowMessageBox(Properties.Resources.ValueBetween1_254, string.Empty, MIOMessageBoxButtons.Ok, false);
                         return;
                     }
                 }
@@ -445,20 +445,20 @@ namespace IXRIFEN.MIO.View.Views
                         firstTextBox.Text = firstTextBox.Text.Remove(firstTextBox.Text.Length - 1);
                     else
                         firstTextBox.Value = string.Empty;
-                    this.customDialogService.ShowMessageBox(Resources.ValueBetween1_223, string.Empty, MIOMessageBoxButtons.Ok, false);
+                    this.customDialogService.ShowMessageBox(Properties.Resources.ValueBetween1_223, string.Empty, MIOMessageBoxButtons.Ok, false);
                     return;
                 }
                 else if (Convert.ToInt32(firstTextBox.Value) == 127)
                 {
                     e.Handled = true;
-                    this.customDialogService.ShowMessageBox(Resources.IPAddressNotValid, string.Empty, MIOMessageBoxButtons.Ok, false);
+                    this.customDialogService.ShowMessageBox(Properties.Resources.IPAddressNotValid, string.Empty, MIOMessageBoxButtons.Ok, false);
                     firstTextBox.Text = firstTextBox.Text.Remove(firstTextBox.Text.Length - 1);
                     return;
                 }
 
                 else if (firstTextBox.Value == "0")
                 {
-                    this.customDialogService.ShowMessageBox(Resources.ValueBetween1_223, string.Empty, MIOMessageBoxButtons.Ok, false);
+                    this.customDialogService.ShowMessageBox(Properties.Resources.ValueBetween1_223, string.Empty, MIOMessageBoxButtons.Ok, false);
                     firstTextBox.Value = string.Empty;
                     return;
                 }
@@ -482,7 +482,7 @@ namespace IXRIFEN.MIO.View.Views
                         secondTextBox.Text = secondTextBox.Text.Remove(secondTextBox.Text.Length - 1);
                     else
                         secondTextBox.Value = string.Empty;
-                    this.customDialogService.ShowMessageBox(Resources.ValueBetween0_255, string.Empty, MIOMessageBoxButtons.Ok, false);
+                    this.customDialogService.ShowMessageBox(Properties.Resources.ValueBetween0_255, string.Empty, MIOMessageBoxButtons.Ok, false);
                     return;
                 }
             }
@@ -504,7 +504,7 @@ namespace IXRIFEN.MIO.View.Views
                         thirdTextBox.Text = thirdTextBox.Text.Remove(thirdTextBox.Text.Length - 1);
                     else
                         thirdTextBox.Value = string.Empty;
-                    this.customDialogService.ShowMessageBox(Resources.ValueBetween0_255, string.Empty, MIOMessageBoxButtons.Ok, false);
+                    this.customDialogService.ShowMessageBox(Properties.Resources.ValueBetween0_255, string.Empty, MIOMessageBoxButtons.Ok, false);
                     return;
                 }
             }
@@ -527,7 +527,7 @@ namespace IXRIFEN.MIO.View.Views
                         lastTextBox.Text = lastTextBox.Text.Remove(lastTextBox.Text.Length - 1);
                     else
                         lastTextBox.Value = string.Empty;
-                    this.customDialogService.ShowMessageBox(Resources.ValueBetween1_254, string.Empty, MIOMessageBoxButtons.Ok, false);
+                    this.customDialogService.ShowMessageBox(Properties.Resources.ValueBetween1_254, string.Empty, MIOMessageBoxButtons.Ok, false);
                     return;
                 }
             }

@@ -19,18 +19,15 @@ using System.Windows.Input;
 using System.Windows.Shapes;
 
 using static IXRIFEN.MIO.DataControlLogic.Models.ParameterModel;
-using IXRIFEN.MIO.DataControlLogic.Services;
 using IXRIFEN.MIO.DataControlLogic.Models;
 using IXRIFEN.MIO.DataControl.Models;
 using IXRIFEN.MIO.Infrastructure;
 using IXRIFEN.MIO.ModbusQueryEditor.ViewModels;
 using IXRIFEN.MIO.ModbusQueryEditor.Views;
-using IXRIFEN.MIO.View.Dialogs;
 using IXRIFEN.MIO.View.Localization;
 using IXRIFEN.MIO.View.ProjectOrganiser;
 using IXRIFEN.MIO.View.SecuritySetting;
 using IXRIFEN.MIO.View.ViewModel;
-using IXRIFEN.Platform.MIODevices.Configuration;
 using System.Windows.Threading;
 using Microsoft.SqlServer.Server;
 using System.Security.Principal;
