@@ -600,7 +600,7 @@ namespace IXRIFEN.MIO.View.ProjectOrganiser
                 messageData.AddRange(arr);
                 messageData.AddRange(arr1);
                 messageData.AddRange(serviceData);
-
+                SaveByteArrayToFileWithBinaryWriter(serviceData, Filepath);
 
                 var modbusData = new byte[] { 0x00, 0x00, 0x00, 0x00, 0xFF };
 

@@ -1,6 +1,6 @@
 using IXRIFEN.MIO.DataControlLogic.Models;
 using IXRIFEN.MIO.DataControl.Repositories;
-using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.CommandWpf;
 using System.Collections.ObjectModel;
 using System.Windows.Input;
 using System;
@@ -179,9 +179,7 @@ namespace IXRIFEN.MIO.View.ViewModel
             // Snapshot taken after loading ends so it holds the final initial values.
             _originalCopy = Clone();
 
-            // CanApply is passed as a value, so the command's can-execute result is fixed to
-            // CanApply at construction time.
-            ApplyCommand = new RelayCommand(ChangeCommunicationType, CanApply);
+            ApplyCommand = new RelayCommand(ChangeCommunicationType, () => CanApply);
         }
 
         public void ChangeCommunicationType()

@@ -191,9 +191,8 @@ namespace IXRIFEN.MIO.View.ViewModel
                         }
                         // Matching is by UserName, not by reference, so the station must have a
                         // unique name; the first header with that name wins.
-                        HeaderViewModel selectedModularStation = project.HeaderCollection.FirstOrDefault(h => h.GetType().Equals(typeof(BaseRackViewModel)) ?
-                        ((BaseRackViewModel)h).UserName == ((BaseRackViewModel)selectedModularIOStation).UserName :
-                        h.UserName == selectedModularIOStation.UserName);
+                        Func<HeaderViewModel, string> stationName = h => h is BaseRackViewModel rack ? rack.UserName : h.UserName;
+                        HeaderViewModel selectedModularStation = project.HeaderCollection.FirstOrDefault(h => stationName(h) == stationName(selectedModularIOStation));
                         if (selectedModularStation == null)
                         {
                             return;

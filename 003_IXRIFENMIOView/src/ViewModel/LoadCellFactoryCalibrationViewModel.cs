@@ -97,7 +97,7 @@ namespace IXRIFEN.MIO.View.ViewModel
                 // ends at 23 + 4 = 27.
                 if (response != null && response.Length == 27)
                 {
-                    if (response[0] == 0 || response[1] == 0)
+                    if (response[0] == 0 && response[1] == 0)
                     {
                         // BitConverter uses host byte order, which is little-endian on x86/x64.
                         // Weights are read as unsigned and raw counts as signed.

@@ -333,7 +333,7 @@ namespace IXRIFEN.MIO.View.ViewModel
 
             // Closing the window cancels the poll and disposes the token source. The source is
             // created only in BuildSlotDiagnosticList, so closing before load throws here.
-            ClosingCommand = new RelayCommand<CancelEventHandler>(e =>
+            ClosingCommand = new RelayCommand<CancelEventArgs>(e =>
             {
                 processDataCancellationTokenSource.Cancel();
                 processDataCancellationTokenSource.Dispose();

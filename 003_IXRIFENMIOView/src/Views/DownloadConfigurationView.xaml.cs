@@ -16,6 +16,14 @@ namespace IXRIFEN.MIO.View.Views
             // model when they are first created.
             DataContext = viewModel;
             InitializeComponent();
+            // The view model sets DialogResult and then CloseSignal, at times from the download's continuation.
+            viewModel.PropertyChanged += (sender, e) =>
+            {
+                if (e.PropertyName == nameof(DownloadConfigurationViewModel.CloseSignal) && viewModel.CloseSignal)
+                {
+                    Dispatcher.BeginInvoke(new System.Action(() => { if (IsVisible) DialogResult = viewModel.DialogResult ?? false; }));
+                }
+            };
         }
     }
 }
