@@ -67,6 +67,8 @@ namespace IXRIFEN.MIO.View
 
             DispatcherUnhandledException += App_DispatcherUnhandledException;
 
+            // App.xaml's resources are made when first looked up: making the locator here registers the services.
+            FindResource("Locator");
             _logger = SimpleIoc.Default.GetInstance<ILogger>();
         }
 

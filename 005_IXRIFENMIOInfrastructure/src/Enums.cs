@@ -219,7 +219,7 @@ namespace IXRIFEN.MIO.Infrastructure
         Decimal = 0,
         Hex = 1,
         Binary = 2,
-        Continuously = 3
+        Continuously = Decimal
     }
 
     /// <summary>

@@ -192,18 +192,6 @@ namespace C1.WPF.DataGrid
             set => grid.IsReadOnly = value;
         }
 
-        public DataGridSelectionMode SelectionMode
-        {
-            get => grid.SelectionMode;
-            set => grid.SelectionMode = value;
-        }
-
-        public DataGridSelectionUnit SelectionUnit
-        {
-            get => grid.SelectionUnit;
-            set => grid.SelectionUnit = value;
-        }
-
         public DataGridRowDetailsVisibilityMode RowDetailsVisibilityMode
         {
             get => grid.RowDetailsVisibilityMode;
@@ -697,7 +685,7 @@ namespace C1.WPF.DataGrid
                 host.Content = RowDetailsTemplate.LoadContent();
             }
             row.DetailsPresenter = host;
-            LoadedRowDetailsPresenter?.Invoke(this, new DataGridRowDetailsEventArgs(row, host.Content as FrameworkElement));
+            LoadedRowDetailsPresenter?.Invoke(this, new DataGridRowDetailsEventArgs(host.Content as FrameworkElement));
         }
 
         private void OnGridRowDetailsVisibilityChanged(object sender, System.Windows.Controls.DataGridRowDetailsEventArgs e)

@@ -38,12 +38,6 @@ namespace C1.WPF.DataGrid
             set => Inner.Visibility = value;
         }
 
-        public DataGridLength Width
-        {
-            get => Inner.Width;
-            set => Inner.Width = value;
-        }
-
         /// <summary>
         /// Position in the grid's Columns, or -1 when the column is in no grid.
         /// </summary>
@@ -55,7 +49,7 @@ namespace C1.WPF.DataGrid
     }
 
     /// <summary>
-    /// A column whose cells are made from CellTemplate, and from CellEditingTemplate while a cell is edited.
+    /// A column whose cells are made from CellTemplate.
     /// </summary>
     public class DataGridTemplateColumn : DataGridColumn
     {
@@ -68,12 +62,6 @@ namespace C1.WPF.DataGrid
         {
             get => Template.CellTemplate;
             set => Template.CellTemplate = value;
-        }
-
-        public DataTemplate CellEditingTemplate
-        {
-            get => Template.CellEditingTemplate;
-            set => Template.CellEditingTemplate = value;
         }
 
         private System.Windows.Controls.DataGridTemplateColumn Template => (System.Windows.Controls.DataGridTemplateColumn)Inner;

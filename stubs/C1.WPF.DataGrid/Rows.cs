@@ -109,8 +109,6 @@ namespace C1.WPF.DataGrid
             }
             return Visibility.Visible;
         }
-
-        public override string ToString() => DataItem?.ToString() ?? base.ToString();
     }
 
     /// <summary>
@@ -147,8 +145,7 @@ namespace C1.WPF.DataGrid
             get => groupRowsVisibility;
             set
             {
-                Visibility old = groupRowsVisibility;
-                if (old == value)
+                if (groupRowsVisibility == value)
                 {
                     return;
                 }
@@ -158,7 +155,7 @@ namespace C1.WPF.DataGrid
                     DataGrid.ShowRow(row);
                 }
                 PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(GroupRowsVisibility)));
-                GroupRowsVisibilityChanged?.Invoke(this, new PropertyChangedEventArgs<Visibility>(old, value));
+                GroupRowsVisibilityChanged?.Invoke(this, new PropertyChangedEventArgs<Visibility>());
             }
         }
     }
@@ -290,13 +287,10 @@ namespace C1.WPF.DataGrid
 
     public class DataGridRowDetailsEventArgs : EventArgs
     {
-        public DataGridRowDetailsEventArgs(DataGridRow row, FrameworkElement detailsElement)
+        public DataGridRowDetailsEventArgs(FrameworkElement detailsElement)
         {
-            Row = row;
             DetailsElement = detailsElement;
         }
-
-        public DataGridRow Row { get; }
 
         /// <summary>
         /// The element made from the grid's RowDetailsTemplate for this row.

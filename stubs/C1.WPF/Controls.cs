@@ -17,19 +17,10 @@ using System.Windows.Markup;
 namespace C1.WPF
 {
     /// <summary>
-    /// Old and new value of a property that changed.
+    /// Tells that a property of type T changed (its handlers read the sender, not the values).
     /// </summary>
     public class PropertyChangedEventArgs<T> : EventArgs
     {
-        public PropertyChangedEventArgs(T oldValue, T newValue)
-        {
-            OldValue = oldValue;
-            NewValue = newValue;
-        }
-
-        public T OldValue { get; }
-
-        public T NewValue { get; }
     }
 
     /// <summary>
@@ -131,7 +122,7 @@ namespace C1.WPF
             {
                 box.ShowValue();
             }
-            box.ValueChanged?.Invoke(box, new PropertyChangedEventArgs<double>((double)e.OldValue, (double)e.NewValue));
+            box.ValueChanged?.Invoke(box, new PropertyChangedEventArgs<double>());
         }
 
         private static object CoerceValue(DependencyObject d, object value)

@@ -25,14 +25,7 @@ namespace C1.WPF.Docking
 
     public class C1DockTabControl : TabControl
     {
-        public static readonly DependencyProperty DockModeProperty = DependencyProperty.Register(nameof(DockMode),
-            typeof(DockMode), typeof(C1DockTabControl), new PropertyMetadata(DockMode.Docked));
-
-        public DockMode DockMode
-        {
-            get => (DockMode)GetValue(DockModeProperty);
-            set => SetValue(DockModeProperty, value);
-        }
+        public DockMode DockMode { get; set; }
     }
 
     public class C1DockTabItem : TabItem

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using GalaSoft.MvvmLight.Messaging;
 using IXRIFEN.MIO.DataControl.Repositories;
 using IXRIFEN.MIO.DataControl.Services;
 using IXRIFEN.MIO.DataControlLogic.Models;
@@ -103,6 +104,38 @@ namespace IXRIFEN.MIO.Tests
                 Resources.ErrorWhileReadingSDCardFieldBusIDMismatch }, messageBoxes.Shown);
             Assert.False(read.CloseSignal);
             Assert.Empty(projects.GetProjectsService()[0].HeaderCollection);
+        }
+
+        /// <summary>Picks the module as AddModuleView announces it, and clicks the dialog's button.</summary>
+        private static void PickAndClick(AddModuleViewModel dialog, IOModuleViewModel module)
+        {
+            Messenger.Default.Send(new NotificationMessage<IOModuleViewModel>(module, string.Empty), "IOModuleSelectionChanged");
+            dialog.AddCommand.Execute(null);
+            dialog.UnregisterMessage();
+        }
+
+        [Fact]
+        public void ModuleDialogAddsThePickedModuleRenamesARackModuleAndNamesASlotsModule()
+        {
+            Station(out HeaderModel header);
+            var add = new AddModuleViewModel(new HeaderViewModel(header), null, messageBoxes, projects, null);
+            PickAndClick(add, add.ModuleCollection.SelectMany(g => g.Value).Single(o => o.Key == "M-DO8").Value[0]);
+            Assert.Equal(new[] { "M-DI8_0", "M-AI4_1", "M-DO8_3" }, header.IOModuleCollection.Select(m => m.UserName));
+
+            var rack = new DataControl.Models.BaseRackModel(BaseRackReposiratory.BaseRackDescriptionCollection.Single()) { UserName = "Rack1", Name = "Rack1" };
+            projects.AddBaseRackService(rack);
+            var module = new IOModuleModel(IOModuleReposiratory.IOModulerDeviceDescriptionCollection.First(m => m.General.OrderingCode == "M-DI8")) { UserName = "DI" };
+            rack.IOModuleCollection.Add(module);
+            var edit = new AddModuleViewModel(new IOModuleViewModel(module, new BaseRackViewModel(rack, null)), null, messageBoxes, projects, null, true) { UserName = "Inputs" };
+            edit.AddCommand.Execute(null);
+            Assert.Equal("Inputs", module.UserName);
+
+            // A rack slot's dialog adds nothing: it hands the picked module back under the name it shows.
+            var slot = new AddModuleViewModel(new List<int> { 18 });
+            PickAndClick(slot, slot.ModuleCollection.Single().Value.Single().Value[0]);
+            Assert.True(slot.IsChangeButtonClicked && edit.CloseSignal);
+            Assert.Equal("M-DPSU", slot.SelectedIOModule.UserName);
+            Assert.Empty(messageBoxes.Shown);
         }
 
         [Fact]

@@ -20,7 +20,7 @@ namespace IXRIFEN.MIO.Tests
         }
 
         [Theory]
-        [InlineData("2.0.0", "2.9.1", true)]
+        [InlineData("2.0.0", "3.0.0", true)]
         [InlineData("2.3.0", "2.0.0", true)]
         [InlineData("3.0.0", "2.9.9", false)]
         public void CompareVersionComparesMajorParts(string configured, string target, bool expected)

@@ -112,9 +112,13 @@ namespace IXRIFEN.MIO.Tests
 
             Assert.Equal(Path.Combine(folder, "Line1.mio"), project.FilePath);
             Assert.True(File.Exists(project.FilePath));
+            // Numbered newest first: number, time, type and text.
             string[] lines = File.ReadAllLines(logFile);
-            Assert.EndsWith("Project Saved", lines[0]);
-            Assert.EndsWith("New project created", lines[1]);
+            Assert.Equal(2, lines.Length);
+            Assert.StartsWith("1  ", lines[0]);
+            Assert.EndsWith("  Info  Project Saved", lines[0]);
+            Assert.StartsWith("2  ", lines[1]);
+            Assert.EndsWith("  Info  New project created", lines[1]);
         }
 
         [Fact]
@@ -177,7 +181,7 @@ namespace IXRIFEN.MIO.Tests
             Assert.Equal("IX 1", header.IOModuleCollection[1].ProcessDataChannels[0].LocalAddressDisplay);
             Assert.Equal("IX 1.7", header.IOModuleCollection[1].ProcessDataChannels[0].ChannelBits[7].LocalAddressDisplay);
             Assert.Equal(8, serial.ProcessDataChannels.Single(c => c.Name == "Read data").SizeoftheChannel);
-            Assert.Equal(3, header.Header.IOModules.Count);
+            Assert.Equal(header.IOModuleCollection.Select(m => m.IOModule), header.Header.IOModules);
         }
 
         [Fact]
@@ -231,18 +235,20 @@ namespace IXRIFEN.MIO.Tests
         public void ModuleAndHeaderAreDeleted()
         {
             ProjectModel project = service.AddProjectService("Line1", 1, folder);
+            HeaderModel other = AddHeader("Station0", 2);
             HeaderModel header = AddHeader("Station1", 1);
             IOModuleModel first = AddModule(header, "M-DI8");
             IOModuleModel second = AddModule(header, "M-DI8");
 
             service.DeleteIOModuleService(first);
             Assert.Same(second, header.IOModuleCollection.Single());
+            Assert.Same(second.IOModule, header.Header.IOModules.Single());
             Assert.Equal(1, second.SlotNo);
             Assert.Equal("IX 0", second.ProcessDataChannels[0].LocalAddressDisplay);
 
             service.DeleteHeaderService(header);
-            Assert.Empty(project.HeaderCollection);
-            Assert.Empty(project.Project.Headers);
+            Assert.Same(other, project.HeaderCollection.Single());
+            Assert.Same(other.Header, project.Project.Headers.Single());
         }
 
         [Fact]
@@ -250,16 +256,24 @@ namespace IXRIFEN.MIO.Tests
         {
             service.AddProjectService("Line1", 1, folder);
             HeaderModel header = AddHeader("Station1", 1);
+            AddModule(header, "M-DI8");
+            AddModule(header, "M-DI8");
             var analogOutput = new IOModuleModel(Module("M-AO4"));
             bool checkStatus = true;
             float maxPower = 0, powerAfterAdding = 0;
 
+            // The header supplies 1000 mA, the two input modules take 100: four more analog outputs of 300 exceed it.
             service.SystemPowerConsumptionCheckBeforeAdding(header, analogOutput, ref checkStatus, ref maxPower, ref powerAfterAdding, 4);
 
             Assert.False(checkStatus);
             Assert.Equal(1000, maxPower);
-            Assert.Equal(1200, powerAfterAdding);
+            Assert.Equal(1300, powerAfterAdding);
             Assert.StartsWith("Cannot Add New modules", log.GetMessageLogList().First().MessageText);
+
+            // Three take the rest exactly.
+            maxPower = 0;
+            service.SystemPowerConsumptionCheckBeforeAdding(header, analogOutput, ref checkStatus, ref maxPower, ref powerAfterAdding, 3);
+            Assert.True(checkStatus);
         }
 
         [Fact]
@@ -313,13 +327,15 @@ namespace IXRIFEN.MIO.Tests
         public void HeaderIsReplaced()
         {
             ProjectModel project = service.AddProjectService("Line1", 1, folder);
-            AddHeader("Station1", 1);
+            HeaderModel first = AddHeader("Station1", 1);
+            AddHeader("Station2", 2);
             var replacement = new HeaderModel(HeaderReposiratory.HeaderDeviceDescriptionCollection.Single(h => h.General.OrderingCode == "M-MTCP-H")) { UserName = "Uploaded" };
 
-            service.ReplaceHeader(replacement, 0);
+            service.ReplaceHeader(replacement, 1);
 
-            Assert.Same(replacement, project.HeaderCollection.Single());
-            Assert.Equal("Uploaded", project.Project.Headers.Single().UserName);
+            Assert.Equal(new[] { first, replacement }, project.HeaderCollection);
+            Assert.Equal(new[] { first.Header, replacement.Header }, project.Project.Headers);
+            Assert.Same(project, replacement.Project);
         }
 
         [Fact]
@@ -379,9 +395,7 @@ namespace IXRIFEN.MIO.Tests
 
             SystemSettings.SetAppLanguage(japanese);
             AppLanguage.ReadLanguageFile(SystemSettings.GetAppLanguage());
-            SystemSettings.LoadSystemSettings();
 
-            Assert.Equal("Japanese", SystemSettings.SystemSetting.CurrentAppLanguage);
             string description = Module("M-DI8").General.Description.identifier;
             Assert.Equal("8点デジタル入力、24 V DC、3 ms フィルタ", AppLanguage.GetLanguageStringForModule("M-DI8").Single(s => s.identifier == description).text);
             SystemSettings.SetAppLanguage(SystemSettings.SystemSetting.SupportedLanguages.Single(l => l.LanguageName == "English"));

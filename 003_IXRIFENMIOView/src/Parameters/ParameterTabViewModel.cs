@@ -34,7 +34,7 @@ namespace IXRIFEN.MIO.View.Parameters
     /// module in step with the Modbus editor through Messenger, checks I/O memory limits, and runs
     /// the online write, clear and process data polling.
     /// </summary>
-    public sealed class ParameterTabViewModel : ViewModelBase
+    public sealed class ParameterTabViewModel : ViewModelBase, IHitTestVisible
     {
         #region Fields
         /// <summary>
@@ -242,6 +242,17 @@ namespace IXRIFEN.MIO.View.Parameters
         #endregion
 
         #region Properties
+
+        private bool isHitTestVisible = true;
+
+        /// <summary>
+        /// False while a special setting of the header turns this tab off (MainView.DisableTab).
+        /// </summary>
+        public bool IsHitTestVisible
+        {
+            get { return isHitTestVisible; }
+            set { Set(ref isHitTestVisible, value); }
+        }
         public ILogger Logger => logger;
         public ILogMessageRepository MessageRepository => messageRepository;
         public IMessageDialogService MessageDialogService => messageDialogService;

@@ -32,7 +32,7 @@ namespace IXRIFEN.MIO.View.ProcessData
     /// perform the write operations on the output modules.
     /// @revised 10-Oct-2021
     /// </summary>
-    public class ProcessDataViewModel : ViewModelBase
+    public class ProcessDataViewModel : ViewModelBase, IHitTestVisible
     {
         #region Private Variables 
         /// <summary>
@@ -103,6 +103,17 @@ namespace IXRIFEN.MIO.View.ProcessData
         #endregion
 
         #region Properties
+
+        private bool isHitTestVisible = true;
+
+        /// <summary>
+        /// False while a special setting of the header turns this tab off (MainView.DisableTab).
+        /// </summary>
+        public bool IsHitTestVisible
+        {
+            get { return isHitTestVisible; }
+            set { Set(ref isHitTestVisible, value); }
+        }
 
         private ChannelModel selectedChannel;
         /// <summary>

@@ -197,7 +197,7 @@ namespace IXRIFEN.MIO.View.TreeView
                             return;
                         }
 
-                        this.customDialogService?.Show(typeof(AddModuleView), new AddModuleViewModel((BaseRackViewModel)header, this.messageDialogService, this.customDialogService, projectManagementService, chosenHeader));
+                        this.customDialogService?.Show(typeof(AddModuleView), new AddModuleViewModel(ChosenBaseRack, this.messageDialogService, this.customDialogService, projectManagementService, chosenHeader));
                         return;
                     }
 

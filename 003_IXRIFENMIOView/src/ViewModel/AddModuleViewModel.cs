@@ -168,6 +168,8 @@ namespace IXRIFEN.MIO.View.ViewModel
             }
             if (projectManagementService == null)
             {
+                // The rack slot takes the picked module under the name given here.
+                SelectedIOModule.UserName = UserName;
                 IsChangeButtonClicked = true;
                 CloseSignal = true;
                 return;
@@ -179,8 +181,9 @@ namespace IXRIFEN.MIO.View.ViewModel
             }
             if (isEdit)
             {
+                // A base rack's own ordering code hides the header's, which a rack leaves empty.
                 projectManagementService.EditIOModuleService(ioModule.OrderingCode, ioModule.VersionInfo, ioModule.UserName, UserName,
-                    parent.OrderingCode, parent.VersionInfo, parent.UserName);
+                    (parent as BaseRackModel)?.OrderingCode ?? parent.OrderingCode, parent.VersionInfo, parent.UserName);
                 CloseSignal = true;
                 return;
             }

@@ -826,8 +826,8 @@ namespace IXRIFEN.MIO.DataControl.Services
         {
             try
             {
-                // The infrastructure memory type is assigned straight to the communication layer
-                // type, relying on a conversion between them.
+                // The infrastructure memory type is cast to the communication layer type: values 1
+                // to 8 name the same areas, and the byte goes to the device unchanged.
                 IXRIFEN.CommComponent.MemoryType memType = (IXRIFEN.CommComponent.MemoryType)memoryType;
 
                 var data = await this.applicationLayer7.ReadMemoryServiceAsync(memType, offset, length);
