@@ -1,8 +1,8 @@
 namespace IXRIFEN.CommComponent
 {
     /// <summary>
-    /// The values are implicit from 0, so reordering the members changes the numbers. The names after None are
-    /// the screens' names for the same links: LAN is the header reached through a hub at its IP address, MACAddress
+    /// The values are implicit from 0, so reordering the members changes the numbers. The names after Serial are
+    /// the screens' names for the same links: None is the default link, USB; LAN is the header reached through a hub at its IP address, MACAddress
     /// the header on a direct cable from a chosen adapter.
     /// </summary>
     public enum CommunicationType
@@ -11,10 +11,7 @@ namespace IXRIFEN.CommComponent
         EthernetDirect,
         EthernetViaHub,
         Serial,
-        /// <summary>
-        /// No link chosen yet
-        /// </summary>
-        None,
+        None = USB,
         SerialPort = Serial,
         RS485 = Serial,
         LAN = EthernetViaHub,
@@ -24,6 +21,6 @@ namespace IXRIFEN.CommComponent
         MACAddress = EthernetDirect,
         UART = EthernetDirect,
         MODBUS_SIO485TCPIP = EthernetDirect,
-        NONE = None,
+        NONE = USB,
     }
 }

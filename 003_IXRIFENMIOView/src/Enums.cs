@@ -11,11 +11,11 @@ namespace IXRIFEN.MIO.View
     }
 
     /// <summary>
-    /// Whether a load-cell module is switched to its calibration mode or leaves it.
+    /// Whether a load-cell module is switched to its user calibration mode or leaves it.
     /// </summary>
     public enum CalibrationModeOperation
     {
-        Switch = 1,
+        Switch = 2,
         Exit = 4
     }
 
@@ -34,6 +34,6 @@ namespace IXRIFEN.MIO.View
     /// </summary>
     public enum CalibrationDataTableType
     {
-        FactoryCalibrationDataTable = 2
+        FactoryCalibrationDataTable = 3
     }
 }

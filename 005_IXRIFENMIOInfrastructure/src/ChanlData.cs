@@ -343,11 +343,7 @@ namespace IXRIFEN.MIO.Infrastructure
         /// </summary>
         Offline,
 
-        /// <summary>
-        /// The header reports itself as a plain header, outside a redundant pair
-        /// </summary>
-        Header,
-
+        Header = Control,
         Standby = Stand_By
     }
 }

@@ -192,17 +192,14 @@ namespace IXRIFEN.MIO.Infrastructure
         WRITE = WritePending,
         Pending = WritePending,
         Inprogress = WritePending,
+        ClearRequest = WritePending,
         WriteSuccess,
         WRITTEN = WriteSuccess,
         SameAsDevice = WriteSuccess,
         Success = WriteSuccess,
         WriteFail,
         Error = WriteFail,
-        WriteFailed = WriteFail,
-        /// <summary>
-        /// A forced value waiting to be cleared on the device
-        /// </summary>
-        ClearRequest
+        WriteFailed = WriteFail
     }
 
     /// <summary>

@@ -1704,9 +1704,7 @@ namespace IXRIFEN.MIO.View.Parameters
 
                         if (selectedModuleType == typeof(HeaderViewModel))
                         {
-                            // The check reads ChosenIOModule.IsOnline even when a header is
-                            // selected, and throws if no I/O module is chosen.
-                            if (ProjectOrganiserViewModel?.ChosenHeader == null || SelectedParameter == null || !ProjectOrganiserViewModel.ChosenIOModule.IsOnline)
+                            if (ProjectOrganiserViewModel?.ChosenHeader == null || SelectedParameter == null || !ProjectOrganiserViewModel.ChosenHeader.IsOnline)
                                 return;
 
                             // Slot 0 addresses the header, matching the key that

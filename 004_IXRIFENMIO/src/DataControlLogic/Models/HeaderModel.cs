@@ -360,9 +360,12 @@ namespace IXRIFEN.MIO.DataControlLogic.Models
             }
         }
 
+        /// <summary>
+        /// A header that is not in a rack has no stored slot; the device addresses it as slot 0.
+        /// </summary>
         public override int? SlotNo
         {
-            get { return Header.SlotNo; }
+            get { return Header.SlotNo ?? 0; }
             set
             {
                 Header.SlotNo = value;
