@@ -449,16 +449,25 @@ namespace MioDevice
                 return Reply(Status.UploadError);
             }
             this.uploadOffset = 0;
-            return Reply(Status.Ok, BitConverter.GetBytes(this.image.Count));
+            return Reply(Status.Ok, BitConverter.GetBytes(this.DeclaredSize()));
+        }
+
+        /// <summary>
+        /// An upload gives the size the image declares at bytes 14 to 17 and that many bytes: the image without its
+        /// 2-byte trailer.
+        /// </summary>
+        private int DeclaredSize()
+        {
+            return this.image.Count >= 18 ? BitConverter.ToInt32(this.image.Skip(14).Take(4).ToArray(), 0) : this.image.Count;
         }
 
         private byte[] Upload()
         {
-            if (this.uploadOffset >= this.image.Count)
+            if (this.uploadOffset >= this.DeclaredSize())
             {
                 return Reply(Status.UploadError);
             }
-            var block = this.image.Skip(this.uploadOffset).Take(ConfigurationRequestSize).ToArray();
+            var block = this.image.Take(this.DeclaredSize()).Skip(this.uploadOffset).Take(ConfigurationRequestSize).ToArray();
             this.uploadOffset += block.Length;
             return Reply(Status.Ok, block);
         }

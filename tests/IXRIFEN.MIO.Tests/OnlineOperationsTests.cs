@@ -124,7 +124,7 @@ namespace IXRIFEN.MIO.Tests
         }
 
         [Fact]
-        public async Task ADownloadedConfigurationIsVerifiedAndUploadedUnchanged()
+        public async Task ADownloadedConfigurationIsVerifiedAndUploadedWithoutItsTrailer()
         {
             byte[] image = ConfigurationImage(3000);
             var progress = (0, 0);
@@ -137,8 +137,9 @@ namespace IXRIFEN.MIO.Tests
             int fileSize = await this.service.StartUploadConfigurationDataServiceAsync();
             byte[] uploaded = await this.service.UploadConfigurationDataServiceAsync(fileSize, null, CancellationToken.None);
 
-            Assert.Equal(image.Length, fileSize);
-            Assert.Equal(image, uploaded);
+            // As MainViewModel.UploadConfigurationForVerification compares it: the declared size, the image less its trailer.
+            Assert.Equal(image.Length - 2, fileSize);
+            Assert.Equal(image.Take(image.Length - 2), uploaded);
         }
 
         [Fact]
@@ -176,7 +177,7 @@ namespace IXRIFEN.MIO.Tests
             // As Compiler's PrepareOnlineEditedParametersList (module, then module, subindex, index; size, value),
             // PrepareOnlineEditedParametersStatusServiceDataList and PrepareClearParameterList build them.
             byte[] key = { 2, 1, 0x10, 0x20 };
-            byte[] parameter = new byte[] { 2 }.Concat(key).Concat(new byte[] { 2 }).Concat(Encoding.UTF8.GetBytes("12\0\0")).ToArray();
+            byte[] parameter = new byte[] { 2 }.Concat(key).Concat(new byte[] { 2 }).Concat(BitConverter.GetBytes(12)).ToArray();
 
             Assert.True(await this.service.ClearOnlineWriteParameterListService(0, new byte[0]));
             Assert.True(await this.service.WriteParametersServiceAsync(1, parameter));
@@ -280,13 +281,15 @@ namespace IXRIFEN.MIO.Tests
         }
 
         /// <summary>
-        /// An image laid out as 004's compiler writes it: a 26-byte file header whose byte 22 makes the sum of all
-        /// bytes but the trailer a multiple of 256, the body, and the 2-byte trailer.
+        /// An image laid out as 004's compiler writes it: a 26-byte file header that declares the size without the
+        /// trailer at bytes 14 to 17 and whose byte 22 makes the sum of all bytes but the trailer a multiple of 256,
+        /// the body, and the 2-byte trailer.
         /// </summary>
         private static byte[] ConfigurationImage(int length)
         {
             byte[] image = Enumerable.Range(0, length).Select(i => (byte)(i % 251)).ToArray();
             image[22] = image[23] = image[24] = image[25] = 0;
+            BitConverter.GetBytes(length - 2).CopyTo(image, 14);
             image[length - 2] = 0x5A;
             image[length - 1] = 0xA5;
             image[22] = (byte)(256 - image.Take(length - 2).Sum(b => b) % 256);
