@@ -1,6 +1,7 @@
 // Runs the stand-in header device (HeaderDevice.cs), not the device's firmware, until Ctrl+C:
 //   dotnet run --project stubs/MioDevice -- [address[:port]] [--ordering-code CODE] [--version d.c.b.a] [--module CODE=d.c.b.a]...
 // The address defaults to 127.0.0.2 and the port to 52034; point the program at it in LAN (EthernetViaHub) mode.
+// Started as B-CCB-LCI01, the load-cell block I/O header, it answers the load-cell calibration services for slot 0.
 using System;
 using System.Net;
 using System.Threading;
@@ -31,6 +32,13 @@ namespace MioDevice
                         }
                         break;
                 }
+            }
+
+            if (options.OrderingCode == "B-CCB-LCI01")
+            {
+                // The 1-channel load-cell block I/O header calibrates its own input; the program addresses a header
+                // that is not in a rack as slot 0.
+                options.LoadCells[0] = new LoadCellSettings();
             }
 
             using (var device = new HeaderDevice(options))
