@@ -436,7 +436,6 @@ namespace IXRIFEN.MIO.View.ViewModel
             {
                 AddModuleViewModel addModuleViewModel = new AddModuleViewModel(rackSlotInfo.SupportedModules);
                 
-                var addModule = new AddModuleView(addModuleViewModel);
                 customDialogService.ShowDialog(typeof(AddModuleView), addModuleViewModel);
                 // The slot changes only when the dialog reports that Change was clicked.
                 // Cancelling keeps the current module.
