@@ -842,15 +842,15 @@ namespace IXRIFEN.MIO.View.ToolBar
                         // otherwise nothing happens.
                         if (this.ProjectOrganiserViewModel.ChosenHeader == null)
                         {
-                            Process.Start(this.headerModuleManualPath);
+                            Process.Start(new ProcessStartInfo(this.headerModuleManualPath) { UseShellExecute = true });
                         }
                         else if (this.ProjectOrganiserViewModel.ChosenHeader?.OrderingCode.Equals(Constants.BlockIOOrderingCode) != true)
                         {
-                            Process.Start(this.headerModuleManualPath);
+                            Process.Start(new ProcessStartInfo(this.headerModuleManualPath) { UseShellExecute = true });
                         }
                         else if (File.Exists(this.blockIOManualPath))
                         {
-                            Process.Start(this.blockIOManualPath);
+                            Process.Start(new ProcessStartInfo(this.blockIOManualPath) { UseShellExecute = true });
                         }
                     }
                     catch (Exception)

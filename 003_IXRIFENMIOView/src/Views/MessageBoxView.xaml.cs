@@ -109,9 +109,8 @@ namespace IXRIFEN.MIO.View.Views
 
         private void Hyperlink_RequestNavigate(object sender, RequestNavigateEventArgs e)
         {
-            // On .NET Framework, Process.Start with a URL hands it to the shell, which opens the
-            // default browser.
-            Process.Start(e.Uri.ToString());
+            // The URL is handed to the shell, which opens the default browser.
+            Process.Start(new ProcessStartInfo(e.Uri.ToString()) { UseShellExecute = true });
         }
 
     }
