@@ -2048,23 +2048,25 @@ namespace IXRIFEN.MIO.View.ViewModel
                 if (ProjectOrganiserViewModel.IsDirty)
                 {
                     bool? dialogResult = customDialogService.ShowMessageBox(Resources.ProjectIsChangedWantToSaveChangedData, Resources.Warning, MIOMessageBoxButtons.YesNoCancel, false);
-                    // An online session is closed whatever answer was given, including Cancel.
-                    if (projectOrganiserViewModel.Projects != null && projectOrganiserViewModel.Projects.Count() > 0 && projectOrganiserViewModel.Projects[0].IsOnline)
-                        await ExecuteDisconnect();
                     // Answering No marks the project clean and lets the window close without
-                    // saving; Cancel keeps the window open.
+                    // saving; Cancel keeps the window open; Yes saves. All of it is done before
+                    // the await below.
                     if (dialogResult != null && (bool)dialogResult != true)
                     {
                         ProjectOrganiserViewModel.IsDirty = false;
-                        return; // returns true dialog result is NO others false
                     }
                     else if (dialogResult == null)
                     {
                         //cancel the close method
                         e.Cancel = true;
-                        return;
                     }
-                    ProjectOrganiserViewModel.ExecuteSaveProject();
+                    else
+                    {
+                        ProjectOrganiserViewModel.ExecuteSaveProject();
+                    }
+                    // An online session is closed whatever answer was given, including Cancel.
+                    if (projectOrganiserViewModel.Projects != null && projectOrganiserViewModel.Projects.Count() > 0 && projectOrganiserViewModel.Projects[0].IsOnline)
+                        await ExecuteDisconnect();
                 }
 
             }
