@@ -354,6 +354,7 @@ namespace IXRIFEN.MIO.ModbusQueryEditor.ViewModels
                 if (selectedTabIndex is C1.WPF.C1TabItem)
                 {
                     C1.WPF.C1TabItem tab = (C1.WPF.C1TabItem)selectedTabIndex;
+                    IsApplyBtnEnable = true;
                     // Tabs are told apart by comparing header text with localized resource
                     // strings. Renaming a tab header in the resources without updating these
                     // strings drops the tab into the final else branch, which disables Add and
