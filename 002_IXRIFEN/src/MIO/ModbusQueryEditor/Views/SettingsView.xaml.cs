@@ -57,6 +57,11 @@ namespace IXRIFEN.MIO.ModbusQueryEditor.Views
             }
         }
 
+        private void SettingGrid_CommittedEdit(object sender, DataGridRowEventArgs e)
+        {
+            Constants.bIsModbusTabModified = true;
+        }
+
         /// <summary>
         /// Event: Lost focus to save the modified setting changes
         /// </summary>
