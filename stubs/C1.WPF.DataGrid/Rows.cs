@@ -130,6 +130,8 @@ namespace C1.WPF.DataGrid
 
         public override DataGridRowType Type => DataGridRowType.Group;
 
+        public override string ToString() => Convert.ToString(DataItem);
+
         /// <summary>
         /// Depth of the group: 0 for a top-level group, 1 for a group inside it, and so on.
         /// </summary>
