@@ -147,6 +147,7 @@ namespace IXRIFEN.MIO.ModbusQueryEditor.ViewModels
                         else if (modbusSetting.Name == "Add to cyclic scan" ||
                             modbusSetting.Name == "Slave device" ||
                             modbusSetting.Name == "Function code" ||
+                            modbusSetting.Name == "Byte swapping" ||
                             modbusSetting.Name == "Selective mapping")
                         {
                             // Only options that still carry the old number are renumbered. Options
