@@ -90,11 +90,8 @@ namespace IXRIFEN.MIO.ModbusQueryEditor.ViewModels
                     {
                         if (ModbusQueries.Where(x => x.GroupNo == groupNo).Count() > 1)
                         {
-                            // The maximum QueryNo is taken within the group, but the lookup below
-                            // matches QueryNo in any group, so it can return a query from another
-                            // group that has the same number.
                             int MaxQueryNo = ModbusQueries.Where(x => x.GroupNo == groupNo).ToList().Select(x => x.QueryNo).Distinct().Max();
-                            selectedQueryItem = ModbusQueries.Where(x => x.QueryNo == MaxQueryNo).FirstOrDefault();
+                            selectedQueryItem = ModbusQueries.Where(x => x.GroupNo == groupNo && x.QueryNo == MaxQueryNo).FirstOrDefault();
                             isRecordFound = true;
                         }
                         else
