@@ -892,9 +892,9 @@ namespace IXRIFEN.MIO.View.Parameters
                 //finding the query object from mdd file; if mdd file doesn't have this instance, assigning null to this query object
                 mddQueryData queryObjFromQueriesData = null;
 
-                if (queriesData.Content.Where(x => x.QueryNo == ModbusQueryParameters[i].Name).ToList().Count > 0)
+                if (queriesData.Content.Where(x => x.QueryNo == ModbusQueryParameters[i].Parameter.Name.DefaultText).ToList().Count > 0)
                 {
-                    queryObjFromQueriesData = queriesData.Content.Where(x => x.QueryNo == ModbusQueryParameters[i].Name).ToList().First();
+                    queryObjFromQueriesData = queriesData.Content.Where(x => x.QueryNo == ModbusQueryParameters[i].Parameter.Name.DefaultText).ToList().First();
 
                     //step 5 : Based on the query object found from the mdd file; update the respective parameter string
                     ModbusQueryParameters[i].ModbusValue = queryObjFromQueriesData.Value;
@@ -985,12 +985,12 @@ namespace IXRIFEN.MIO.View.Parameters
             int writeSize = 0;
             foreach (ModbusSetting settingParameter in obj.Content)
             {
-                if (settingParameter.ParameterName == "Size of read data")
+                if (settingParameter.ParameterNameDefaultText == "Size of read data")
                 {
                     readSize = Convert.ToInt32(settingParameter.ParameterValue);
                 }
 
-                if (settingParameter.ParameterName == "Size of write data")
+                if (settingParameter.ParameterNameDefaultText == "Size of write data")
                 {
                     writeSize = Convert.ToInt32(settingParameter.ParameterValue);
                 }
