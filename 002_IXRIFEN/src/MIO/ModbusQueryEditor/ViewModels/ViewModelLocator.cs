@@ -1,7 +1,5 @@
 using CommonServiceLocator;
 using GalaSoft.MvvmLight.Ioc;
-using IXRIFEN.MIO.DataControl.Repositories;
-using IXRIFEN.MIO.Infrastructure;
 using IXRIFEN.MIO.ModbusQueryEditor.Core;
 using IXRIFEN.MIO.ModbusQueryEditor.Services;
 
@@ -17,16 +15,6 @@ namespace IXRIFEN.MIO.ModbusQueryEditor.ViewModels
 
         static ViewModelLocator()
         {
-            // The application's locator registers the message log and the logger for the whole
-            // program; they are registered here only when it has not done so.
-            if (!SimpleIoc.Default.IsRegistered<ILogMessageRepository>())
-            {
-                SimpleIoc.Default.Register<ILogMessageRepository, LogMessageRepository>();
-            }
-            if (!SimpleIoc.Default.IsRegistered<ILogger>())
-            {
-                SimpleIoc.Default.Register<ILogger, MIOLogger>();
-            }
             // Register all view models using SimpleIOC
             SimpleIoc.Default.Register<ISlaveDeviceOperationService, SlaveDeviceOperationService>();
             SimpleIoc.Default.Register<ModbusQueryEditorViewModel>();
