@@ -2,8 +2,8 @@ namespace IXRIFEN.CommComponent
 {
     /// <summary>
     /// The values are implicit from 0, so reordering the members changes the numbers. The names after Serial are
-    /// the screens' names for the same links: None is the default link, USB; LAN is the header reached through a hub at its IP address, MACAddress
-    /// the header on a direct cable from a chosen adapter.
+    /// the screens' names for the same links: None is the default link, USB; LAN is the header reached through a hub
+    /// at its IP address, MACAddress the header on a direct cable from a chosen adapter.
     /// </summary>
     public enum CommunicationType
     {
