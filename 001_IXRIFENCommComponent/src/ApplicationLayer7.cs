@@ -54,8 +54,9 @@ namespace IXRIFEN.CommComponent
         public void InitializeCommunicationType(CommunicationType communicationType = CommunicationType.Serial)
         {
             transportLayer4.InitializeCommunicationType(communicationType);
-            // The handler is added again on every call without removing the earlier one, so
-            // PortClosed can be raised more than once per close.
+            // The earlier handler is removed before it is added again, so PortClosed is raised
+            // once per close.
+            transportLayer4.PortClosed -= TransportLayer4_PortClosed;
             transportLayer4.PortClosed += TransportLayer4_PortClosed;
 		}
 
@@ -875,9 +876,13 @@ namespace IXRIFEN.CommComponent
 					List<byte> list = new List<byte>();
 					list.Add(33);
 					list.AddRange(serviceDataBlock);
-					// This path calls the transport layer directly, without the lock and without
-					// the retry loop.
-					var response = transportLayer4.CommunicateWithLayer2(list.ToArray());
+					// This path calls the transport layer directly under the lock, without the
+					// retry loop.
+					byte[] response;
+					lock (lockObject)
+					{
+						response = transportLayer4.CommunicateWithLayer2(list.ToArray());
+					}
 					if (response == null)
 					{
 						throw new Exception("Data Not received.");
@@ -940,6 +945,11 @@ namespace IXRIFEN.CommComponent
 			catch (Exception)
 			{
 				throw;
+			}
+			finally
+			{
+				sentBytes = 0;
+				progress = 0;
 			}
 		}
 
@@ -1078,7 +1088,7 @@ namespace IXRIFEN.CommComponent
 			list.Add(48);
 			list.Add((byte)memoryType);
 			byte[] bytes = BitConverter.GetBytes(offset);
-			byte[] bytes2 = BitConverter.GetBytes(length);
+			byte[] bytes2 = BitConverter.GetBytes((short)length);
 			if (!BitConverter.IsLittleEndian)
 			{
 				Array.Reverse(bytes);

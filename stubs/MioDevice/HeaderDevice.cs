@@ -473,12 +473,12 @@ namespace MioDevice
         }
 
         /// <summary>
-        /// Request: code, type, offset:int32, then the length as int16 (8 bytes in all) or, in the sync form, as int32.
+        /// Request: code, type, offset:int32, then the length as int16 (8 bytes in all).
         /// </summary>
         private byte[] ReadMemory(byte[] request)
         {
             int offset = BitConverter.ToInt32(request, 2);
-            int length = request.Length >= 10 ? BitConverter.ToInt32(request, 6) : BitConverter.ToInt16(request, 6);
+            int length = BitConverter.ToInt16(request, 6);
             return this.MemoryAccess(request[1], offset, length, area => Reply(Status.Ok, area.Skip(offset).Take(length)));
         }
 
