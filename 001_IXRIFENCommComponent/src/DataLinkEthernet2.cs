@@ -249,6 +249,10 @@ namespace IXRIFEN.CommComponent
             {
                 return;
             }
+            if (disposing)
+            {
+                this.CloseConnection();
+            }
             Disposed = true;
         }
 
@@ -344,8 +348,7 @@ namespace IXRIFEN.CommComponent
                             foreach (var ip in this.listOfLocalIP)
                             {
                                 // If the send or receive fails on one adapter, the error is
-                                // swallowed and the next adapter is opened. Each OpenConnection
-                                // call makes a new socket without closing the previous one.
+                                // swallowed, the socket is closed and the next adapter is opened.
                                 if (this.OpenConnection(ip.ToString()))
                                 {
                                     try
@@ -357,6 +360,7 @@ namespace IXRIFEN.CommComponent
                                     }
                                     catch (Exception)
                                     {
+                                        this.CloseConnection();
                                     }
                                 }
                             }
