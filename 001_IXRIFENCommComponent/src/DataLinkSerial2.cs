@@ -79,9 +79,9 @@ namespace IXRIFEN.CommComponent
                 }
 
                 this.serialPort = new SerialPort();
-                // The number is used directly as the port name, for example 3 gives "3" rather
-                // than "COM3".
-                this.serialPort.PortName = portNumber.ToString();
+                // The number is prefixed with "COM" to form the port name, for example 3 gives
+                // "COM3".
+                this.serialPort.PortName = "COM" + portNumber.ToString();
                 this.serialPort.BaudRate = baudRate;
                 this.serialPort.ReadTimeout = timeout;
                 this.serialPort.WriteTimeout = timeout;
@@ -137,6 +137,7 @@ namespace IXRIFEN.CommComponent
                 this.serialPort.StopBits = StopBits.One;
                 this.serialPort.Handshake = Handshake.None;
                 this.serialPort.Open();
+                this.timeout = 10000;
                 return true;
             }
             else
@@ -240,8 +241,8 @@ namespace IXRIFEN.CommComponent
                         while (this.serialPort.BytesToRead > 0)
                         {
                             var data = new byte[this.serialPort.BytesToRead];
-                            this.serialPort.Read(data, 0, this.serialPort.BytesToRead);
-                            readData.AddRange(data);
+                            int count = this.serialPort.Read(data, 0, data.Length);
+                            readData.AddRange(data.Take(count));
                         }
 
                         ////payload Length will be found and stored in payLoadLength Variable
@@ -316,9 +317,8 @@ namespace IXRIFEN.CommComponent
         {
             try
             {
-                // If the port is closed, nothing is written, but ReadPortData still opens the port
-                // and waits for a reply.
-                if (this.serialPort.IsOpen)
+                // If the port is closed, it is opened before the request is written.
+                if (this.serialPort.IsOpen || this.OpenConnection())
                 {
                     // Stale unsent output is discarded so that the request goes out alone.
                     this.serialPort.DiscardOutBuffer();
