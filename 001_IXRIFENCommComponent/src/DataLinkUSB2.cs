@@ -110,8 +110,8 @@ namespace IXRIFEN.CommComponent
                         if (this.usbDevice != null)
                         {
                             this.writer.Dispose();
-                            this.wholeUsbDevice.ReleaseInterface(0);
-                            this.wholeUsbDevice.Close();
+                            this.wholeUsbDevice?.ReleaseInterface(0);
+                            this.wholeUsbDevice?.Close();
                             this.usbDevice.Close();
 
                             UsbDevice.Exit();
@@ -119,7 +119,7 @@ namespace IXRIFEN.CommComponent
 
                         if (this.usbDeviceFinder == null)
                         {
-                            this.usbDeviceFinder = new UsbDeviceFinder(this.vendorId, this.productId);
+                            this.usbDeviceFinder = new UsbDeviceFinder((ushort)this.vendorId, (ushort)this.productId);
                         }
 
                         // Only the configured VID and PID are opened. Arrivals of other devices do
@@ -170,7 +170,7 @@ namespace IXRIFEN.CommComponent
 
                     // Removals of other devices are ignored. If the finder was never created,
                     // every removal is ignored, because a null Vid never equals the device's ID.
-                    if (e.Device.IdVendor != this.usbDeviceFinder?.Vid || e.Device.IdProduct != this.usbDeviceFinder?.Pid)
+                    if (e.Device == null || e.Device.IdVendor != this.usbDeviceFinder?.Vid || e.Device.IdProduct != this.usbDeviceFinder?.Pid)
                     {
                         return;
                     }
@@ -433,7 +433,7 @@ namespace IXRIFEN.CommComponent
             try
             {
                 // The IDs are parsed as hexadecimal, for example "1A2B" gives 0x1A2B. A missing
-                // key gives 0, while a value above 7FFF throws OverflowException.
+                // key gives 0, and a value above 7FFF is stored negative and read back unsigned.
                 this.productId = Convert.ToInt16(ConfigurationManager.AppSettings["ProductId"], 16);
                 this.vendorId = Convert.ToInt16(ConfigurationManager.AppSettings["VendorId"], 16);
                 this.readEndPointId = (byte)Convert.ToInt16(ConfigurationManager.AppSettings["ReadEndPoint"], 16);
@@ -530,8 +530,8 @@ namespace IXRIFEN.CommComponent
                     if (this.usbDevice != null)
                     {
                         this.writer.Dispose();
-                        this.wholeUsbDevice.ReleaseInterface(0);
-                        this.wholeUsbDevice.Close();
+                        this.wholeUsbDevice?.ReleaseInterface(0);
+                        this.wholeUsbDevice?.Close();
                         this.usbDevice.Close();
 
                         UsbDevice.Exit();
@@ -539,7 +539,7 @@ namespace IXRIFEN.CommComponent
 
                     if (this.usbDeviceFinder == null)
                     {
-                        this.usbDeviceFinder = new UsbDeviceFinder(this.vendorId, this.productId);
+                        this.usbDeviceFinder = new UsbDeviceFinder((ushort)this.vendorId, (ushort)this.productId);
                     }
 
                     this.usbDevice = UsbDevice.OpenUsbDevice(this.usbDeviceFinder);
