@@ -66,9 +66,15 @@ namespace IXRIFEN.CommComponent
             try
             {
                 // Unhooked first so the old data link no longer raises PortClosed through this
-                // object.
+                // object. The factory hands the same link back for the same kind, so the old one
+                // is released only when another link replaces it.
+                var oldDataLink = dataLinkLayer2;
                 dataLinkLayer2.PortClosed -= DataLinkLayer2_PortClosed;
                 dataLinkLayer2 = DataLinkFactory.CreateDataLinkInstance(communicationType);
+                if (oldDataLink != dataLinkLayer2 && !oldDataLink.Disposed)
+                {
+                    oldDataLink.Dispose();
+                }
                 if (dataLinkLayer2 == null)
                 {
                     return;
@@ -98,9 +104,18 @@ namespace IXRIFEN.CommComponent
         {
             try
             {
-                // Replaces the data link without unhooking the old one, so the old instance can
-                // still raise PortClosed here.
+                // Unhooks the old data link, and releases it when another link replaces it; the
+                // factory hands the same link back for the same kind.
+                var oldDataLink = dataLinkLayer2;
+                if (oldDataLink != null)
+                {
+                    oldDataLink.PortClosed -= DataLinkLayer2_PortClosed;
+                }
                 dataLinkLayer2 = DataLinkFactory.CreateDataLinkInstance(communicationType);
+                if (oldDataLink != null && oldDataLink != dataLinkLayer2 && !oldDataLink.Disposed)
+                {
+                    oldDataLink.Dispose();
+                }
                 if (dataLinkLayer2 == null)
                 {
                     return;
