@@ -181,7 +181,7 @@ namespace IXRIFEN.MIO.ModbusQueryEditor.ViewModels
                 }
                 else if (sizeofIOForFC15 > sizeOfDataWrite)
                 {
-                    bisWithinMemoryRange = false;
+                    Constants.bisWithinMemoryRange = bisWithinMemoryRange = false;
                     customDialogService.ShowMessageBox(ModbusQueryEditor.Properties.Resources.ErrorMessageContent_M013, ModbusQueryEditor.Properties.Resources.Error, MIOMessageBoxButtons.Ok);
                 }
                 return bisWithinMemoryRange;
