@@ -428,11 +428,11 @@ namespace IXRIFEN.MIO.ModbusQueryEditor.ViewModels
                                     //if function code 01 and 02
                                     if (code == "01" || code == "02")
                                     {
-                                        // Coils are packed 16 per word, so the quantity is first
-                                        // turned into words and then reduced by the excess. For
+                                        // Coils are packed 16 per word, so the excess in words is
+                                        // turned into coils before it is taken off. For
                                         // example, 320 coils is 20 words, and with 23 read words
-                                        // against a limit of 20 the quantity becomes 17 words.
-                                        item.Value = ((Convert.ToInt32(item.Value) / 16) - (totalQuantityforReadData - readModbusSettingData)).ToString();
+                                        // against a limit of 20 the quantity becomes 272 coils (17 words).
+                                        item.Value = (Convert.ToInt32(item.Value) - ((totalQuantityforReadData - readModbusSettingData) * 16)).ToString();
                                     }
                                     //if function code 03 and 04
                                     else
@@ -457,7 +457,7 @@ namespace IXRIFEN.MIO.ModbusQueryEditor.ViewModels
                                     //if function code 15
                                     if (code == "15")
                                     {
-                                        item.Value = ((Convert.ToInt32(item.Value) / 16) - (totalQuantityforWriteData - writeModbusSettingData)).ToString();
+                                        item.Value = (Convert.ToInt32(item.Value) - ((totalQuantityforWriteData - writeModbusSettingData) * 16)).ToString();
                                     }
                                     // if function code 16
                                     else
