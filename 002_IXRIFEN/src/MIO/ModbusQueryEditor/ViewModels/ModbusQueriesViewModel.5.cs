@@ -84,13 +84,11 @@ namespace IXRIFEN.MIO.ModbusQueryEditor.ViewModels
                     endAddress = 65535;
                 }
 
-                // This check runs after the 65535 clamp and overrides it, capping the list at 125
-                // entries even for coil codes that allow up to 2000. For example, start 0 with
-                // quantity 2000 yields addresses 0 to 124 only. Because it ignores the clamp, a
-                // start near 65535 can produce addresses above 65535.
-                if (quantity > 125)
+                // This check caps the list at 125 entries for register codes only. Coil codes keep
+                // their full range, and the 65535 clamp above is kept.
+                if (quantity > 125 && (functionCode == "Read Holding Registers (FC03)" || functionCode == "Read Input Registers (FC04)"))
                 {
-                    endAddress = startAddress + 125 - 1;
+                    endAddress = Math.Min(endAddress, startAddress + 125 - 1);
                 }
 
                 for (int i = startAddress; i <= endAddress; i++)
