@@ -30,6 +30,7 @@ namespace IXRIFEN.MIO.ModbusQueryEditor.ViewModels
                     int nextGroupNo;
                     int QueryNo = 0;
                     bool? dialogStatus = false;
+                    bool isQueryValid = false;
                     // This takes the group number of the first copied query. It is the group that
                     // the loop below filters on.
                     CopiedQueryGroupNo = copyData.CopieddModbusQueries.FirstOrDefault(x => x.GroupNo == x.GroupNo).GroupNo;
@@ -42,6 +43,11 @@ namespace IXRIFEN.MIO.ModbusQueryEditor.ViewModels
                     }
                     else
                     {
+                        if (SelectedQueryItem == null)
+                        {
+                            ValidateAddQuery(false);
+                            return;
+                        }
                         dialogStatus = customDialogService.ShowMessageBox(
                         String.Format(Properties.Resources.ErrorMessageContent_M021, copyData.GroupNo, copyData.QueryNo, SelectedQueryItem.GroupNo),
                         Properties.Resources.Warning,
@@ -73,7 +79,8 @@ namespace IXRIFEN.MIO.ModbusQueryEditor.ViewModels
                         // A group with 2 to 5 rows loses its QueryNo 0 row before the pasted query
                         // is added. Groups outside that range keep that row.
                         var copy = ModbusQueries.Where(x => x.GroupNo == nextGroupNo).ToList().Count;
-                        if (copy > 1 && copy < 6)
+                        isQueryValid = ValidateAddQuery(false);
+                        if (isQueryValid && copy > 1 && copy < 6)
                         {
                             var check = ModbusQueries.Where(i => i.GroupNo == nextGroupNo && i.QueryNo == 0).FirstOrDefault();
 
@@ -89,7 +96,7 @@ namespace IXRIFEN.MIO.ModbusQueryEditor.ViewModels
                     }
                     if (!copyData.IsGroupCopy)
                     {
-                        if (ValidateAddQuery(false))
+                        if (isQueryValid)
                         {
                             // The query is pasted only after the limit check passes. The scroll
                             // message carries the new query number and group so the grid can bring
