@@ -15,6 +15,8 @@ namespace IXRIFEN.MIO.ModbusQueryEditor.ViewModels
 
         static ViewModelLocator()
         {
+            ServiceLocator.SetLocatorProvider(() => SimpleIoc.Default);
+
             // Register all view models using SimpleIOC
             SimpleIoc.Default.Register<ISlaveDeviceOperationService, SlaveDeviceOperationService>();
             SimpleIoc.Default.Register<ModbusQueryEditorViewModel>();
