@@ -329,7 +329,7 @@ namespace IXRIFEN.MIO.ModbusQueryEditor.Views
             else if (e.Key == Key.Tab)
             {
                 int CurrentIndex = grdQryParam.SelectedIndex;
-                for (int Index = CurrentIndex; Index < grdQryParam.Rows.Count; Index++)
+                for (int Index = Math.Max(CurrentIndex, 0); Index < grdQryParam.Rows.Count; Index++)
                 {
                     if ((grdQryParam.Rows[Index].ParentGroup) == null && Index > CurrentIndex)
                     {
