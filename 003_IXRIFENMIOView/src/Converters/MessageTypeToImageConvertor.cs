@@ -22,13 +22,13 @@ namespace IXRIFEN.MIO.View.Converters
                 {
                     case MessageTypes.Information:
                         // Pack URIs resolve to resources built into the application assembly.
-                        uri = new Uri("pack://application:,,/Assets/Message_Green.png");
+                        uri = new Uri("pack://application:,,,/Assets/Message_Green.png");
                         break;
                     case MessageTypes.Error:
-                        uri = new Uri("pack://application:,,/Assets/Message_Red.png");
+                        uri = new Uri("pack://application:,,,/Assets/Message_Red.png");
                         break;
                     case MessageTypes.Warning:
-                        uri = new Uri("pack://application:,,/Assets/Message_Yellow.png");
+                        uri = new Uri("pack://application:,,,/Assets/Message_Yellow.png");
                         break;
                 }
 
