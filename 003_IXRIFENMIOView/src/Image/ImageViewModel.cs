@@ -127,8 +127,10 @@ namespace IXRIFEN.MIO.View.Image
         {
             // A new token source is created for each run. OnUnloaded and OnOnlineModeDeactivated
             // cancel whichever run is current.
-            processDataCancellationTokenSource = new CancellationTokenSource();
-            processDataCancellationToken = processDataCancellationTokenSource.Token;
+            var cancellationTokenSource = new CancellationTokenSource();
+            processDataCancellationTokenSource = cancellationTokenSource;
+            processDataCancellationToken = cancellationTokenSource.Token;
+            var cancellationToken = cancellationTokenSource.Token;
             try
             {
                 if (ProjectOrganiserViewModel.Projects[0].HeaderCollection?.Count <= 0)
@@ -138,7 +140,7 @@ namespace IXRIFEN.MIO.View.Image
                 if (onlineHeader == null)
                     return;
 
-                while (!processDataCancellationToken.IsCancellationRequested)
+                while (!cancellationToken.IsCancellationRequested)
                 {
                     // While the diagnostic dialog is open, no device memory is read, but the loop
                     // still waits 500 ms between checks.
@@ -308,7 +310,7 @@ namespace IXRIFEN.MIO.View.Image
                                             module.ErrorCodeHex = item.Item3;
                                             module.ErrorDescription =
                                                 module.IOModule?.ErrorCodeList?.SingleOrDefault(c => c.Value.Equals(Convert.ToInt32(module.ErrorCode)))
-                                                    .Text.ToString();
+                                                    ?.Text.ToString();
                                         }
                                     }
                                 }
@@ -332,14 +334,14 @@ namespace IXRIFEN.MIO.View.Image
                                         module.ErrorCodeHex = element.Item3;
                                         module.ErrorDescription =
                                             ((IOModuleViewModel)module).IOModule?.ErrorCodeList?.SingleOrDefault(c => c.Value.Equals(Convert.ToInt32(module.ErrorCode)))
-                                                .Text.ToString();
+                                                ?.Text.ToString();
                                     }
                                 }
                             }
 
                             // This delay is inside the try block, so cancelling it is caught below
                             // and ends the method through the return.
-                            await Task.Delay(500, processDataCancellationToken);
+                            await Task.Delay(500, cancellationToken);
                         }
                         catch (Exception ex)
                         {
@@ -392,16 +394,17 @@ namespace IXRIFEN.MIO.View.Image
                             // Cancelling here makes the delay below throw. That exception is
                             // caught by the outer OperationCanceledException handler, which stops
                             // polling after any read error.
-                            processDataCancellationTokenSource.Cancel();
+                            cancellationTokenSource.Cancel();
                         }
                     }
 
                     // This delay runs on every pass, including when the dialog is open. When the
                     // token is cancelled it throws, and the outer handler catches it.
-                    await Task.Delay(500, processDataCancellationToken);
+                    await Task.Delay(500, cancellationToken);
                 }
                 // This is reached only if the loop sees cancellation before a delay throws.
-                processDataCancellationTokenSource = null;
+                if (processDataCancellationTokenSource == cancellationTokenSource)
+                    processDataCancellationTokenSource = null;
             }
             catch (OperationCanceledException ex)
             {
