@@ -248,8 +248,8 @@ namespace IXRIFEN.MIO.View.Localization
                     foreach (var tabSetting in tabSettings)
                     {
                         // The identifier is passed directly, so the string overload applies and
-                        // the tab name becomes null when there is no match.
-                        tabSetting.TabName.text = GetLocalisedString(tabSetting.TabName.identifier);
+                        // the tab name keeps its text when there is no match.
+                        tabSetting.TabName.text = GetLocalisedString(tabSetting.TabName.identifier) ?? tabSetting.TabName.text;
                     }
                 }
 
@@ -449,8 +449,8 @@ namespace IXRIFEN.MIO.View.Localization
             try
             { 
                 // Unlike the overload taking a LocalizedString, this returns null when the
-                // identifier is not in the list, so a tab name with no translation is overwritten
-                // with null. SingleOrDefault throws on duplicate identifiers here too.
+                // identifier is not in the list, so callers must keep their text themselves.
+                // SingleOrDefault throws on duplicate identifiers here too.
                 return IXRIFEN.MIO.DataControlLogic.Models.AppLanguage.LocalisedResourceList.SingleOrDefault(g => g.identifier == identifier)?.text;
 
             }
