@@ -1298,8 +1298,15 @@ namespace IXRIFEN.MIO.View.ProcessData
 
             if (IsOnline)
             {
-                await InitializeForceList();
-                await ExecutePeriodically();
+                try
+                {
+                    await InitializeForceList();
+                    await ExecutePeriodically();
+                }
+                catch (Exception ex)
+                {
+                    logger.Log(ex, ex.Message);
+                }
             }
         }
         #endregion
@@ -1452,7 +1459,7 @@ namespace IXRIFEN.MIO.View.ProcessData
                 DeviceMemoryTypeModel ixMemory = deviceMemoryInfo?.FirstOrDefault(m => m.Name.ToLower().Equals("Input Bit data (IX)".ToLower()));
                 if (ixMemory != null)
                 {
-                    ixBytes = await this.onlineOperationsService.ReadMemoryServiceAsync(MemoryType.InputBitData, 0, (short)moduleChannelSizes.IXSize);
+                    ixBytes = await this.onlineOperationsService.ReadMemoryServiceAsync(MemoryType.InputBitData, ixMemory.Offset, (short)moduleChannelSizes.IXSize);
                 }
 
                 DeviceMemoryTypeModel iwMemory = deviceMemoryInfo?.FirstOrDefault(m => m.Name.ToLower().Equals("Input word data (IW)".ToLower()));
