@@ -79,7 +79,7 @@ namespace IXRIFEN.MIO.View.SecuritySetting
             }
         }
 
-        bool isAdminUser = true;
+        bool isAdminUser = false;
 
         public bool IsAdminUser
         {
