@@ -459,9 +459,9 @@ namespace IXRIFEN.MIO.View.ToolBar
                     // unlock is logged and broadcast before closing.
                     if (this.ProjectOrganiserViewModel.IsProjectLocked)
                     {
-                        // Passing false locks the project when it is unlocked, so this call only
-                        // runs when IsProjectLocked is set.
-                        this.LockProjectCommand.Execute(false);
+                        // Passing true unlocks the project, so this call only runs when
+                        // IsProjectLocked is set.
+                        this.LockProjectCommand.Execute(true);
                     }
                     this.ProjectOrganiserViewModel?.ExecuteCloseProject(false);
                 },
@@ -1142,7 +1142,7 @@ namespace IXRIFEN.MIO.View.ToolBar
         {
             if (this.ProjectOrganiserViewModel.Projects == null ||
                 this.ProjectOrganiserViewModel.Projects.Count <= 0 ||
-                this.ProjectOrganiserViewModel.SelectedNodeType.Equals(typeof(ProjectViewModel)) ||
+                this.ProjectOrganiserViewModel.SelectedNodeType == typeof(ProjectViewModel) ||
                 Constants.IsAddModuleDialogueOpen)
             {
                 return false;
