@@ -132,11 +132,12 @@ namespace IXRIFEN.MIO.View.TreeView
             // If numbers 1 and 2 are taken, the default is 3.
             IEnumerable<int?> assignedNumbers = projectHeaders.Select(h => h.StationNumber);
             List<int?> availableStationNumbers = StationNumberList.Except(assignedNumbers)?.ToList();
-            // Setting StationNumber to null here is ignored by the setter, so a previous number
-            // stays in the field. Validation skips it when the number is not applicable.
+            // The field is cleared directly here, since the setter ignores null. Validation skips
+            // the number when it is not applicable.
             if (!SelectedHeader.StationNumberApplicable)
             {
-                StationNumber = null;
+                stationNumber = null;
+                RaisePropertyChanged("StationNumber");
                 return;
             }
             // When all 255 numbers are used, StationNumber keeps its previous value, and
