@@ -275,6 +275,16 @@ namespace IXRIFEN.MIO.View.TreeView
                         viewModel.ChosenBaseRack = viewModel.ChosenIOModule.BaseRack;
                         viewModel.ChosenProject = viewModel.ChosenBaseRack.Project;
                     }
+
+                    viewModel.ReservedModuleOptionVisible = viewModel.ChosenIOModule.BaseRack != null ||
+                        viewModel.ChosenIOModule.Header.Header.ReservedModuleSupported == true;
+                    viewModel.ReservedModuleOptionEnabled = !viewModel.ChosenIOModule.IOModule.RequiresHeaderAssembly &&
+                        viewModel.ChosenIOModule.IOModule.HasID &&
+                        !viewModel.ChosenIOModule.IOModule.IsVersionMismatched;
+                    viewModel.MarkAsReserved = viewModel.ChosenIOModule.IOModule.HasID &&
+                        viewModel.ChosenIOModule.IOModule.IsReserved
+                        ? Properties.Resources.MarkAsUnreserved
+                        : Properties.Resources.MarkAsReserved;
                 }
             }
         }
