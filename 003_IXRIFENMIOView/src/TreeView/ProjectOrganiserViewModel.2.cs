@@ -241,9 +241,8 @@ namespace IXRIFEN.MIO.View.TreeView
         /// </summary>
         private bool CanResetToDefault(ModuleViewModel arg)
         {
-            // With Projects null the comparison is false, so the index on the next line is
-            // reached.
-            if (Projects?.Count <= 0)
+            // With Projects null or empty there is no project to reset, so false is returned.
+            if (Projects == null || Projects.Count <= 0)
             {
                 return false;
             }
