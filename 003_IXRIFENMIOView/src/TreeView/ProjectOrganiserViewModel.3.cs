@@ -87,7 +87,7 @@ namespace IXRIFEN.MIO.View.TreeView
 
                 // When HeaderCollection is null, the lifted comparison is false and the check
                 // passes.
-                if (project.HeaderCollection?.Count > project.Project.MaxHeadersAllowed)
+                if (project.HeaderCollection?.Count >= project.Project.MaxHeadersAllowed)
                 {
                     this.customDialogService.ShowMessageBox(string.Format(Properties.Resources.CannotAddHeaderMoreThanSpecified,
                        project.Project.MaxHeadersAllowed), Properties.Resources.MaximumHeaderCountReached, MIOMessageBoxButtons.OK);
@@ -163,9 +163,10 @@ namespace IXRIFEN.MIO.View.TreeView
                     return;
                 }
 
-                // This is an exact type test, so only a plain HeaderViewModel takes this path.
+                // This is an exact type test, so only a plain HeaderViewModel (or no chosen header,
+                // which returns at once) takes this path.
                 // Other header types fall through to the adapter-based lookup below.
-                if (ChosenHeader.GetType().Equals(typeof(HeaderViewModel)))
+                if (ChosenHeader == null || ChosenHeader.GetType().Equals(typeof(HeaderViewModel)))
                 {
                     if (ChosenHeader == null || header == null)
                     {
@@ -535,7 +536,7 @@ namespace IXRIFEN.MIO.View.TreeView
             try
             {
 
-                if (this.SelectedNodeType.Equals(typeof(IOModuleViewModel)))
+                if (this.SelectedNodeType != null && this.SelectedNodeType.Equals(typeof(IOModuleViewModel)))
                 {
                     if (this.ChosenIOModule?.OrderingCode == Constants.OneChSerialCOMOrderingCode && IXRIFEN.MIO.ModbusQueryEditor.Utilities.Constants.bIsModbusTabModified)
                     {
