@@ -102,7 +102,7 @@ namespace IXRIFEN.MIO.View.TreeView
         /// </summary>
         internal void ExecuteSaveProject()
         {
-            if (SelectedNodeType.Equals(typeof(IOModuleViewModel))
+            if (SelectedNodeType == typeof(IOModuleViewModel)
                 && ChosenIOModule?.OrderingCode == Constants.OneChSerialCOMOrderingCode
                 && ModbusQueryEditor.Utilities.Constants.bIsModbusTabModified)
             {
@@ -274,19 +274,18 @@ namespace IXRIFEN.MIO.View.TreeView
 
 
         /// <summary>
-        /// Returns without action when Projects is empty; when Projects is null the comparison is
-        /// false and the method goes on.
+        /// Returns without action when Projects is null or empty.
         /// </summary>
         internal void ExecuteSaveAsProject()
         {
-            if (Projects?.Count <= 0)
+            if (Projects == null || Projects.Count <= 0)
             {
                 return;
             }
 
             // Same serial-bus sync as in saving, done before the save dialog captures the project
             // state.
-            if (SelectedNodeType.Equals(typeof(IOModuleViewModel))
+            if (SelectedNodeType == typeof(IOModuleViewModel)
                 && ChosenIOModule?.OrderingCode == Constants.OneChSerialCOMOrderingCode
                 && ModbusQueryEditor.Utilities.Constants.bIsModbusTabModified)
             {
