@@ -136,9 +136,9 @@ namespace IXRIFEN.MIO.View.TreeView
                     // Collection deletion when removing one item
                     try
                     {
-                        // ChosenIOModule is dereferenced here before the null checks below, so a
-                        // null ChosenIOModule or Header ends in the catch.
-                        if (ChosenIOModule.Header.GetType().Equals(typeof(BaseRackViewModel)))
+                        // A null ChosenIOModule or Header falls through to the checks below, which
+                        // end in the lookup by name.
+                        if (ChosenIOModule?.Header?.GetType() == typeof(BaseRackViewModel))
                         {
                             if (ChosenIOModule != null && ChosenIOModule.BaseRack != null && ChosenIOModule.BaseRack.IOModuleCollection != null)
                             {
@@ -291,6 +291,7 @@ namespace IXRIFEN.MIO.View.TreeView
                 // handler, unlike the other actions.
                 case NotifyCollectionChangedAction.Replace:
                     //// Collection replacement when replacing one item
+                    if (ChosenIOModule?.Header == null) return;
                     if (ChosenIOModule.Header.GetType().Equals(typeof(BaseRackViewModel)))
                     {
                         IOModuleViewModel SubModuleItem = new IOModuleViewModel((IOModuleModel)e.NewItems[0], ChosenIOModule.BaseRack);
