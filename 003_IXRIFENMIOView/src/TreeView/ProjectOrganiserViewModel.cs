@@ -71,11 +71,14 @@ namespace IXRIFEN.MIO.View.TreeView
 
 				if (moduleType == typeof(HeaderViewModel))
 				{
-					// SingleOrDefault throws if two headers share both ordering code and user
-					// name, and a missing match ends in a null dereference. The IO module branch
-					// below instead takes the first match and ignores no match.
-					Projects[0].HeaderCollection.SingleOrDefault(
-						h => h.OrderingCode == moduleViewModel.OrderingCode && h.UserName == moduleViewModel.UserName).IsSelected = true;
+					// Like the IO module branch below, this takes the first match and ignores no
+					// match.
+					var headerVM = Projects[0].HeaderCollection.FirstOrDefault(
+						h => h.OrderingCode == moduleViewModel.OrderingCode && h.UserName == moduleViewModel.UserName);
+					if (headerVM != null)
+					{
+						headerVM.IsSelected = true;
+					}
 				}
 
 				if (moduleType == typeof(IOModuleViewModel))
@@ -798,9 +801,8 @@ namespace IXRIFEN.MIO.View.TreeView
 		/// </summary>
 		private bool CanImportIOModuleDiag(ModuleViewModel module)
 		{
-			// ChosenHeader is dereferenced without a null check, so this throws if no header has
-			// been chosen yet. The same holds for ChosenBaseRack in the export check below.
-			if (this.Projects == null || this.Projects.Count <= 0 || Constants.IsAddModuleDialogueOpen || this.ChosenHeader.Header.MaxNumberOfIOModules == 0)
+			// Nothing can be imported while no header has been chosen.
+			if (this.Projects == null || this.Projects.Count <= 0 || Constants.IsAddModuleDialogueOpen || this.ChosenHeader == null || this.ChosenHeader.Header.MaxNumberOfIOModules == 0)
 			{
 				return false;
 			}
@@ -815,14 +817,14 @@ namespace IXRIFEN.MIO.View.TreeView
 		/// </summary>
 		private bool CanExportIOModuleDiag(ModuleViewModel module)
 		{
-			if (this.Projects == null || this.Projects.Count <= 0 || Constants.IsAddModuleDialogueOpen)
+			if (this.Projects == null || this.Projects.Count <= 0 || Constants.IsAddModuleDialogueOpen || this.ChosenHeader == null)
 			{
 				return false;
 			}
 
 			// A header that requires assembly keeps its IO modules in the base rack; otherwise
 			// they live on the header itself. Either way, export needs at least one module.
-			if (this.ChosenHeader.Header.RequiresHeaderAssembly && this.ChosenBaseRack.BaseRackModel.IOModuleCollection.Count() <= 0)
+			if (this.ChosenHeader.Header.RequiresHeaderAssembly && (this.ChosenBaseRack == null || this.ChosenBaseRack.BaseRackModel.IOModuleCollection.Count() <= 0))
 			{
 				return false;
 			}
