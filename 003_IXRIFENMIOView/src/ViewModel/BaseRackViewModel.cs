@@ -63,9 +63,9 @@ namespace IXRIFEN.MIO.View.ViewModel
         }
         private void BaseRack_PropertiesChanged(object sender, EventArgs e)
         {
-            // Assigning UserName here raises a change only when the value differs, since the
-            // setter compares before writing.
-            UserName = ((BaseRackModel)sender)?.UserName;
+            // The model already holds the new user name, so the change is raised directly
+            // rather than through the setter, which compares before writing.
+            RaisePropertyChanged("UserName");
             StationNumber = ((BaseRackModel)sender)?.StationNumber;
         }
         public ObservableCollection<ModuleCollectionsViewModel> SubModulesGroups
