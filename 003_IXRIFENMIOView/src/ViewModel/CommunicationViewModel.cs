@@ -188,8 +188,8 @@ namespace IXRIFEN.MIO.View.ViewModel
             {
                 if (SelectedCommunicationMode.Equals(CommunicationType.MACAddress))
                 {
-                    // Direct connection needs at least one adapter; nothing is sent otherwise.
-                    if (EthernetAdapters.Count == 0)
+                    // Direct connection needs a selected adapter; nothing is sent otherwise.
+                    if (EthernetAdapters.Count == 0 || SelectedAdapter.Value == null)
                     {
                         customDialogService.ShowMessageBox(Properties.Resources.SelectAdapterForDirectConnection, Properties.Resources.Error, MIOMessageBoxButtons.OK);
                         return;
@@ -305,11 +305,11 @@ namespace IXRIFEN.MIO.View.ViewModel
                 {
                     IPInterfaceProperties properties = selectedAdapter.Value.GetIPProperties();
                     // With exactly two unicast addresses, the first IPv4 one is used as-is; if
-                    // there is none, ToString throws.
+                    // there is none, AdapterIPAddress becomes null.
                     if (properties.UnicastAddresses.Count == 2)
                     {
                         var ipAddress = properties.UnicastAddresses.FirstOrDefault(ip => ip.Address.AddressFamily == AddressFamily.InterNetwork)?.Address;
-                        AdapterIPAddress = ipAddress.ToString();
+                        AdapterIPAddress = ipAddress == null ? null : ipAddress.ToString();
                     }
                     else
                     {
