@@ -156,6 +156,7 @@ namespace IXRIFEN.MIO.View.ViewModel
                     {
                         FileUtility.DeleteFile(ProjectFilePath, projectName);
                         this.projectManegementService.AddProjectService(ProjectName, FieldBus.Id, ProjectFilePath);
+                        FileUtility.ProjectPath = ProjectFilePath;
                         CloseSignal = true;
                     }
                     return false;
