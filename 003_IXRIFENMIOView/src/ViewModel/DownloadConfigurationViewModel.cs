@@ -150,8 +150,9 @@ namespace IXRIFEN.MIO.View.ViewModel
 
             ClosingCommand = new RelayCommand<CancelEventArgs>((CancelEventArgs e) => {
 
-                // Disposes the source when the window is closing; Dispose later disposes it again,
+                // Cancels and disposes the source when the window is closing; Dispose later disposes it again,
                 // which a CancellationTokenSource allows.
+                cancellationTokenSource.Cancel();
                 cancellationTokenSource.Dispose();
             });
 
@@ -314,7 +315,7 @@ namespace IXRIFEN.MIO.View.ViewModel
 
         /// <summary>
         /// Runs the whole sequence: start, transfer, then verify. A failed or faulted start shows
-        /// an error but does not stop the later steps; only a throw during the transfer stops the
+        /// an error and stops the later steps; a throw during the transfer also stops the
         /// run.
         /// </summary>
         private async Task OnLoaded(RoutedEventArgs obj)
@@ -346,6 +347,7 @@ namespace IXRIFEN.MIO.View.ViewModel
                     {
                         CloseSignal = true;
                     }
+                    return;
                 }
                 DownloadStep = Resources.Downloading;
             }
@@ -358,6 +360,7 @@ namespace IXRIFEN.MIO.View.ViewModel
                 {
                     CloseSignal = true;
                 }
+                return;
             }
             // The download: using progress action to track progress
 
@@ -371,8 +374,8 @@ namespace IXRIFEN.MIO.View.ViewModel
 
                 CurrentProgress = 0;
 
-                // This call is not awaited, so the next block starts verification without waiting
-                // for the transfer to report its progress.
+                // This call blocks until the transfer has finished, so the next block starts
+                // verification only after it.
                 onlineOperationsService.DownloadConfigurationDataService(configData, (sentBytesCount, progress) => {
                     // The callback receives the bytes sent so far and a percentage; the text shows
                     // both counts, for example 512 of 2048 bytes.
