@@ -551,7 +551,6 @@ namespace IXRIFEN.MIO.View.ViewModel
                     // The cursor is reset only on success. An exception in between leaves the wait
                     // cursor set, because the catch does not clear it.
                     Mouse.OverrideCursor = null;
-                    new CustomDialogService().ShowMessageBox(IXRIFEN.MIO.View.Properties.Resources.ValuesHaveBeenExportedInExcel, Properties.Resources.Info, Infrastructure.MIOMessageBoxButtons.Ok);
                 }
             }
             catch (Exception ex)
@@ -564,8 +563,8 @@ namespace IXRIFEN.MIO.View.ViewModel
         {
             try
             {
-                // A null return makes SaveExcel skip the save silently, and the success dialog is
-                // still shown.
+                // A null return makes SaveExcel skip the save silently, and no success dialog is
+                // shown.
                 if (string.IsNullOrEmpty(headerUserName) || string.IsNullOrEmpty(path))
                 {
                     return null;
@@ -641,6 +640,8 @@ namespace IXRIFEN.MIO.View.ViewModel
             {
                 book.Save(filePath);
                 messageRepository.AddNewMessage(string.Format(Properties.Resources.DataExportedToExcelAndSaved, filePath), MessageTypes.Success);
+                Mouse.OverrideCursor = null;
+                new CustomDialogService().ShowMessageBox(IXRIFEN.MIO.View.Properties.Resources.ValuesHaveBeenExportedInExcel, Properties.Resources.Info, Infrastructure.MIOMessageBoxButtons.Ok);
             }
             catch (UnauthorizedAccessException ex)
             {
@@ -722,6 +723,7 @@ namespace IXRIFEN.MIO.View.ViewModel
                 // through the token on its delay.
                 processDataCancellationTokenSource.Cancel();
                 processDataCancellationTokenSource.Dispose();
+                processDataCancellationTokenSource = null;
             });
             ExportToExcelCommand = new RelayCommand(ExportToExcel);
         }
