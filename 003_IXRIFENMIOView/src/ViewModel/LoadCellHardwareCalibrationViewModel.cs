@@ -122,10 +122,8 @@ namespace IXRIFEN.MIO.View.ViewModel
         {
             try
             {
-                // Each read of CalibrationSteps builds a fresh collection, so this compares
-                // CurrentStep with a newly created first step rather than with the instance held
-                // in CurrentStep.
-                if (StepCount != 1 && CurrentStep != CalibrationSteps[0])
+                // An exit is sent once past step 1, or on step 1 after a successful switch.
+                if (CanExitExecute())
                 {
                     messageRepository.AddNewMessage(string.Format(Resources.CalibrationModeExitInitiated), MessageTypes.Normal);
                     try
@@ -157,8 +155,8 @@ namespace IXRIFEN.MIO.View.ViewModel
                             {
                                 // If the status bytes match no entry, SingleOrDefault gives null
                                 // and only the prefix is logged; two entries with the same code
-                                // make SingleOrDefault throw, which reaches the outer catch and is
-                                // rethrown.
+                                // make SingleOrDefault throw, which reaches the catch below and is
+                                // logged.
                                 var error = ((ModuleModel)projectOrganiserViewModel.ChosenHeader.Header).ErrorCodeList.SingleOrDefault(err => err.Value == BitConverter.ToInt16(exitCalibrationResponse, 0))?.Text;
                                 this.messageRepository.AddNewMessage(string.Format(Resources.CalibrationModeExitErrorResponseReceived + error), MessageTypes.Error);
 
@@ -172,9 +170,9 @@ namespace IXRIFEN.MIO.View.ViewModel
                     }
                     catch (Exception e)
                     {
-                        // Only this exact exception message is handled. The wizard is then reset
-                        // and logged as a successful exit, and any other exception is rethrown to
-                        // the messenger callback.
+                        // Only this exact exception message is handled as an exit. The wizard is
+                        // then reset and logged as a successful exit, and any other exception is
+                        // logged as a communication error.
                         if (e.Message.Equals("Device is disconnected."))
                         {
                             StepCount = 1;
@@ -193,7 +191,8 @@ namespace IXRIFEN.MIO.View.ViewModel
                         }
                         else
                         {
-                            throw e;
+                            messageRepository.AddNewMessage(string.Format(Resources.CalibrationModeExitCommunicationErrorOccurred), MessageTypes.Error);
+                            logger.Log(e, e.Message, LogLevel.Error);
                         }
                     }
                 }
