@@ -807,13 +807,13 @@ namespace IXRIFEN.MIO.View.ViewModel
             {
                 bool[] channelDataBits = new bool[8];
                 var channel = moduleChannels.SingleOrDefault(ch => ch.Channel.Name.DefaultText.ToLower().Equals(channelname.ToLower()));
-                // This reads Output memory at the channel's bit offset, which is the control
-                // channel's state as last written, not an input.
-                byte[] data = onlineOperationsService.ReadMemoryService(MemoryType.Output, channel.ChannelBitOffset, channel.SizeoftheChannel);
+                // This reads Input memory at the status channel's word offset, which holds the
+                // acknowledgement bits reported by the header.
+                byte[] data = onlineOperationsService.ReadMemoryService(MemoryType.Input, channel.ChannelWordOffset, channel.SizeoftheChannel);
                 // FindIndex returns -1 when the bit name is empty or unknown. That happens for
                 // "select calibration method", whose bit names are empty.
                 var index = channel.ChannelBits.ToList().FindIndex(cb => cb.ChannelBit.DefaultText.ToLower().Equals(channelbitname.ToLower()));
-                // Only the first byte of the control channel is decoded, so acknowledgement bits
+                // Only the first byte of the status channel is decoded, so acknowledgement bits
                 // beyond bit 7 cannot be seen. The index found above must be between 0 and 7.
                 for (var i = 0; i < 8; i++)
                 {
@@ -1335,14 +1335,14 @@ namespace IXRIFEN.MIO.View.ViewModel
         /// <summary>
         /// This method has functionality to execute to zero calibration, force standad weight.
         /// </summary>
-        private void ExecuteCalibrateSpanZero()
+        private async void ExecuteCalibrateSpanZero()
         {
             try
             {
                 // The standard weight is forced before the command bit, so the header reads the
                 // weight when the zero command arrives.
                 ForceCalibrationValueToIOData("standard weight value for zero calibration", null, ZeroWeight);
-                Task.Delay(1000);
+                await Task.Delay(1000);
                 PerformCalibrationOperation("calibrate zero", 1);
             }
             catch (Exception ex)
@@ -1355,14 +1355,14 @@ namespace IXRIFEN.MIO.View.ViewModel
         /// <summary>
         /// This method has functionality to execute to Calibrate span 1
         /// </summary>
-        private void ExecuteCalibrateSpan1()
+        private async void ExecuteCalibrateSpan1()
         {
             try
             {
                 IsNextButtonEnabled = false;
                 // Next stays off until the acknowledgement poll confirms this span.
                 ForceCalibrationValueToIOData("standard weight value for span 1 calibration", null, Span1Weight);
-                Task.Delay(500);
+                await Task.Delay(500);
                 PerformCalibrationOperation("calibrate span 1", 1);
             }
             catch (Exception ex)
@@ -1375,13 +1375,13 @@ namespace IXRIFEN.MIO.View.ViewModel
         /// <summary>
         /// This method has functionality to execute to calibrate span 2.
         /// </summary>
-        private void ExecuteCalibrateSpan2()
+        private async void ExecuteCalibrateSpan2()
         {
             try
             {
                 IsNextButtonEnabled = false;
                 ForceCalibrationValueToIOData("standard weight value for span 2 calibration", null, Span2Weight);
-                Task.Delay(1000);
+                await Task.Delay(1000);
                 PerformCalibrationOperation("calibrate span 2", 1);
             }
             catch (Exception ex)
