@@ -337,7 +337,7 @@ namespace IXRIFEN.MIO.View.ViewModel
                         {
                             // The exact exception message "Device is disconnected." is treated as
                             // a completed exit. The device is gone, so the wizard is reset and
-                            // success is logged. Any other exception is rethrown.
+                            // success is logged. Any other exception is logged as an error.
                             if (ex.Message.Equals("Device is disconnected."))
                             {
                                 ClearCalibrationSettings();
@@ -346,7 +346,8 @@ namespace IXRIFEN.MIO.View.ViewModel
                             }
                             else
                             {
-                                throw ex;
+                                messageRepository.AddNewMessage(string.Format(Properties.Resources.CalibrationModeExitCommunicationErrorOccurred), MessageTypes.Error);
+                                logger.Log(ex, ex.Message, LogLevel.Error);
                             }
                         }
                     }
@@ -400,10 +401,10 @@ namespace IXRIFEN.MIO.View.ViewModel
                         else if (this.SelectedCalibrationMethod == CalibrationMethod.RestoreFactoryCalibration)
                         {
                             // Restore factory calibration jumps from step 3 straight to save, so
-                            // back returns to the standard-weight step at index 3. Next is enabled
-                            // only while the device is still in calibration mode.
+                            // back returns to the method step: 7 - 4 = 3, which is index 2. Next is
+                            // enabled only while the device is still in calibration mode.
                             StepCount = StepCount - 4;
-                            CurrentStep = CalibrationSteps[3];
+                            CurrentStep = CalibrationSteps[2];
                             this.IsNextButtonEnabled = (switchToCalibModeSuccessful ? true : false);
                             return;
                         }
@@ -528,7 +529,7 @@ namespace IXRIFEN.MIO.View.ViewModel
                             // The method was already set and is unchanged, so no request is sent.
                             if (SelectedCalibrationMethod == CalibrationMethod.RestoreFactoryCalibration)
                             {
-                                StepCount = StepCount + 3;
+                                StepCount = StepCount + 4;
                                 CurrentStep = CalibrationSteps[6];
                                 IsNextButtonEnabled = false;
                                 return;
@@ -1233,7 +1234,7 @@ namespace IXRIFEN.MIO.View.ViewModel
                     //If received load cell calibration settings print success message and save value
                     if (errorResponse != null && errorResponse.Length == 27)
                     {
-                        if (errorResponse[0] == 0x0 || errorResponse[1] == 0x0)
+                        if (errorResponse[0] == 0x0 && errorResponse[1] == 0x0)
                         {
                             // The 27-byte factory table is two error bytes, one byte at index 2
                             // that is not read here, then six 4-byte fields starting at offsets 3,
@@ -2002,8 +2003,8 @@ namespace IXRIFEN.MIO.View.ViewModel
             set
             {
                 readSettingsDone = value;
-                // The name raised here is the field name, not the property name.
-                RaisePropertyChanged("readSettingsDone");
+                // The name raised here is the property name.
+                RaisePropertyChanged("ReadSettingsDone");
             }
         }
 
