@@ -896,15 +896,16 @@ namespace IXRIFEN.MIO.View.ViewModel
             if (ProjectOrganiserViewModel.ChosenHeader == null)
                 return;
 
+            // A shared busy flag makes a repeated click ignored while connect, download or
+            // upload is still running. It is cleared in finally, so every return inside the
+            // try also releases it.
+            if (isServiceStarted) //Return; if the request is already in process, so ignoring subsequent requests in case user clicks on connect button after short interval(Mantis 20473)
+                return;
+            else
+                isServiceStarted = true;
+
             try
             {
-                // A shared busy flag makes a repeated click ignored while connect, download or
-                // upload is still running. It is cleared in finally, so every return inside the
-                // try also releases it.
-                if (isServiceStarted) //Return; if the request is already in process, so ignoring subsequent requests in case user clicks on connect button after short interval(Mantis 20473)
-                    return;
-                else
-                    isServiceStarted = true;
 
                 if (ProjectOrganiserViewModel.ChosenIOModule?.OrderingCode == Constants.OneChSerialCOMOrderingCode && Utilities.Constants.bIsModbusTabModified)
                 {
@@ -1059,6 +1060,7 @@ namespace IXRIFEN.MIO.View.ViewModel
                             {
                                 customDialogService.ShowMessageBox(Resources.ConfigurationOfHeaderIsNotMatching, Resources.ConfigurationMismatched, MIOMessageBoxButtons.OK, false);
                                 messageRepository.AddNewMessage(Resources.ConfigurationOfHeaderIsNotMatching, MessageTypes.Error);
+                                await onlineOperationsService.DisconnectService();
                                 return;
                             }
 
@@ -1093,6 +1095,7 @@ namespace IXRIFEN.MIO.View.ViewModel
                                     // dialog (null) continues with the download.
                                     if (resultNew1 != null && (bool)!resultNew1)
                                     {
+                                        await onlineOperationsService.DisconnectService();
                                         return;
                                     }
                                 }
@@ -1164,6 +1167,7 @@ namespace IXRIFEN.MIO.View.ViewModel
                     }
                     if (!connected)
                     {
+                        await onlineOperationsService.DisconnectService();
                         return;
                     }
                     ProjectOrganiserViewModel.ChosenHeader.IsOnline = connected;
@@ -1492,6 +1496,7 @@ namespace IXRIFEN.MIO.View.ViewModel
             if (ProjectOrganiserViewModel.ChosenHeader == null)
                 return;
 
+            bool serviceFlagTaken = false;
             try
             {
                 if (ProjectOrganiserViewModel.ChosenIOModule?.OrderingCode == Constants.OneChSerialCOMOrderingCode && Utilities.Constants.bIsModbusTabModified)
@@ -1555,7 +1560,10 @@ namespace IXRIFEN.MIO.View.ViewModel
                 if (isServiceStarted) //Return; if the request is already in process, so ignoring subsequent requests in case user clicks on connect button after short interval(Mantis 20473)
                     return;
                 else
+                {
                     isServiceStarted = true;
+                    serviceFlagTaken = true;
+                }
 
                 bool status = false;
                 byte[] configData = new byte[0];
@@ -1692,7 +1700,8 @@ namespace IXRIFEN.MIO.View.ViewModel
             }
             finally
             {
-                isServiceStarted = false;
+                if (serviceFlagTaken)
+                    isServiceStarted = false;
             }
         }
 
@@ -1717,6 +1726,8 @@ namespace IXRIFEN.MIO.View.ViewModel
             if (onlineHeader == null)
                 return;
 
+            try
+            {
             if ((ProjectOrganiserViewModel.ChosenHeader.GetType().Equals(typeof(BaseRackViewModel))) || (ProjectOrganiserViewModel.ChosenHeader.Header.RequiresHeaderAssembly == true && ProjectOrganiserViewModel.ChosenBaseRack.BaseRackModel.AssemblyModules.Where(x => x.GetType().Equals(typeof(HeaderModel))).Count() > 1 ))
             {
                 byte[] assemblyConfiguration = await onlineOperationsService.ReadHeaderSlotPosition();
@@ -1736,8 +1747,6 @@ namespace IXRIFEN.MIO.View.ViewModel
                     return;
                 }
             }
-            try
-            {
                 bool enableDisableFlag = false;
                 enableDisableFlag = onlineHeader.OutputTestModeEnabled;
                 bool status = await onlineOperationsService.EnableDisableOutputTestService(!enableDisableFlag);
@@ -1766,13 +1775,13 @@ namespace IXRIFEN.MIO.View.ViewModel
             bool? forceUpload = true;
             string tempOrderingCode = "";
             string tempVersion = "";
+            if (isServiceStarted) //Return; if the request is already in process, so ignoring subsequent requests in case user clicks on connect button after short interval(Mantis 20473)
+                return;
+            else
+                isServiceStarted = true;
+
             try
             {
-
-                if (isServiceStarted) //Return; if the request is already in process, so ignoring subsequent requests in case user clicks on connect button after short interval(Mantis 20473)
-                    return;
-                else
-                    isServiceStarted = true;
 
                 if (ProjectOrganiserViewModel.ChosenIOModule?.OrderingCode == Constants.OneChSerialCOMOrderingCode && Utilities.Constants.bIsModbusTabModified)
                 {
