@@ -46,6 +46,7 @@ namespace IXRIFEN.MIO.View.ViewModel
         CancellationToken processDataCancellationToken;
         private List<DeviceMemoryTypeModel> deviceMemoryInfo;
         private HeaderModel tempHeader;
+        private bool excelSaved;
 
         public SlotDiagnosticInformationViewModel(List<DiagnosticParameter> slotDiagnosticList,
             IMessageDialogService messageDialogService,
@@ -177,22 +178,22 @@ namespace IXRIFEN.MIO.View.ViewModel
             processDataCancellationToken = processDataCancellationTokenSource.Token;
 
             // A base rack, or a header that needs a header assembly, reserves five MaxSize blocks
-            // for the header part. A plain header reserves one. Either way slotDiagnostic must be
-            // non-null here, or this block throws before the loop's try starts.
+            // for the header part. A plain header reserves one. A missing slotDiagnostic gives a
+            // size of zero.
             if (header.GetType().Equals(typeof(BaseRackViewModel)))
             {
                 tempHeader = ((BaseRackViewModel)(object)header).BaseRackModel;
-                headerSlotDiagnosticSize = (slotDiagnostic.MaxSize * 5);
+                headerSlotDiagnosticSize = ((slotDiagnostic?.MaxSize ?? 0) * 5);
             }
             else if (((ModuleModel)header.Header).RequiresHeaderAssembly)
             {
                 tempHeader = header.BaseRack.BaseRackModel;
-                headerSlotDiagnosticSize = (slotDiagnostic.MaxSize * 5);
+                headerSlotDiagnosticSize = ((slotDiagnostic?.MaxSize ?? 0) * 5);
             }
             else
             {
                 tempHeader = header.Header;
-                headerSlotDiagnosticSize = slotDiagnostic.MaxSize;
+                headerSlotDiagnosticSize = slotDiagnostic?.MaxSize ?? 0;
             }
 
             try
@@ -507,9 +508,10 @@ namespace IXRIFEN.MIO.View.ViewModel
                             }
                             else
                             {
-                                // The error texts come from the header's own error list, cast to
-                                // ModuleModel, even when the row belongs to an I/O module.
-                                foreach (ErrorCode err in ((ModuleModel)header.Header).ErrorCodeList)
+                                // The error texts come from the matching configured I/O module's
+                                // list, or from the header's own list when no module matches.
+                                IOModule ioModule = FindConfiguredIOModule(DiagnosticInfoList[i]);
+                                foreach (ErrorCode err in (ioModule != null ? ioModule.ErrorCodeList : ((ModuleModel)header.Header).ErrorCodeList))
                                 {
                                     // The slot error code is read as hex text, so "1A" gives 26,
                                     // and that value is compared with each error code's Value.
@@ -531,12 +533,15 @@ namespace IXRIFEN.MIO.View.ViewModel
                     }
 
                     // SaveExcel skips a null path, which happens when the user name or project
-                    // path is empty. The success box below is still shown in that case.
+                    // path is empty. The success box below is shown only when the file was saved.
                     SaveExcel(book, filePath);
 
                     Mouse.OverrideCursor = null;
-                    CustomDialogService customDlgService = new CustomDialogService();
-                    customDlgService.ShowMessageBox(Resources.ValuesHaveBeenExportedInExcel, Resources.Info, MIOMessageBoxButtons.OK, false);
+                    if (excelSaved)
+                    {
+                        CustomDialogService customDlgService = new CustomDialogService();
+                        customDlgService.ShowMessageBox(Resources.ValuesHaveBeenExportedInExcel, Resources.Info, MIOMessageBoxButtons.OK, false);
+                    }
                 }
             }
             catch (Exception ex)
@@ -610,8 +615,44 @@ namespace IXRIFEN.MIO.View.ViewModel
             return false;
         }
 
+        private IOModule FindConfiguredIOModule(DiagnosticInfo info)
+        {
+            if (header.GetType().Equals(typeof(BaseRackViewModel)))
+            {
+                foreach (IOModule h in ((Header)((BaseRackViewModel)(object)header).BaseRackModel.BaseRack).IOModules)
+                {
+                    if (h.OrderingCode == info.ConfiguredModule && h.VersionInfo == info.ConfiguredModuleVersion)
+                    {
+                        return h;
+                    }
+                }
+            }
+            else if (((ModuleModel)header.Header).RequiresHeaderAssembly)
+            {
+                foreach (IOModule h in ((Header)header.BaseRack.BaseRackModel.BaseRack).IOModules)
+                {
+                    if (h.OrderingCode == info.ConfiguredModule && h.VersionInfo == info.ConfiguredModuleVersion)
+                    {
+                        return h;
+                    }
+                }
+            }
+            else
+            {
+                foreach (IOModule h in header.Header.Header.IOModules)
+                {
+                    if (h.OrderingCode == info.ConfiguredModule && h.VersionInfo == info.ConfiguredModuleVersion)
+                    {
+                        return h;
+                    }
+                }
+            }
+            return null;
+        }
+
         private void SaveExcel(C1XLBook book, string filePath)
         {
+            excelSaved = false;
             if (string.IsNullOrEmpty(filePath))
             {
                 return;
@@ -620,6 +661,7 @@ namespace IXRIFEN.MIO.View.ViewModel
             try
             {
                 book.Save(filePath);
+                excelSaved = true;
                 messageRepository.AddNewMessage(string.Format(Resources.DataExportedToExcelAndSaved, filePath), MessageTypes.Info);
             }
             catch (UnauthorizedAccessException ex)
