@@ -114,6 +114,7 @@ namespace IXRIFEN.MIO.View.ViewModel
             // CancellationTokenSource twice does not throw.
             ClosingCommand = new RelayCommand<CancelEventArgs>(e =>
             {
+                cancellationTokenSource.Cancel();
                 cancellationTokenSource.Dispose();
             });
         }
