@@ -249,7 +249,7 @@ namespace IXRIFEN.MIO.View.ViewModels
 
                 // Setting the value back to the baseline clears IsDirty, so an edit followed by an
                 // undo is not reported as unsaved.
-                if (this.parameter.Value == value || this.originalValue == value)
+                if (this.originalValue == value)
                 {
                     this.IsDirty = false;
                 }
