@@ -310,11 +310,14 @@ namespace IXRIFEN.MIO.View.Views
                 }
                 this.Value = result;
             }
-            catch (Exception)
+            catch (FormatException)
             {
-                // Rethrows unchanged, so bad binary text from Convert reaches the caller as an
-                // exception.
-                throw;
+                // Bad binary text from Convert is ignored and Value keeps its last number.
+                e.Handled = true;
+            }
+            catch (OverflowException)
+            {
+                e.Handled = true;
             }
         }
 
@@ -333,7 +336,7 @@ namespace IXRIFEN.MIO.View.Views
                 }
 
                 // There is no length check here, unlike the byte box; text over 16 digits makes
-                // Convert throw.
+                // Convert throw, and the text is ignored as in the byte box.
                 short result = Convert.ToInt16(txtInt.Text, 2);
                 if (Max.HasValue)
                 {
@@ -347,9 +350,13 @@ namespace IXRIFEN.MIO.View.Views
                 }
                 this.Value = result;
             }
-            catch (Exception)
+            catch (FormatException)
             {
-                throw;
+                e.Handled = true;
+            }
+            catch (OverflowException)
+            {
+                e.Handled = true;
             }
         }
 
@@ -380,9 +387,13 @@ namespace IXRIFEN.MIO.View.Views
                 }
                 this.Value = result;
             }
-            catch (Exception)
+            catch (FormatException)
             {
-                throw;
+                e.Handled = true;
+            }
+            catch (OverflowException)
+            {
+                e.Handled = true;
             }
         }
 
@@ -416,9 +427,13 @@ namespace IXRIFEN.MIO.View.Views
                 }
                 this.Value = result;
             }
-            catch (Exception)
+            catch (FormatException)
             {
-                throw;
+                e.Handled = true;
+            }
+            catch (OverflowException)
+            {
+                e.Handled = true;
             }
         }
 
@@ -449,9 +464,13 @@ namespace IXRIFEN.MIO.View.Views
                 }
                 this.Value = result;
             }
-            catch (Exception)
+            catch (FormatException)
             {
-                throw;
+                e.Handled = true;
+            }
+            catch (OverflowException)
+            {
+                e.Handled = true;
             }
         }
         #endregion
