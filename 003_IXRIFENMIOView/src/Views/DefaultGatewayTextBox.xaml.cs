@@ -94,13 +94,11 @@ namespace IXRIFEN.MIO.View.Views
                 // write-back.
                 ipAddressTextBox.suppressAddressUpdate = true;
 
-                int i = 0;
-                // Parts beyond the fourth would index past the four segments and throw; fewer than
-                // four leaves the remaining segments with their old text.
-                foreach (string addressSegment in newAddress.Split('.'))
+                // Parts beyond the fourth are ignored; segments without a matching part are cleared.
+                string[] addressSegments = newAddress.Split('.');
+                for (int i = 0; i < ipAddressTextBox.segments.Count; i++)
                 {
-                    ipAddressTextBox.segments[i].Text = addressSegment;
-                    i++;
+                    ipAddressTextBox.segments[i].Text = i < addressSegments.Length ? addressSegments[i] : string.Empty;
                 }
 
                 ipAddressTextBox.suppressAddressUpdate = false;
@@ -206,7 +204,7 @@ namespace IXRIFEN.MIO.View.Views
                     }
                     else if (currentTextBox.Name == "LastSegment")
                     {
-                        if (key < 0 || key > 255)
+                        if (key < 1 || key > 254)
                         {
                             e.Handled = true;
                             this.customDialogService.ShowMessageBox(Properties.Resources.ValueBetween1_254, string.Empty, MIOMessageBoxButtons.Ok, false);
@@ -520,7 +518,7 @@ namespace IXRIFEN.MIO.View.Views
                     return;
                 }
 
-                if (Convert.ToInt32(lastTextBox.Value) < 0 || Convert.ToInt32(lastTextBox.Value) > 255)
+                if (Convert.ToInt32(lastTextBox.Value) < 1 || Convert.ToInt32(lastTextBox.Value) > 254)
                 {
                     e.Handled = true;
                     if (lastTextBox.Text.Length > 1)
