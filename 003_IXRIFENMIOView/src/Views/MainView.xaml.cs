@@ -138,7 +138,7 @@ namespace IXRIFEN.MIO.View.Views
 
 				if (objTabSettings != null && objTabSettings.Count > 0)
 				{
-					// The wait cursor is reset after the loop, but not if an exception leaves the
+					// The wait cursor is reset after the loop, and also if an exception leaves the
 					// loop early.
 					System.Windows.Input.Mouse.OverrideCursor = System.Windows.Input.Cursors.Wait;
 					// Dynamic tabs are inserted from index 3, after the first three fixed tabs.
@@ -229,6 +229,7 @@ namespace IXRIFEN.MIO.View.Views
 							if (!Constants.bIsTabVisible)
 							{
 								this.ClearDynamicTabs("");
+								tab = 3;
 								continue;
 							}
 						}
@@ -278,6 +279,7 @@ namespace IXRIFEN.MIO.View.Views
 			}
 			catch (Exception ex)
 			{
+				System.Windows.Input.Mouse.OverrideCursor = null;
 				throw ex;
 			}
 		}
