@@ -128,10 +128,11 @@ namespace IXRIFEN.MIO.View.Views
 
                     Visibility isVisible;
                     // Rows named "Reserved" (any case) stay hidden regardless of IsVisible; this
-                    // branch sets no row visibility itself.
+                    // branch collapses the row itself.
                     if (channel.Name.ToLower().Equals("Reserved".ToLower()))
                     {
                         isVisible = Visibility.Collapsed;
+                        e.Row.Visibility = isVisible;
                     }
                     else if (channel.Type.ToLower().Equals("SB".ToLower()) && channel.SBDisabled == true)
                     {
