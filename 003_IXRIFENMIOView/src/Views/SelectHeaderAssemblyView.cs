@@ -43,11 +43,16 @@ namespace IXRIFEN.MIO.View.Views
         /// <summary>
         /// SelectedRack's General.OrderingCode is read and trimmed, then broadcast under the
         /// "BaseRackSelectionChanged" token. A cleared selection leaves SelectedRack null and
-        /// throws here.
+        /// nothing is sent.
         /// </summary>
         private void ListView_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            string orderCode = ((SelectHeaderAssemblyViewModel)this.DataContext).SelectedRack.General.OrderingCode;
+            var selectedRack = ((SelectHeaderAssemblyViewModel)this.DataContext).SelectedRack;
+            if (selectedRack == null)
+            {
+                return;
+            }
+            string orderCode = selectedRack.General.OrderingCode;
             Messenger.Default.Send(new NotificationMessage<string>(orderCode.Trim(), string.Empty), "BaseRackSelectionChanged");
         }
         #endregion
