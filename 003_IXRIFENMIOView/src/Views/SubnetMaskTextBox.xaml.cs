@@ -131,8 +131,18 @@ namespace IXRIFEN.MIO.View.Views
 
                 foreach (string segment in incomingString.Split('.'))
                 {
+                    if (index >= target._segments.Count)
+                    {
+                        break;
+                    }
+
                     target._segments[index].Text = segment;
                     index++;
+                }
+
+                for (; index < target._segments.Count; index++)
+                {
+                    target._segments[index].Text = string.Empty;
                 }
 
                 target._suppressAddressUpdate = false;
