@@ -3,6 +3,7 @@ using IXRIFEN.MIO.DataControlLogic.Models;
 using IXRIFEN.MIO.Infrastructure;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Operation = IXRIFEN.MIO.DataControl.Models.Operation;
@@ -219,7 +220,7 @@ namespace IXRIFEN.MIO.DataControl
                     // Type 1, e.g. "DB 12.3": complete becomes 12.3, major 12 and minor 3.
                     string[] firstArray = localAddress.Split(' ');
 
-                    complete = Convert.ToDouble(firstArray[1]);
+                    complete = Convert.ToDouble(firstArray[1], CultureInfo.InvariantCulture);
 
                     string[] secondArray = firstArray[1].Split('.');
 
@@ -636,17 +637,17 @@ namespace IXRIFEN.MIO.DataControl
 
                         // Exactly one setting's device name may occur in the fieldbus address;
                         // none or several make SingleOrDefault return null or throw.
-                        string selectedMDM = masterPLCMappingSettings != null ? masterPLCMappingSettings.SingleOrDefault(m => channel.FieldBusAddress.Contains(m.FBDeviceName)).SelectedDeviceName.Name : null;
+                        string selectedMDM = masterPLCMappingSettings != null ? masterPLCMappingSettings.SingleOrDefault(m => channel.FieldBusAddress.Contains(m.FBDeviceName))?.SelectedDeviceName.Name : null;
 
-                        string startAddr = masterPLCMappingSettings != null ? masterPLCMappingSettings.SingleOrDefault(m => channel.FieldBusAddress.Contains(m.FBDeviceName)).MStartAddress : null;
+                        string startAddr = masterPLCMappingSettings != null ? masterPLCMappingSettings.SingleOrDefault(m => channel.FieldBusAddress.Contains(m.FBDeviceName))?.MStartAddress : null;
 
                         // Master-device-name subsets are rewritten in place with the selected
                         // device name, so the shared rule objects keep that text after this call.
-                        subset.Where(x => x.Type == SubsetType.MDMName).ToList().ForEach(s => s.Text = selectedMDM);
+                        subset?.Where(x => x.Type == SubsetType.MDMName).ToList().ForEach(s => s.Text = selectedMDM);
 
                         // Notation is lower-cased so that the "dec" check in ExecuteOperations is
                         // case-insensitive.
-                        string notation = masterPLCMappingSettings != null ? masterPLCMappingSettings.SingleOrDefault(m => channel.FieldBusAddress.Contains(m.FBDeviceName)).SelectedDeviceName.Notation.ToLower() : null;
+                        string notation = masterPLCMappingSettings != null ? masterPLCMappingSettings.SingleOrDefault(m => channel.FieldBusAddress.Contains(m.FBDeviceName))?.SelectedDeviceName.Notation.ToLower() : null;
 
                         if (subset != null)
                         {
@@ -699,13 +700,13 @@ namespace IXRIFEN.MIO.DataControl
 
                         Subset[] subset = this.chosenHeader.SelectedMasterMappingRelationShipList.FirstOrDefault(x => x.Make == selecteMake).MasterMappingRelationships.SingleOrDefault(h => h.Number == number)?.Subsets;
 
-                        string selectedMDM = masterPLCMappingSettings != null ? masterPLCMappingSettings.SingleOrDefault(m => channel.FieldBusAddress.Contains(m.FBDeviceName)).SelectedDeviceName.Name : null;
+                        string selectedMDM = masterPLCMappingSettings != null ? masterPLCMappingSettings.SingleOrDefault(m => channel.FieldBusAddress.Contains(m.FBDeviceName))?.SelectedDeviceName.Name : null;
 
-                        string startAddr = masterPLCMappingSettings != null ? masterPLCMappingSettings.SingleOrDefault(m => channel.FieldBusAddress.Contains(m.FBDeviceName)).MStartAddress : null;
+                        string startAddr = masterPLCMappingSettings != null ? masterPLCMappingSettings.SingleOrDefault(m => channel.FieldBusAddress.Contains(m.FBDeviceName))?.MStartAddress : null;
 
-                        subset.Where(x => x.Type == SubsetType.MDMName).ToList().ForEach(s => s.Text = selectedMDM);
+                        subset?.Where(x => x.Type == SubsetType.MDMName).ToList().ForEach(s => s.Text = selectedMDM);
 
-                        string notation = masterPLCMappingSettings != null ? masterPLCMappingSettings.SingleOrDefault(m => channel.FieldBusAddress.Contains(m.FBDeviceName)).SelectedDeviceName.Notation.ToLower() : null;
+                        string notation = masterPLCMappingSettings != null ? masterPLCMappingSettings.SingleOrDefault(m => channel.FieldBusAddress.Contains(m.FBDeviceName))?.SelectedDeviceName.Notation.ToLower() : null;
 
                         if (subset != null)
                         {
