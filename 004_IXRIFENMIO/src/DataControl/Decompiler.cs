@@ -95,6 +95,11 @@ namespace IXRIFEN.MIO.DataControl
                 var statusdatasize = ByteArrayToInt(configData.Skip(129).Take(2).ToArray());
                 statusData.Size = statusdatasize;
                 statusData.Name = "Status Bytes (SB)";
+                header.DeviceMemoryInfo.Add(inputBitData);
+                header.DeviceMemoryInfo.Add(inputWordData);
+                header.DeviceMemoryInfo.Add(outputBitData);
+                header.DeviceMemoryInfo.Add(outputWordData);
+                header.DeviceMemoryInfo.Add(statusData);
 
                 // Parameter Section of Config File.
                 int noOfParameterConfiguration = ByteArrayToInt(configData.Skip(131).Take(2).ToArray());
@@ -161,12 +166,12 @@ namespace IXRIFEN.MIO.DataControl
                     }
                     else
                     {
-                        // The value is chosen by comparing DataType with these literal strings. A
+                        // The value is chosen by comparing upper-case DataType with these literal strings. A
                         // parameter whose DataType string matches none of them gets no Value, but
                         // its bytes are still skipped by the cursor update below.
-                        switch (parameter.DataType)
+                        switch (parameter.DataType?.ToUpper())
                         {
-                            case "Bool":
+                            case "BOOL":
                                 valueByte = configData.Skip(startIndexForParameters + 13).Take(parameter.Size).ToArray();
                                 parameter.Value = ByteArrayToInt(valueByte).ToString();
                                 break;
@@ -268,6 +273,7 @@ namespace IXRIFEN.MIO.DataControl
                     var channelWordOffset = ByteArrayToInt(configData.Skip(startIndexForParameters + 17).Take(4).ToArray());
                     channel.ChannelWordOffset = channelWordOffset;
                     startIndexForParameters += sizeOfChannelInBytes;
+                    header.ProcessDataChannels.Add(channel);
 
                 }
                 // I/O module records begin immediately after the last station channel record. The
@@ -366,6 +372,11 @@ namespace IXRIFEN.MIO.DataControl
                     var statusdatasize = ByteArrayToInt(configData.Skip(startIndexForModule + 70).Take(2).ToArray());
                     statusData.Size = statusdatasize;
                     statusData.Name = "Status Bytes (SB)";
+                    iOModule.DeviceMemoryInfo.Add(inputBitData);
+                    iOModule.DeviceMemoryInfo.Add(inputWordData);
+                    iOModule.DeviceMemoryInfo.Add(outputBitData);
+                    iOModule.DeviceMemoryInfo.Add(outputWordData);
+                    iOModule.DeviceMemoryInfo.Add(statusData);
                     // Parameter Section of Config File.
                     int noOfParameterConfiguration = ByteArrayToInt(configData.Skip(startIndexForModule + 72).Take(2).ToArray());
                     int sizeOfParameterInBytes = 13;
@@ -408,9 +419,9 @@ namespace IXRIFEN.MIO.DataControl
                         var size = ByteArrayToInt(configData.Skip(startIndexForParameters + 9).Take(4).ToArray());
                         parameter.Size = size;
                         byte[] valueByte = new byte[10];
-                        switch (parameter.DataType)
+                        switch (parameter.DataType.ToUpper())
                         {
-                            case "Bool":
+                            case "BOOL":
                                 valueByte = configData.Skip(startIndexForParameters + 13).Take(parameter.Size).ToArray();
                                 parameter.Value = ByteArrayToInt(valueByte).ToString();
                                 break;
@@ -505,6 +516,7 @@ namespace IXRIFEN.MIO.DataControl
                         var channelWordOffset = ByteArrayToInt(configData.Skip(startIndexForParameters + 17).Take(4).ToArray());
                         channel.ChannelWordOffset = channelWordOffset;
                         startIndexForParameters += sizeOfChannelInBytes;
+                        iOModule.ProcessDataChannels.Add(channel);
 
                     }
 
@@ -763,9 +775,8 @@ namespace IXRIFEN.MIO.DataControl
         /// <exception cref="System.Exception">Parameter Data Invalid.</exception>
         internal static List<KeyValuePair<int, ParameterModel>> GetOnlineWrittenParameters(byte[] paramData)
         {
-            // Record layout: [0] module id, [1..4] index/subindex bytes, [4] value size, [6..9]
-            // value (Int32, little-endian), [10] write state. Byte [4] is read both as part of the
-            // index group and as the size.
+            // Record layout: [0] module id, [1..4] index/subindex bytes, [5] value size, [6..9]
+            // value (Int32, little-endian), [10] write state.
             const int PARAM_STRUCT_SIZE = 11;
             var decodedParamMembers = new List<KeyValuePair<int, ParameterModel>>();
 
@@ -815,7 +826,7 @@ namespace IXRIFEN.MIO.DataControl
                         pmStruct.Index = index;
                         pmStruct.SubIndex = subIndex;
 
-                        pmStruct.Size = Convert.ToInt32(bytesPerModule[4]);
+                        pmStruct.Size = Convert.ToInt32(bytesPerModule[5]);
                         var valueBytes = bytesPerModule.Skip(6).Take(4).ToArray();
                         int value = BitConverter.ToInt32(valueBytes, 0);
                         // The raw byte is cast to WriteValueState without range checking. Values
@@ -1894,9 +1905,9 @@ namespace IXRIFEN.MIO.DataControl
                         }
                         else if (diagnosticParameter1.DataType.ToLower() == ChannelAndParameterDataType.DINT.ToString().ToLower())
                         {
-                            // Int32 and UInt32 need four bytes, but this slot holds only two, so
-                            // those types throw here.
-                            text = BitConverter.ToInt32(slotDiagnosticBytesPerSlot, 0).ToString();
+                            // This slot holds only two bytes, so DInt and DWord codes are read
+                            // as 16-bit values.
+                            text = BitConverter.ToInt16(slotDiagnosticBytesPerSlot, 0).ToString();
                         }
                         else if (diagnosticParameter1.DataType.ToLower() == ChannelAndParameterDataType.WORD.ToString().ToLower())
                         {
@@ -1904,7 +1915,7 @@ namespace IXRIFEN.MIO.DataControl
                         }
                         else if (diagnosticParameter1.DataType.ToLower() == ChannelAndParameterDataType.DWORD.ToString().ToLower())
                         {
-                            text = BitConverter.ToUInt32(slotDiagnosticBytesPerSlot, 0).ToString();
+                            text = BitConverter.ToUInt16(slotDiagnosticBytesPerSlot, 0).ToString();
                         }
                         else if (diagnosticParameter1.DataType.ToLower() == ChannelAndParameterDataType.STRING.ToString().ToLower())
                         {
@@ -1999,7 +2010,7 @@ namespace IXRIFEN.MIO.DataControl
                                 }
                                 else if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.DINT.ToString().ToLower())
                                 {
-                                    text = BitConverter.ToInt32(valueBytes, 0).ToString();
+                                    text = BitConverter.ToInt16(valueBytes, 0).ToString();
                                 }
                                 else if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.WORD.ToString().ToLower())
                                 {
@@ -2007,7 +2018,7 @@ namespace IXRIFEN.MIO.DataControl
                                 }
                                 else if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.DWORD.ToString().ToLower())
                                 {
-                                    text = BitConverter.ToUInt32(valueBytes, 0).ToString();
+                                    text = BitConverter.ToUInt16(valueBytes, 0).ToString();
                                 }
                                 else if (diagnosticParameter.DataType.ToLower() == ChannelAndParameterDataType.STRING.ToString().ToLower())
                                 {
