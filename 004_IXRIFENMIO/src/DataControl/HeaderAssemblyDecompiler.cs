@@ -172,6 +172,11 @@ namespace IXRIFEN.MIO.DataControl
                 var sb_Size = configData.Skip(startIndex + 70).Take(2).ToArray();
                 sb.Size = ByteArrayToInt(sb_Size);
                 sb.Name = "Status Bytes (SB)";
+                header.DeviceMemoryInfo.Add(xBit);
+                header.DeviceMemoryInfo.Add(xWord);
+                header.DeviceMemoryInfo.Add(yBit);
+                header.DeviceMemoryInfo.Add(yWord);
+                header.DeviceMemoryInfo.Add(sb);
 
 
 
@@ -352,6 +357,7 @@ namespace IXRIFEN.MIO.DataControl
                     // Channel records are a fixed 23 bytes, so this keeps the offset in step even
                     // though the record's own fields are not summed.
                     startIndex = startIndex + 23;
+                    header.ProcessDataChannels.Add(c);
                 }
 
                 return header;
@@ -521,6 +527,11 @@ namespace IXRIFEN.MIO.DataControl
                         var sb_Size = configData.Skip(startIndexForModule + 70).Take(2).ToArray();
                         sb.Size = ByteArrayToInt(sb_Size);
                         sb.Name = "Status Bytes (SB)";
+                        moduleHeader.DeviceMemoryInfo.Add(xBit);
+                        moduleHeader.DeviceMemoryInfo.Add(xWord);
+                        moduleHeader.DeviceMemoryInfo.Add(yBit);
+                        moduleHeader.DeviceMemoryInfo.Add(yWord);
+                        moduleHeader.DeviceMemoryInfo.Add(sb);
 
                         int noOfParam = ByteArrayToInt(configData.Skip(startIndexForModule + 72).Take(2).ToArray());
 
@@ -688,6 +699,7 @@ namespace IXRIFEN.MIO.DataControl
 
 
                             startIndexForParam = startIndexForParam + 23;
+                            moduleHeader.ProcessDataChannels.Add(c);
                         }
 
                         // The next module record begins right after this module's last channel.
@@ -789,6 +801,10 @@ namespace IXRIFEN.MIO.DataControl
                 var yWord_Size = configData.Skip(startIndexForModule + 60).Take(4).ToArray();
                 yWord.Size = ByteArrayToInt(yWord_Size);
                 yWord.Name = "Output word data (QW)";
+                moduleHeader.DeviceMemoryInfo.Add(xBit);
+                moduleHeader.DeviceMemoryInfo.Add(xWord);
+                moduleHeader.DeviceMemoryInfo.Add(yBit);
+                moduleHeader.DeviceMemoryInfo.Add(yWord);
 
                 int paginationByte = ByteArrayToInt(configData.Skip(startIndexForModule + 64).Take(2).ToArray());
 
@@ -803,6 +819,7 @@ namespace IXRIFEN.MIO.DataControl
                     var sb_Size = configData.Skip(startIndexForModule + 70).Take(2).ToArray();
                     sb.Size = ByteArrayToInt(sb_Size);
                     sb.Name = "Status Bytes (SB)";
+                    moduleHeader.DeviceMemoryInfo.Add(sb);
 
                     int noOfParam = ByteArrayToInt(configData.Skip(startIndexForModule + 72).Take(2).ToArray());
 
@@ -818,10 +835,10 @@ namespace IXRIFEN.MIO.DataControl
 
                         Parameter param = new Parameter();
 
-                        var index = configData.Skip(startIndexForParam).Take(2).ToArray();
+                        var index = configData.Skip(startIndexForParam + 2).Take(2).ToArray();
                         param.Index = ByteArrayToInt(index);
 
-                        var subIndex = configData.Skip(startIndexForParam + 2).Take(1).ToArray();
+                        var subIndex = configData.Skip(startIndexForParam + 1).Take(1).ToArray();
                         param.SubIndex = Convert.ToUInt16(ByteArrayToInt(subIndex));
 
                         if (!Constants.IsGxWorksProjectUploaded)
@@ -954,6 +971,7 @@ namespace IXRIFEN.MIO.DataControl
                         c.ChannelWordOffset = ByteArrayToInt(wordoffset);
 
                         startIndexForParam = startIndexForParam + 23;
+                        moduleHeader.ProcessDataChannels.Add(c);
                     }
 
                     // Hands the caller the position right after the last channel, so the next slot
@@ -1318,7 +1336,7 @@ namespace IXRIFEN.MIO.DataControl
 
                             paramater.Index = parameterIndex;
                             paramater.SubIndex = parameterSubIndex;
-                            paramater.Size = Convert.ToInt32(paramDataResult[4]);
+                            paramater.Size = Convert.ToInt32(paramDataResult[5]);
 
                             // Reads 4 little-endian bytes as a signed int, so values at or above
                             // 0x80000000 show as negative.
