@@ -200,9 +200,14 @@ namespace IXRIFEN.MIO.DataControl.Models
             }
             else
             {
-                // With no I/O modules the sizes come from the primary header alone. If the
-                // collection has modules but none of them has an ID, module stays null here and
-                // the next dereference throws.
+                // With no I/O modules the sizes come from the primary header alone.
+                module = this.PrimaryHeader;
+            }
+
+            // If the collection has modules but none of them has an ID, the primary header is
+            // used as well.
+            if (module == null)
+            {
                 module = this.PrimaryHeader;
             }
 
@@ -296,11 +301,11 @@ namespace IXRIFEN.MIO.DataControl.Models
             get { return this.BaseRack.Position; }
             set
             {
-                // Moving back to the accepted position clears the dirty flag even if other
-                // properties are still changed.
+                // Moving back to the accepted position clears the dirty flag unless the user name
+                // has also changed.
                 if (originalPosition == value)
                 {
-                    this.IsDirty = false;
+                    this.IsDirty = origiralUserName != UserName;
                 }
                 else
                 {
@@ -499,9 +504,9 @@ namespace IXRIFEN.MIO.DataControl.Models
                     ioModuleModel.Position = pos + 1;
                     if (ioModuleModel.HasID && !ioModuleModel.IsReserved)
                     {
-                        // This reads the module just before the insertion point, so pos must be at
-                        // least 1 here. pos 0 would index -1 and throw.
-                        if (IOModuleCollection[pos-1].SlotNo != null)
+                        // This reads the module just before the insertion point when pos is at
+                        // least 1. At pos 0 the search below gives slot 1.
+                        if (pos > 0 && IOModuleCollection[pos-1].SlotNo != null)
                         {
                             ioModuleModel.SlotNo = IOModuleCollection[pos-1].SlotNo + 1;
                         }
@@ -537,14 +542,13 @@ namespace IXRIFEN.MIO.DataControl.Models
 
                     ioModuleModel.BaseRack = this;
                     // Modules at or after the insertion point shift down one position. Their slot
-                    // numbers also grow by one when the new module has an ID, including when it is
-                    // reserved.
+                    // numbers also grow by one when the new module has an ID and is not reserved.
                     foreach (var ioModule in IOModuleCollection)
                     {
                         if (ioModule.Position > pos)
                         {
                             ioModule.Position = ioModule.Position + 1;
-                            if (ioModuleModel.HasID)
+                            if (ioModuleModel.HasID && !ioModuleModel.IsReserved)
                             {
                                 if (ioModule.SlotNo != null)
                                 {
@@ -917,7 +921,7 @@ namespace IXRIFEN.MIO.DataControl.Models
             }
 
             //Considering primary header SPP
-            if (reservedModuleCount == 0)
+            if (reservedModuleCount == 0 && (parentHeader.IOModuleCollection.Count == 0 || !parentHeader.IOModuleCollection[0].ExtendsSystemPower))
             {
                 systemPowerMarginSum = systemPowerMarginSum + parentHeader.PrimaryHeader.SystemCurrentConsumption;
                 maxPower = maxPower + parentHeader.PrimaryHeader.SystemCurrentConsumption;
