@@ -431,7 +431,7 @@ namespace IXRIFEN.MIO.DataControl.Models
                 }
                 else
                 {
-                    this.ParentChannel.ForcedValue = Convert.ToDouble(s[0]);
+                    this.ParentChannel.ForcedValue = Convert.ToDouble((uint)s[0]);
                 }
             }
             catch (Exception)
