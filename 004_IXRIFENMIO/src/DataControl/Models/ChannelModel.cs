@@ -624,8 +624,8 @@ namespace IXRIFEN.MIO.DataControl.Models
                 else
                 {
                     // Throws FormatException on non-numeric text and OverflowException beyond
-                    // Int32.
-                    val = Convert.ToInt32(ActualValue);
+                    // Int64; the low 32 bits are kept so dword values above Int32 keep their bits.
+                    val = unchecked((int)Convert.ToInt64(ActualValue));
                 }
 
 
