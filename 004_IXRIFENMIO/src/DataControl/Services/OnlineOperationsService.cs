@@ -307,7 +307,7 @@ namespace IXRIFEN.MIO.DataControl.Services
                     var headerOrderCode = Encoding.UTF8.GetString(orderId.ToArray());
 
                     var v_Long = ByteArrayToInt(vendorId.Take(1).ToArray());
-                    var v_Short = ByteArrayToInt(version.Skip(1).Take(1).ToArray());
+                    var v_Short = ByteArrayToInt(vendorId.Skip(1).Take(1).ToArray());
                     var vendorIdJoined = Decompiler.VendorIDJoiner(v_Long, v_Short);
 
 
