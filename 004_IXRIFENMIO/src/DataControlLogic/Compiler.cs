@@ -643,7 +643,7 @@ namespace IXRIFEN.MIO.DataControlLogic
                     forceValueBytesPerChannel.Clear();
                     if (Enum.TryParse(item.Type, out ChannelType channelType))
                     {
-                        if (item.DataType != DataType.BITARRAY.ToString())
+                        if (item.DataType != DataType.BITARRAY.ToString() || item.ChannelBits == null)
                         {
                             PrepareForceValueListPerChannel(item, channelType, ref forceValueBytesPerChannel);
                             forceValueBytes.AddRange(forceValueBytesPerChannel);
@@ -657,7 +657,7 @@ namespace IXRIFEN.MIO.DataControlLogic
                             foreach (var bitChannel in item.ChannelBits)
                             {
                                 // Here a forced value of zero still produces a record. The clear
-                                // request below only emits bits whose value is above zero.
+                                // request below emits bits whose value is zero or above.
                                 if (bitChannel.ForcedValue != null && bitChannel.ForcedValue >= 0)
                                 {
                                     forceValueBytesPerChannel.Clear();
@@ -866,16 +866,16 @@ namespace IXRIFEN.MIO.DataControlLogic
                             var wrodOffset = item.ChannelWordOffset;
                             foreach (var bitChannel in item.ChannelBits)
                             {
-                                // Only bits forced with a value above zero get a clear record, and
-                                // the slot offset still advances for every bit.
-                                if (bitChannel.ForcedValue != null && bitChannel.ForcedValue > 0)
+                                // Only bits forced with a value of zero or above get a clear record,
+                                // and the slot offset still advances for every bit.
+                                if (bitChannel.ForcedValue != null && bitChannel.ForcedValue >= 0)
                                 {
                                     forceValueBytesPerChannel.Clear();
                                     byte forceType = channelType == ChannelType.INPUT ? (byte)ForceType.INPUT_FORCE : (byte)ForceType.OUTPUT_FORCE;
                                     forceValueBytesPerChannel.Add(forceType);
-                                    // An input bit array is addressed by the channel's bit offset
-                                    // for every bit. Outputs use the advancing word offset.
-                                    var offsetBytes = channelType == ChannelType.INPUT ? BuildByteArray(item.ChannelBitOffset, 4) : BuildByteArray(wrodOffset, 4);
+                                    // Each bit is addressed by the advancing word offset, as in the
+                                    // force request.
+                                    var offsetBytes = BuildByteArray(wrodOffset, 4);
                                     forceValueBytesPerChannel.AddRange(offsetBytes);
                                     forceValueBytesPerChannel.AddRange(new byte[1]);
                                     forceValueBytesPerChannel.AddRange(new byte[4]);
