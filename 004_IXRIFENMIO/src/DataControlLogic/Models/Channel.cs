@@ -15,6 +15,8 @@ namespace IXRIFEN.MIO.DataControlLogic.Models
     {
         private string onlineValue;
 
+        private ChannelBit[] channelBits;
+
         /// <summary>
         /// Gets or sets channel name
         /// </summary>
@@ -68,7 +70,30 @@ namespace IXRIFEN.MIO.DataControlLogic.Models
         /// <summary>
         /// Gets or sets channel bits
         /// </summary>
-        public ChannelBit[] ChannelBits { get; set; }
+        public ChannelBit[] ChannelBits
+        {
+            get => channelBits;
+            set
+            {
+                if (channelBits != null)
+                {
+                    foreach (var item in channelBits)
+                    {
+                        item.PropertyChanged -= ChannelBit_PropertyChanged;
+                    }
+                }
+
+                channelBits = value;
+
+                if (channelBits != null)
+                {
+                    foreach (var item in channelBits)
+                    {
+                        item.PropertyChanged += ChannelBit_PropertyChanged;
+                    }
+                }
+            }
+        }
 
         /// <summary>
         /// Gets or sets local address for display
@@ -150,7 +175,7 @@ namespace IXRIFEN.MIO.DataControlLogic.Models
         /// </summary>
         private void ChannelBit_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            if (e.PropertyName == "ForcedValue")
+            if (e.PropertyName == "ForcedValue" && BitSplitableChannel)
             {
                 // Calculate Channel Forced Value.
                 BitArray myBitArray;
