@@ -39,9 +39,8 @@ namespace IXRIFEN.MIO.DataControlLogic.Models
         {
             try
             {
-                // The list is replaced before scanning, so a failed load leaves it partly filled
-                // and later reads return that partial list.
-                headerDeviceDescriptionCollection = new List<HeaderInfo>();
+                // The list is filled separately and replaces the cache only after a complete scan.
+                var loadedCollection = new List<HeaderInfo>();
                 var folderPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "IXRIFEN", "IOConfigurator", "Headers");
                 List<string> fpaths = Directory.EnumerateFiles(folderPath, "*.mdd", SearchOption.AllDirectories).ToList();
                 foreach (var fPath in fpaths)
@@ -66,8 +65,11 @@ namespace IXRIFEN.MIO.DataControlLogic.Models
                                 var tmp = Path.Combine(dirPath, amdFileName + ".amd").DeSerialize<HeaderInfo>();
                                 // Only the mapping relationships and the mapping-parameters flag
                                 // are taken from the mapping file.
-                                header.MappingRelationships = tmp.MappingRelationships;
-                                header.General.MappingParametersRequired = tmp.General.MappingParametersRequired;
+                                if (tmp != null)
+                                {
+                                    header.MappingRelationships = tmp.MappingRelationships;
+                                    header.General.MappingParametersRequired = tmp.General.MappingParametersRequired;
+                                }
                             }
                             if (header.General.MasterMappingSupported)
                             {
@@ -88,9 +90,10 @@ namespace IXRIFEN.MIO.DataControlLogic.Models
                                 }
                             }
                         }
-                        headerDeviceDescriptionCollection.Add(header);
+                        loadedCollection.Add(header);
                     }
                 }
+                headerDeviceDescriptionCollection = loadedCollection;
             }
             catch (InvalidOperationException)
             {
