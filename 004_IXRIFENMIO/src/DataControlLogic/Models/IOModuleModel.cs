@@ -414,11 +414,17 @@ namespace IXRIFEN.MIO.DataControlLogic.Models
             }
             set
             {
-                // Going back to the original name clears the dirty flag without storing the value,
-                // so the module keeps its previous name.
+                // Going back to the original name clears the dirty flag, unless the position has
+                // also changed, and stores the value.
                 if (origiralUserName == value)
                 {
-                    IsDirty = false;
+                    IsDirty = originalPosition != Position;
+                    if (this.IOModule.UserName != value)
+                    {
+                        IOModule.UserName = value;
+                        RaisePropertyChanged("UserName");
+                        PropertiesChanged?.Invoke(this, new EventArgs());
+                    }
                     return;
                 }
 
@@ -594,11 +600,11 @@ namespace IXRIFEN.MIO.DataControlLogic.Models
             }
             set
             {
-                // The dirty flag follows only the position; going back to the original clears it
-                // even if other values changed.
+                // The dirty flag follows the position; going back to the original clears it
+                // unless the user name has also changed.
                 if (originalPosition == value)
                 {
-                    IsDirty = false;
+                    IsDirty = origiralUserName != UserName;
                 }
                 else
                 {
