@@ -156,6 +156,7 @@ namespace IXRIFEN.MIO.DataControlLogic.Models
     /// <summary>
     /// Module general class for storage and xml read/write
     /// </summary>
+    [DataContract(Name = "ModuleGeneral", Namespace = "")]
     public class ModuleGeneral : General
     {
         /// <summary>
