@@ -390,7 +390,7 @@ namespace IXRIFEN.MIO.DataControlLogic.Models
                                 {
                                     // In bit areas each bit gets its own numeric address, the
                                     // start address plus its running bit number.
-                                    info.ChannelBits[j].LocalAddress = localAddress + counter;
+                                    info.ChannelBits[j].LocalAddress = info.LocalAddress + j;
                                     info.ChannelBits[j].LocalAddressDisplay = String.Format("{0} {1}.{2}", info.Type, localAddress, counter);
                                     info.ChannelBits[j].DataType = ChannelAndParameterDataType.BOOL.ToString();
                                     counter++;
@@ -543,6 +543,10 @@ namespace IXRIFEN.MIO.DataControlLogic.Models
                         //Downloadable-parameters should be separated from project-parameters
                         if (parameterModel.DownloadEvent == 2 && parameterModel.IsDefaultValueChanged)
                         {
+                            if (DownloadableParameters == null)
+                            {
+                                DownloadableParameters = new List<ParameterModel>();
+                            }
                             DownloadableParameters.Add(parameterModel);
                         }
                     }
@@ -578,8 +582,8 @@ namespace IXRIFEN.MIO.DataControlLogic.Models
                             subParameterModel.OnlineEditable = (parameter.OnlineEditable == true && parameter.Access != 1) ? true : false;
                             if (!string.IsNullOrEmpty(parameterModel.Value))
                             {
-                                // The split uses the parent's data type, bit size and start bit.
-                                var subParameterValue = CalculateSubParameterValue(parameterModel.Value, parameterModel.DataType, parameterModel.BitSize, parameterModel.StartBit);
+                                // The split uses the parent's data type and the sub-parameter's bit size and start bit.
+                                var subParameterValue = CalculateSubParameterValue(parameterModel.Value, parameterModel.DataType, subParameterModel.BitSize, subParameterModel.StartBit);
                                 subParameterModel.Value = subParameterValue;
                             }
                             subParameterModel.IsInitializing = false;
@@ -840,7 +844,7 @@ namespace IXRIFEN.MIO.DataControlLogic.Models
                         }
                         else
                         {
-                            DownloadableParameters.Remove(senderParameter);
+                            DownloadableParameters.RemoveAll(p => p.Number == senderParameter.Number);
                         }
 
                     }
