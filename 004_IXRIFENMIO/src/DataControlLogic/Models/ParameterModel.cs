@@ -659,9 +659,9 @@ namespace IXRIFEN.MIO.DataControlLogic.Models
 			int numOfBits = dataTypeSize * 8;
 			BitArray valueByteArray;
 			BitArray bitArray;
-			// Converting to Int16 yields only 16 source bits, so BitSize above 16 throws, as does
+			// Converting to Int32 yields 32 source bits, so BitSize above 32 throws, as does
 			// non-numeric text.
-			byte[] valueByteArrayToFillDataType = BitConverter.GetBytes(System.Convert.ToInt16(Value));
+			byte[] valueByteArrayToFillDataType = BitConverter.GetBytes(System.Convert.ToInt32(Value));
 			bitArray = new BitArray(numOfBits);
 			valueByteArray = new BitArray(valueByteArrayToFillDataType);
 
