@@ -30,9 +30,8 @@ namespace IXRIFEN.MIO.DataControlLogic.Models
         {
             try
             {
-                // The list is replaced before files are read, so a failure part way through leaves
-                // a partly filled collection behind.
-                baseRackDescriptionCollection = new List<BaseRackInfo>();
+                // The list is filled separately and replaces the cache only after a complete scan.
+                var loadedCollection = new List<BaseRackInfo>();
 
                 // Searches subfolders too; every .mdd file found becomes one base rack entry.
                 foreach (var filePath in Directory.EnumerateFiles(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "IXRIFEN", "IOConfigurator", "BaseRacks"), "*.mdd", SearchOption.AllDirectories).ToList())
@@ -52,9 +51,10 @@ namespace IXRIFEN.MIO.DataControlLogic.Models
                         info.General.Icon = Path.Combine(folder, info.General.Icon);
                         info.General.Image = Path.Combine(folder, info.General.Image);
 
-                        baseRackDescriptionCollection.Add(info);
+                        loadedCollection.Add(info);
                     }
                 }
+                baseRackDescriptionCollection = loadedCollection;
             }
             catch (Exception)
             {

@@ -39,9 +39,8 @@ namespace IXRIFEN.MIO.DataControlLogic.Models
         {
             try
             {
-                // Replaced before scanning, so a failure partway through leaves a partial list in
-                // the cache.
-                ioModulerDeviceDescriptionCollection = new List<ModuleInfo>();
+                // The list is filled separately and replaces the cache only after a complete scan.
+                var loadedCollection = new List<ModuleInfo>();
                 var folderPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "IXRIFEN", "IOConfigurator", "IOModules");
                 List<string> fpaths = Directory.EnumerateFiles(folderPath, "*.mdd", SearchOption.AllDirectories).ToList();
                 foreach (var fpath in fpaths)
@@ -54,9 +53,10 @@ namespace IXRIFEN.MIO.DataControlLogic.Models
                         // folder.
                         module.General.Icon = Path.Combine(dirPath, module.General.Icon);
                         module.General.Image = Path.Combine(dirPath, module.General.Image);
-                        ioModulerDeviceDescriptionCollection.Add(module);
+                        loadedCollection.Add(module);
                     }
                 }
+                ioModulerDeviceDescriptionCollection = loadedCollection;
             }
             catch (InvalidOperationException)
             {
