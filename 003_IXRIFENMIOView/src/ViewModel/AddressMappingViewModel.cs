@@ -670,7 +670,6 @@ namespace IXRIFEN.MIO.View.ViewModel
                     // The cursor is reset only on success. An exception is rethrown and leaves the
                     // wait cursor in place.
                     Mouse.OverrideCursor = null;
-                    new CustomDialogService().ShowMessageBox(Resources.ValuesHaveBeenExportedInExcel, Resources.Info, MIOMessageBoxButtons.OK, false);
 
                 }
             }
@@ -743,12 +742,14 @@ namespace IXRIFEN.MIO.View.ViewModel
         }
         private void SaveExcel(C1XLBook book, string filePath)
         {
-            // A null or empty path skips saving without any log entry.
+            // A null or empty path skips saving without any log entry or success box.
             if (string.IsNullOrEmpty(filePath)) { return; }
             try
             {
                 book.Save(filePath);
                 messageRepository.AddNewMessage(string.Format(Resources.DataExportedToExcelAndSaved, filePath), MessageTypes.INFO);
+                Mouse.OverrideCursor = null;
+                new CustomDialogService().ShowMessageBox(Resources.ValuesHaveBeenExportedInExcel, Resources.Info, MIOMessageBoxButtons.OK, false);
             }
             catch (UnauthorizedAccessException uaccess)
             {
