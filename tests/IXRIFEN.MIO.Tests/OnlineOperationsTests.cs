@@ -58,6 +58,7 @@ namespace IXRIFEN.MIO.Tests
             this.device = new HeaderDevice(new HeaderDeviceOptions
             {
                 OrderingCode = OrderingCode,
+                VendorId = 0x0502,
                 DeviceVersion = "1.2.3.4",
                 HardwareVersion = "2.0.0.1",
                 FirmwareVersion = "3.1.0.0",
@@ -78,6 +79,7 @@ namespace IXRIFEN.MIO.Tests
             var info = await this.service.RequestHeaderInfoService();
 
             Assert.Equal(OrderingCode, info.HeaderOrderingCode.Replace("\0", string.Empty));
+            Assert.Equal("5.2", info.HeaderVendorId);
             Assert.Equal("1.2.3.4", info.DeviceVersion);
             Assert.Equal("2.0.0.1", info.HardwareVersion);
             Assert.Equal("3.1.0.0", info.FirmwareVersion);
