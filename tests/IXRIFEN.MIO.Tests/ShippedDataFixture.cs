@@ -16,7 +16,7 @@ namespace IXRIFEN.MIO.Tests
     {
         public ShippedDataFixture()
         {
-            string source = Path.Combine(RepositoryFolder(), "004_IXRIFENMIO", "ProgramData", "IXRIFEN", "IOConfigurator");
+            string source = Path.Combine(RepositoryFolder(), "IXRIFEN.MIO.DataControl", "ProgramData", "IXRIFEN", "IOConfigurator");
             string target = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "IXRIFEN", "IOConfigurator");
             if (Directory.Exists(target))
             {
