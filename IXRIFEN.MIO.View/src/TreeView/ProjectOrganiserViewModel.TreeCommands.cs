@@ -662,7 +662,6 @@ namespace IXRIFEN.MIO.View.TreeView
 
             if (result != null && result == true)
             {
-                //issue #1439
                 item?.ResetParametersToDefault();
 
                 //Update the default ModBus values

@@ -899,7 +899,7 @@ namespace IXRIFEN.MIO.View.ViewModel
             // A shared busy flag makes a repeated click ignored while connect, download or
             // upload is still running. It is cleared in finally, so every return inside the
             // try also releases it.
-            if (isServiceStarted) //Return; if the request is already in process, so ignoring subsequent requests in case user clicks on connect button after short interval(Mantis 20473)
+            if (isServiceStarted) //Return; if the request is already in process, so ignoring subsequent requests in case user clicks on connect button after short interval
                 return;
             else
                 isServiceStarted = true;
@@ -1557,7 +1557,7 @@ namespace IXRIFEN.MIO.View.ViewModel
 
                 // The busy flag is set only after the slot and configuration-info checks. The
                 // awaited steps before it can therefore overlap with another request.
-                if (isServiceStarted) //Return; if the request is already in process, so ignoring subsequent requests in case user clicks on connect button after short interval(Mantis 20473)
+                if (isServiceStarted) //Return; if the request is already in process, so ignoring subsequent requests in case user clicks on connect button after short interval
                     return;
                 else
                 {
@@ -1775,7 +1775,7 @@ namespace IXRIFEN.MIO.View.ViewModel
             bool? forceUpload = true;
             string tempOrderingCode = "";
             string tempVersion = "";
-            if (isServiceStarted) //Return; if the request is already in process, so ignoring subsequent requests in case user clicks on connect button after short interval(Mantis 20473)
+            if (isServiceStarted) //Return; if the request is already in process, so ignoring subsequent requests in case user clicks on connect button after short interval
                 return;
             else
                 isServiceStarted = true;
