@@ -407,18 +407,18 @@ namespace IXRIFEN.CommComponent
 				// data, with both numbers sent little-endian.
 				list.Add(49);
 				list.Add((byte)memoryType);
-				byte[] bytes = BitConverter.GetBytes(offset);
-				byte[] bytes2 = BitConverter.GetBytes(length);
+				byte[] offsetBytes = BitConverter.GetBytes(offset);
+				byte[] lengthBytes = BitConverter.GetBytes(length);
 				// The byte order is reversed on big-endian hosts so the device always receives
 				// little-endian values.
 				if (!BitConverter.IsLittleEndian)
 				{
-					Array.Reverse(bytes);
-					Array.Reverse(bytes2);
+					Array.Reverse(offsetBytes);
+					Array.Reverse(lengthBytes);
 				}
 
-				list.AddRange(bytes);
-				list.AddRange(bytes2);
+				list.AddRange(offsetBytes);
+				list.AddRange(lengthBytes);
 				list.AddRange(serviceData);
 				return CommunicateWithTransportLayer(list.ToArray());
 			}
@@ -434,8 +434,7 @@ namespace IXRIFEN.CommComponent
 				list.Add(64);
 
 				// Convert.ToByte throws OverflowException for counts outside 0 to 255.
-				byte numberOfParams2 = Convert.ToByte(numberOfParams);
-				list.Add(numberOfParams2);
+				list.Add(Convert.ToByte(numberOfParams));
 				list.AddRange(serviceData);
 				return await CommunicateWithTrasportLayerAsync(list.ToArray());
 			}
@@ -453,8 +452,7 @@ namespace IXRIFEN.CommComponent
 				List<byte> list = new List<byte>();
 				list.Add(65);
 
-				byte numberOfParams2 = Convert.ToByte(numberOfParams);
-				list.Add(numberOfParams2);
+				list.Add(Convert.ToByte(numberOfParams));
 				list.AddRange(serviceData);
 				return await CommunicateWithTrasportLayerAsync(list.ToArray());
 			}
@@ -472,8 +470,7 @@ namespace IXRIFEN.CommComponent
 				List<byte> list = new List<byte>();
 				list.Add(66);
 
-				byte numberOfParams2 = Convert.ToByte(numberOfParams);
-				list.Add(numberOfParams2);
+				list.Add(Convert.ToByte(numberOfParams));
 				// A count of zero sends only the code and count, so serviceData may be null in
 				// that case.
 				if (numberOfParams != 0)
@@ -526,8 +523,7 @@ namespace IXRIFEN.CommComponent
 			{
 				List<byte> list = new List<byte>();
 				list.Add(81);
-				byte numberOfParams2 = Convert.ToByte(numberOfParams);
-				list.Add(numberOfParams2);
+				list.Add(Convert.ToByte(numberOfParams));
 				list.AddRange(serviceData);
 				return await CommunicateWithTrasportLayerAsync(list.ToArray());
 			}
@@ -544,8 +540,7 @@ namespace IXRIFEN.CommComponent
 			{
 				List<byte> list = new List<byte>();
 				list.Add(82);
-				byte numberOfParams2 = Convert.ToByte(numberOfParams);
-				list.Add(numberOfParams2);
+				list.Add(Convert.ToByte(numberOfParams));
 				if (numberOfParams != 0)
 				{
 					list.AddRange(serviceData);
@@ -581,20 +576,20 @@ namespace IXRIFEN.CommComponent
 				list.Add(96);
 				// Slot number and sub-index must fit in one byte or Convert.ToByte throws; index
 				// and length each take two bytes.
-				byte b = Convert.ToByte(slotNumber);
-				byte[] bytes = BitConverter.GetBytes(index);
-				byte b2 = Convert.ToByte(subIndex);
-				byte[] bytes2 = BitConverter.GetBytes(length);
+				byte slotNumberByte = Convert.ToByte(slotNumber);
+				byte[] indexBytes = BitConverter.GetBytes(index);
+				byte subIndexByte = Convert.ToByte(subIndex);
+				byte[] lengthBytes = BitConverter.GetBytes(length);
 				if (!BitConverter.IsLittleEndian)
 				{
-					Array.Reverse(bytes);
-					Array.Reverse(bytes2);
+					Array.Reverse(indexBytes);
+					Array.Reverse(lengthBytes);
 				}
 				list.Add((byte)operation);
-				list.Add(b);
-				list.AddRange(bytes);
-				list.Add(b2);
-				list.AddRange(bytes2);
+				list.Add(slotNumberByte);
+				list.AddRange(indexBytes);
+				list.Add(subIndexByte);
+				list.AddRange(lengthBytes);
 				list.AddRange(serviceData);
 				return await CommunicateWithTrasportLayerAsync(list.ToArray());
 			}
@@ -753,8 +748,7 @@ namespace IXRIFEN.CommComponent
 			try
 			{
 				byte[] serviceData = { 0x23 };
-				var response = await CommunicateWithTrasportLayerAsync(serviceData);
-				return response;
+				return await CommunicateWithTrasportLayerAsync(serviceData);
 			}
 			catch (Exception)
 			{
@@ -1062,15 +1056,15 @@ namespace IXRIFEN.CommComponent
 			List<byte> list = new List<byte>();
 			list.Add(48);
 			list.Add((byte)memoryType);
-			byte[] bytes = BitConverter.GetBytes(offset);
-			byte[] bytes2 = BitConverter.GetBytes(length);
+			byte[] offsetBytes = BitConverter.GetBytes(offset);
+			byte[] lengthBytes = BitConverter.GetBytes(length);
 			if (!BitConverter.IsLittleEndian)
 			{
-				Array.Reverse(bytes);
-				Array.Reverse(bytes2);
+				Array.Reverse(offsetBytes);
+				Array.Reverse(lengthBytes);
 			}
-			list.AddRange(bytes);
-			list.AddRange(bytes2);
+			list.AddRange(offsetBytes);
+			list.AddRange(lengthBytes);
 			try
 			{
 				return await CommunicateWithTrasportLayerAsync(list.ToArray());
@@ -1087,15 +1081,15 @@ namespace IXRIFEN.CommComponent
 			List<byte> list = new List<byte>();
 			list.Add(48);
 			list.Add((byte)memoryType);
-			byte[] bytes = BitConverter.GetBytes(offset);
-			byte[] bytes2 = BitConverter.GetBytes((short)length);
+			byte[] offsetBytes = BitConverter.GetBytes(offset);
+			byte[] lengthBytes = BitConverter.GetBytes((short)length);
 			if (!BitConverter.IsLittleEndian)
 			{
-				Array.Reverse(bytes);
-				Array.Reverse(bytes2);
+				Array.Reverse(offsetBytes);
+				Array.Reverse(lengthBytes);
 			}
-			list.AddRange(bytes);
-			list.AddRange(bytes2);
+			list.AddRange(offsetBytes);
+			list.AddRange(lengthBytes);
 			try
 			{
 				return CommunicateWithTransportLayer(list.ToArray());
@@ -1115,8 +1109,7 @@ namespace IXRIFEN.CommComponent
 				list.Add(0xF1);
 
 				// The identifier is cut to 16 bits, so higher bits are lost without an error.
-				byte[] data = BitConverter.GetBytes((Int16)fieldbusIdentifier);
-				list.AddRange(data);
+				list.AddRange(BitConverter.GetBytes((Int16)fieldbusIdentifier));
 				return await CommunicateWithTrasportLayerAsync(list.ToArray());
 			}
 			catch (Exception)

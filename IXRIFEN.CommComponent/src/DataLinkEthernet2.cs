@@ -61,7 +61,7 @@ namespace IXRIFEN.CommComponent
         /// <summary>
         /// The temporary IPAD
         /// </summary>
-        private string tempIPAdddress = string.Empty;
+        private string pinnedDeviceIPAddress = string.Empty;
 
         /// <summary>
         /// The ip address
@@ -199,9 +199,9 @@ namespace IXRIFEN.CommComponent
         {
             try
             {
-                // Clearing tempIPAdddress lets the next connection accept a different responding
+                // Clearing pinnedDeviceIPAddress lets the next connection accept a different responding
                 // device.
-                this.tempIPAdddress = string.Empty;
+                this.pinnedDeviceIPAddress = string.Empty;
                 this.localEndPoint = null;
                 this.broadcastEndPoint = null;
                 this.senderEndPoint = null;
@@ -419,12 +419,12 @@ namespace IXRIFEN.CommComponent
 
                     // The first device to reply is pinned. A reply from any other address throws,
                     // until CloseConnection clears the pin.
-                    if (string.IsNullOrEmpty(this.tempIPAdddress))
+                    if (string.IsNullOrEmpty(this.pinnedDeviceIPAddress))
                     {
-                        this.tempIPAdddress = ((IPEndPoint)this.senderEndPoint).Address.ToString();
+                        this.pinnedDeviceIPAddress = ((IPEndPoint)this.senderEndPoint).Address.ToString();
                     }
 
-                    if (!((IPEndPoint)this.senderEndPoint).Address.ToString().Equals(this.tempIPAdddress))
+                    if (!((IPEndPoint)this.senderEndPoint).Address.ToString().Equals(this.pinnedDeviceIPAddress))
                     {
                         throw new Exception("Operation not allowed as more than one headers are connected via ethernet");
                     }

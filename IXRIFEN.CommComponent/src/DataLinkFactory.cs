@@ -7,9 +7,9 @@ namespace IXRIFEN.CommComponent
     public class DataLinkFactory
     {
         /// <summary>
-        /// The communication type
+        /// The data link handed out until another kind is requested
         /// </summary>
-        private static IDataLinkLayer2 retObj;
+        private static IDataLinkLayer2 cachedDataLink;
 
         /// <summary>
         /// Creates the data link instance.
@@ -23,9 +23,9 @@ namespace IXRIFEN.CommComponent
                 case CommunicationType.Serial:
                     // A new instance replaces the old one without disposing it, so the caller must
                     // dispose the previous link before switching types.
-                    if (!(retObj is DataLinkSerial2))
+                    if (!(cachedDataLink is DataLinkSerial2))
                     {
-                        retObj = new DataLinkSerial2();
+                        cachedDataLink = new DataLinkSerial2();
                     }
 
                     break;
@@ -33,31 +33,31 @@ namespace IXRIFEN.CommComponent
                 // Both Ethernet modes share one class; the mode itself is chosen later by
                 // Initialize.
                 case CommunicationType.EthernetViaHub:
-                    if (!(retObj is DataLinkEthernet2))
+                    if (!(cachedDataLink is DataLinkEthernet2))
                     {
-                        retObj = new DataLinkEthernet2();
+                        cachedDataLink = new DataLinkEthernet2();
                     }
 
                     break;
                 case CommunicationType.USB:
-                    if (!(retObj is DataLinkUSB2))
+                    if (!(cachedDataLink is DataLinkUSB2))
                     {
-                        retObj = new DataLinkUSB2();
+                        cachedDataLink = new DataLinkUSB2();
                     }
 
                     break;
 
                 // Any unrecognised communication type falls back to serial.
                 default:
-                    if (!(retObj is DataLinkSerial2))
+                    if (!(cachedDataLink is DataLinkSerial2))
                     {
-                        retObj = new DataLinkSerial2();
+                        cachedDataLink = new DataLinkSerial2();
                     }
 
                     break;
             }
 
-            return retObj;
+            return cachedDataLink;
         }
     }
 }

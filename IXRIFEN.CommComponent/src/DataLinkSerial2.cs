@@ -221,7 +221,7 @@ namespace IXRIFEN.CommComponent
                 // The first 6 bytes hold the header, 0xAA 0xAA followed by a 16-bit little-endian
                 // payload length. The total frame length is the payload length plus 8.
                 short payLoadLength = 6; // First time read minimum 6bytes.later based on the payload length again read those data
-                bool isFirst = false;
+                bool lengthKnown = false;
 
                 using (var timeoutCts = new CancellationTokenSource(this.timeout))
                 {
@@ -246,28 +246,27 @@ namespace IXRIFEN.CommComponent
                         }
 
                         ////payload Length will be found and stored in payLoadLength Variable
-                        if (readData.Count >= payLoadLength && !isFirst)
+                        if (readData.Count >= payLoadLength && !lengthKnown)
                         {
                             // Without the 0xAA 0xAA marker the expected length stays at 6, so any
                             // 6 or more bytes are returned as they are.
                             if (readData[0] == 0xAA && readData[1] == 0xAA)
                             {
-                                var take = new byte[0];
-                                take = readData.Skip(2).Take(2).ToArray();
+                                var lengthBytes = readData.Skip(2).Take(2).ToArray();
 
                                 // The wire format is little-endian, so on a big-endian host the
                                 // bytes are swapped before decoding.
                                 if (!BitConverter.IsLittleEndian)
                                 {
-                                    Array.Reverse(take);    // Trick for little Endian
+                                    Array.Reverse(lengthBytes);    // Trick for little Endian
                                 }
 
                                 // For example, length bytes 0x0A 0x00 give 10 + 8 = 18 total
                                 // bytes. A length above 32759 overflows short and becomes
                                 // negative, which ends the loop at once.
-                                payLoadLength = BitConverter.ToInt16(take, 0);
+                                payLoadLength = BitConverter.ToInt16(lengthBytes, 0);
                                 payLoadLength = (short)(payLoadLength + 8);
-                                isFirst = true;
+                                lengthKnown = true;
                             }
                         }
                     }

@@ -303,15 +303,15 @@ namespace IXRIFEN.CommComponent
                                 {
                                     if (this.TryReconnectDevice())
                                     {
-                                        var drivrErroData = this.writer.Write(data, this.timeout, out bytesWritten);
+                                        var transferResult = this.writer.Write(data, this.timeout, out bytesWritten);
 
                                         var errText = UsbDevice.LastErrorString;
-                                        if (drivrErroData == ErrorCode.IoTimedOut)
+                                        if (transferResult == ErrorCode.IoTimedOut)
                                         {
                                             errText = ErrorCode.IoTimedOut.ToString();
                                         }
 
-                                        if (drivrErroData != ErrorCode.None)
+                                        if (transferResult != ErrorCode.None)
                                         {
                                             throw new Exception(errText);
                                         }
@@ -348,18 +348,18 @@ namespace IXRIFEN.CommComponent
 
         private string GetProcessedErrorString(ErrorCode errorCode = ErrorCode.None)
         {
-            string drivrErroData = UsbDevice.LastErrorString;
+            string errorText = UsbDevice.LastErrorString;
 
-            if (string.IsNullOrEmpty(drivrErroData))
+            if (string.IsNullOrEmpty(errorText))
             {
-                drivrErroData = errorCode.ToString() + " Error occured while reading/writing to usb.";
+                errorText = errorCode.ToString() + " Error occured while reading/writing to usb.";
             }
             else
             {
-                drivrErroData = drivrErroData.Replace(Environment.NewLine, "  ") + "Error Number : " + UsbDevice.LastErrorNumber.ToString();
+                errorText = errorText.Replace(Environment.NewLine, "  ") + "Error Number : " + UsbDevice.LastErrorNumber.ToString();
             }
 
-            return drivrErroData;
+            return errorText;
         }
 
         /// <summary>
@@ -397,15 +397,15 @@ namespace IXRIFEN.CommComponent
                     {
                         if (this.TryReconnectDevice())
                         {
-                            var drivrErroData = this.reader.Read(buffer, timeout, out bytesRead);
+                            var transferResult = this.reader.Read(buffer, timeout, out bytesRead);
 
                             var errText = UsbDevice.LastErrorString;
-                            if (drivrErroData == ErrorCode.IoTimedOut)
+                            if (transferResult == ErrorCode.IoTimedOut)
                             {
                                 errText = ErrorCode.IoTimedOut.ToString();
                             }
 
-                            if (drivrErroData != ErrorCode.None)
+                            if (transferResult != ErrorCode.None)
                             {
                                 throw new Exception(errText);
                             }
@@ -586,14 +586,14 @@ namespace IXRIFEN.CommComponent
             // Tries up to 5 opens in a row with no delay between them. It stops at the first
             // success and throws DeviceDisconnectedException once all 5 fail. Other exceptions
             // propagate immediately.
-            int retryCount = 5;
+            int retryCount = Constants.Retries;
 
             do
             {
                 try
                 {
                     isConnected = this.OpenConnection();
-                    retryCount = 5;
+                    retryCount = Constants.Retries;
                 }
                 catch (DeviceDisconnectedException)
                 {

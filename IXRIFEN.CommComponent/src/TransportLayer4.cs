@@ -55,7 +55,7 @@ namespace IXRIFEN.CommComponent
         /// Bytes of service data per transport block; a positive "Layer4BlockSize" app setting
         /// overrides it.
         /// </summary>
-        int layer4BlockSize = 128;
+        int layer4BlockSize = Constants.Block_Size;
 
         /// <summary>
         /// Update Communication type of header
@@ -442,7 +442,7 @@ namespace IXRIFEN.CommComponent
         {
             try
             {
-                int intCnt;
+                int attemptsLeft;
                 byte[] respDataBlk;
                 // Phase 1 sends each request block and waits for an acknowledgement; phase 2
                 // collects the response blocks.
@@ -453,7 +453,7 @@ namespace IXRIFEN.CommComponent
 
                     // Each block gets up to 5 rounds; a negative or unknown acknowledgement costs
                     // one round plus a 100 ms wait.
-                    intCnt = 5;
+                    attemptsLeft = 5;
                     do
                     {
                         try
@@ -482,43 +482,43 @@ namespace IXRIFEN.CommComponent
                             {
                                 Array.Reverse(respByt);
                             }
-                            var respService = BitConverter.ToInt16(respByt, 0);
+                            var receivedAckType = BitConverter.ToInt16(respByt, 0);
 
 
-                            if (respService == (short)AcknowledgementType.PositiveAcknowledge)
+                            if (receivedAckType == (short)AcknowledgementType.PositiveAcknowledge)
                             {
-                                intCnt = 5;
+                                attemptsLeft = 5;
                                 // This break leaves only the inner do-loop, so the next request
                                 // block is sent next.
                                 break;
                             }
-                            else if (respService == (short)AcknowledgementType.USBCommunicationInProgressAcknowledge)
+                            else if (receivedAckType == (short)AcknowledgementType.USBCommunicationInProgressAcknowledge)
                             {
                                 // Another tool instance holds the header, so retrying cannot
                                 // succeed and the error is raised at once.
                                 throw new HeaderISConnectedToAnotherInstanceViaUSBException();
                             }
-                            else if (respService == (short)AcknowledgementType.EthernetCommunicationInProgressAcknowledge)
+                            else if (receivedAckType == (short)AcknowledgementType.EthernetCommunicationInProgressAcknowledge)
                             {
                                 throw new HeaderISConnectedToAnotherInstanceViaEthernetException();
                             }
                             else
                             {
-                                intCnt--;
+                                attemptsLeft--;
                                 Thread.Sleep(100);
                             }
                         }
                         catch (TimeoutException)
                         {
-                            intCnt--;
-                            if (intCnt <= 0)
+                            attemptsLeft--;
+                            if (attemptsLeft <= 0)
                             {
                                 throw;
                             }
                         }
-                    } while (intCnt > 0);
+                    } while (attemptsLeft > 0);
                     // Reached only when all 5 rounds received non-positive acknowledgements.
-                    if (intCnt <= 0)
+                    if (attemptsLeft <= 0)
                     {
                         throw new InvalidDataException(invalidDataErrorText);
                     }
@@ -526,11 +526,11 @@ namespace IXRIFEN.CommComponent
 
                 // Phase 2: a positive acknowledgement with block number 0 asks the header for the
                 // first response block.
-                intCnt = 5;
+                attemptsLeft = 5;
                 var respPackage = new byte[] { };
-                short packageIndex = 0;
-                byte[] cmdBlockNum = new byte[] { };
-                List<byte> reqServiceData = new List<byte>();
+                short lastBlockFlag = 0;
+                byte[] responseBlockNumber = new byte[] { };
+                List<byte> responseServiceData = new List<byte>();
 
                 AcknowledgementType ackType = AcknowledgementType.PositiveAcknowledge;
 
@@ -538,7 +538,7 @@ namespace IXRIFEN.CommComponent
                 {
                     try
                     {
-                        respPackage = dataLinkLayer2?.WritePortData(PrepareAcknowledgementBlock(ackType, cmdBlockNum), isDelayRequired);
+                        respPackage = dataLinkLayer2?.WritePortData(PrepareAcknowledgementBlock(ackType, responseBlockNumber), isDelayRequired);
                         if (respPackage == null || respPackage.Length == 0)
                         {
                             throw new Exception("No Data received");
@@ -552,11 +552,11 @@ namespace IXRIFEN.CommComponent
                         }
 
                         // Kept to echo this block number in the next acknowledgement.
-                        cmdBlockNum = respPackage.Skip(4).Take(2).ToArray();
+                        responseBlockNumber = respPackage.Skip(4).Take(2).ToArray();
 
                         if (!BitConverter.IsLittleEndian)
                         {
-                            Array.Reverse(cmdBlockNum);
+                            Array.Reverse(responseBlockNumber);
                         }
 
                         // Uses the same sum as outgoing blocks; a mismatch sends a negative
@@ -566,53 +566,53 @@ namespace IXRIFEN.CommComponent
                             ackType = AcknowledgementType.PositiveAcknowledge;
 
                             // Byte 7 is the last-block flag, and a value of 1 ends collection.
-                            packageIndex = Convert.ToInt16(respPackage[7]);
+                            lastBlockFlag = Convert.ToInt16(respPackage[7]);
 
                             // Data blocks are appended in the order received; block numbers are
                             // not checked for gaps or duplicates.
-                            reqServiceData.AddRange(respPackage.Skip(8));
-                            intCnt = 5;
+                            responseServiceData.AddRange(respPackage.Skip(8));
+                            attemptsLeft = 5;
                             break;
                         }
                         else
                         {
                             ackType = AcknowledgementType.NegativeAcknowledge;
-                            intCnt--;
+                            attemptsLeft--;
                         }
                     }
                     catch (TimeoutException)
                     {
-                        intCnt--;
-                        if (intCnt <= 0)
+                        attemptsLeft--;
+                        if (attemptsLeft <= 0)
                         {
                             throw;
                         }
                     }
-                } while (intCnt > 0);
+                } while (attemptsLeft > 0);
 
-                if (intCnt <= 0)
+                if (attemptsLeft <= 0)
                 {
                     throw new InvalidDataException(invalidDataErrorText);
                 }
 
                 // Keeps acknowledging and collecting blocks until one is flagged as last.
-                while (packageIndex != 1)
+                while (lastBlockFlag != 1)
                 {
                     byte[] chkRespPackage = new byte[] { };
-                    intCnt = 5;
+                    attemptsLeft = 5;
 
                     do
                     {
 
                         try
                         {
-                            chkRespPackage = dataLinkLayer2?.WritePortData(PrepareAcknowledgementBlock(ackType, cmdBlockNum), isDelayRequired);
+                            chkRespPackage = dataLinkLayer2?.WritePortData(PrepareAcknowledgementBlock(ackType, responseBlockNumber), isDelayRequired);
                             if (chkRespPackage == null || chkRespPackage.Length == 0)
                             {
                                 throw new Exception("No Data received");
                             }
 
-                            cmdBlockNum = chkRespPackage.Skip(4).Take(2).ToArray();
+                            responseBlockNumber = chkRespPackage.Skip(4).Take(2).ToArray();
 
                             if (chkRespPackage.Length == 6 && chkRespPackage[0] == 0x55
                                 && chkRespPackage[chkRespPackage.Length - 2] != 0 && chkRespPackage[chkRespPackage.Length - 2] != 0)
@@ -622,36 +622,36 @@ namespace IXRIFEN.CommComponent
 
                             if (!BitConverter.IsLittleEndian)
                             {
-                                Array.Reverse(cmdBlockNum);
+                                Array.Reverse(responseBlockNumber);
                             }
 
                             if ((chkRespPackage[6]) == CalculateChecksum(chkRespPackage))
                             {
                                 ackType = AcknowledgementType.PositiveAcknowledge;
 
-                                packageIndex = Convert.ToInt16(chkRespPackage[7]);
+                                lastBlockFlag = Convert.ToInt16(chkRespPackage[7]);
 
-                                reqServiceData.AddRange(chkRespPackage.Skip(8));
-                                intCnt = 5;
+                                responseServiceData.AddRange(chkRespPackage.Skip(8));
+                                attemptsLeft = 5;
                                 break;
                             }
                             else
                             {
                                 ackType = AcknowledgementType.NegativeAcknowledge;
-                                intCnt--;
+                                attemptsLeft--;
                             }
                         }
                         catch (TimeoutException)
                         {
-                            intCnt--;
-                            if (intCnt <= 0)
+                            attemptsLeft--;
+                            if (attemptsLeft <= 0)
                             {
                                 throw;
                             }
                         }
-                    } while (intCnt > 0);
+                    } while (attemptsLeft > 0);
 
-                    if (intCnt <= 0)
+                    if (attemptsLeft <= 0)
                     {
                         throw new InvalidDataException(invalidDataErrorText);
                     }
@@ -659,9 +659,9 @@ namespace IXRIFEN.CommComponent
 
                 // The last block is acknowledged without waiting on the reply, so the header knows
                 // collection is complete.
-                dataLinkLayer2?.WritePortData(PrepareAcknowledgementBlock(ackType, cmdBlockNum), isDelayRequired);
+                dataLinkLayer2?.WritePortData(PrepareAcknowledgementBlock(ackType, responseBlockNumber), isDelayRequired);
 
-                return reqServiceData.ToArray();
+                return responseServiceData.ToArray();
             }
             catch (Exception)
             {

@@ -67,33 +67,32 @@ namespace IXRIFEN.MIO.Infrastructure
 
             bool result = true;
 
-            BitArray destAddrBitArray;
-            BitArray gatewayBitArray = null;
-            int[] bitValues = StringToIntArray(iPAddress);
+            BitArray gatewayBits;
+            BitArray maskedGatewayBits = null;
             // BitArray(int[]) takes 32 bits from each int, so the 32 ints of 0 or 1 give 1024
             // bits; only the lowest bit of each block of 32 holds the address bit.
-            BitArray destAddrBits = new BitArray(bitValues);
+            BitArray ipAddressBits = new BitArray(StringToIntArray(iPAddress));
 
-            destAddrBitArray = new BitArray(StringToIntArray(defaultGateway));
+            gatewayBits = new BitArray(StringToIntArray(defaultGateway));
 
             //subnet mask to  bitarray
-            BitArray bitObj = new BitArray(StringToIntArray(subnetMask));
+            BitArray subnetMaskBits = new BitArray(StringToIntArray(subnetMask));
 
             //perform bitwise AND operation
-            BitArray result1 = destAddrBits.And(bitObj);
+            BitArray maskedIpAddressBits = ipAddressBits.And(subnetMaskBits);
 
-            // BitArray.And changes the array it is called on, so destAddrBitArray is overwritten
+            // BitArray.And changes the array it is called on, so gatewayBits is overwritten
             // with the masked gateway.
-            gatewayBitArray = destAddrBitArray.And(bitObj);
+            maskedGatewayBits = gatewayBits.And(subnetMaskBits);
 
             // Convert Bitarray into ByteArray
-            byte[] byte1 = BitArrayToByteArray(result1);
-            byte[] byte2 = BitArrayToByteArray(gatewayBitArray);
+            byte[] ipNetworkBytes = BitArrayToByteArray(maskedIpAddressBits);
+            byte[] gatewayNetworkBytes = BitArrayToByteArray(maskedGatewayBits);
             // All bytes are compared instead of stopping at the first difference; the result is
             // the same either way.
-            for (int i = 0; i < byte1.Length; i++)
+            for (int i = 0; i < ipNetworkBytes.Length; i++)
             {
-                if (byte1[i] != byte2[i])
+                if (ipNetworkBytes[i] != gatewayNetworkBytes[i])
                 {
                     result = false;
                 }

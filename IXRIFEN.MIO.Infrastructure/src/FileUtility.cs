@@ -116,12 +116,12 @@ namespace IXRIFEN.MIO.Infrastructure
             {
                 // System.Version needs two to four numeric parts, so a string like "1" throws
                 // ArgumentException.
-                System.Version version1 = new System.Version(configuredVersion);
-                System.Version version2 = new System.Version(targetVersion);
+                System.Version configured = new System.Version(configuredVersion);
+                System.Version target = new System.Version(targetVersion);
 
                 // Only the major parts are compared, e.g. "2.0" against "2.9" gives true and "3.1"
                 // against "2.9" gives false.
-                if (version2.Major >= version1.Major)
+                if (target.Major >= configured.Major)
                 {
                     return true;
                 }

@@ -145,30 +145,30 @@ namespace IXRIFEN.MIO.Infrastructure
                     this.listIOAddress = new Dictionary<IOLinkSlaveChannel, List<KeyValuePair<AddressMappingMemoryType, int>>>();
                 }
 
-                List<KeyValuePair<AddressMappingMemoryType, int>> objList = new List<KeyValuePair<AddressMappingMemoryType, int>>();
+                List<KeyValuePair<AddressMappingMemoryType, int>> portAddresses = new List<KeyValuePair<AddressMappingMemoryType, int>>();
 
                 // Each port keeps at most one entry per memory type; a second Add for the same
                 // type leaves the first value in place.
                 if (listIOAddress.ContainsKey(PortNo))
                 {
-                    listIOAddress.TryGetValue(PortNo, out objList);
-                    if (objList != null)
+                    listIOAddress.TryGetValue(PortNo, out portAddresses);
+                    if (portAddresses != null)
                     {
-                        bool isPreserved = false;
-                        foreach (var item in objList)
+                        bool hasMemoryType = false;
+                        foreach (var item in portAddresses)
                         {
                             if (item.Key == memoryType)
                             {
-                                isPreserved = true;
+                                hasMemoryType = true;
                                 break;
                             }
                         }
-                        if (!isPreserved)
+                        if (!hasMemoryType)
                         {
-                            objList.Add(new KeyValuePair<AddressMappingMemoryType, int>(memoryType, value));
+                            portAddresses.Add(new KeyValuePair<AddressMappingMemoryType, int>(memoryType, value));
                             // The list is the same instance already stored for this port, so this
                             // assignment changes nothing.
-                            this.listIOAddress[PortNo] = objList;
+                            this.listIOAddress[PortNo] = portAddresses;
                         }
 
                     }
@@ -176,8 +176,8 @@ namespace IXRIFEN.MIO.Infrastructure
                 else
                 {
                     // The first address for a port creates that port's list.
-                    objList.Add(new KeyValuePair<AddressMappingMemoryType, int>(memoryType,value));
-                    this.listIOAddress.Add(PortNo, objList);
+                    portAddresses.Add(new KeyValuePair<AddressMappingMemoryType, int>(memoryType,value));
+                    this.listIOAddress.Add(PortNo, portAddresses);
                 }
             }
             catch

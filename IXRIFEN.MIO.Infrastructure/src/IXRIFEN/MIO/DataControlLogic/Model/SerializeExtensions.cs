@@ -42,8 +42,8 @@ namespace IXRIFEN.MIO.DataControlLogic.Model
                         // Writing uses DataContractSerializer, while both DeSerialize overloads
                         // read with XmlSerializer, so a type must be readable by both for a saved
                         // file to load back.
-                        var obj = new DataContractSerializer(typeof(T));
-                        obj.WriteObject(writer, data);
+                        var serializer = new DataContractSerializer(typeof(T));
+                        serializer.WriteObject(writer, data);
                     }
                 }
             }
@@ -86,11 +86,11 @@ namespace IXRIFEN.MIO.DataControlLogic.Model
             {
                 // XmlSerializer reports malformed or mismatched XML as InvalidOperationException.
                 var deserializer = new System.Xml.Serialization.XmlSerializer(typeof(T));
-                T factory = (T)deserializer.Deserialize(fileStreamObject);
+                T result = (T)deserializer.Deserialize(fileStreamObject);
                 // The stream is closed here only on success; on an exception it stays open for the
                 // caller to dispose.
                 fileStreamObject.Close();
-                return factory;
+                return result;
             }
             catch (InvalidOperationException)
             {
