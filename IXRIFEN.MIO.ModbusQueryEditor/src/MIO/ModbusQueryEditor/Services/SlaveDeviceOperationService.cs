@@ -52,8 +52,8 @@ namespace IXRIFEN.MIO.ModbusQueryEditor.Services
             {
                 // Takes the first run of digits, e.g. "Station 12" gives 12; names without digits
                 // are skipped.
-                var stationID = Regex.Match(station, @"\d+").Value;
-                if (int.TryParse(stationID, out int stationNumber))
+                var stationNumberText = Regex.Match(station, @"\d+").Value;
+                if (int.TryParse(stationNumberText, out int stationNumber))
                 {
                     stationNumberList.Add(stationNumber);
                 }

@@ -172,12 +172,12 @@ namespace IXRIFEN.MIO.ModbusQueryEditor.ViewModels
                     styleLabel.BorderLeft = XLLineStyleEnum.Medium;
                     styleLabel.BorderRight = XLLineStyleEnum.Medium;
 
-                    XLStyle boldStyle2 = new XLStyle(book);
-                    boldStyle2.Font = new XLFont("Arial", 10, false, false);
-                    boldStyle2.BorderBottom = XLLineStyleEnum.Thin;
-                    boldStyle2.BorderTop = XLLineStyleEnum.Thin;
-                    boldStyle2.BorderLeft = XLLineStyleEnum.Thin;
-                    boldStyle2.BorderRight = XLLineStyleEnum.Thin;
+                    XLStyle cellStyle = new XLStyle(book);
+                    cellStyle.Font = new XLFont("Arial", 10, false, false);
+                    cellStyle.BorderBottom = XLLineStyleEnum.Thin;
+                    cellStyle.BorderTop = XLLineStyleEnum.Thin;
+                    cellStyle.BorderLeft = XLLineStyleEnum.Thin;
+                    cellStyle.BorderRight = XLLineStyleEnum.Thin;
 
                     // set column widths
                     sheet.Columns[1].Width = 1000;
@@ -230,7 +230,7 @@ namespace IXRIFEN.MIO.ModbusQueryEditor.ViewModels
                     foreach (var item in IOMapping.IOMappingStatusControl)
                     {
                         sheet[rowno, colno].Value = item.No.ToString();
-                        sheet[rowno, colno].Style = boldStyle2;
+                        sheet[rowno, colno].Style = cellStyle;
                         // Each data row merges the same column pairs as row 4, so Byte1, Byte0 and
                         // the address sit under their headers. The fixed end columns 3, 5 and 7
                         // assume colno is 1.
@@ -238,17 +238,17 @@ namespace IXRIFEN.MIO.ModbusQueryEditor.ViewModels
                         book.Sheets[0].MergedCells.Add(cellRangeStatusNo);
 
                         sheet[rowno, colno + 1].Value = item.Byte1;
-                        sheet[rowno, colno + 1].Style = boldStyle2;
+                        sheet[rowno, colno + 1].Style = cellStyle;
                         XLCellRange cellRangeStatusTwice = new XLCellRange(rowno, rowno, colno + 3, 5);
                         book.Sheets[0].MergedCells.Add(cellRangeStatusTwice);
 
                         sheet[rowno, colno + 3].Value = item.Byte0;
-                        sheet[rowno, colno + 3].Style = boldStyle2;
+                        sheet[rowno, colno + 3].Style = cellStyle;
                         XLCellRange cellRangeStatustriple = new XLCellRange(rowno, rowno, colno + 5, 7);
                         book.Sheets[0].MergedCells.Add(cellRangeStatustriple);
 
                         sheet[rowno, colno + 5].Value = item.IWQWAddress;
-                        sheet[rowno, colno + 5].Style = boldStyle2;
+                        sheet[rowno, colno + 5].Style = cellStyle;
                         rowno++;
                     }
 
@@ -288,25 +288,25 @@ namespace IXRIFEN.MIO.ModbusQueryEditor.ViewModels
                     foreach (var item in IOMapping.IOMappingQueryDetail)
                     {
                         sheet[rowno, colno].Value = item.GroupNo.ToString();
-                        sheet[rowno, colno].Style = boldStyle2;
+                        sheet[rowno, colno].Style = cellStyle;
 
                         sheet[rowno, colno + 1].Value = item.QueryNo.ToString();
-                        sheet[rowno, colno + 1].Style = boldStyle2;
+                        sheet[rowno, colno + 1].Style = cellStyle;
 
                         sheet[rowno, colno + 2].Value = item.SlaveDevice;
-                        sheet[rowno, colno + 2].Style = boldStyle2;
+                        sheet[rowno, colno + 2].Style = cellStyle;
 
                         sheet[rowno, colno + 3].Value = item.Functioncode;
-                        sheet[rowno, colno + 3].Style = boldStyle2;
+                        sheet[rowno, colno + 3].Style = cellStyle;
 
                         sheet[rowno, colno + 4].Value = item.StartingAddress;
-                        sheet[rowno, colno + 4].Style = boldStyle2;
+                        sheet[rowno, colno + 4].Style = cellStyle;
 
                         sheet[rowno, colno + 5].Value = item.Quanity;
-                        sheet[rowno, colno + 5].Style = boldStyle2;
+                        sheet[rowno, colno + 5].Style = cellStyle;
 
                         sheet[rowno, colno + 6].Value = item.IWQWAddress;
-                        sheet[rowno, colno + 6].Style = boldStyle2;
+                        sheet[rowno, colno + 6].Style = cellStyle;
 
                         rowno++;
 

@@ -153,37 +153,37 @@ namespace IXRIFEN.MIO.ModbusQueryEditor.ViewModels
         {
             try
             {
-                EditGroup groupNo = notificationMessage.Content;
+                EditGroup editGroup = notificationMessage.Content;
                 // The affected queries are captured with ToList before DeleteGroup runs, so they
                 // can be renumbered and added back after the group's rows are removed.
-                List<ModbusQuery> UpdateGroupNoInDatagrid = ModbusQueries.Where(x => x.GroupNo == groupNo.OldGroupNo).ToList();
+                List<ModbusQuery> UpdateGroupNoInDatagrid = ModbusQueries.Where(x => x.GroupNo == editGroup.OldGroupNo).ToList();
                 this.DeleteGroup(true); // Delete
                 foreach (ModbusQuery query in UpdateGroupNoInDatagrid)
                 {
                     // The new group number is copied into the rule, the options and the mapping
                     // entries. Each of these keeps its own GroupNo, so it has to match its query.
-                    query.Group = String.Format(Resources.GroupNameFormat, groupNo.NewGroupNo);
-                    query.GroupNo = groupNo.NewGroupNo;
-                    if (query.EditMethod.Rule != null) { query.EditMethod.Rule.GroupNo = groupNo.NewGroupNo; }
+                    query.Group = String.Format(Resources.GroupNameFormat, editGroup.NewGroupNo);
+                    query.GroupNo = editGroup.NewGroupNo;
+                    if (query.EditMethod.Rule != null) { query.EditMethod.Rule.GroupNo = editGroup.NewGroupNo; }
                     if (query.EditMethod.Options != null)
                     {
                         foreach (OptionModbus option in query.EditMethod.Options)
                         {
-                            option.GroupNo = groupNo.NewGroupNo;
+                            option.GroupNo = editGroup.NewGroupNo;
                         }
                     }
                     if (query.SelectingMappingAddress != null)
                     {
                         foreach (SelectingMapping mapping in query.SelectingMappingAddress)
                         {
-                            mapping.GroupNo = groupNo.NewGroupNo;
+                            mapping.GroupNo = editGroup.NewGroupNo;
                         }
                     }
 
                     ModbusQueries.Add(query);
                     // This line sets the field selectedQueryItem, not the property
                     // SelectedQueryItem.
-                    selectedQueryItem.GroupNo = groupNo.NewGroupNo;
+                    selectedQueryItem.GroupNo = editGroup.NewGroupNo;
                 }
                 ObservableCollection<mddQueryData> allData = GenerateQueryParameter();
                 SendNotoficationQueryUpdate(allData);
@@ -205,7 +205,7 @@ namespace IXRIFEN.MIO.ModbusQueryEditor.ViewModels
                 ModbusSettingParameter = new ObservableCollection<ModbusSetting>();
                 foreach (var item in notificationMessage.Content)
                 {
-                    var modblist = new ModbusSetting
+                    var setting = new ModbusSetting
                     {
                         ParameterName = item.ParameterName,
                         ParameterNameDefaultText = item.ParameterNameDefaultText,
@@ -214,7 +214,7 @@ namespace IXRIFEN.MIO.ModbusQueryEditor.ViewModels
                         Comment = item.Comment,
                         EditMethod = item.EditMethod
                     };
-                    ModbusSettingParameter.Add(modblist);
+                    ModbusSettingParameter.Add(setting);
                 }
             }
             catch (Exception)
@@ -315,7 +315,7 @@ namespace IXRIFEN.MIO.ModbusQueryEditor.ViewModels
                     ModbusSettingParameter = new ObservableCollection<ModbusSetting>();
                     foreach (var item in notificationMessage.Content)
                     {
-                        var modblist = new ModbusSetting
+                        var setting = new ModbusSetting
                         {
                             ParameterName = item.ParameterName,
                             ParameterNameDefaultText = item.ParameterNameDefaultText,
@@ -324,7 +324,7 @@ namespace IXRIFEN.MIO.ModbusQueryEditor.ViewModels
                             Comment = item.Comment,
                             EditMethod = item.EditMethod
                         };
-                        ModbusSettingParameter.Add(modblist);
+                        ModbusSettingParameter.Add(setting);
                         
                     }
                     // In the basic-setting validation flow, the values are only accepted here and

@@ -34,26 +34,25 @@ namespace IXRIFEN.MIO.ModbusQueryEditor.ViewModels
         {
             try
             {
-                OpenFileDialog openFileDialog = new OpenFileDialog
+                using (OpenFileDialog openFile = new OpenFileDialog
                 {
                     Filter = Resources.ImportFiles + " (*.mioexp)|*.mioexp",
                     Title = Resources.ImportTitle,
                     ValidateNames = true,
                     AddExtension = true,
                     DefaultExt = "*.mioexp"
-                };
-                using (OpenFileDialog openFile = openFileDialog)
+                })
                 {
                     if (openFile.ShowDialog() == DialogResult.OK && !string.IsNullOrEmpty(openFile.FileName))
                     {
-                        string tempToDecrypt = string.Empty;
+                        string decryptedFilePath = string.Empty;
                         ModbusImportExport modbusImportExport = null;
                         try
                         {
-                            tempToDecrypt = Path.GetDirectoryName(openFile.FileName) + "\\" + tmpImportFileName;
-                            DecryptFile(openFile.FileName, tempToDecrypt);// decrypt the file
-                            if (File.Exists(tempToDecrypt))
-                                modbusImportExport = SerializeExtensions.DeSerialize<ModbusImportExport>(tempToDecrypt);
+                            decryptedFilePath = Path.GetDirectoryName(openFile.FileName) + "\\" + tmpImportFileName;
+                            DecryptFile(openFile.FileName, decryptedFilePath);// decrypt the file
+                            if (File.Exists(decryptedFilePath))
+                                modbusImportExport = SerializeExtensions.DeSerialize<ModbusImportExport>(decryptedFilePath);
                         }
                         catch (Exception)
                         {
@@ -62,7 +61,7 @@ namespace IXRIFEN.MIO.ModbusQueryEditor.ViewModels
                         }
                         finally
                         {
-                            File.Delete(tempToDecrypt);
+                            File.Delete(decryptedFilePath);
                         }
                         if (modbusImportExport is null)
                             return;

@@ -23,26 +23,22 @@ namespace IXRIFEN.MIO.ModbusQueryEditor.ViewModels
         {
             try
             {
-                List<ModbusQuery> Added_data = new List<ModbusQuery>();
-                List<ModbusQuery> remove_query = new List<ModbusQuery>();
+                List<ModbusQuery> neighbourQueryRows = new List<ModbusQuery>();
+                List<ModbusQuery> selectedQueryRows = new List<ModbusQuery>();
                 foreach (var query in ModbusQueries.Where(x => x.GroupNo == groupNo))
                 {
-                    var add_query = new ModbusQuery();
-                    add_query = query;
-
-
                     // Only rows with a non-null Name take part in the swap; rows in the group with
                     // a null Name keep their QueryNo and stay in place.
                     if (query.QueryNo == queryNoToAdjust && query.Name != null)
-                        remove_query.Add(add_query);
+                        selectedQueryRows.Add(query);
                     else if (query.QueryNo == queryNoTobeUpdatedApartFromSelectedQuery && query.Name != null)
-                        Added_data.Add(add_query);
+                        neighbourQueryRows.Add(query);
 
                 }
                 // All rows of both queries are taken out before any is renumbered, so a lookup by
                 // GroupNo, QueryNo and Name never matches a row that already carries its new
                 // number.
-                foreach (var query in Added_data)
+                foreach (var query in neighbourQueryRows)
                 {
                     if (ModbusQueries.Any(i => i.GroupNo == query.GroupNo && i.QueryNo == query.QueryNo && i.Name == query.Name))
                     {
@@ -50,7 +46,7 @@ namespace IXRIFEN.MIO.ModbusQueryEditor.ViewModels
                         ModbusQueries.Remove(item);
                     }
                 }
-                foreach (var query in remove_query)
+                foreach (var query in selectedQueryRows)
                 {
                     if (ModbusQueries.Any(i => i.GroupNo == query.GroupNo && i.QueryNo == query.QueryNo && i.Name == query.Name))
                     {
@@ -60,7 +56,7 @@ namespace IXRIFEN.MIO.ModbusQueryEditor.ViewModels
                 }
                 // The rows of the other query take the selected query's number. The number on the
                 // rule, the options and the mapping addresses is kept in step with it.
-                foreach (var query in Added_data)
+                foreach (var query in neighbourQueryRows)
                 {
                     query.QueryNo = queryNoToAdjust;
                     query.SubGroup = string.Format(Resources.QueryNameFormat, queryNoToAdjust);
@@ -87,7 +83,7 @@ namespace IXRIFEN.MIO.ModbusQueryEditor.ViewModels
                 // The selected query's rows take the other query's number, finishing the swap. The
                 // removed rows are put back at the end of the collection, so list order is no
                 // longer query order.
-                foreach (var query in remove_query)
+                foreach (var query in selectedQueryRows)
                 {
                     query.QueryNo = queryNoTobeUpdatedApartFromSelectedQuery;
                     query.SubGroup = string.Format(Resources.QueryNameFormat, queryNoTobeUpdatedApartFromSelectedQuery);
@@ -144,13 +140,12 @@ namespace IXRIFEN.MIO.ModbusQueryEditor.ViewModels
         {
             try
             {
-                IOModuleModel iOModuleData = IOModuleData;
                 this.IOModule = new IOModuleModel();
                 this.IOModule = IOModuleData;
                 // The +5 and +3 here are undone by the -5 and -3 when the mapping dialog is filled
                 // in, so both places must change together.
-                this.StartIWoffset = iOModuleData.ModuleOffsetIW / 2 + 5;
-                this.StartQWoffset = iOModuleData.ModuleOffsetQW / 2 + 3;
+                this.StartIWoffset = IOModuleData.ModuleOffsetIW / 2 + 5;
+                this.StartQWoffset = IOModuleData.ModuleOffsetQW / 2 + 3;
             }
             catch (Exception)
             {
@@ -234,27 +229,27 @@ namespace IXRIFEN.MIO.ModbusQueryEditor.ViewModels
 
                 // Only the "Function code" row of each query carries the word sizes that count.
                 // Summing every row would count a query once per parameter row.
-                modbusIOMapping.totalIW = this.ModbusQueries.Where<ModbusQuery>((Func<ModbusQuery, bool>)(x => x.QueryNo > 0 && x.Name == "Function code")).ToList<ModbusQuery>().Sum<ModbusQuery>((Func<ModbusQuery, int>)(y => y.SizeOfIW)).ToString();
-                modbusIOMapping.totalQW = this.ModbusQueries.Where<ModbusQuery>((Func<ModbusQuery, bool>)(x => x.QueryNo > 0 && x.Name == "Function code")).ToList<ModbusQuery>().Sum<ModbusQuery>((Func<ModbusQuery, int>)(y => y.SizeOfQW)).ToString();
+                modbusIOMapping.totalIW = this.ModbusQueries.Where<ModbusQuery>(x => x.QueryNo > 0 && x.Name == "Function code").ToList<ModbusQuery>().Sum<ModbusQuery>(y => y.SizeOfIW).ToString();
+                modbusIOMapping.totalQW = this.ModbusQueries.Where<ModbusQuery>(x => x.QueryNo > 0 && x.Name == "Function code").ToList<ModbusQuery>().Sum<ModbusQuery>(y => y.SizeOfQW).ToString();
 
                 // For execution method "2" the group totals are replaced by the largest group's
                 // sum, since only that group's words need to fit. With groups summing to 4, 10 and
                 // 6 IW words, the total shown is 10. First() and FirstOrDefault() throw if the
                 // setting is missing.
-                if (this.ModbusSettingParameter.Where<ModbusSetting>((Func<ModbusSetting, bool>)(x => x.ParameterNameDefaultText == "Query execution method")).FirstOrDefault<ModbusSetting>().ParameterValue == "2")
+                if (this.ModbusSettingParameter.Where<ModbusSetting>(x => x.ParameterNameDefaultText == "Query execution method").FirstOrDefault<ModbusSetting>().ParameterValue == "2")
                 {
-                    if (this.ModbusQueries.Where<ModbusQuery>((Func<ModbusQuery, bool>)(x => x.QueryNo > 0)).Count<ModbusQuery>() > 0)
+                    if (this.ModbusQueries.Where<ModbusQuery>(x => x.QueryNo > 0).Count<ModbusQuery>() > 0)
                     {
-                        int maximumQueryGroupNo = this.ModbusQueries.Where<ModbusQuery>((Func<ModbusQuery, bool>)(x => x.QueryNo > 0)).Select<ModbusQuery, int>((Func<ModbusQuery, int>)(x => x.GroupNo)).Distinct<int>().Max<int>();
+                        int maximumQueryGroupNo = this.ModbusQueries.Where<ModbusQuery>(x => x.QueryNo > 0).Select<ModbusQuery, int>(x => x.GroupNo).Distinct<int>().Max<int>();
 
 
                         // Groups are walked from 1 to the highest group number that has queries. A
                         // missing group in between sums to 0 and does not raise the maximum.
                         for (int GroupNo = 1; GroupNo <= maximumQueryGroupNo; ++GroupNo)
                         {
-                            int GroupSumOfIW = this.ModbusQueries.Where<ModbusQuery>((Func<ModbusQuery, bool>)(x => x.QueryNo > 0 && x.Name == "Function code" && x.GroupNo == GroupNo)).ToList<ModbusQuery>().Sum<ModbusQuery>((Func<ModbusQuery, int>)(y => y.SizeOfIW));
+                            int GroupSumOfIW = this.ModbusQueries.Where<ModbusQuery>(x => x.QueryNo > 0 && x.Name == "Function code" && x.GroupNo == GroupNo).ToList<ModbusQuery>().Sum<ModbusQuery>(y => y.SizeOfIW);
 
-                            int GroupSumOfQW = this.ModbusQueries.Where<ModbusQuery>((Func<ModbusQuery, bool>)(x => x.QueryNo > 0 && x.Name == "Function code" && x.GroupNo == GroupNo)).ToList<ModbusQuery>().Sum<ModbusQuery>((Func<ModbusQuery, int>)(y => y.SizeOfQW));
+                            int GroupSumOfQW = this.ModbusQueries.Where<ModbusQuery>(x => x.QueryNo > 0 && x.Name == "Function code" && x.GroupNo == GroupNo).ToList<ModbusQuery>().Sum<ModbusQuery>(y => y.SizeOfQW);
 
                             // Group 1 resets the totals, so the totals over all groups worked out
                             // above do not carry into the maximum.
@@ -275,8 +270,8 @@ namespace IXRIFEN.MIO.ModbusQueryEditor.ViewModels
                     }
                 }
 
-                modbusIOMapping.settingIW = this.ModbusSettingParameter.Where<ModbusSetting>((Func<ModbusSetting, bool>)(x => x.ParameterNameDefaultText == "Size of read data")).ToList<ModbusSetting>().First<ModbusSetting>().ParameterValue;
-                modbusIOMapping.settingQW = this.ModbusSettingParameter.Where<ModbusSetting>((Func<ModbusSetting, bool>)(x => x.ParameterNameDefaultText == "Size of write data")).ToList<ModbusSetting>().First<ModbusSetting>().ParameterValue;
+                modbusIOMapping.settingIW = this.ModbusSettingParameter.Where<ModbusSetting>(x => x.ParameterNameDefaultText == "Size of read data").ToList<ModbusSetting>().First<ModbusSetting>().ParameterValue;
+                modbusIOMapping.settingQW = this.ModbusSettingParameter.Where<ModbusSetting>(x => x.ParameterNameDefaultText == "Size of write data").ToList<ModbusSetting>().First<ModbusSetting>().ParameterValue;
                 modbusIOMapping.IOConsumption = "IW: " + modbusIOMapping.totalIW + "/" + modbusIOMapping.settingIW + " Words,QW: " + modbusIOMapping.totalQW + "/" + modbusIOMapping.settingQW + " Words";
                 modbusIOMapping.SelectedIOModule = this.SelectedIOModule;
                 modbusIOMapping.StartingIWOffset = this.StartIWoffset - 5;
@@ -306,8 +301,7 @@ namespace IXRIFEN.MIO.ModbusQueryEditor.ViewModels
                         {
                             // The slave device is shown by its display text. This throws if no
                             // option matches the stored value, or if more than one does.
-                            string SlaveDevice = (from x in Query.EditMethod.Options where x.Value == Query.Value select x).SingleOrDefault().DisplayValue;
-                            ModbusIOMappingQuery.SlaveDevice = SlaveDevice;
+                            ModbusIOMappingQuery.SlaveDevice = (from x in Query.EditMethod.Options where x.Value == Query.Value select x).SingleOrDefault().DisplayValue;
                         }
 
                         if (Query.Name == "Function code")
@@ -349,7 +343,7 @@ namespace IXRIFEN.MIO.ModbusQueryEditor.ViewModels
                     observableCollection.Add(ModbusIOMappingQuery);
                 }
                 modbusIOMapping.IOMappingQueryDetail = observableCollection;
-                new CustomDialogService().ShowDialog(typeof(IOMappingModbus), (object)new ModbusIOMappingViewModel(modbusIOMapping, this.logMessageRepository));
+                new CustomDialogService().ShowDialog(typeof(IOMappingModbus), new ModbusIOMappingViewModel(modbusIOMapping, this.logMessageRepository));
 
             }
             catch (Exception)

@@ -131,40 +131,40 @@ namespace IXRIFEN.MIO.ModbusQueryEditor.ViewModels
             try
             {
                 List<ModbusQuery> newList = new List<ModbusQuery>();
-                foreach (ModbusQuery modbusSetting in ModbusQueries)
+                foreach (ModbusQuery queryRow in ModbusQueries)
                 {
-                    if (modbusSetting.GroupNo == GroupNo && modbusSetting.QueryNo == oldQueryNo)
+                    if (queryRow.GroupNo == GroupNo && queryRow.QueryNo == oldQueryNo)
                     {
-                        modbusSetting.QueryNo = QueryNo;
-                        modbusSetting.SubGroup = String.Format(Resources.QueryNameFormat, QueryNo);
-                        if (modbusSetting.Name == "Starting address" ||
-                            modbusSetting.Name == "Quantity")
+                        queryRow.QueryNo = QueryNo;
+                        queryRow.SubGroup = String.Format(Resources.QueryNameFormat, QueryNo);
+                        if (queryRow.Name == "Starting address" ||
+                            queryRow.Name == "Quantity")
                         {
-                            modbusSetting.EditMethod.Rule.QueryNo = QueryNo;
+                            queryRow.EditMethod.Rule.QueryNo = QueryNo;
                         }
-                        else if (modbusSetting.Name == "Add to cyclic scan" ||
-                            modbusSetting.Name == "Slave device" ||
-                            modbusSetting.Name == "Function code" ||
-                            modbusSetting.Name == "Byte swapping" ||
-                            modbusSetting.Name == "Selective mapping")
+                        else if (queryRow.Name == "Add to cyclic scan" ||
+                            queryRow.Name == "Slave device" ||
+                            queryRow.Name == "Function code" ||
+                            queryRow.Name == "Byte swapping" ||
+                            queryRow.Name == "Selective mapping")
                         {
                             // Only options that still carry the old number are renumbered. Options
                             // belonging to other queries keep their own numbers.
-                            foreach (var option in modbusSetting.EditMethod.Options.Where(x => x.QueryNo == oldQueryNo))
+                            foreach (var option in queryRow.EditMethod.Options.Where(x => x.QueryNo == oldQueryNo))
                             {
                                 option.QueryNo = QueryNo;
                             }
 
-                            if (modbusSetting.Name == "Selective mapping")
+                            if (queryRow.Name == "Selective mapping")
                             {
-                                foreach (var selectiveMappingAddress in modbusSetting.SelectingMappingAddress)
+                                foreach (var selectiveMappingAddress in queryRow.SelectingMappingAddress)
                                 {
                                     selectiveMappingAddress.QueryNo = QueryNo;
                                 }
                             }
                         }
 
-                        newList.Add(modbusSetting);
+                        newList.Add(queryRow);
                     }
                 }
 

@@ -61,7 +61,6 @@ namespace IXRIFEN.MIO.ModbusQueryEditor.ViewModels
                     }
                     Mouse.OverrideCursor = Cursors.Wait;
                     ObservableCollection<ModbusQuery> CopiedQueries = new ObservableCollection<ModbusQuery>();
-                    ObservableCollection<mddQueryData> DTMddData;
                     if (copyData.IsGroupCopy)
                     {
                         // A group paste always creates a new group numbered after the existing
@@ -78,9 +77,9 @@ namespace IXRIFEN.MIO.ModbusQueryEditor.ViewModels
                         CopiedQueries = copyData.CopieddModbusQueries;
                         // A group with 2 to 5 rows loses its QueryNo 0 row before the pasted query
                         // is added. Groups outside that range keep that row.
-                        var copy = ModbusQueries.Where(x => x.GroupNo == nextGroupNo).ToList().Count;
+                        var groupRowCount = ModbusQueries.Where(x => x.GroupNo == nextGroupNo).ToList().Count;
                         isQueryValid = ValidateAddQuery(false);
-                        if (isQueryValid && copy > 1 && copy < 6)
+                        if (isQueryValid && groupRowCount > 1 && groupRowCount < 6)
                         {
                             var check = ModbusQueries.Where(i => i.GroupNo == nextGroupNo && i.QueryNo == 0).FirstOrDefault();
 
@@ -137,11 +136,11 @@ namespace IXRIFEN.MIO.ModbusQueryEditor.ViewModels
                         // to the highest copied number. This keeps the copied numbering in the new
                         // group. A query number with no copied rows is pasted with an empty
                         // collection.
-                        int maxQueryTapped = CopiedQueries.Where(x => x.GroupNo == CopiedQueryGroupNo).ToList().Select(x => x.QueryNo).Distinct().Max();
-                        for (int QueriesTapped = 1; QueriesTapped <= maxQueryTapped; QueriesTapped++)
+                        int maxCopiedQueryNo = CopiedQueries.Where(x => x.GroupNo == CopiedQueryGroupNo).ToList().Select(x => x.QueryNo).Distinct().Max();
+                        for (int copiedQueryNo = 1; copiedQueryNo <= maxCopiedQueryNo; copiedQueryNo++)
                         {
-                            ObservableCollection<ModbusQuery> currQueries = new ObservableCollection<ModbusQuery>(CopiedQueries.Where(x => x.GroupNo == CopiedQueryGroupNo && x.QueryNo == QueriesTapped).ToList());
-                            SupportPasteQuery(currQueries, nextGroupNo, QueriesTapped);
+                            ObservableCollection<ModbusQuery> currQueries = new ObservableCollection<ModbusQuery>(CopiedQueries.Where(x => x.GroupNo == CopiedQueryGroupNo && x.QueryNo == copiedQueryNo).ToList());
+                            SupportPasteQuery(currQueries, nextGroupNo, copiedQueryNo);
                             MessengerInstance.Send(new NotificationMessage<int>(nextGroupNo, "AdjustScrollBarForGroupInGrid"), "AdjustScrollBarForGroupInGrid");
                         }
 
@@ -149,8 +148,7 @@ namespace IXRIFEN.MIO.ModbusQueryEditor.ViewModels
                     // After any paste, the total display is refreshed, and the query parameters
                     // are rebuilt from the whole collection and sent as an update.
                     DisplayOfTotalQueries();
-                    DTMddData = GenerateQueryParameter();
-                    SendNotoficationQueryUpdate(DTMddData);
+                    SendNotoficationQueryUpdate(GenerateQueryParameter());
                     Mouse.OverrideCursor = null;
                     // Called to auto attach the groups rows
                     MessengerInstance.Send("PasteGroupQuery", "AttachGroupRowsVisibility");
@@ -208,7 +206,7 @@ namespace IXRIFEN.MIO.ModbusQueryEditor.ViewModels
                         if (ModbusQueries.Where(x => x.GroupNo == GroupNo).Count() > 0)
                         {
                             int CurrentGroupQueriesNo = ModbusQueries.Where(x => x.GroupNo == GroupNo).ToList().Select(x => x.QueryNo).Distinct().Max();
-                            totalNoOfQueries = totalNoOfQueries + (int)CurrentGroupQueriesNo;
+                            totalNoOfQueries = totalNoOfQueries + CurrentGroupQueriesNo;
                         }
                     }
                 }

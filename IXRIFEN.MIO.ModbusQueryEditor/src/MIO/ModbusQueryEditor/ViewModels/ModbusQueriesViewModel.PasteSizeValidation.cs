@@ -31,8 +31,8 @@ namespace IXRIFEN.MIO.ModbusQueryEditor.ViewModels
                 // The result is true only when the read and write totals both fit within the
                 // configured sizes.
                 var bisWithinMemoryRange = true;
-                int sizeofIOForFC03 = 0;
-                int sizeofIOForFC15 = 0;
+                int requiredReadWords = 0;
+                int requiredWriteWords = 0;
                 int sizeOfDataRead = 0;
                 int sizeOfDataWrite = 0;
                 if (settingParameter.Where(x => x.ParameterNameDefaultText == "Size of read data") != null)
@@ -59,13 +59,13 @@ namespace IXRIFEN.MIO.ModbusQueryEditor.ViewModels
                         // Execution method 2 checks the limits per group, so only the queries in
                         // the selected query's group are summed.
                         var groupQueriesDetails = ModbusQueries?.Where(x => x.GroupNo == SelectedQueryItem.GroupNo).ToList();
-                        sizeofIOForFC03 = groupQueriesDetails.Where(x => x.Name == "Function code").Select(y => y.SizeOfIW).Sum();
-                        sizeofIOForFC15 = groupQueriesDetails.Where(x => x.Name == "Function code").Select(y => y.SizeOfQW).Sum();
+                        requiredReadWords = groupQueriesDetails.Where(x => x.Name == "Function code").Select(y => y.SizeOfIW).Sum();
+                        requiredWriteWords = groupQueriesDetails.Where(x => x.Name == "Function code").Select(y => y.SizeOfQW).Sum();
                     }
                     else if (ModbusQueries.Where(x => x.Name == "Function code") != null)
                     {
-                        sizeofIOForFC03 = ModbusQueries.Where(x => x.Name == "Function code").Select(y => y.SizeOfIW).Sum();
-                        sizeofIOForFC15 = ModbusQueries.Where(x => x.Name == "Function code").Select(y => y.SizeOfQW).Sum();
+                        requiredReadWords = ModbusQueries.Where(x => x.Name == "Function code").Select(y => y.SizeOfIW).Sum();
+                        requiredWriteWords = ModbusQueries.Where(x => x.Name == "Function code").Select(y => y.SizeOfQW).Sum();
                     }
                 }
 
@@ -77,11 +77,11 @@ namespace IXRIFEN.MIO.ModbusQueryEditor.ViewModels
                     // there is more than one slave device, and to write memory otherwise.
                     if (SlaveDevices.Count() > 1)
                     {
-                        sizeofIOForFC03++;
+                        requiredReadWords++;
                     }
                     else
                     {
-                        sizeofIOForFC15++;
+                        requiredWriteWords++;
                     }
                 }
                 else if(notificationMessage.Notification.Equals("PasteGroupQuery"))
@@ -92,8 +92,8 @@ namespace IXRIFEN.MIO.ModbusQueryEditor.ViewModels
                         {
                             // A group copy replaces a whole group, so the existing totals are
                             // cleared. Only the copied queries are measured against the limits.
-                            sizeofIOForFC03 = 0;
-                            sizeofIOForFC15 = 0;
+                            requiredReadWords = 0;
+                            requiredWriteWords = 0;
                         }
                         
                         foreach (var item in copyData.CopieddModbusQueries.Where(x => x.Name == "Function code").ToList())
@@ -106,7 +106,7 @@ namespace IXRIFEN.MIO.ModbusQueryEditor.ViewModels
                                 .Where(x => x.Name == "Quantity" && x.GroupNo == gNo && x.QueryNo == qNo).FirstOrDefault().Value);
                             if (selectedFunctionCode == "Read Holding Registers (FC03)" || selectedFunctionCode == "Read Input Registers (FC04)")
                             {
-                                sizeofIOForFC03 += Convert.ToInt32(quantityValue);
+                                requiredReadWords += quantityValue;
                                 // With selective mapping, only the selected addresses take memory.
                                 // The full quantity is taken back out and the selected count is
                                 // added instead. For example, a quantity of 10 with 3 selected
@@ -114,7 +114,7 @@ namespace IXRIFEN.MIO.ModbusQueryEditor.ViewModels
                                 if (copyData.CopieddModbusQueries.Where(x => x.Name == "Selective mapping" && x.GroupNo == gNo && x.QueryNo == qNo).FirstOrDefault().Value == "Yes")
                                 {
                                     //subtract the unused number of registers
-                                    sizeofIOForFC03 = sizeofIOForFC03 - Convert.ToInt32(quantityValue) + (copyData.CopieddModbusQueries
+                                    requiredReadWords = requiredReadWords - quantityValue + (copyData.CopieddModbusQueries
                                         .Where(x => x.Name == "Selective mapping" && x.GroupNo == gNo && x.QueryNo == qNo).FirstOrDefault().SelectingMappingAddress.Where(i => i.IsSelected).ToList().Count());
                                 }
                             }
@@ -123,24 +123,24 @@ namespace IXRIFEN.MIO.ModbusQueryEditor.ViewModels
                                 // Coils and discrete inputs are packed 16 to a register, so the
                                 // register count is the quantity divided by 16, rounded up. For
                                 // example, 20 coils take 2 registers and 16 coils take 1.
-                                sizeofIOForFC03 += DivideRoundingUp(Convert.ToInt32(quantityValue), 16);
+                                requiredReadWords += DivideRoundingUp(quantityValue, 16);
                             }
                             if (selectedFunctionCode == "Write Single Coil (FC05)" || selectedFunctionCode == "Write Single Register (FC06)")
                             {
                                 // A single coil or register write always takes exactly one
                                 // register of write memory.
-                                sizeofIOForFC15++;
+                                requiredWriteWords++;
                             }
                             if (selectedFunctionCode == "Write Multiple Coils (FC15)")
                             {
                                 // Written coils are packed 16 to a register in the same way as
                                 // coils that are read.
-                                sizeofIOForFC15 += DivideRoundingUp(Convert.ToInt32(quantityValue), 16);
+                                requiredWriteWords += DivideRoundingUp(quantityValue, 16);
                             }
                             if (selectedFunctionCode == "Write Multiple Registers (FC16)")
                             {
                                 // Multiple register writes take one register per quantity unit.
-                                sizeofIOForFC15 += Convert.ToInt32(quantityValue);
+                                requiredWriteWords += quantityValue;
                             }
                         }
                     }
@@ -169,17 +169,17 @@ namespace IXRIFEN.MIO.ModbusQueryEditor.ViewModels
                  }
                  // Both overruns are tested before either one alone, so the combined message is
                  // shown instead of only the read or the write message.
-                 if (sizeofIOForFC03 > sizeOfDataRead && sizeofIOForFC15 > sizeOfDataWrite)
+                 if (requiredReadWords > sizeOfDataRead && requiredWriteWords > sizeOfDataWrite)
                 {
                     Constants.bisWithinMemoryRange = bisWithinMemoryRange = false;
                     customDialogService.ShowMessageBox(ModbusQueryEditor.Properties.Resources.ErrorMessageContent_M014, ModbusQueryEditor.Properties.Resources.Error, MIOMessageBoxButtons.Ok);
                 }
-                else if (sizeofIOForFC03 > sizeOfDataRead)
+                else if (requiredReadWords > sizeOfDataRead)
                 {
                     Constants.bisWithinMemoryRange = bisWithinMemoryRange = false;
                     customDialogService.ShowMessageBox(ModbusQueryEditor.Properties.Resources.ErrorMessageContent_M012, ModbusQueryEditor.Properties.Resources.Error, MIOMessageBoxButtons.Ok);
                 }
-                else if (sizeofIOForFC15 > sizeOfDataWrite)
+                else if (requiredWriteWords > sizeOfDataWrite)
                 {
                     Constants.bisWithinMemoryRange = bisWithinMemoryRange = false;
                     customDialogService.ShowMessageBox(ModbusQueryEditor.Properties.Resources.ErrorMessageContent_M013, ModbusQueryEditor.Properties.Resources.Error, MIOMessageBoxButtons.Ok);

@@ -126,7 +126,7 @@ namespace IXRIFEN.MIO.ModbusQueryEditor.ViewModels
                     if (funCode == "Read Holding Registers (FC03)"
                         || funCode == "Read Input Registers (FC04)")
                     {
-                        totalQuantityforReadData += Convert.ToInt32(quantity);
+                        totalQuantityforReadData += quantity;
                         if (ModbusQueries.Where(x => (x.Name == "Selective mapping") &&
                         (x.GroupNo == groupNo && x.QueryNo == queryNo)).FirstOrDefault().Value == "Yes")
                         {
@@ -134,7 +134,7 @@ namespace IXRIFEN.MIO.ModbusQueryEditor.ViewModels
                             // the read data. The full quantity just added is swapped for the
                             // selected count; for example, quantity 10 with 4 selected adds 4
                             // instead of 10.
-                            totalQuantityforReadData = totalQuantityforReadData - Convert.ToInt32(quantity) +
+                            totalQuantityforReadData = totalQuantityforReadData - quantity +
                                 (ModbusQueries.Where(x => (x.Name == "Selective mapping") &&
                                 (x.GroupNo == groupNo && x.QueryNo == queryNo)).FirstOrDefault()
                                 .SelectingMappingAddress.Where(i => i.IsSelected).ToList().Count());
@@ -382,11 +382,10 @@ namespace IXRIFEN.MIO.ModbusQueryEditor.ViewModels
                         var selective = modbusQueries.Where(x => ((x.GroupNo == sender.GroupNo) && (x.QueryNo == sender.QueryNo)) && x.Name == "Selective mapping");
                         foreach (var item in selective)
                         {
-                            bool value = false;
                             // Any edit to the quantity or address resets selective mapping, with
                             // Id "2" and mapping disabled, so every address is selected again.
                             item.Id = "2";
-                            ObservableCollection<SelectingMapping> selectingMappingAddress = ResetSelectiveMapping(quantity, startessAddress, value, funcCode, sender.GroupNo, sender.QueryNo);
+                            ObservableCollection<SelectingMapping> selectingMappingAddress = ResetSelectiveMapping(quantity, startessAddress, false, funcCode, sender.GroupNo, sender.QueryNo);
                             if (selectingMappingAddress != null)
                             {
                                 item.SelectingMappingAddress = selectingMappingAddress;

@@ -271,8 +271,7 @@ namespace IXRIFEN.MIO.ModbusQueryEditor.ViewModels
             try
             {
                 SelectedQueryItem = new ModbusQuery();
-                var selectedTreeViewItem = ModbusQueries.Where(x => x.GroupNo == query.Content.GroupNo && x.QueryNo == query.Content.QueryNo).FirstOrDefault();
-                SelectedQueryItem = selectedTreeViewItem;
+                SelectedQueryItem = ModbusQueries.Where(x => x.GroupNo == query.Content.GroupNo && x.QueryNo == query.Content.QueryNo).FirstOrDefault();
             }
             catch (Exception)
             {
@@ -289,23 +288,23 @@ namespace IXRIFEN.MIO.ModbusQueryEditor.ViewModels
         {
             try
             {
-                List<ModbusQuery> query = new List<ModbusQuery>();
+                List<ModbusQuery> groupRowKeys = new List<ModbusQuery>();
                 // The keys are copied first, because removing from ModbusQueries while enumerating
                 // it would throw.
                 foreach (ModbusQuery TempQuery in ModbusQueries.Where(x => x.GroupNo == SelectedQueryItem.GroupNo))
                 {
-                    var groups = new ModbusQuery();
-                    groups.Name = TempQuery.Name;
-                    groups.GroupNo = TempQuery.GroupNo;
-                    groups.QueryNo = TempQuery.QueryNo;
-                    query.Add(groups);
+                    var rowKey = new ModbusQuery();
+                    rowKey.Name = TempQuery.Name;
+                    rowKey.GroupNo = TempQuery.GroupNo;
+                    rowKey.QueryNo = TempQuery.QueryNo;
+                    groupRowKeys.Add(rowKey);
                 }
 
-                if (query.Count > 0)
+                if (groupRowKeys.Count > 0)
                 {
                     // More than one row means the group still holds queries, so the UI refuses and
                     // returns before the total is refreshed.
-                    if (!isFromUpdateQuery && query.Count > 1)
+                    if (!isFromUpdateQuery && groupRowKeys.Count > 1)
                     {
                         customDialogService.ShowMessageBox(Properties.Resources.ErrorMessageContent_CannotDeleteGroup,
                                            Properties.Resources.Warning, MIOMessageBoxButtons.Ok);
@@ -320,7 +319,7 @@ namespace IXRIFEN.MIO.ModbusQueryEditor.ViewModels
 
                         // Only an explicit Yes deletes; a null or false dialog result keeps the
                         // group.
-                        if (result.HasValue && (bool)result.Value)
+                        if (result.HasValue && result.Value)
                         {
                             msgBoxResult = MessageBoxResult.Yes;
                         }
@@ -333,7 +332,7 @@ namespace IXRIFEN.MIO.ModbusQueryEditor.ViewModels
                     {
                         // Each row is matched on group, query and name together, because one query
                         // owns several rows that share GroupNo and QueryNo.
-                        foreach (ModbusQuery TempQuery in query)
+                        foreach (ModbusQuery TempQuery in groupRowKeys)
                         {
                             if (ModbusQueries.Where(i => i.GroupNo == TempQuery.GroupNo && i.QueryNo == TempQuery.QueryNo
                                  && i.Name == TempQuery.Name).FirstOrDefault() != null)
@@ -341,9 +340,8 @@ namespace IXRIFEN.MIO.ModbusQueryEditor.ViewModels
                                 if (ModbusQueries.Any(i => i.GroupNo == TempQuery.GroupNo && i.QueryNo == TempQuery.QueryNo
                                  && i.Name == TempQuery.Name))
                                 {
-                                    ModbusQuery temp1 = ModbusQueries.Where(i => i.GroupNo == TempQuery.GroupNo
-                                      && i.QueryNo == TempQuery.QueryNo && i.Name == TempQuery.Name).FirstOrDefault();
-                                    ModbusQueries.Remove(temp1);
+                                    ModbusQueries.Remove(ModbusQueries.Where(i => i.GroupNo == TempQuery.GroupNo
+                                      && i.QueryNo == TempQuery.QueryNo && i.Name == TempQuery.Name).FirstOrDefault());
 
                                 }
                             }
@@ -351,7 +349,7 @@ namespace IXRIFEN.MIO.ModbusQueryEditor.ViewModels
                     }
                 }
 
-                var tempDeleted = false;
+                var selectionSent = false;
                 // SelectedQueryItem still refers to the removed group, so its number is the
                 // starting point for choosing the next selection.
                 var GroupNo = SelectedQueryItem.GroupNo;
@@ -365,11 +363,11 @@ namespace IXRIFEN.MIO.ModbusQueryEditor.ViewModels
                     {
                         // Selects the first group numbered above the deleted one that still has
                         // rows, if any.
-                        if (ModbusQueries.Where(x => x.GroupNo == GroupNo + 1).Count() > 0 && !tempDeleted)
+                        if (ModbusQueries.Where(x => x.GroupNo == GroupNo + 1).Count() > 0 && !selectionSent)
                         {
                             var NextGroup = ModbusQueries.Where(x => x.GroupNo == GroupNo + 1).FirstOrDefault();
                             MessengerInstance.Send(new NotificationMessage<ModbusQuery>(NextGroup, "Change Modbus Selection"), "Change Modbus Selection");
-                            tempDeleted = true;
+                            selectionSent = true;
                             break;
                         }
                         GroupNo++;
@@ -377,13 +375,13 @@ namespace IXRIFEN.MIO.ModbusQueryEditor.ViewModels
 
                     // If no later group exists, selection falls back to the highest remaining
                     // group. When the list is empty, nothing is sent.
-                    if (!tempDeleted && ModbusQueries.Count() > 0)
+                    if (!selectionSent && ModbusQueries.Count() > 0)
                     {
                         int MaxGroupNo = ModbusQueries.Where(x => x.GroupNo > 0).Select(x => x.GroupNo).Distinct().
                            Max();
                         var DefaultGroup = ModbusQueries.Where(x => x.GroupNo == MaxGroupNo).FirstOrDefault();
                         MessengerInstance.Send(new NotificationMessage<ModbusQuery>(DefaultGroup, "Change Modbus Selection"), "Change Modbus Selection");
-                        tempDeleted = true;
+                        selectionSent = true;
                     }
                 }
                 // Always runs, including when no rows matched, so the total is recomputed after

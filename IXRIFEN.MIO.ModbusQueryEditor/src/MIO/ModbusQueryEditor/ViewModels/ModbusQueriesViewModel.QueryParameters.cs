@@ -38,8 +38,8 @@ namespace IXRIFEN.MIO.ModbusQueryEditor.ViewModels
                 // always counts as a new group.
                 CurrentGroupNo = 256;
 
-                string recalculateOption = string.Empty;
-                var cbSetting = ModbusSettingParameter.FirstOrDefault(x => x.ParameterNameDefaultText == "Query execution method");
+                string iwqwAddress = string.Empty;
+                var executionMethodSetting = ModbusSettingParameter.FirstOrDefault(x => x.ParameterNameDefaultText == "Query execution method");
                 CurrentGroupNo = 256;
 
                 // MemoryType is stamped on every parameter row of a query, not just the
@@ -71,7 +71,7 @@ namespace IXRIFEN.MIO.ModbusQueryEditor.ViewModels
                     // for every new group, so each group's ranges begin at
                     // StartIWoffset/StartQWoffset and may overlap other groups; with any other
                     // value, addresses keep rising across all groups.
-                    if (cbSetting.ParameterValue == "2")
+                    if (executionMethodSetting.ParameterValue == "2")
                     {
                         if (CurrentGroupNo != GroupNo)
                         {
@@ -109,7 +109,7 @@ namespace IXRIFEN.MIO.ModbusQueryEditor.ViewModels
                             // The end address is inclusive: offset 14 with SizeOfIW 4 gives "IW14
                             // - IW17". A size of 0 gives an end below the start, e.g. "IW14 -
                             // IW13".
-                            recalculateOption = "IW" + parameterOffset.ToString() + " - IW" + (parameterOffset + querydatafc.SizeOfIW - 1).ToString();
+                            iwqwAddress = "IW" + parameterOffset.ToString() + " - IW" + (parameterOffset + querydatafc.SizeOfIW - 1).ToString();
                         }
                         else if (Value == "Write Single Coil (FC05)" || Value == "Write Single Register (FC06)" || Value == "Write Multiple Coils (FC15)" || Value == "Write Multiple Registers (FC16)")
                         {
@@ -124,7 +124,7 @@ namespace IXRIFEN.MIO.ModbusQueryEditor.ViewModels
                                 PreviousQueryIOMemoryOffsetQW = PreviousQueryIOMemoryOffsetQW + PreviousQueryQWMemory;
                             }
                             PreviousQueryQWMemory = querydatafc.SizeOfQW;
-                            recalculateOption = "QW" + parameterOffset.ToString() + " - QW" + (parameterOffset + querydatafc.SizeOfQW - 1).ToString();
+                            iwqwAddress = "QW" + parameterOffset.ToString() + " - QW" + (parameterOffset + querydatafc.SizeOfQW - 1).ToString();
                         }
                     }
 
@@ -134,7 +134,7 @@ namespace IXRIFEN.MIO.ModbusQueryEditor.ViewModels
                     foreach (var queryParameterData in ModbusQueries.Where(x => x.GroupNo == GroupNo && x.QueryNo == QueryNo).ToList())
                     {
                         queryParameterData.IOMemoryOffset = parameterOffset;
-                        queryParameterData.IWQWAddress = recalculateOption;
+                        queryParameterData.IWQWAddress = iwqwAddress;
 
                         if (queryParameterData.MemoryType == "IW")
                         {
@@ -176,7 +176,7 @@ namespace IXRIFEN.MIO.ModbusQueryEditor.ViewModels
                     // "Selective mapping" field reads IOMemoryOffset.
                     CalculateSizeOfIOConsumption();
                     CalculateIOMemoryOffset();
-                    int Queryeno = 0;
+                    int selectiveMappingAreaCount = 0;
 
                     int totalGroupIteration = ModbusQueries.Where(x => x.GroupNo > 0 && x.Name == "Add to cyclic scan").Select(x => x.GroupNo).Distinct().Max();
 
@@ -243,8 +243,7 @@ namespace IXRIFEN.MIO.ModbusQueryEditor.ViewModels
                                             case "Selective mapping":
                                                 data.Value = AddSpaceDelimitedString(data.Value, query.IOMemoryOffset.ToString());
                                                 data.Value = AddSpaceDelimitedString(data.Value, query.Id.ToString());
-                                                var SelectingMappingAddress = query.SelectingMappingAddress;
-                                                var selectiveMappingData = SelectiveMappingDataAsMappingOffsetData(SelectingMappingAddress, out Queryeno);
+                                                var selectiveMappingData = SelectiveMappingDataAsMappingOffsetData(query.SelectingMappingAddress, out selectiveMappingAreaCount);
                                                 data.Value = AddSpaceDelimitedString(data.Value, selectiveMappingData);
                                                 data.Value = AddSpaceDelimitedString(data.Value, query.IOMemoryModuleOffset.ToString());
                                                 break;
@@ -358,9 +357,8 @@ namespace IXRIFEN.MIO.ModbusQueryEditor.ViewModels
                         case "Selective mapping":
                             {
                                 pastedataPramaeters.SelectiveMapping = item.Id;
-                                var Queryeno = 0;
-                                var SelectingMappingAddress = item.SelectingMappingAddress;
-                                var selectiveMappingData = SelectiveMappingDataAsMappingOffsetData(SelectingMappingAddress, out Queryeno);
+                                var selectiveMappingAreaCount = 0;
+                                var selectiveMappingData = SelectiveMappingDataAsMappingOffsetData(item.SelectingMappingAddress, out selectiveMappingAreaCount);
                                 // The mapping data must split into at least eight space-separated
                                 // integers, start/end pairs for areas 1-4 in order; fewer fields
                                 // or non-numeric text throws here.

@@ -226,8 +226,8 @@ namespace IXRIFEN.MIO.ModbusQueryEditor.ViewModels
         {
             try
             {
-                List<string> funCodeValueForCheck = new List<string>() { "1", "2", "3", "4" };
-                List<string> funCodeValueToCheck = new List<string>() { "5", "6", "15", "16" };
+                List<string> readFunctionCodeIds = new List<string>() { "1", "2", "3", "4" };
+                List<string> writeFunctionCodeIds = new List<string>() { "5", "6", "15", "16" };
                 var args = (OptionModbus)changedRowData.Content;
                 if (args == null || this.ModbusQueries.Count <= 0) return;
 
@@ -251,12 +251,12 @@ namespace IXRIFEN.MIO.ModbusQueryEditor.ViewModels
                         // refused when ValidateQuantity(false) fails: checkForChange is cleared
                         // and the Id is put back to the previous code, while Value keeps the new
                         // text.
-                        if (funCodeValueForCheck.Contains(((OptionModbus)changedRowData.Content).Id) && funCodeValueToCheck.Contains(previousSelectedRowId) && !ValidateQuantity(false))
+                        if (readFunctionCodeIds.Contains(((OptionModbus)changedRowData.Content).Id) && writeFunctionCodeIds.Contains(previousSelectedRowId) && !ValidateQuantity(false))
                         {
                             checkForChange = false;
                             item.Id = Regex.Split(previousSelectedRowValue, @"\D+")[1].TrimStart(new Char[] { '0' });
                         }
-                        else if (funCodeValueToCheck.Contains(((OptionModbus)changedRowData.Content).Id) && funCodeValueForCheck.Contains(previousSelectedRowId) && !ValidateQuantity(false))
+                        else if (writeFunctionCodeIds.Contains(((OptionModbus)changedRowData.Content).Id) && readFunctionCodeIds.Contains(previousSelectedRowId) && !ValidateQuantity(false))
                         {
                             checkForChange = false;
                             item.Id = Regex.Split(previousSelectedRowValue, @"\D+")[1].TrimStart(new Char[] { '0' });
@@ -508,11 +508,11 @@ namespace IXRIFEN.MIO.ModbusQueryEditor.ViewModels
         {
             try
             {
-                List<ModbusQuery> fencode = this.modbusQueries.Where(x => x.GroupNo == groupNo && x.QueryNo == queryNo && x.Name == "Function code").ToList();
+                List<ModbusQuery> functionCodeRows = this.modbusQueries.Where(x => x.GroupNo == groupNo && x.QueryNo == queryNo && x.Name == "Function code").ToList();
                 // Each comparison uses ||, so this filter keeps every option; read codes are
                 // dropped only by the slaveDevice check inside the loop.
                 List<OptionModbus> functionCodeOptionsList = this.functionCodeOptions.Where(x => x.Value != "Read Coils (FC01)" || x.Value != "Read Discrete Inputs (FC02)" || x.Value != "Read Holding Registers (FC03)" || x.Value != "Read Input Registers (FC04)").ToList();
-                foreach (var updatedvalue in fencode)
+                foreach (var updatedvalue in functionCodeRows)
                 {
                     updatedvalue.EditMethod.Options = new ObservableCollection<OptionModbus>();
                     foreach (var option in functionCodeOptionsList)

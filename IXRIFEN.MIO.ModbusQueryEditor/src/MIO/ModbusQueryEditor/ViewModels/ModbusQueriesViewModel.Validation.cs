@@ -52,20 +52,20 @@ namespace IXRIFEN.MIO.ModbusQueryEditor.ViewModels
                         foreach (var groupModbusQueryItem in groupModbusQueries)
                         {
 
-                            int sizeWriteValue = 0;
-                            int sizeReadValue = 0;
+                            int groupSizeOfIW = 0;
+                            int groupSizeOfQW = 0;
                             if (groupModbusQueryItem.Where(x => x.Name == "Function code") != null)
                             {
-                                sizeWriteValue = groupModbusQueryItem.Where(x => x.Name == "Function code").Select(y => y.SizeOfIW).Sum();
-                                sizeReadValue = groupModbusQueryItem.Where(x => x.Name == "Function code").Select(y => y.SizeOfQW).Sum();
+                                groupSizeOfIW = groupModbusQueryItem.Where(x => x.Name == "Function code").Select(y => y.SizeOfIW).Sum();
+                                groupSizeOfQW = groupModbusQueryItem.Where(x => x.Name == "Function code").Select(y => y.SizeOfQW).Sum();
                             }
                             // Keep the largest group total, not the sum of all groups. For
                             // example, group A with IW 10 and group B with IW 6 gives 10, which is
                             // then compared with the read size.
-                            if (sizeWriteValue > maxSizeOfIW)
-                                maxSizeOfIW = sizeWriteValue;
-                            if (sizeReadValue > maxSizeOfQW)
-                                maxSizeOfQW = sizeReadValue;
+                            if (groupSizeOfIW > maxSizeOfIW)
+                                maxSizeOfIW = groupSizeOfIW;
+                            if (groupSizeOfQW > maxSizeOfQW)
+                                maxSizeOfQW = groupSizeOfQW;
                         }
                     }
                     else

@@ -273,20 +273,20 @@ namespace IXRIFEN.MIO.ModbusQueryEditor.ViewModels
         {
             try
             {
-                // count1 counts distinct group numbers, since each group holds one header row with
+                // groupCount counts distinct group numbers, since each group holds one header row with
                 // QueryNo 0 plus its queries.
-                int count1 = ModbusQueries.GroupBy(y => y.GroupNo).Count();
+                int groupCount = ModbusQueries.GroupBy(y => y.GroupNo).Count();
                 int groupNo = GetNextNumber(ModbusQueries.Select(x => x.GroupNo).Distinct().ToList());
                 // At most 255 groups are kept. When the limit is reached no header is added, yet
-                // the selection and scroll messages below are still sent, with finalobj null if
+                // the selection and scroll messages below are still sent, with groupHeader null if
                 // that group number has no rows.
-                if (count1 < 255)
+                if (groupCount < 255)
                 {
                     PopulateGroupDetails(groupNo);
                 }
                 // The group's first row is its header, and the grid selects it and scrolls to it.
-                ModbusQuery finalobj = ModbusQueries.Where(x => x.GroupNo == groupNo).FirstOrDefault();
-                MessengerInstance.Send<NotificationMessage<ModbusQuery>>(new NotificationMessage<ModbusQuery>(finalobj, "Change Modbus Selection"), "Change Modbus Selection");
+                ModbusQuery groupHeader = ModbusQueries.Where(x => x.GroupNo == groupNo).FirstOrDefault();
+                MessengerInstance.Send<NotificationMessage<ModbusQuery>>(new NotificationMessage<ModbusQuery>(groupHeader, "Change Modbus Selection"), "Change Modbus Selection");
                 MessengerInstance.Send<NotificationMessage<int>>(new NotificationMessage<int>(groupNo, "AdjustScrollBarForGroupInGrid"), "AdjustScrollBarForGroupInGrid");
             }
             catch (Exception)
@@ -305,8 +305,8 @@ namespace IXRIFEN.MIO.ModbusQueryEditor.ViewModels
             {
                 // A header is added only when no row with this group number exists yet, so a
                 // repeated call with the same number adds nothing.
-                var isExists = ModbusQueries.Where(x => x.GroupNo == groupNo).Count();
-                if (isExists < 1)
+                var existingRowCount = ModbusQueries.Where(x => x.GroupNo == groupNo).Count();
+                if (existingRowCount < 1)
                 {
                     ModbusQuery addGroup = new ModbusQuery();
                     addGroup.GroupNo = groupNo;

@@ -154,8 +154,8 @@ namespace IXRIFEN.MIO.ModbusQueryEditor.ViewModels
                 {
                     // When discarding a delete, the device comes back. If a device with that
                     // Number is already there, only its StationID is put back.
-                    SlaveDevice list = SlaveDevices.FirstOrDefault(x => x.Number == obj.Content.Number);
-                    if (list == null)
+                    SlaveDevice existingDevice = SlaveDevices.FirstOrDefault(x => x.Number == obj.Content.Number);
+                    if (existingDevice == null)
                     {
                         // Here Content.StationName is expected to be the bare number, and the
                         // device goes back at that number minus one. For example, "4" goes to
@@ -164,7 +164,7 @@ namespace IXRIFEN.MIO.ModbusQueryEditor.ViewModels
                     }
                     else
                     {
-                        list.StationID = obj.Content.StationID;
+                        existingDevice.StationID = obj.Content.StationID;
                     }
                 }
                 else if (obj.Notification.Contains("Delete"))
@@ -277,7 +277,7 @@ namespace IXRIFEN.MIO.ModbusQueryEditor.ViewModels
         {
             try
             {
-                List<string> deletedStationIds = new List<string>();
+                List<string> deletedStationNames = new List<string>();
                 string station = "";
                 // With devices present but none selected, the user is asked to select one. With an
                 // empty grid, the next check shows "none found".
@@ -301,7 +301,7 @@ namespace IXRIFEN.MIO.ModbusQueryEditor.ViewModels
 
                     // Names are collected before anything is removed, because SelectedItems may
                     // still point at the grid rows.
-                    deletedStationIds.Add(item.StationName);
+                    deletedStationNames.Add(item.StationName);
                     if (station == "")
                     {
                         station = item.StationName;
@@ -320,7 +320,7 @@ namespace IXRIFEN.MIO.ModbusQueryEditor.ViewModels
                     // Listeners are told before the rows are removed, so they still see the
                     // devices.
                     MessengerInstance.Send(new NotificationMessage<ObservableCollection<SlaveDevice>>(new ObservableCollection<SlaveDevice>(SelectedItems), "DeleteSlaveDevice"), "DeleteSlaveDevice");
-                    foreach (string StationName in deletedStationIds)
+                    foreach (string StationName in deletedStationNames)
                     {
                         // Single throws if a name is missing or appears more than once.
                         SlaveDevices.Remove(SlaveDevices.Where(i => i.StationName == StationName).Single());

@@ -26,7 +26,7 @@ namespace IXRIFEN.MIO.ModbusQueryEditor.Views
     {
         private C1.WPF.DataGrid.C1DataGrid MappingData = new C1.WPF.DataGrid.C1DataGrid();
         private C1.WPF.DataGrid.C1DataGrid MappingDataCopy = new C1.WPF.DataGrid.C1DataGrid();
-        private bool flag;
+        private bool reportExpandCollapseState;
         private bool numberEdited;
         /// <summary>
         /// It is used to save the last data item for group.
@@ -58,7 +58,7 @@ namespace IXRIFEN.MIO.ModbusQueryEditor.Views
             this.grdQryParam.UnloadedRowPresenter += Grid_UnloadedRowPresenter;
             previousDataItemForGroup = "";
             previousDataItemForQuery = "";
-            flag = true;
+            reportExpandCollapseState = true;
         }
         private void UpdateModbusQueryTabUI(string obj)
         {
@@ -143,13 +143,13 @@ namespace IXRIFEN.MIO.ModbusQueryEditor.Views
         {
             if (obj.Content != null)
             {
-                RuleModbus optionModbus = (RuleModbus)obj.Content;
+                RuleModbus rule = (RuleModbus)obj.Content;
                 // Single throws when no query or more than one query matches, so the null check
                 // below never sees a missing match.
-                var groupRow = ((ModbusQueriesViewModel)grdQryParam.DataContext).ModbusQueries.Where(x => x.GroupNo == optionModbus.GroupNo && x.QueryNo == optionModbus.QueryNo && x.Name == optionModbus.ParentName).Single();
-                if (groupRow != null)
+                var parameterRow = ((ModbusQueriesViewModel)grdQryParam.DataContext).ModbusQueries.Where(x => x.GroupNo == rule.GroupNo && x.QueryNo == rule.QueryNo && x.Name == rule.ParentName).Single();
+                if (parameterRow != null)
                 {
-                    grdQryParam.SelectedIndex = grdQryParam.Rows[groupRow].Index;
+                    grdQryParam.SelectedIndex = grdQryParam.Rows[parameterRow].Index;
                 }
             }
         }
@@ -157,13 +157,13 @@ namespace IXRIFEN.MIO.ModbusQueryEditor.Views
         {
             if (obj.Content != null)
             {
-                RuleModbus optionModbus = (RuleModbus)obj.Content;
+                RuleModbus rule = (RuleModbus)obj.Content;
                 // Same lookup as for the check box: group, query and parent name must identify
                 // exactly one query.
-                var groupRow = ((ModbusQueriesViewModel)grdQryParam.DataContext).ModbusQueries.Where(x => x.GroupNo == optionModbus.GroupNo && x.QueryNo == optionModbus.QueryNo && x.Name == optionModbus.ParentName).Single();
-                if (groupRow != null)
+                var parameterRow = ((ModbusQueriesViewModel)grdQryParam.DataContext).ModbusQueries.Where(x => x.GroupNo == rule.GroupNo && x.QueryNo == rule.QueryNo && x.Name == rule.ParentName).Single();
+                if (parameterRow != null)
                 {
-                    grdQryParam.SelectedIndex = grdQryParam.Rows[groupRow].Index;
+                    grdQryParam.SelectedIndex = grdQryParam.Rows[parameterRow].Index;
                 }
             }
         }
@@ -174,10 +174,10 @@ namespace IXRIFEN.MIO.ModbusQueryEditor.Views
             {
                 OptionModbus optionModbus = (OptionModbus)obj.Content;
                 // OptionModbus carries the parent name in parentValue rather than ParentName.
-                var groupRow = ((ModbusQueriesViewModel)grdQryParam.DataContext).ModbusQueries.Where(x => x.GroupNo == optionModbus.GroupNo && x.QueryNo == optionModbus.QueryNo && x.Name == optionModbus.parentValue).Single();
-                if (groupRow != null)
+                var parameterRow = ((ModbusQueriesViewModel)grdQryParam.DataContext).ModbusQueries.Where(x => x.GroupNo == optionModbus.GroupNo && x.QueryNo == optionModbus.QueryNo && x.Name == optionModbus.parentValue).Single();
+                if (parameterRow != null)
                 {
-                    grdQryParam.SelectedIndex = grdQryParam.Rows[groupRow].Index;
+                    grdQryParam.SelectedIndex = grdQryParam.Rows[parameterRow].Index;
                 }
             }
         }
@@ -249,9 +249,9 @@ namespace IXRIFEN.MIO.ModbusQueryEditor.Views
         private void ExpandAndCollapse(NotificationMessage<string> msg)
         {
             string statusMessage = msg.Content;
-            // The flag is held false while every group is changed, so the visibility handler does
+            // The report flag is held false while every group is changed, so the visibility handler does
             // not send button-state messages for each row.
-            flag = false;
+            reportExpandCollapseState = false;
             for (int index = 0; index < grdQryParam.Rows.Count; index++)
             {
                 DataGridGroupRow parentRow = grdQryParam.Rows[index].ParentGroup;
@@ -270,7 +270,7 @@ namespace IXRIFEN.MIO.ModbusQueryEditor.Views
                 }
 
             }
-            flag = true;
+            reportExpandCollapseState = true;
         }
 
         private void grdQryParam_LoadingRow(object sender, DataGridRowEventArgs e)
@@ -393,19 +393,19 @@ namespace IXRIFEN.MIO.ModbusQueryEditor.Views
                         int QueryNo = 0;
                         var Dataitem = item.DataItem;
                         int GroupNo = 1;
-                        int devicesSystemHeaderIndex = 0;
+                        int selectedQueryNo = 0;
                         // The first digit run in the row text is the query number, and in the
                         // parent group text the group number; with no digits the query stays 0 and
                         // the group stays 1.
                         if (int.TryParse(Regex.Match((Dataitem.ToString()), @"\d+").Value, out QueryNo))
-                            devicesSystemHeaderIndex = QueryNo;
+                            selectedQueryNo = QueryNo;
                         if ((item.ParentGroup).DataItem != null && int.TryParse(Regex.Match((item.ParentGroup).DataItem.ToString(), @"\d+").Value, out QueryNo))
                         {
                             GroupNo = QueryNo;
                         }
                         ModbusQuery modbusQuery = new ModbusQuery();
                         modbusQuery.GroupNo = GroupNo;
-                        modbusQuery.QueryNo = devicesSystemHeaderIndex;
+                        modbusQuery.QueryNo = selectedQueryNo;
                         Messenger.Default.Send(new NotificationMessage<ModbusQuery>(modbusQuery, "QueryHeaderSelected"), "QueryHeaderSelected");
                     }
                 }
@@ -441,9 +441,8 @@ namespace IXRIFEN.MIO.ModbusQueryEditor.Views
                 var item = grdQryParam.Rows[index];
                 if (item.DataItem.ToString() == QueryIdx && item.ParentGroup.DataItem.ToString() == GroupIdx)
                 {
-                    int QIndex = index;
                     grdQryParam.SelectedItem = grdQryParam.Rows[index];
-                    grdQryParam.SelectedIndex = QIndex;
+                    grdQryParam.SelectedIndex = index;
                     break;
                 }
             }
@@ -463,9 +462,8 @@ namespace IXRIFEN.MIO.ModbusQueryEditor.Views
                     var item = grdQryParam.Rows[index];
                     if (item.DataItem?.ToString() == Group)
                     {
-                        int QIndex = index;
                         grdQryParam.SelectedItem = grdQryParam.Rows[index];
-                        grdQryParam.SelectedIndex = QIndex;
+                        grdQryParam.SelectedIndex = index;
                         ModbusQueriesView.previousDataItemForGroup = selectedmodbus.Group;
                         ModbusQueriesView.previousDataItemForQuery = selectedmodbus.SubGroup;
                         break;
@@ -612,7 +610,7 @@ namespace IXRIFEN.MIO.ModbusQueryEditor.Views
                     }
                 }
 
-                if (flag)
+                if (reportExpandCollapseState)
                 {
                     // When no top-level group is open the button is told to offer expand;
                     // otherwise it offers collapse.
@@ -634,10 +632,10 @@ namespace IXRIFEN.MIO.ModbusQueryEditor.Views
         {
             try
             {
-                C1.WPF.DataGrid.C1DataGrid request = (C1.WPF.DataGrid.C1DataGrid)sender;
-                if (request.CurrentRow != null)
+                C1.WPF.DataGrid.C1DataGrid clickedGrid = (C1.WPF.DataGrid.C1DataGrid)sender;
+                if (clickedGrid.CurrentRow != null)
                 {
-                    var QueryName = request.CurrentRow.DataItem;
+                    var QueryName = clickedGrid.CurrentRow.DataItem;
                     for (int index = 0; index < grdQryParam.Rows.Count; index++)
                     {
                         var groupRow = grdQryParam.Rows[index];
