@@ -24,7 +24,7 @@ namespace IXRIFEN.MIO.View.Help
     public class HelpViewModel : ViewModelBase
     {
         private ILogger logger;
-        private bool isFocused;
+        private bool isViewLoaded;
         private CancellationTokenSource processDataCancellationTokenSource;
         private CancellationToken processDataCancellationToken;
         /// <summary>
@@ -273,7 +273,7 @@ namespace IXRIFEN.MIO.View.Help
         }
         private void OnUnloaded(RoutedEventArgs obj)
         {
-            isFocused = false;
+            isViewLoaded = false;
             processDataCancellationTokenSource?.Cancel();
         }
         /// <summary>
@@ -294,7 +294,7 @@ namespace IXRIFEN.MIO.View.Help
             #endregion CHECK PROJECT TREE
 
             // Records that the panel is visible, so a later online activation can start polling.
-            isFocused = true;
+            isViewLoaded = true;
 
             // If online mode was already active when the panel loaded, polling starts now.
             if (IsOnline)
@@ -315,7 +315,7 @@ namespace IXRIFEN.MIO.View.Help
             {
                 // While the panel is hidden, only the online state is recorded; OnLoaded starts
                 // polling later.
-                if (isFocused)
+                if (isViewLoaded)
                 {
                     await ExecutePeriodically();
                 }

@@ -42,7 +42,7 @@ namespace IXRIFEN.MIO.View.Image
         private ProjectOrganiserViewModel projectOrganiserViewModel;
         private readonly ILogger logger;
         private int slotDiagnosticMaxSize;
-        private bool isFocused;
+        private bool isViewLoaded;
         private CancellationTokenSource processDataCancellationTokenSource;
         private CancellationToken processDataCancellationToken;
         private bool diagnosticDialogOpened = false;
@@ -102,19 +102,19 @@ namespace IXRIFEN.MIO.View.Image
         }
 
         /// <summary>
-        /// Leaving the view stops polling. isFocused makes a later online activation skip polling
+        /// Leaving the view stops polling. isViewLoaded makes a later online activation skip polling
         /// until the view is loaded again.
         /// </summary>
         private void OnUnloaded(RoutedEventArgs e)
         {
-            isFocused = false;
+            isViewLoaded = false;
             if (processDataCancellationTokenSource != null)
                 processDataCancellationTokenSource.Cancel();
         }
 
         private async Task OnLoaded(RoutedEventArgs e)
         {
-            isFocused = true;
+            isViewLoaded = true;
             // Polling starts from either event, whichever happens last: loading the view while
             // online, or going online while the view is loaded.
             if (IsOnline)
@@ -202,13 +202,13 @@ namespace IXRIFEN.MIO.View.Image
 
                             // The entry keyed "0" carries the header's own code. Assembly and
                             // header error fields are updated only when that entry is present.
-                            var easIsPlugged = modulesWithErrorCode.FirstOrDefault(c => c.Item1 == "0");
-                            if (easIsPlugged != null)
+                            var headerErrorEntry = modulesWithErrorCode.FirstOrDefault(c => c.Item1 == "0");
+                            if (headerErrorEntry != null)
                             {
                                 if (onlineHeader.GetType().Equals(typeof(BaseRackViewModel)))
                                 {
                                     var assemblies = projectOrganiserViewModel.ChosenBaseRack?.SubModulesGroups.FirstOrDefault(sm => sm.ModuleGroupName.Equals("Assembly Modules", StringComparison.InvariantCultureIgnoreCase));    //System Assemblies
-                                    var isP1Connected = false;
+                                    var isAssemblyHeaderOnline = false;
                                     // With no "Assembly Modules" group on the chosen base rack,
                                     // polling stops here as well.
                                     if (assemblies == null)
@@ -217,12 +217,12 @@ namespace IXRIFEN.MIO.View.Image
                                     foreach (var module in assemblies.SubModules)
                                     {
                                         if (module.IsOnline && module.GetType().Equals(typeof(HeaderViewModel)))
-                                            isP1Connected = true;
+                                            isAssemblyHeaderOnline = true;
                                     }
 
                                     // Assembly codes are written only when an online
                                     // HeaderViewModel sits among the assembly modules.
-                                    if (isP1Connected)
+                                    if (isAssemblyHeaderOnline)
                                     {
                                         foreach (var module in assemblies.SubModules)
                                         {
@@ -284,8 +284,8 @@ namespace IXRIFEN.MIO.View.Image
                                 }
                                 else
                                 {
-                                    onlineHeader.ErrorCode = easIsPlugged.Item2;
-                                    onlineHeader.ErrorCodeHex = easIsPlugged.Item3;
+                                    onlineHeader.ErrorCode = headerErrorEntry.Item2;
+                                    onlineHeader.ErrorCodeHex = headerErrorEntry.Item3;
                                     onlineHeader.ErrorDescription = onlineHeader.Header?.ErrorCodeList?.SingleOrDefault(c => c.Value.Equals(Convert.ToInt32(onlineHeader.ErrorCode)))?.Text.ToString();
                                 }
                             }
@@ -482,7 +482,7 @@ namespace IXRIFEN.MIO.View.Image
 
                 // Going online while the view is not loaded only sets the flag; OnLoaded starts
                 // polling later.
-                if (isFocused == true)
+                if (isViewLoaded == true)
                 {
                     await ExecutePeriodically();
                 }
@@ -901,7 +901,7 @@ namespace IXRIFEN.MIO.View.Image
                 {
                     // The header goes first, so it sits at list index 0 and the I/O modules follow
                     // it in collection order.
-                    list.Add((ModuleViewModel)headerViewModel);
+                    list.Add(headerViewModel);
 
                     if (headerViewModel.IOModuleCollection != null)
                     {
@@ -983,11 +983,10 @@ namespace IXRIFEN.MIO.View.Image
                 {
                     var bRackViewModel = (BaseRackViewModel)headerViewModel;
                     var assemblies = bRackViewModel.SubModulesGroups.FirstOrDefault(g => g.ModuleGroupName.Equals("Assembly Modules", StringComparison.InvariantCultureIgnoreCase));    //System Assemblies
-                    var assembliesCount = assemblies.SubModules.Count;
-                    // In the base rack sum, visitedIndex holds a consumption value, not an index.
-                    // It starts from the primary header's consumption, and assembliesCount becomes
-                    // the list index where summing resumes.
-                    var visitedIndex = bRackViewModel.PrimaryHeader.SystemCurrentConsumption;
+                    var segmentStartIndex = assemblies.SubModules.Count;
+                    // In the base rack sum, segmentConsumption starts from the primary header's
+                    // consumption, and segmentStartIndex becomes the list index where summing resumes.
+                    var segmentConsumption = bRackViewModel.PrimaryHeader.SystemCurrentConsumption;
                     foreach (var module in list)
                     {
                         // I/O modules come after the assembly modules in the list. Their positions
@@ -999,17 +998,17 @@ namespace IXRIFEN.MIO.View.Image
                                 // A module with positive consumption starts a new segment. Its sum
                                 // is its own consumption, and later modules sum from the index
                                 // after it.
-                                assembliesCount = assemblies.SubModules.Count + module.Position;
-                                visitedIndex = module.SystemCurrentConsumption;
+                                segmentStartIndex = assemblies.SubModules.Count + module.Position;
+                                segmentConsumption = module.SystemCurrentConsumption;
                                 module.SystemCurrentSummation = module.SystemCurrentConsumption;
                             }
                             else
                             {
-                                module.SystemCurrentSummation = visitedIndex;
+                                module.SystemCurrentSummation = segmentConsumption;
                                 // For example, with 2 assemblies and a module at position 1
                                 // consuming 50, a zero-consumption module at position 2 (index 3)
                                 // gets 50 plus its own draw from index 3. Reserved modules add 0.
-                                for (int i = assembliesCount; i <= module.Position + (assemblies.SubModules.Count - 1); i++)
+                                for (int i = segmentStartIndex; i <= module.Position + (assemblies.SubModules.Count - 1); i++)
                                 {
                                     module.SystemCurrentSummation += ((IOModuleViewModel)list[i]).IOModule.IsReserved ? 0 : list[i].SystemCurrentConsumption;
                                 }

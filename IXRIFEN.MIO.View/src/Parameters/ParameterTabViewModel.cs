@@ -67,7 +67,7 @@ namespace IXRIFEN.MIO.View.Parameters
         /// Set by OnLoaded and cleared by OnUnloaded. Polling starts on online activation only
         /// while the tab is loaded.
         /// </summary>
-        private bool isFocused;
+        private bool isViewLoaded;
         private bool isEnable = true;
         private ParameterModel selectedParameter;
         private ProjectOrganiserViewModel projectOrganiserViewModel;
@@ -168,11 +168,11 @@ namespace IXRIFEN.MIO.View.Parameters
                     // The setting values that have not been applied are ignored.
                     if (QueryEditorConstants.bIsSelectionchanged)
                     {
-                        // The double cast assumes that every sub module here is an
+                        // The cast assumes that every sub module here is an
                         // IOModuleViewModel. Any other ModuleViewModel throws
                         // InvalidCastException.
-                        IWSize += ((ModuleModel)((IOModuleViewModel)(object)sub).IOModule).ModuleChannelSizes.IWSize;
-                        QWSize += ((ModuleModel)((IOModuleViewModel)(object)sub).IOModule).ModuleChannelSizes.QWSize;
+                        IWSize += ((IOModuleViewModel)sub).IOModule.ModuleChannelSizes.IWSize;
+                        QWSize += ((IOModuleViewModel)sub).IOModule.ModuleChannelSizes.QWSize;
                     }
                     else
                     {
@@ -189,8 +189,8 @@ namespace IXRIFEN.MIO.View.Parameters
                         }
                         else
                         {
-                            IWSize += ((ModuleModel)((IOModuleViewModel)(object)sub).IOModule).ModuleChannelSizes.IWSize;
-                            QWSize += ((ModuleModel)((IOModuleViewModel)(object)sub).IOModule).ModuleChannelSizes.QWSize;
+                            IWSize += ((IOModuleViewModel)sub).IOModule.ModuleChannelSizes.IWSize;
+                            QWSize += ((IOModuleViewModel)sub).IOModule.ModuleChannelSizes.QWSize;
                         }
                     }
                 }
@@ -664,12 +664,12 @@ namespace IXRIFEN.MIO.View.Parameters
             int totalActiveModbusQueries = queryInfo.Content;
             var ioParameters = projectOrganiserViewModel.ChosenIOModule.ParametersList;
 
-            var numQueriesText = ioParameters?.Where(x => x.Parameter.Group.DefaultText != null &&
+            var queryCountParameter = ioParameters?.Where(x => x.Parameter.Group.DefaultText != null &&
                                                  x.Parameter.Group.DefaultText == "Modbus Query Editor" &&
                                                           x.Name == "No. of Query Configured").FirstOrDefault();
 
-            if (numQueriesText != null && numQueriesText.Value != totalActiveModbusQueries.ToString())
-            { numQueriesText.Value = totalActiveModbusQueries.ToString(); }
+            if (queryCountParameter != null && queryCountParameter.Value != totalActiveModbusQueries.ToString())
+            { queryCountParameter.Value = totalActiveModbusQueries.ToString(); }
 
         }
         /// <summary>
@@ -683,56 +683,56 @@ namespace IXRIFEN.MIO.View.Parameters
             #region Input Memory Calculation from Modbus Query Info
             if (projectOrganiserViewModel.ChosenIOModule != null)
             {
-                //step 2 : Finding the Channel that is of type Read from the collection
-                var processDataRead = ((ModuleModel)projectOrganiserViewModel.ChosenIOModule.IOModule)?.ProcessDataChannels
+                // Finding the Channel that is of type Read from the collection
+                var processDataRead = projectOrganiserViewModel.ChosenIOModule.IOModule?.ProcessDataChannels
             .Where(x => x.Channel.Name.DefaultText == "Read data").FirstOrDefault();
 
-                //step 3 : Setting the IW size to the read Channel Size
+                // Setting the IW size to the read Channel Size
                 processDataRead.SizeoftheChannel = IW * 2;
 
                 // Finding IW Device Memory Size
-                var ixMemorySize = ((ModuleModel)projectOrganiserViewModel.ChosenIOModule.IOModule)?.DeviceMemoryInfo
+                var iwMemoryInfo = projectOrganiserViewModel.ChosenIOModule.IOModule?.DeviceMemoryInfo
                 .Where(mInfo => mInfo.Name.Contains("(IW)")).SingleOrDefault();
 
                 // Finding Total Input Size Count
-                var inRange = ((ModuleModel)projectOrganiserViewModel.ChosenIOModule.IOModule)?.ProcessDataChannels.Where(pInfo => pInfo.Type == "IW" && pInfo.IsVisible == true).ToList();
+                var visibleIwChannels = projectOrganiserViewModel.ChosenIOModule.IOModule?.ProcessDataChannels.Where(pInfo => pInfo.Type == "IW" && pInfo.IsVisible == true).ToList();
                 // The total covers every visible IW channel, not only the read channel. A channel
                 // hidden by ChannelVisible does not count.
                 int totalIW = 0;
-                foreach (var x in inRange)
+                foreach (var x in visibleIwChannels)
                 {
                     totalIW += x.SizeoftheChannel;
                 }
 
                 // Assigning the calculated Input Size Count to Device Memory Info of IW
-                ixMemorySize.Size = totalIW;
+                iwMemoryInfo.Size = totalIW;
 
-                ((ModuleModel)projectOrganiserViewModel.ChosenIOModule.IOModule)?.CreateChannelBitsForModbusQueries(processDataRead, processDataRead.SizeoftheChannel, "IW");
+                projectOrganiserViewModel.ChosenIOModule.IOModule?.CreateChannelBitsForModbusQueries(processDataRead, processDataRead.SizeoftheChannel, "IW");
 
-                var processDataWrite = ((ModuleModel)projectOrganiserViewModel.ChosenIOModule.IOModule)?.ProcessDataChannels
+                var processDataWrite = projectOrganiserViewModel.ChosenIOModule.IOModule?.ProcessDataChannels
             .Where(x => x.Channel.Name.DefaultText == "Write data").FirstOrDefault();
 
-                //step 3 : Setting the QW size to the write Channel Size
+                // Setting the QW size to the write Channel Size
                 processDataWrite.SizeoftheChannel = QW * 2;
 
                 // Finding QW Device Memory Size
-                var qwMemorySize = ((ModuleModel)projectOrganiserViewModel.ChosenIOModule.IOModule)?.DeviceMemoryInfo
+                var qwMemoryInfo = projectOrganiserViewModel.ChosenIOModule.IOModule?.DeviceMemoryInfo
                 .Where(mInfo => mInfo.Name.Contains("(QW)")).SingleOrDefault();
 
                 // Finding Total Output Size Count
-                var outRange = ((ModuleModel)projectOrganiserViewModel.ChosenIOModule.IOModule)?.ProcessDataChannels.Where(pInfo => pInfo.Type == "QW" && pInfo.IsVisible == true).ToList();
+                var visibleQwChannels = projectOrganiserViewModel.ChosenIOModule.IOModule?.ProcessDataChannels.Where(pInfo => pInfo.Type == "QW" && pInfo.IsVisible == true).ToList();
                 int totalQW = 0;
-                foreach (var x in outRange)
+                foreach (var x in visibleQwChannels)
                 {
                     totalQW += x.SizeoftheChannel;
                 }
 
                 // Assigning the calculated Output Size Count to Device Memory Info of QW
-                qwMemorySize.Size = totalQW;
+                qwMemoryInfo.Size = totalQW;
 
-                ((ModuleModel)projectOrganiserViewModel.ChosenIOModule.IOModule)?.CreateChannelBitsForModbusQueries(processDataWrite, processDataWrite.SizeoftheChannel, "QW");
+                projectOrganiserViewModel.ChosenIOModule.IOModule?.CreateChannelBitsForModbusQueries(processDataWrite, processDataWrite.SizeoftheChannel, "QW");
 
-                ((ModuleModel)projectOrganiserViewModel.ChosenIOModule.IOModule).ChannelVisible();
+                projectOrganiserViewModel.ChosenIOModule.IOModule.ChannelVisible();
 
                 // A base rack owns the address layout of its modules, so the rack recalculates
                 // instead of the header. The order is offsets, then local addresses, then channel
@@ -777,7 +777,7 @@ namespace IXRIFEN.MIO.View.Parameters
                 }
             }
 
-            //step 6: sending the message to modbus editor 
+            // sending the message to modbus editor 
             Messenger.Default.Send(new NotificationMessage<ObservableCollection<ParameterModel>>(projectOrganiserViewModel.ChosenIOModule?.ParametersList, projectOrganiserViewModel.ChosenIOModule?.UserName), "Get ParameterCollection");
         }
         /// <summary>
@@ -801,7 +801,7 @@ namespace IXRIFEN.MIO.View.Parameters
                 QueryEditorConstants.bIsModbusTabModified = true;
             }
 
-            //step 6: sending the message to modbus editor 
+            // sending the message to modbus editor 
             Messenger.Default.Send(new NotificationMessage<ObservableCollection<ParameterModel>>(projectOrganiserViewModel.ChosenIOModule?.ParametersList, projectOrganiserViewModel.ChosenIOModule?.UserName), "Get ParameterCollection");
         }
 
@@ -867,7 +867,7 @@ namespace IXRIFEN.MIO.View.Parameters
         /// </summary>
         private void ApplyModbusQueriesChanges(NotificationMessage<ObservableCollection<mddQueryData>> queriesData)
         {
-            //step 1 : parameters : finding total Modbus Query Parameters from already configured Parameter Settings in IO Module
+            // finding total Modbus Query Parameters from already configured Parameter Settings in IO Module
             var ioParameters = projectOrganiserViewModel.ChosenIOModule.ParametersList;
 
             List<ParameterModel> ModbusQueryParameters = ioParameters?.Where(x => x.Parameter.Group.DefaultText != null && x.Parameter.Group.DefaultText == "Modbus Query").ToList();
@@ -879,7 +879,7 @@ namespace IXRIFEN.MIO.View.Parameters
                 totalModbusQueryParamsFromParameters = projectOrganiserViewModel.ChosenIOModule.ParametersList.Where(x => x.Parameter.Group.DefaultText != null && x.Parameter.Group.DefaultText == "Modbus Query" && x.Value != "").ToList().Count;
             }
 
-            //step 2 : finding total modbus queries from mddfile provided to this new function
+            // finding total modbus queries from mddfile provided to this new function
             int totalModbusQueriesFromMddFile = queriesData.Content.Count();
 
             // The loop runs to the larger of the two counts but indexes ModbusQueryParameters. If
@@ -896,21 +896,21 @@ namespace IXRIFEN.MIO.View.Parameters
                 {
                     queryObjFromQueriesData = queriesData.Content.Where(x => x.QueryNo == ModbusQueryParameters[i].Parameter.Name.DefaultText).ToList().First();
 
-                    //step 5 : Based on the query object found from the mdd file; update the respective parameter string
+                    // Based on the query object found from the mdd file; update the respective parameter string
                     ModbusQueryParameters[i].ModbusValue = queryObjFromQueriesData.Value;
                     if (ModbusQueryParameters[i].Value != ModbusQueryParameters[i].ModbusValue)
                     {
                         ModbusQueryParameters[i].Value = queryObjFromQueriesData.Value;
                     }
                 }
-                else   //step 5.1 : the query object found from the mdd file == null; reset the corresponding parameter by Query No
+                else   // the query object found from the mdd file == null; reset the corresponding parameter by Query No
                 {
                     ModbusQueryParameters[i].ModbusValue = "";
                     ModbusQueryParameters[i].Value = "";
                 }
             }
 
-            //step 6: calling function to update address for the below scenarios:
+            // calling function to update address for the below scenarios:
             // scenario 1 : total no of modbus queries got reduced - when user deletes/changes some queries from modbus editor
             // scenario 2 : total no of modbus queries got increased - when user adds some queries from modbus editor but doesnt assign address in parameter stage
             // applying the generic logic of calling an update for modbus query each time data control sends message
@@ -955,10 +955,10 @@ namespace IXRIFEN.MIO.View.Parameters
                     {
                         foreach (var x in ioParameterModbusQuery)
                         {
-                            x.ModbusValue = Convert.ToString(modbusQuery.Content[i].Value);
+                            x.ModbusValue = modbusQuery.Content[i].Value;
 
                             if (x.Value != x.ModbusValue)
-                            { x.Value = Convert.ToString(modbusQuery.Content[i].Value); }
+                            { x.Value = modbusQuery.Content[i].Value; }
 
                             // While the editor is loading, the assignments only restore state and
                             // do not mark the tab as modified.
@@ -1093,7 +1093,7 @@ namespace IXRIFEN.MIO.View.Parameters
                         {
                             if (selectedModuleType == typeof(IOModuleViewModel))
                             {
-                                ((ModuleModel)projectOrganiserViewModel.ChosenIOModule.IOModule).SBDisabled = status;
+                                projectOrganiserViewModel.ChosenIOModule.IOModule.SBDisabled = status;
 
                                 if (projectOrganiserViewModel.ChosenHeader.GetType().Equals(typeof(BaseRackViewModel)))
                                 {
@@ -1127,7 +1127,7 @@ namespace IXRIFEN.MIO.View.Parameters
                                         }
                                     }
 
-                                    ((ModuleModel)projectOrganiserViewModel.ChosenBaseRack.PrimaryHeader.Header).SBDisabled = status;
+                                    projectOrganiserViewModel.ChosenBaseRack.PrimaryHeader.Header.SBDisabled = status;
 
                                     projectOrganiserViewModel.ChosenBaseRack?.BaseRackModel.CalculateOffsets();
                                     projectOrganiserViewModel.ChosenBaseRack?.BaseRackModel.CalculateAllLocalAddresses();
@@ -1135,7 +1135,7 @@ namespace IXRIFEN.MIO.View.Parameters
                                 else
                                 {
                                     if (projectOrganiserViewModel.ChosenBaseRack?.BaseRackModel.AssemblyModules.Count() == 5 &&
-                                        (((ModuleModel)projectOrganiserViewModel.ChosenHeader.Header).RequiresHeaderAssembly == true && projectOrganiserViewModel.ChosenHeader.IsPrimaryHeader == true))
+                                        (projectOrganiserViewModel.ChosenHeader.Header.RequiresHeaderAssembly == true && projectOrganiserViewModel.ChosenHeader.IsPrimaryHeader == true))
                                     {
                                         var secondaryHeaderModule = projectOrganiserViewModel.ChosenBaseRack?.BaseRackModel.AssemblyModules.Where(asm => asm.GetType().
                                                                                             Equals(typeof(HeaderModel)) &&
@@ -1149,16 +1149,16 @@ namespace IXRIFEN.MIO.View.Parameters
                                         }
                                     }
 
-                                    if (((ModuleModel)projectOrganiserViewModel.ChosenHeader.Header).RequiresHeaderAssembly == true)
+                                    if (projectOrganiserViewModel.ChosenHeader.Header.RequiresHeaderAssembly == true)
                                     {
-                                        ((ModuleModel)projectOrganiserViewModel.ChosenBaseRack.PrimaryHeader.Header).SBDisabled = status;
+                                        projectOrganiserViewModel.ChosenBaseRack.PrimaryHeader.Header.SBDisabled = status;
 
                                         projectOrganiserViewModel.ChosenBaseRack?.BaseRackModel.CalculateOffsets();
                                         projectOrganiserViewModel.ChosenBaseRack?.BaseRackModel.CalculateAllLocalAddresses();
                                     }
                                     else
                                     {
-                                        ((ModuleModel)projectOrganiserViewModel.ChosenHeader.Header).SBDisabled = status;
+                                        projectOrganiserViewModel.ChosenHeader.Header.SBDisabled = status;
 
                                         projectOrganiserViewModel.ChosenHeader.Header.CalculateOffsets();
                                         projectOrganiserViewModel.ChosenHeader.Header.CalculateAllLocalAddresses();
@@ -1272,32 +1272,30 @@ namespace IXRIFEN.MIO.View.Parameters
                             {
                                 if (projectOrganiserViewModel.ChosenHeader?.GetType().Equals(typeof(BaseRackViewModel)) == true)
                                 {
-                                    // The naming is inverted: secondaryHeaderModule holds the
-                                    // primary header and primeHeaderModule holds the other one.
                                     // Changes flow from the primary header to the other header.
                                     if (projectOrganiserViewModel.ChosenBaseRack.BaseRackModel.AssemblyModules.Count() == 5)
                                     {
-                                        var secondaryHeaderModule = projectOrganiserViewModel.ChosenBaseRack?.BaseRackModel.AssemblyModules.Where(asm => asm.GetType().
+                                        var primaryHeaderModule = projectOrganiserViewModel.ChosenBaseRack?.BaseRackModel.AssemblyModules.Where(asm => asm.GetType().
                                                                                             Equals(typeof(HeaderModel)) &&
                                                                                             asm.IsPrimaryHeader == true).SingleOrDefault();
-                                        var primeHeaderModule = projectOrganiserViewModel.ChosenBaseRack?.BaseRackModel.AssemblyModules.Where(asm => asm.GetType().
+                                        var secondaryHeaderModule = projectOrganiserViewModel.ChosenBaseRack?.BaseRackModel.AssemblyModules.Where(asm => asm.GetType().
                                                                                             Equals(typeof(HeaderModel)) &&
                                                                                             asm.IsPrimaryHeader == false).SingleOrDefault();
 
-                                        if (primeHeaderModule != null)
+                                        if (secondaryHeaderModule != null)
                                         {
                                             // When the primary header's 4355/3 is "2", a change of
                                             // 4355/3 copies every parameter across. Otherwise only
                                             // the changed one is copied. In the other mode,
                                             // parameters 10–12 stay per header and are not
                                             // mirrored.
-                                            if (secondaryHeaderModule.ParametersList?.SingleOrDefault(x => x.Index == 4355 && x.SubIndex == 3).Value.Equals("2") == true)
+                                            if (primaryHeaderModule.ParametersList?.SingleOrDefault(x => x.Index == 4355 && x.SubIndex == 3).Value.Equals("2") == true)
                                             {
                                                 if (parameter.Index == 4355 && parameter.SubIndex == 3)
                                                 {
-                                                    foreach (ParameterModel H1parameter in secondaryHeaderModule.ParametersList)
+                                                    foreach (ParameterModel H1parameter in primaryHeaderModule.ParametersList)
                                                     {
-                                                        var SBSecondaryParameter = primeHeaderModule.ParametersList.SingleOrDefault(p => p.Name.Equals(H1parameter.Name));
+                                                        var SBSecondaryParameter = secondaryHeaderModule.ParametersList.SingleOrDefault(p => p.Name.Equals(H1parameter.Name));
                                                         SBSecondaryParameter.PropertyChanged -= Parameter_PropertyChanged;
                                                         SBSecondaryParameter.Value = H1parameter.Value;
                                                         SBSecondaryParameter.PropertyChanged += Parameter_PropertyChanged;
@@ -1305,7 +1303,7 @@ namespace IXRIFEN.MIO.View.Parameters
                                                 }
                                                 else
                                                 {
-                                                    var SBSecondaryParameter = primeHeaderModule.ParametersList.SingleOrDefault(p => p.Name.Equals(parameter.Name));
+                                                    var SBSecondaryParameter = secondaryHeaderModule.ParametersList.SingleOrDefault(p => p.Name.Equals(parameter.Name));
                                                     SBSecondaryParameter.PropertyChanged -= Parameter_PropertyChanged;
                                                     SBSecondaryParameter.Value = parameter.Value;
                                                     SBSecondaryParameter.PropertyChanged += Parameter_PropertyChanged;
@@ -1315,7 +1313,7 @@ namespace IXRIFEN.MIO.View.Parameters
                                             {
                                                 if (parameter.Number != 10 && parameter.Number != 11 && parameter.Number != 12)
                                                 {
-                                                    var SBSecondaryParameter = primeHeaderModule.ParametersList.SingleOrDefault(p => p.Name.Equals(parameter.Name));
+                                                    var SBSecondaryParameter = secondaryHeaderModule.ParametersList.SingleOrDefault(p => p.Name.Equals(parameter.Name));
                                                     SBSecondaryParameter.PropertyChanged -= Parameter_PropertyChanged;
                                                     SBSecondaryParameter.Value = parameter.Value;
                                                     SBSecondaryParameter.PropertyChanged += Parameter_PropertyChanged;
@@ -1330,24 +1328,24 @@ namespace IXRIFEN.MIO.View.Parameters
                                 else
                                 {
                                     if (projectOrganiserViewModel.ChosenBaseRack?.BaseRackModel.AssemblyModules.Count() == 5 &&
-                                              (((ModuleModel)projectOrganiserViewModel.ChosenHeader.Header).RequiresHeaderAssembly == true && projectOrganiserViewModel.ChosenHeader.IsPrimaryHeader == true))
+                                              (projectOrganiserViewModel.ChosenHeader.Header.RequiresHeaderAssembly == true && projectOrganiserViewModel.ChosenHeader.IsPrimaryHeader == true))
                                     {
-                                        var secondaryHeaderModule = projectOrganiserViewModel.ChosenBaseRack?.BaseRackModel.AssemblyModules.Where(asm => asm.GetType().
+                                        var primaryHeaderModule = projectOrganiserViewModel.ChosenBaseRack?.BaseRackModel.AssemblyModules.Where(asm => asm.GetType().
                                                                                             Equals(typeof(HeaderModel)) &&
                                                                                             asm.IsPrimaryHeader == true).SingleOrDefault();
-                                        var primeHeaderModule = projectOrganiserViewModel.ChosenBaseRack?.BaseRackModel.AssemblyModules.Where(asm => asm.GetType().
+                                        var secondaryHeaderModule = projectOrganiserViewModel.ChosenBaseRack?.BaseRackModel.AssemblyModules.Where(asm => asm.GetType().
                                                                                             Equals(typeof(HeaderModel)) &&
                                                                                             asm.IsPrimaryHeader == false).SingleOrDefault();
 
-                                        if (primeHeaderModule != null)
+                                        if (secondaryHeaderModule != null)
                                         {
-                                            if (secondaryHeaderModule.ParametersList?.SingleOrDefault(x => x.Index == 4355 && x.SubIndex == 3).Value.Equals("2") == true)
+                                            if (primaryHeaderModule.ParametersList?.SingleOrDefault(x => x.Index == 4355 && x.SubIndex == 3).Value.Equals("2") == true)
                                             {
                                                 if (parameter.Index == 4355 && parameter.SubIndex == 3)
                                                 {
-                                                    foreach (ParameterModel H1parameter in secondaryHeaderModule.ParametersList)
+                                                    foreach (ParameterModel H1parameter in primaryHeaderModule.ParametersList)
                                                     {
-                                                        var SBSecondaryParameter = primeHeaderModule.ParametersList.SingleOrDefault(p => p.Name.Equals(H1parameter.Name));
+                                                        var SBSecondaryParameter = secondaryHeaderModule.ParametersList.SingleOrDefault(p => p.Name.Equals(H1parameter.Name));
                                                         SBSecondaryParameter.PropertyChanged -= Parameter_PropertyChanged;
                                                         SBSecondaryParameter.Value = H1parameter.Value;
                                                         SBSecondaryParameter.PropertyChanged += Parameter_PropertyChanged;
@@ -1355,7 +1353,7 @@ namespace IXRIFEN.MIO.View.Parameters
                                                 }
                                                 else
                                                 {
-                                                    var SBSecondaryParameter = primeHeaderModule.ParametersList.SingleOrDefault(p => p.Name.Equals(parameter.Name));
+                                                    var SBSecondaryParameter = secondaryHeaderModule.ParametersList.SingleOrDefault(p => p.Name.Equals(parameter.Name));
                                                     SBSecondaryParameter.PropertyChanged -= Parameter_PropertyChanged;
                                                     SBSecondaryParameter.Value = parameter.Value;
                                                     SBSecondaryParameter.PropertyChanged += Parameter_PropertyChanged;
@@ -1365,7 +1363,7 @@ namespace IXRIFEN.MIO.View.Parameters
                                             {
                                                 if (parameter.Number != 10 && parameter.Number != 11 && parameter.Number != 12)
                                                 {
-                                                    var SBSecondaryParameter = primeHeaderModule.ParametersList.SingleOrDefault(p => p.Name.Equals(parameter.Name));
+                                                    var SBSecondaryParameter = secondaryHeaderModule.ParametersList.SingleOrDefault(p => p.Name.Equals(parameter.Name));
                                                     SBSecondaryParameter.PropertyChanged -= Parameter_PropertyChanged;
                                                     SBSecondaryParameter.Value = parameter.Value;
                                                     SBSecondaryParameter.PropertyChanged += Parameter_PropertyChanged;
@@ -1400,7 +1398,7 @@ namespace IXRIFEN.MIO.View.Parameters
             if (e.PropertyName == "Value" && selectedModuleType == typeof(IOModuleViewModel))
             {
                 bool status = ((ParameterModel)sender).Value == "1" ? true : false;
-                ((ModuleModel)projectOrganiserViewModel.ChosenIOModule.IOModule).SBDisabled = !status;
+                projectOrganiserViewModel.ChosenIOModule.IOModule.SBDisabled = !status;
 
                 foreach (IOModuleViewModel ioModule in projectOrganiserViewModel.ChosenIOModule.Header.IOModuleCollection)
                 {
@@ -1661,7 +1659,7 @@ namespace IXRIFEN.MIO.View.Parameters
 
             try
             {
-                if (isFocused)
+                if (isViewLoaded)
                 {
                     // Awaiting the polling loop keeps this task pending until polling stops.
                     await ExecutePeriodically(onlineHeader);
@@ -2025,7 +2023,7 @@ namespace IXRIFEN.MIO.View.Parameters
         /// </summary>
         private void OnUnloaded(RoutedEventArgs obj)
         {
-            isFocused = false;
+            isViewLoaded = false;
             processDataCancellationTokenSource?.Cancel();
         }
 
@@ -2037,7 +2035,7 @@ namespace IXRIFEN.MIO.View.Parameters
                 return;
             }
 
-            isFocused = true;
+            isViewLoaded = true;
 
             // Passing null makes ExecutePeriodically look up the online header on its own.
             if (IsOnline)

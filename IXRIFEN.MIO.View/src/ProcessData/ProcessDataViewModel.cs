@@ -78,7 +78,7 @@ namespace IXRIFEN.MIO.View.ProcessData
         /// <summary>
         /// Flag to indicate whether the user has focused on this window
         /// </summary>
-        private bool isFocused = false;
+        private bool isViewLoaded = false;
 
         /// <summary>
         /// Having reference to the cancellation token source instance
@@ -224,12 +224,12 @@ namespace IXRIFEN.MIO.View.ProcessData
         /// </summary>
         public ICommand ClearForceOutputCommand { get; set; }
         /// <summary>
-        /// Gets or sets the komanda UI
+        /// Gets or sets the command run when the view is loaded
         /// </summary>
         public ICommand LoadedCommand { get; set; }
 
         /// <summary>
-        /// Gets or sets the komanda UI
+        /// Gets or sets the command run when the view is unloaded
         /// </summary>
         public ICommand UnloadedCommand { get; set; }
         /// <summary>
@@ -540,7 +540,7 @@ namespace IXRIFEN.MIO.View.ProcessData
 
                             if (headerSlotPosition != null)
                             {
-                                //1M3 (V011) Header can’t be determined if it is head or SubHead
+                                // Header can’t be determined if it is head or SubHead
                                 HeaderStatus headerStatus = (HeaderStatus)BitConverter.ToInt16(headerSlotPosition.Skip(2).Take(2).ToArray(), 0);
                                 if (!headerStatus.Equals(HeaderStatus.Header))
                                 {
@@ -581,7 +581,7 @@ namespace IXRIFEN.MIO.View.ProcessData
                                 // Each forced entry in the prepared buffer takes 14 bytes, so the
                                 // entry count is the length divided by 14 (integer division); for
                                 // example, 42 bytes gives 3 entries.
-                                bool writeSuccess = await onlineOperationsService.WriteForcedOutputListService(Convert.ToInt32(writeForceValues.Length / 14), writeForceValues);
+                                bool writeSuccess = await onlineOperationsService.WriteForcedOutputListService(writeForceValues.Length / 14, writeForceValues);
                                 forceValueList.ForEach(channel =>
                                 {
                                     if (channel.DataType != DataType.Text.ToString())
@@ -708,16 +708,16 @@ namespace IXRIFEN.MIO.View.ProcessData
         /// <summary>
         /// Clears the output Force value based on the normal and advance mode of the Process Data.
         /// </summary>
-        /// <param name="defValue">Passing the reference for default value</param>
-        private async Task ExecuteClearForceOutput(bool defValue = true)
+        /// <param name="showOptionDialog">Whether the clear options are offered when something is forced</param>
+        private async Task ExecuteClearForceOutput(bool showOptionDialog = true)
         {
             try
             {
                 ClearForceOutputOption clearForceValueOption = ClearForceOutputOption.AllForcedOutputs;
                 // Check if the advanced options are enabled
-                if (defValue)
+                if (showOptionDialog)
                 {
-                    // The option dialog is shown only when something is forced; when defValue is
+                    // The option dialog is shown only when something is forced; when showOptionDialog is
                     // false, as on a reset, it is skipped and every forced output is cleared.
                     if (forceValueList.Count > 0)
                     {
@@ -740,8 +740,8 @@ namespace IXRIFEN.MIO.View.ProcessData
                 }
                 clearValueList.Clear();
                 #region Operations based on various advanced force value options
-                IEnumerable<ChannelModel> inputChannels;
-                IEnumerable<ChannelModel> outputChannels;
+                IEnumerable<ChannelModel> outputBitChannels;
+                IEnumerable<ChannelModel> outputWordChannels;
                 switch (clearForceValueOption)
                 {
                     case ClearForceOutputOption.SelectedForcedOutput:
@@ -772,9 +772,9 @@ namespace IXRIFEN.MIO.View.ProcessData
                     case ClearForceOutputOption.SelectedModule:
                         // When a module is selected, all force values of the output channels are populated into the list
                         // from the collection that represents the module
-                        inputChannels = ProcessDataChannels.Where(c => c.Type.ToLower() == ChannelType.QX.ToString().ToLower());
-                        outputChannels = ProcessDataChannels.Where(c => c.Type.ToLower() == ChannelType.QW.ToString().ToLower());
-                        foreach (ChannelModel channel in inputChannels)
+                        outputBitChannels = ProcessDataChannels.Where(c => c.Type.ToLower() == ChannelType.QX.ToString().ToLower());
+                        outputWordChannels = ProcessDataChannels.Where(c => c.Type.ToLower() == ChannelType.QW.ToString().ToLower());
+                        foreach (ChannelModel channel in outputBitChannels)
                         {
                             var localChannel = forceValueList.FirstOrDefault(c => c.ChannelBitOffset == channel.ChannelBitOffset);
                             if (localChannel != null)
@@ -783,7 +783,7 @@ namespace IXRIFEN.MIO.View.ProcessData
                             }
                         }
 
-                        foreach (ChannelModel channel in outputChannels)
+                        foreach (ChannelModel channel in outputWordChannels)
                         {
                             var localChannel = forceValueList.FirstOrDefault(c => c.ChannelWordOffset == channel.ChannelWordOffset);
                             if (localChannel != null)
@@ -828,7 +828,7 @@ namespace IXRIFEN.MIO.View.ProcessData
                 {
                     // The same 14-bytes-per-entry rule applies here; for example, 28 bytes gives 2
                     // entries.
-                    clearForcedOutputsSuccess = await onlineOperationsService.ClearForcedOutputListService(Convert.ToInt32(clearForceValuesList.Length / 14), clearForceValuesList);
+                    clearForcedOutputsSuccess = await onlineOperationsService.ClearForcedOutputListService(clearForceValuesList.Length / 14, clearForceValuesList);
                 }
 
                 if (clearForcedOutputsSuccess)
@@ -993,20 +993,20 @@ namespace IXRIFEN.MIO.View.ProcessData
                     {
                         forceValueList?.Clear();
                         //Check if the Write Force Value setting is enabled
-                        bool forceablilityStatusPreventsForcing = false;
+                        bool forcedOutputDetected = false;
                         if (onlineHeader.GetType().Equals(typeof(BaseRackViewModel)))
                         {
-                            forceablilityStatusPreventsForcing = ((BaseRackViewModel)onlineHeader).PrimaryHeader.Header.ForcedOutputDetected;
+                            forcedOutputDetected = ((BaseRackViewModel)onlineHeader).PrimaryHeader.Header.ForcedOutputDetected;
                         }
                         else
                         {
-                            forceablilityStatusPreventsForcing = onlineHeader.Header.ForcedOutputDetected;
+                            forcedOutputDetected = onlineHeader.Header.ForcedOutputDetected;
                         }
 
 
                         // The forced list is read from the device only when the header already
                         // reports forced outputs.
-                        if (forceablilityStatusPreventsForcing)
+                        if (forcedOutputDetected)
                         {
                             byte[] unmaskedForceValues = await onlineOperationsService.GetForcedOutputListServiceAsync();
 
@@ -1040,16 +1040,16 @@ namespace IXRIFEN.MIO.View.ProcessData
                                         //Strings represent a special case as their sub-bits are not
                                         //accessible for forcing (instead the whole string has to be marked as forced).
                                         //For retrieving the forcing state in this case, we mark the matching channel bits as forced.
-                                        var clientSpecificChannels = allChannelsInTheConfiguration.Where(c => c.Type.ToLower() == ChannelType.QW.ToString().ToLower()
+                                        var textChannels = allChannelsInTheConfiguration.Where(c => c.Type.ToLower() == ChannelType.QW.ToString().ToLower()
                                                                                       && c.DataType == DataType.Text.ToString()).ToList();
-                                        if (clientSpecificChannels != null)
+                                        if (textChannels != null)
                                         {
-                                            foreach (var textChannel in clientSpecificChannels)
+                                            foreach (var textChannel in textChannels)
                                             {
-                                                int singleBitChannel = textChannel.ChannelWordOffset;
+                                                int bitWordOffset = textChannel.ChannelWordOffset;
                                                 foreach (var channelBit in textChannel.ChannelBits)
                                                 {
-                                                    if (singleBitChannel == forceValueList[forcedChannelIndex].ChannelWordOffset)
+                                                    if (bitWordOffset == forceValueList[forcedChannelIndex].ChannelWordOffset)
                                                     {
                                                         // The first 4 bytes of the forced entry are read as
                                                         // an Int32 and stored as the bit's forced value.
@@ -1063,7 +1063,7 @@ namespace IXRIFEN.MIO.View.ProcessData
                                                     // the offset moves by 2 bytes per bit; with
                                                     // ChannelWordOffset 10, the bits match offsets 10,
                                                     // 12 and 14.
-                                                    singleBitChannel += 2;//Iterate over the words
+                                                    bitWordOffset += 2;//Iterate over the words
                                                 }
                                             }
                                         }
@@ -1213,7 +1213,7 @@ namespace IXRIFEN.MIO.View.ProcessData
 
                 // Polling starts only while the view is loaded; OnLoaded starts it when the view
                 // loads while already online.
-                if (isFocused)
+                if (isViewLoaded)
                 {
                     await InitializeForceList();
                     await ExecutePeriodically();
@@ -1248,13 +1248,13 @@ namespace IXRIFEN.MIO.View.ProcessData
 
                     if (allChannelsInTheConfiguration == null)
                         return;
-                    IEnumerable<ChannelModel> inputChannels = allChannelsInTheConfiguration.Where(c => c.Type.ToLower() == ChannelType.QX.ToString().ToLower()
+                    IEnumerable<ChannelModel> outputChannels = allChannelsInTheConfiguration.Where(c => c.Type.ToLower() == ChannelType.QX.ToString().ToLower()
                                                                                                      || c.Type.ToLower() == ChannelType.QW.ToString().ToLower());
-                    if (inputChannels != null)
+                    if (outputChannels != null)
                     {
                         // Local forced values of all QX and QW channels are dropped when going
                         // offline.
-                        inputChannels.ToList().ForEach(c => c.ClearForceValue());
+                        outputChannels.ToList().ForEach(c => c.ClearForceValue());
                     }
                 }
                 forceValueList?.Clear();
@@ -1274,8 +1274,8 @@ namespace IXRIFEN.MIO.View.ProcessData
         /// <param name="e">The Arguments to cancel query.</param>
         private void OnUnloaded(RoutedEventArgs e)
         {
-            isFocused = false;
-            // Polling stops when the view unloads, and isFocused keeps it from restarting when
+            isViewLoaded = false;
+            // Polling stops when the view unloads, and isViewLoaded keeps it from restarting when
             // online mode is activated again.
             processDataCancellationTokenSource?.Cancel();
         }
@@ -1294,7 +1294,7 @@ namespace IXRIFEN.MIO.View.ProcessData
                 return;
             }
 
-            isFocused = true;
+            isViewLoaded = true;
 
             if (IsOnline)
             {
@@ -1878,19 +1878,19 @@ namespace IXRIFEN.MIO.View.ProcessData
         {
             try
             {
-                List<ChannelModel> inputFields = GetAllChannelsInTheConfiguration(onlineHeader);
+                List<ChannelModel> allChannels = GetAllChannelsInTheConfiguration(onlineHeader);
                 if (forceValueList == null)
                 {
                     forceValueList = new List<ChannelModel>();
                 }
 
                 //Add new items to the forced value list
-                List<ChannelModel> changedItems = inputFields.Where(ch => ch.ForcedValue != null && ch.ForceValueState != WriteValueState.Default ||
+                List<ChannelModel> changedItems = allChannels.Where(ch => ch.ForcedValue != null && ch.ForceValueState != WriteValueState.Default ||
                                                 ch.DataType == DataType.Text.ToString() &&
                                                 ch.ChannelBits.Any(cb => cb.ForcedValue != null && cb.ForcedValue >= 0)).ToList();
                 foreach (var item in changedItems)
                 {
-                    ChannelModel guideChannel = null;
+                    ChannelModel existingForcedChannel = null;
 
                     // Only QX and QW output channels can be forced; any other type is skipped.
                     if (item.Type.ToLower() != ChannelType.QX.ToString().ToLower() && item.Type.ToLower() != ChannelType.QW.ToString().ToLower())
@@ -1900,14 +1900,14 @@ namespace IXRIFEN.MIO.View.ProcessData
 
                     if (item.Type.ToLower() == ChannelType.QX.ToString().ToLower())
                     {
-                        guideChannel = forceValueList.FirstOrDefault(c => c.Type == ChannelType.QX.ToString() && c.ChannelBitOffset == item.ChannelBitOffset);
+                        existingForcedChannel = forceValueList.FirstOrDefault(c => c.Type == ChannelType.QX.ToString() && c.ChannelBitOffset == item.ChannelBitOffset);
                     }
                     else if (item.Type.ToLower() == ChannelType.QW.ToString().ToLower())
                     {
-                        guideChannel = forceValueList.FirstOrDefault(c => c.Type == ChannelType.QW.ToString() && c.ChannelWordOffset == item.ChannelWordOffset);
+                        existingForcedChannel = forceValueList.FirstOrDefault(c => c.Type == ChannelType.QW.ToString() && c.ChannelWordOffset == item.ChannelWordOffset);
                     }
 
-                    if (guideChannel == null)
+                    if (existingForcedChannel == null)
                     {
                         forceValueList.Add(item);
                     }
@@ -1915,13 +1915,13 @@ namespace IXRIFEN.MIO.View.ProcessData
                     {
                         // An existing entry is updated in place, so the list keeps one entry per
                         // output offset.
-                        guideChannel.ForcedValue = item.ForcedValue;
-                        guideChannel.PendingMask = item.PendingMask;
+                        existingForcedChannel.ForcedValue = item.ForcedValue;
+                        existingForcedChannel.PendingMask = item.PendingMask;
                     }
                 }
 
                 //Update the clear list items
-                clearValueList = inputFields.Where(ch => ch.ForcedValue == null && ch.ForceValueState == WriteValueState.ClearRequest).ToList();
+                clearValueList = allChannels.Where(ch => ch.ForcedValue == null && ch.ForceValueState == WriteValueState.ClearRequest).ToList();
             }
             catch (Exception ex)
             {

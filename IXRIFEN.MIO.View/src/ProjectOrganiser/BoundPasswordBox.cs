@@ -68,7 +68,7 @@ namespace IXRIFEN.MIO.View.ProjectOrganiser
             // not handled here.
             passwordBox.PasswordChanged -= PasswordChanged;
 
-            if (!(bool)GetIsUpdating(passwordBox))
+            if (!GetIsUpdating(passwordBox))
             {
                 passwordBox.Password = (string)e.NewValue;
             }

@@ -179,10 +179,10 @@ namespace IXRIFEN.MIO.View.ProjectOrganiser
                     int i = 0;
                     foreach (var item in specialSettingFromSettingFile[0])
                     {
-                        SpecialSetting ss = new SpecialSetting();
-                        ss.FunctionName = item.FunctionName;
-                        ss.Enable = Convert.ToBoolean(fileData[i]);
-                        ItemCollectionViewSource.Add(ss);
+                        SpecialSetting specialSetting = new SpecialSetting();
+                        specialSetting.FunctionName = item.FunctionName;
+                        specialSetting.Enable = Convert.ToBoolean(fileData[i]);
+                        ItemCollectionViewSource.Add(specialSetting);
 
                         i++;
                     }
@@ -191,10 +191,10 @@ namespace IXRIFEN.MIO.View.ProjectOrganiser
                 {
                     foreach (var item in specialSettingFromSettingFile[0])
                     {
-                        SpecialSetting ss = new SpecialSetting();
-                        ss.FunctionName = item.FunctionName;
-                        ss.Enable = item.Enable;
-                        ItemCollectionViewSource.Add(ss);
+                        SpecialSetting specialSetting = new SpecialSetting();
+                        specialSetting.FunctionName = item.FunctionName;
+                        specialSetting.Enable = item.Enable;
+                        ItemCollectionViewSource.Add(specialSetting);
                     }
                 }
             }
@@ -588,17 +588,17 @@ namespace IXRIFEN.MIO.View.ProjectOrganiser
                 messageData.Add(Convert.ToByte('1'));
                 messageData.Add((byte)memoryType);
 
-                byte[] arr = BitConverter.GetBytes(offset);
-                byte[] arr1 = BitConverter.GetBytes(length);
+                byte[] offsetBytes = BitConverter.GetBytes(offset);
+                byte[] lengthBytes = BitConverter.GetBytes(length);
 
                 if (BitConverter.IsLittleEndian)
                 {
-                    Array.Reverse(arr);
-                    Array.Reverse(arr1);
+                    Array.Reverse(offsetBytes);
+                    Array.Reverse(lengthBytes);
                 }
 
-                messageData.AddRange(arr);
-                messageData.AddRange(arr1);
+                messageData.AddRange(offsetBytes);
+                messageData.AddRange(lengthBytes);
                 messageData.AddRange(serviceData);
                 SaveByteArrayToFileWithBinaryWriter(serviceData, Filepath);
 

@@ -32,10 +32,10 @@ namespace IXRIFEN.MIO.View.ToolBar
     /// </summary>
     public sealed class ToolBarViewModel : ViewModelBase
     {
-        private bool status;
+        private bool isConfigurationValid;
         private int toSwapSlotNo;
         private byte[] configData = new byte[] { };
-        private string projectName = string.Empty;
+        private string validationErrorMessage = string.Empty;
         private ProjectOrganiserViewModel projectOrganiserViewModel;
         private readonly ICustomDialogService customDialogService;
         private readonly IProjectManagementService projectManagementService;
@@ -573,13 +573,10 @@ namespace IXRIFEN.MIO.View.ToolBar
                 () =>
                 {
                     // Headers that need an assembly, and base racks, are checked through the rack
-                    // model. Other headers send their own model. The cast assumes
-                    // RequiresHeaderAssembly has a value.
-                    if ((bool)this.ProjectOrganiserViewModel.ChosenHeader.Header.RequiresHeaderAssembly || this.ProjectOrganiserViewModel.ChosenHeader.GetType().Equals(typeof(BaseRackViewModel)))
+                    // model. Other headers send their own model.
+                    if (this.ProjectOrganiserViewModel.ChosenHeader.Header.RequiresHeaderAssembly || this.ProjectOrganiserViewModel.ChosenHeader.GetType().Equals(typeof(BaseRackViewModel)))
                     {
-                        var tempBaseRack =
-                       this.ProjectOrganiserViewModel?.ChosenBaseRack?.BaseRackModel;
-                        this.MessengerInstance.Send(tempBaseRack, "CheckHeader");
+                        this.MessengerInstance.Send(this.ProjectOrganiserViewModel?.ChosenBaseRack?.BaseRackModel, "CheckHeader");
                     }
                     else
                     {
@@ -882,20 +879,20 @@ namespace IXRIFEN.MIO.View.ToolBar
                             // card read uses the configuration data left by the last validation.
                             this.offlineOperationsService.ValidateConfigurationService(
                              (module as BaseRackViewModel).BaseRackModel,
-                              out this.status, out this.configData, out this.projectName);
+                              out this.isConfigurationValid, out this.configData, out this.validationErrorMessage);
                         }
 
                         else
                         {
                             this.offlineOperationsService.ValidateConfigurationService(
                             module.Header,
-                            out this.status,
+                            out this.isConfigurationValid,
                             out this.configData,
-                            out this.projectName);
+                            out this.validationErrorMessage);
                         }
 
                       
-                        if (!this.status)
+                        if (!this.isConfigurationValid)
                         {
                             this.customDialogService.ShowMessageBox(
                             Properties.Resources.ErrorDetectedCannotGenerateEnquiry,
@@ -929,23 +926,23 @@ namespace IXRIFEN.MIO.View.ToolBar
                    {
                        this.offlineOperationsService.ValidateConfigurationService(
                        this.projectOrganiserViewModel?.ChosenBaseRack?.BaseRackModel,
-                       out this.status,
+                       out this.isConfigurationValid,
                        out this.configData,
-                       out this.projectName);
+                       out this.validationErrorMessage);
                    }
 
                    else
                    {
                        this.offlineOperationsService.ValidateConfigurationService(
                        this.projectOrganiserViewModel?.ChosenHeader?.Header,
-                       out this.status,
+                       out this.isConfigurationValid,
                        out this.configData,
-                       out this.projectName);
+                       out this.validationErrorMessage);
                    }
 
                    // The SD card write dialog only opens with configuration data that has just
                    // passed validation.
-                   if (this.status)
+                   if (this.isConfigurationValid)
                    {
                        var sdOperationsVM = new ReadWriteSDCardViewModel(
                        Infrastructure.Operation.WriteToPLCSDCard.ToString(),

@@ -103,8 +103,7 @@ namespace IXRIFEN.MIO.View.Views
                     }
                     else
                     {
-                        Visibility rowVisibility = channel.IsVisible ? Visibility.Visible : Visibility.Collapsed;
-                        e.Row.Visibility = rowVisibility;
+                        e.Row.Visibility = channel.IsVisible ? Visibility.Visible : Visibility.Collapsed;
                     }
                 }
             }
@@ -150,8 +149,7 @@ namespace IXRIFEN.MIO.View.Views
                     }
                     else
                     {
-                        Visibility rowVisibility = channel.IsVisible ? Visibility.Visible : Visibility.Collapsed;
-                        e.Row.Visibility = rowVisibility;
+                        e.Row.Visibility = channel.IsVisible ? Visibility.Visible : Visibility.Collapsed;
                     }
                 }
             }

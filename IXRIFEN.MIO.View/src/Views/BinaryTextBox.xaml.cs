@@ -37,20 +37,20 @@ namespace IXRIFEN.MIO.View.Views
                         int intVal;
 
                         string strRes = null;
-                        BinaryTextBox baseCntlr = (BinaryTextBox)d;
+                        BinaryTextBox textBox = (BinaryTextBox)d;
                         // A null DataType stops here, before the Value check, so setting Value
                         // before DataType leaves the boxes as they were and shows nothing.
-                        if (baseCntlr == null || string.IsNullOrEmpty(baseCntlr.DataType))
+                        if (textBox == null || string.IsNullOrEmpty(textBox.DataType))
                             return;
 
-                        if (double.IsNaN(Convert.ToDouble(baseCntlr.Value)) || e.NewValue == null)
+                        if (double.IsNaN(Convert.ToDouble(textBox.Value)) || e.NewValue == null)
                         {
-                            baseCntlr.ClearAllTextBoxes();
+                            textBox.ClearAllTextBoxes();
                             return;
                         }
                         // The match ignores case, so "Byte" and "BYTE" select the same box; any
                         // other name clears all boxes.
-                        switch (baseCntlr.DataType.ToLower())
+                        switch (textBox.DataType.ToLower())
                         {
                             case "byte":
                                 // Value goes through its string form, so a fractional or
@@ -63,14 +63,14 @@ namespace IXRIFEN.MIO.View.Views
                                     // Setting Text raises txtByte_TextChanged, which writes the
                                     // clamped number back to Value; a value inside Min and Max
                                     // comes back unchanged.
-                                    baseCntlr.txtByte.Text = strRes;
+                                    textBox.txtByte.Text = strRes;
                                 }
                                 break;
                             case "word":
                                 if (ushort.TryParse(Convert.ToString(e.NewValue), out ushortVal))
                                 {
                                     strRes = Convert.ToString(ushortVal, 2);
-                                    baseCntlr.txtWord.Text = strRes;
+                                    textBox.txtWord.Text = strRes;
                                 }
                                 break;
                             case "int":
@@ -79,14 +79,14 @@ namespace IXRIFEN.MIO.View.Views
                                 if (short.TryParse(Convert.ToString(e.NewValue), out shortVal))
                                 {
                                     strRes = Convert.ToString(shortVal, 2);
-                                    baseCntlr.txtInt.Text = strRes;
+                                    textBox.txtInt.Text = strRes;
                                 }
                                 break;
                             case "dword":
                                 if (uint.TryParse(Convert.ToString(e.NewValue), out uintVal))
                                 {
                                     strRes = Convert.ToString(uintVal, 2);
-                                    baseCntlr.txtDword.Text = strRes;
+                                    textBox.txtDword.Text = strRes;
                                 }
                                 break;
                             case "dint":
@@ -94,18 +94,18 @@ namespace IXRIFEN.MIO.View.Views
                                 if (int.TryParse(Convert.ToString(e.NewValue), out intVal))
                                 {
                                     strRes = Convert.ToString(intVal, 2);
-                                    baseCntlr.txtDint.Text = strRes;
+                                    textBox.txtDint.Text = strRes;
                                 }
                                 break;
                             default:
-                                baseCntlr.ClearAllTextBoxes();
+                                textBox.ClearAllTextBoxes();
                                 break;
                         }
 
                         // Reached for an unparsable value as well as for the default case, so only
                         // the box for the current DataType ever holds text.
                         if (string.IsNullOrEmpty(strRes))
-                            baseCntlr.ClearAllTextBoxes();
+                            textBox.ClearAllTextBoxes();
 
                     })
                 ));
@@ -147,8 +147,8 @@ namespace IXRIFEN.MIO.View.Views
             DependencyProperty.Register("ForeColor", typeof(System.Windows.Media.Brush), typeof(BinaryTextBox), new PropertyMetadata(System.Windows.Media.Brushes.Black,
                 new PropertyChangedCallback((d, e) =>
                 {
-                    BinaryTextBox baseCntlr = (BinaryTextBox)d;
-                    baseCntlr.SetTextBoxForeColor((System.Windows.Media.Brush)e.NewValue ?? System.Windows.Media.Brushes.Black);
+                    BinaryTextBox textBox = (BinaryTextBox)d;
+                    textBox.SetTextBoxForeColor((System.Windows.Media.Brush)e.NewValue ?? System.Windows.Media.Brushes.Black);
                 })));
 
         public System.Windows.Media.Brush ForeColor
@@ -226,17 +226,17 @@ namespace IXRIFEN.MIO.View.Views
 
             // The non-short-circuit | means the length test always counts, so a full box refuses
             // even valid digits. Pasted text is not checked by this handler.
-            e.Handled = (String.IsNullOrEmpty(e.Text) || IsTextNumeric(e.Text)) | isMaxTxtLen;
+            e.Handled = (String.IsNullOrEmpty(e.Text) || ContainsNonBinaryDigit(e.Text)) | isMaxTxtLen;
         }
 
-        #region IsTextNumeric -This event will restrict constrols to enter other than Number
+        #region ContainsNonBinaryDigit -This event will restrict constrols to enter other than Number
 
         /// <summary>
         /// This event will restrict constrols to enter other than Number
         /// </summary>
         /// <param name="str">string</param>
         /// <returns></returns>
-        private bool IsTextNumeric(string str)
+        private bool ContainsNonBinaryDigit(string str)
         {
             System.Text.RegularExpressions.Regex reg = new System.Text.RegularExpressions.Regex("[^0-1]");
             return reg.IsMatch(str);

@@ -129,13 +129,13 @@ namespace IXRIFEN.MIO.View.Views
             try
             {
                 var ipAddressTextBox = dependencyObject as DefaultGatewayTextBox;
-                object newAddress = e.NewValue;
-                if (newAddress != null)
+                object newColor = e.NewValue;
+                if (newColor != null)
                 {
-                    ipAddressTextBox.FirstSegment.Foreground = (SolidColorBrush)new BrushConverter().ConvertFromString(newAddress.ToString());
-                    ipAddressTextBox.SecondSegment.Foreground = (SolidColorBrush)new BrushConverter().ConvertFromString(newAddress.ToString());
-                    ipAddressTextBox.ThirdSegment.Foreground = (SolidColorBrush)new BrushConverter().ConvertFromString(newAddress.ToString());
-                    ipAddressTextBox.LastSegment.Foreground = (SolidColorBrush)new BrushConverter().ConvertFromString(newAddress.ToString());
+                    ipAddressTextBox.FirstSegment.Foreground = (SolidColorBrush)new BrushConverter().ConvertFromString(newColor.ToString());
+                    ipAddressTextBox.SecondSegment.Foreground = (SolidColorBrush)new BrushConverter().ConvertFromString(newColor.ToString());
+                    ipAddressTextBox.ThirdSegment.Foreground = (SolidColorBrush)new BrushConverter().ConvertFromString(newColor.ToString());
+                    ipAddressTextBox.LastSegment.Foreground = (SolidColorBrush)new BrushConverter().ConvertFromString(newColor.ToString());
                 }
             }
             catch (Exception)
@@ -155,7 +155,7 @@ namespace IXRIFEN.MIO.View.Views
             // ends up in the box.
             if (digitKeys.Contains(e.Key) && currentTextBox.Text?.Length < 3)
             {
-                int key;
+                int candidateValue;
 
                 if (string.IsNullOrEmpty(currentTextBox.SelectedText))
                 {
@@ -164,12 +164,12 @@ namespace IXRIFEN.MIO.View.Views
                     // NumPad7 both give "7". Example: text "12", caret 1, key D5 gives "152". When
                     // parsing fails nothing is checked here and the key falls through to the
                     // navigation handling below.
-                    if (!int.TryParse(((TextBox)sender as C1MaskedTextBox).Text.Insert(currentTextBox.CaretIndex, e.Key.ToString().Substring(e.Key.ToString().Length - 1, 1)), out key)) ;
+                    if (!int.TryParse(((TextBox)sender as C1MaskedTextBox).Text.Insert(currentTextBox.CaretIndex, e.Key.ToString().Substring(e.Key.ToString().Length - 1, 1)), out candidateValue)) ;
                     else if (currentTextBox.Name == "FirstSegment")
                     {
                         // The first part must stay within 1..223; a rejected digit is swallowed by
                         // setting Handled before the box sees it.
-                        if (key < 1 || key > 223)
+                        if (candidateValue < 1 || candidateValue > 223)
                         {
                             e.Handled = true;
                             this.customDialogService.ShowMessageBox(Properties.Resources.ValueBetween1_223, string.Empty, MIOMessageBoxButtons.Ok, false);
@@ -177,7 +177,7 @@ namespace IXRIFEN.MIO.View.Views
                         }
                         // This check only runs for values already inside 1..223, so 127 reaches it
                         // and is refused separately from the range message.
-                        if (key == 127)
+                        if (candidateValue == 127)
                         {
                             e.Handled = true;
                             this.customDialogService.ShowMessageBox(Properties.Resources.IPAddressNotValid, string.Empty, MIOMessageBoxButtons.Ok, false);
@@ -186,7 +186,7 @@ namespace IXRIFEN.MIO.View.Views
                     }
                     else if (currentTextBox.Name == "SecondSegment")
                     {
-                        if (key < 0 || key > 255)
+                        if (candidateValue < 0 || candidateValue > 255)
                         {
                             e.Handled = true;
                             this.customDialogService.ShowMessageBox(Properties.Resources.ValueBetween0_255, string.Empty, MIOMessageBoxButtons.Ok, false);
@@ -195,7 +195,7 @@ namespace IXRIFEN.MIO.View.Views
                     }
                     else if (currentTextBox.Name == "ThirdSegment")
                     {
-                        if (key < 0 || key > 255)
+                        if (candidateValue < 0 || candidateValue > 255)
                         {
                             e.Handled = true;
                             this.customDialogService.ShowMessageBox(Properties.Resources.ValueBetween0_255, string.Empty, MIOMessageBoxButtons.Ok, false);
@@ -204,7 +204,7 @@ namespace IXRIFEN.MIO.View.Views
                     }
                     else if (currentTextBox.Name == "LastSegment")
                     {
-                        if (key < 1 || key > 254)
+                        if (candidateValue < 1 || candidateValue > 254)
                         {
                             e.Handled = true;
                             this.customDialogService.ShowMessageBox(Properties.Resources.ValueBetween1_254, string.Empty, MIOMessageBoxButtons.Ok, false);

@@ -77,7 +77,7 @@ namespace IXRIFEN.MIO.View.Views
 			// Destroy tabs from language perspective
 			if(loadCellFactoryCalibration != null)
 			{
-				var objHeaderViewModel = CommonServiceLocator.ServiceLocator.Current.GetInstance<LoadCellUserCalibrationViewModel>();
+				var loadCellUserCalibrationViewModel = CommonServiceLocator.ServiceLocator.Current.GetInstance<LoadCellUserCalibrationViewModel>();
 				loadCellHardwareCalibration = null;
 				loadCellFactoryCalibration = null;
 				loadCellUserCalibration = null;
@@ -121,7 +121,7 @@ namespace IXRIFEN.MIO.View.Views
 			try
 			{
 				string sFilePath = "D:\\SpecialSettings.txt";
-				byte[] bData;
+				byte[] specialSettingData;
 				// Tabs are always rebuilt from scratch for the newly selected header or module.
 				ClearDynamicTabs("");
 				RegistryKey currentConfig = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry32);
@@ -134,7 +134,7 @@ namespace IXRIFEN.MIO.View.Views
 
 				// The data is read once before the loop so that DisableTab can use it for each tab
 				// setting.
-				bData = SecurityFunctionViewModel.ReadMemoryService(MemoryType.ApplicationDefinedSpecification, 16, 8, sFilePath); //Read File
+				specialSettingData = SecurityFunctionViewModel.ReadMemoryService(MemoryType.ApplicationDefinedSpecification, 16, 8, sFilePath); //Read File
 
 				if (objTabSettings != null && objTabSettings.Count > 0)
 				{
@@ -146,25 +146,25 @@ namespace IXRIFEN.MIO.View.Views
 					// the order of TabSettings.
 					int tab = 3;
 					bool bVisible = false;
-					bool bIsEditable = false;
+					bool hasNonEditableTab = false;
 
 					var paramList = obj.ParametersList.ToList();
 
 					var HardwareCalibrationConfigPath = string.Concat(System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "IXRIFEN", "IOConfigurator"), "\\HardwareConfig.config");
 
-					foreach (TabSetting objVisibilities in objTabSettings)
+					foreach (TabSetting tabSetting in objTabSettings)
 					{
-						object uc = null;
+						object tabContent = null;
 						// Matching uses DefaultText, so it works in any language, while the tab
 						// header uses the localized text.
-						switch (objVisibilities.TabName.DefaultText)
+						switch (tabSetting.TabName.DefaultText)
 						{
 							case "Modbus Query Editor":
 								// The view is created once and reused, so its state survives
 								// switching between modules.
 								if (objModbusQueryEditorView == null)
 									objModbusQueryEditorView = new ModbusQueryEditor.Views.ModbusQueryEditorView();
-								uc = objModbusQueryEditorView;
+								tabContent = objModbusQueryEditorView;
 								((ModbusQueryEditorViewModel)objModbusQueryEditorView.DataContext).SetToolTip();
 								break;
 
@@ -192,40 +192,40 @@ namespace IXRIFEN.MIO.View.Views
 										readText.Close();
 									}
 								}
-								uc = loadCellHardwareCalibration;
+								tabContent = loadCellHardwareCalibration;
 								break;
 
 							case "Factory Calibration":
 
 								if (loadCellFactoryCalibration == null)
 									loadCellFactoryCalibration = new LoadCellFactoryCalibration();
-								uc = loadCellFactoryCalibration;
+								tabContent = loadCellFactoryCalibration;
 								break;
 
 							case "User Calibration":
 								if (loadCellUserCalibration == null)
 									loadCellUserCalibration = new LoadCellUserCalibration();
-								uc = loadCellUserCalibration;
+								tabContent = loadCellUserCalibration;
 								break;
 
 							case "Calibration":
 								if (loadCellInputModuleCalibration == null)
 									loadCellInputModuleCalibration = new LoadCellInputModuleCalibration();
-								uc = loadCellInputModuleCalibration;
+								tabContent = loadCellInputModuleCalibration;
 								break;
 							default:
-								uc = null;
+								tabContent = null;
 								break;
 						}
 						bVisible = false;
 
-						if (objVisibilities.Visible != null)
+						if (tabSetting.Visible != null)
 						{
 							// Messenger sends synchronously, so the recipient has set
 							// Constants.bIsTabVisible before the next line reads it. When it is
 							// false, every dynamic tab added so far is removed and this setting is
 							// skipped.
-							Messenger.Default.Send(new NotificationMessage<TabSetting>(objVisibilities, "EnableDisableTab"), "EnableDisableTab");
+							Messenger.Default.Send(new NotificationMessage<TabSetting>(tabSetting, "EnableDisableTab"), "EnableDisableTab");
 							if (!Constants.bIsTabVisible)
 							{
 								this.ClearDynamicTabs("");
@@ -235,28 +235,28 @@ namespace IXRIFEN.MIO.View.Views
 						}
 						if (!obj.IsOnline)
 						{
-							if (objVisibilities.OfflineVisible)
+							if (tabSetting.OfflineVisible)
 								bVisible = true;
-							// bIsEditable is set when the tab is not editable in the current
+							// hasNonEditableTab is set when the tab is not editable in the current
 							// online or offline state. It is what triggers DisableTab below.
-							if (!objVisibilities.OfflineEditable)
-								bIsEditable = true;
+							if (!tabSetting.OfflineEditable)
+								hasNonEditableTab = true;
 						}
 						else
 						{
-							if (objVisibilities.OnlineVisible)
+							if (tabSetting.OnlineVisible)
 								bVisible = true;
-							if (!objVisibilities.OnlineEditable)
-								bIsEditable = true;
+							if (!tabSetting.OnlineEditable)
+								hasNonEditableTab = true;
 						}
 						if (bVisible)
 						{
 							C1.WPF.C1TabItem Item = new C1.WPF.C1TabItem()
 							{
-								Header = objVisibilities.TabName.text.ToString(),
-								Tag = Constants.DynamicTab + objVisibilities.TabName.text.ToString(),
+								Header = tabSetting.TabName.text.ToString(),
+								Tag = Constants.DynamicTab + tabSetting.TabName.text.ToString(),
 								Style = (this.c1TabControl.Items[0] as C1.WPF.C1TabItem).Style,
-								Content = uc
+								Content = tabContent
 							};
 							if (!this.c1TabControl.Items.Contains(Item))
 							{
@@ -266,10 +266,10 @@ namespace IXRIFEN.MIO.View.Views
 						}
 						// Access is restricted only for headers whose project user type is Ixrifen,
 						// and only when the special-settings data is not empty.
-						if (bIsEditable && obj.GetType().Equals(typeof(HeaderViewModel)) && bData.Length > 0)
+						if (hasNonEditableTab && obj.GetType().Equals(typeof(HeaderViewModel)) && specialSettingData.Length > 0)
 						{
 							if (((HeaderViewModel)obj).Header?.Project.UserType == SecurityUserType.Ixrifen)
-								DisableTab(bData);
+								DisableTab(specialSettingData);
 						}
 					}
 					System.Windows.Input.Mouse.OverrideCursor = null;
@@ -324,20 +324,20 @@ namespace IXRIFEN.MIO.View.Views
 		/// <summary>
 		/// Disable tab based on Special Setting as Read From file
 		/// </summary>
-		/// <param name="SpecialSetting"></param>
-		private void DisableTab(byte[] SpecialSetting)
+		/// <param name="specialSettingData"></param>
+		private void DisableTab(byte[] specialSettingData)
 		{
 			try
 			{
-				var specialTabNames = IXRIFEN.MIO.DataControlLogic.Models.HeaderReposiratory.HeaderDeviceDescriptionCollection.Where(h => h.General.SecuritySettings != null)?.Select(hInfo => hInfo.General.SecuritySettings.SpecialSettings).ToList();
+				var specialSettingsPerHeader = IXRIFEN.MIO.DataControlLogic.Models.HeaderReposiratory.HeaderDeviceDescriptionCollection.Where(h => h.General.SecuritySettings != null)?.Select(hInfo => hInfo.General.SecuritySettings.SpecialSettings).ToList();
 				int i = 0;
 
-				foreach (var specialSetting in specialTabNames[0])
+				foreach (var specialSetting in specialSettingsPerHeader[0])
 				{
 					// Bytes are matched to the special settings of the first description by
 					// position. A value of 1 turns off hit testing on every tab whose Tag contains
 					// that FunctionName.
-					if (SpecialSetting[i] == 1)
+					if (specialSettingData[i] == 1)
 					{
 						foreach (var item in c1TabControl.Items)
 						{
@@ -366,21 +366,21 @@ namespace IXRIFEN.MIO.View.Views
 				// The handler is detached and the flag set so that removing tabs does not
 				// overwrite selectedTab. SelectTab then restores the selection afterwards.
 				bClearingTabs = true;
-				bool isReset = false;
+				bool anyTabRemoved = false;
 				c1TabControl.SelectionChanged -= C1TabControl_SelectionChanged;
 				for (int i = 0; i < c1TabControl.Items.Count; i++)
 				{
 					if (((C1.WPF.C1TabItem)this.c1TabControl.Items[i]).Tag.ToString().StartsWith(Constants.DynamicTab, StringComparison.CurrentCulture))
 					{
 						this.c1TabControl.Items.Remove((C1.WPF.C1TabItem)this.c1TabControl.Items[i]);
-						isReset = true;
+						anyTabRemoved = true;
 						// Removal shifts the later items down, so the same index is checked again.
 						i--;
 					}
 				}
 				// Only the "Close" filter moves the selection to the fixed tab at index 2, and
 				// only if something was removed.
-				if (isReset && filter == "Close")
+				if (anyTabRemoved && filter == "Close")
 				{
 					((C1.WPF.C1TabItem)this.c1TabControl.Items[2]).IsSelected = true;
 				}

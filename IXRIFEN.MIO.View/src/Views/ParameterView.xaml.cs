@@ -47,8 +47,7 @@ namespace IXRIFEN.MIO.View.Views
             {
                 // Category matching here is exact and case-sensitive, unlike the group matching
                 // elsewhere in this view.
-                var selectedParameter = MainParametersList.Where(x => x.Category == CategoryFilter).ToList();
-                (this.DataContext as ParameterTabViewModel).ParametersList = selectedParameter.ToObservableCollection();
+                (this.DataContext as ParameterTabViewModel).ParametersList = MainParametersList.Where(x => x.Category == CategoryFilter).ToList().ToObservableCollection();
             }
         }
 
@@ -153,8 +152,7 @@ namespace IXRIFEN.MIO.View.Views
 
                     e.Row.Visibility = parameter.IsVisible ? Visibility.Visible : Visibility.Collapsed;
 
-                    var visibility = parameter.IsVisible ? Visibility.Visible : Visibility.Collapsed;
-                    grdParam.Rows[parameter].Visibility = visibility;
+                    grdParam.Rows[parameter].Visibility = parameter.IsVisible ? Visibility.Visible : Visibility.Collapsed;
 
                     object dataContext = grdParam.DataContext;
 

@@ -39,13 +39,13 @@ namespace IXRIFEN.MIO.View.Views
         /// </summary>
         private void OnSBDisabled(ChannelModel channel)
         {
-            Visibility isVisible = channel.SBDisabled ? Visibility.Collapsed : Visibility.Visible;
+            Visibility visibility = channel.SBDisabled ? Visibility.Collapsed : Visibility.Visible;
             if (this.grdChannels.Rows.IndexOf(channel) != -1 && channel.IsVisible)
             {
-                this.grdChannels.Rows[channel].Visibility = isVisible;
+                this.grdChannels.Rows[channel].Visibility = visibility;
                 // The group row follows this one channel, so disabling any SB channel in a group
                 // hides the whole group header.
-                this.grdChannels.Rows[channel.Group].Visibility = isVisible;
+                this.grdChannels.Rows[channel.Group].Visibility = visibility;
             }
         }
 
@@ -55,17 +55,17 @@ namespace IXRIFEN.MIO.View.Views
         /// </summary>
         private void OnChannelIsVisible(ChannelModel channel)
         {
-            Visibility isVisible = channel.IsVisible ? System.Windows.Visibility.Visible : System.Windows.Visibility.Collapsed;
+            Visibility visibility = channel.IsVisible ? System.Windows.Visibility.Visible : System.Windows.Visibility.Collapsed;
             if (this.grdChannels.Rows[channel] != null)
             {
-                this.grdChannels.Rows[channel].Visibility = isVisible;
+                this.grdChannels.Rows[channel].Visibility = visibility;
             }
 
-            var itemSource = this.grdChannels.DataContext;
+            var dataContext = this.grdChannels.DataContext;
 
-            if (itemSource != null && ((ProcessDataViewModel)itemSource).ProcessDataChannels != null)
+            if (dataContext != null && ((ProcessDataViewModel)dataContext).ProcessDataChannels != null)
             {
-                var channelItems = ((ProcessDataViewModel)itemSource).ProcessDataChannels;
+                var channelItems = ((ProcessDataViewModel)dataContext).ProcessDataChannels;
                 // Group names match case-insensitively, so "IO" and "io" count as one group; a
                 // group with zero visible channels is collapsed.
                 int? channelCount = channelItems?.Where(c => c.Group.ToLower() == channel.Group.ToLower() && c.IsVisible).Count();
@@ -95,14 +95,14 @@ namespace IXRIFEN.MIO.View.Views
         /// </summary>
         private void OnChannelBitIsVisible(ChannelBitModel channelBit)
         {
-            Visibility isVisible = channelBit.ParentChannel.IsVisible ? Visibility.Visible : Visibility.Collapsed;
-            this.grdChannels.Rows[channelBit.ParentChannel].Visibility = isVisible;
+            Visibility visibility = channelBit.ParentChannel.IsVisible ? Visibility.Visible : Visibility.Collapsed;
+            this.grdChannels.Rows[channelBit.ParentChannel].Visibility = visibility;
             this.grdChannels.Refresh();
         }
 
         private int isItemInChannelGroupVisible()
         {
-            var itemSource = this.grdChannels.DataContext;
+            var dataContext = this.grdChannels.DataContext;
 
             return 0;
         }
@@ -126,30 +126,30 @@ namespace IXRIFEN.MIO.View.Views
                         return;
                     }
 
-                    Visibility isVisible;
+                    Visibility visibility;
                     // Rows named "Reserved" (any case) stay hidden regardless of IsVisible; this
                     // branch collapses the row itself.
                     if (channel.Name.ToLower().Equals("Reserved".ToLower()))
                     {
-                        isVisible = Visibility.Collapsed;
-                        e.Row.Visibility = isVisible;
+                        visibility = Visibility.Collapsed;
+                        e.Row.Visibility = visibility;
                     }
                     else if (channel.Type.ToLower().Equals("SB".ToLower()) && channel.SBDisabled == true)
                     {
-                        isVisible = channel.SBDisabled ? Visibility.Collapsed : Visibility.Visible;
-                        e.Row.Visibility = isVisible;
-                        this.grdChannels.Rows[channel.Group].Visibility = isVisible;
+                        visibility = channel.SBDisabled ? Visibility.Collapsed : Visibility.Visible;
+                        e.Row.Visibility = visibility;
+                        this.grdChannels.Rows[channel.Group].Visibility = visibility;
                     }
                     else
                     {
-                        isVisible = channel.IsVisible ? Visibility.Visible : Visibility.Collapsed;
-                        this.grdChannels.Rows[channel].Visibility = isVisible;
-                        var itemSource = this.grdChannels.DataContext;
-                        if (itemSource != null)
+                        visibility = channel.IsVisible ? Visibility.Visible : Visibility.Collapsed;
+                        this.grdChannels.Rows[channel].Visibility = visibility;
+                        var dataContext = this.grdChannels.DataContext;
+                        if (dataContext != null)
                         {
                             // Counts visible channels in the same group (case-insensitive); zero
                             // collapses the group header, otherwise it is shown.
-                            int channelCount = ((ProcessDataViewModel)itemSource).ProcessDataChannels.Where(c => c.Group.ToLower() == channel.Group.ToLower() && c.IsVisible).Count();
+                            int channelCount = ((ProcessDataViewModel)dataContext).ProcessDataChannels.Where(c => c.Group.ToLower() == channel.Group.ToLower() && c.IsVisible).Count();
                             if (channelCount <= 0)
                             {
                                 this.grdChannels.Rows[channel.Group].Visibility = Visibility.Collapsed;
@@ -193,8 +193,7 @@ namespace IXRIFEN.MIO.View.Views
                         else
                         {
                             // Else Set the visbilitys
-                            Visibility isVisible = channelbitModel.IsVisible ? Visibility.Visible : Visibility.Collapsed;
-                            e.Row.Visibility = isVisible;
+                            e.Row.Visibility = channelbitModel.IsVisible ? Visibility.Visible : Visibility.Collapsed;
                         }
 
                         // Refresh the row so the new visibility takes effect immediately.
@@ -230,8 +229,8 @@ namespace IXRIFEN.MIO.View.Views
 
                     if (channel.BitSplitableChannel && e.Row.Presenter != null)
                     {
-                        Color forecolor = new Color { A = 255, R = 191, G = 217, B = 241 };
-                        e.Row.Presenter.Background = new SolidColorBrush(forecolor);
+                        Color backgroundColor = new Color { A = 255, R = 191, G = 217, B = 241 };
+                        e.Row.Presenter.Background = new SolidColorBrush(backgroundColor);
                     }
                 }
             }
@@ -289,11 +288,11 @@ namespace IXRIFEN.MIO.View.Views
         {
             try
             {
-                var itemsource = this.grdChannels.DataContext;
+                var dataContext = this.grdChannels.DataContext;
                 // Clearing and reassigning the DataContext forces the grid to rebind and pick up
                 // changes made in the view model.
                 this.grdChannels.DataContext = null;
-                this.grdChannels.DataContext = itemsource;
+                this.grdChannels.DataContext = dataContext;
                 this.grdChannels.Refresh();
             }
             catch (Exception ex)
@@ -330,13 +329,13 @@ namespace IXRIFEN.MIO.View.Views
                 {
                     // Column Tag holds the resource key for its header; columns without a tag, or
                     // keys with no resource text, keep their current header.
-                    string need = col.Tag as string;
-                    if (!string.IsNullOrEmpty(need))
+                    string resourceKey = col.Tag as string;
+                    if (!string.IsNullOrEmpty(resourceKey))
                     {
-                        string val = Properties.Resources.ResourceManager.GetString(need);
-                        if (!string.IsNullOrEmpty(val))
+                        string headerText = Properties.Resources.ResourceManager.GetString(resourceKey);
+                        if (!string.IsNullOrEmpty(headerText))
                         {
-                            col.Header = val;
+                            col.Header = headerText;
                         }
                     }
                 }

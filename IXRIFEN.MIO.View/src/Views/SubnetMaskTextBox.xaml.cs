@@ -208,7 +208,7 @@ namespace IXRIFEN.MIO.View.Views
                 //Static IP does not allow to enter invalid values
                 if (focusedControl.Text?.Length < 3)
                 {
-                    int tempTextvalue = 0;
+                    int candidateValue = 0;
                     if (string.IsNullOrEmpty(focusedControl.SelectedText))
                     {
 
@@ -216,11 +216,11 @@ namespace IXRIFEN.MIO.View.Views
                         // the caret. For example, "25" with the caret at 2 and key D6 gives 256,
                         // which is rejected before it appears.
                         if (int.TryParse((sender as C1.WPF.C1MaskedTextBox).Text.Insert(focusedControl.CaretIndex, e.Key.ToString().Substring(e.Key.ToString().Length - 1, 1)),
-                           out tempTextvalue))
+                           out candidateValue))
                         {
                             if (focusedControl.Name == "FirstSegment")
                             {
-                                if (tempTextvalue < 0 || tempTextvalue > 255)
+                                if (candidateValue < 0 || candidateValue > 255)
                                 {
                                     // Marking the key handled stops the digit from being entered;
                                     // the message then explains the limit.
@@ -231,7 +231,7 @@ namespace IXRIFEN.MIO.View.Views
                             }
                             else if (focusedControl.Name == "SecondSegment")
                             {
-                                if (tempTextvalue < 0 || tempTextvalue > 255)
+                                if (candidateValue < 0 || candidateValue > 255)
                                 {
                                     e.Handled = true;
                                     customDialogService.ShowMessageBox(Properties.Resources.ValueBetween0_255, string.Empty);
@@ -241,7 +241,7 @@ namespace IXRIFEN.MIO.View.Views
 
                             else if (focusedControl.Name == "ThirdSegment")
                             {
-                                if (tempTextvalue < 0 || tempTextvalue > 255)
+                                if (candidateValue < 0 || candidateValue > 255)
                                 {
                                     e.Handled = true;
                                     customDialogService.ShowMessageBox(Properties.Resources.ValueBetween0_255, string.Empty);
@@ -251,7 +251,7 @@ namespace IXRIFEN.MIO.View.Views
 
                             else if (focusedControl.Name == "LastSegment")
                             {
-                                if (tempTextvalue < 0 || tempTextvalue > 255)
+                                if (candidateValue < 0 || candidateValue > 255)
                                 {
                                     e.Handled = true;
                                     customDialogService.ShowMessageBox(Properties.Resources.ValueBetween1_254, string.Empty);
