@@ -785,7 +785,6 @@ namespace IXRIFEN.MIO.DataControl
         {
             try
             {
-                string operand = string.Empty;
                 // Null result prints as an empty string, so an address that could not be computed
                 // adds nothing to the concatenated address.
                 double? result = null;
@@ -959,9 +958,7 @@ namespace IXRIFEN.MIO.DataControl
 
                 // ToString on the double uses the current culture, so fractional results may print
                 // with a comma.
-                operand = result.ToString();
-
-                return operand;
+                return result.ToString();
             }
             catch (Exception)
             {
@@ -976,7 +973,6 @@ namespace IXRIFEN.MIO.DataControl
         {
             try
             {
-                string operand = string.Empty;
                 double? result = null;
 
                 foreach (Operation op in operations)
@@ -1133,9 +1129,7 @@ namespace IXRIFEN.MIO.DataControl
                     }
                 }
 
-                operand = Convert.ToString(result);
-
-                return operand;
+                return Convert.ToString(result);
             }
             catch (Exception)
             {

@@ -727,7 +727,6 @@ namespace IXRIFEN.MIO.DataControl
             {
                 var arrayOfBytes = new byte[8];
                 ba.CopyTo(arrayOfBytes, 0);
-                var arrayOfBytesreversed = arrayOfBytes.Reverse();
                 // The bytes are interpreted as a little-endian Int64 and the integer is widened to
                 // double. They are not read as an IEEE double. Short arrays are zero-padded at the
                 // high end as in ByteArrayToInt.
@@ -804,7 +803,7 @@ namespace IXRIFEN.MIO.DataControl
                 {
                     for (int i = 0; i < rawParamInstanceData.Length; i += PARAM_STRUCT_SIZE)
                     {
-                        Parameter pmStruct = new Parameter();
+                        Parameter parameter = new Parameter();
                         var bytesPerModule = rawParamInstanceData.Skip(i).Take(PARAM_STRUCT_SIZE).ToArray();
                         var cidPerModule = Convert.ToInt32(bytesPerModule[0]);
                         var indexBytes = bytesPerModule.Skip(1).Take(4).ToArray();
@@ -823,17 +822,17 @@ namespace IXRIFEN.MIO.DataControl
 
                         UInt16 subIndex = Convert.ToUInt16(indexBytes[2]);
 
-                        pmStruct.Index = index;
-                        pmStruct.SubIndex = subIndex;
+                        parameter.Index = index;
+                        parameter.SubIndex = subIndex;
 
-                        pmStruct.Size = Convert.ToInt32(bytesPerModule[5]);
+                        parameter.Size = Convert.ToInt32(bytesPerModule[5]);
                         var valueBytes = bytesPerModule.Skip(6).Take(4).ToArray();
                         int value = BitConverter.ToInt32(valueBytes, 0);
                         // The raw byte is cast to WriteValueState without range checking. Values
                         // with no matching enum member are kept as plain numbers.
                         WriteValueState writeValueState = (WriteValueState)Convert.ToInt32(bytesPerModule[10]);
 
-                        ParameterModel parameterModel = new ParameterModel(pmStruct, false, value.ToString());
+                        ParameterModel parameterModel = new ParameterModel(parameter, false, value.ToString());
                         parameterModel.OnlineValue = value.ToString();
                         parameterModel.ParameterOnlineState = writeValueState;//This is to provide visiabilty for that the parameter value is online changed or not.
 
@@ -896,11 +895,11 @@ namespace IXRIFEN.MIO.DataControl
                         // offsets unset.
                         switch (channelTypeByte)
                         {
-                            case 1: // the device reports a bit channel as 1
+                            case (byte)PLCDataType.Bit:
                                 channel.Type = ChannelType.Bit.ToString();
                                 channel.ChannelBitOffset = ByteArrayToInt(channelTypeDependentOffsetBytes);
                                 break;
-                            case 2: // the device reports a word channel as 2
+                            case (byte)PLCDataType.Word:
                                 channel.Type = ChannelType.Word.ToString();
                                 channel.ChannelWordOffset = ByteArrayToInt(channelTypeDependentOffsetBytes);
                                 break;

@@ -38,10 +38,9 @@ namespace IXRIFEN.MIO.DataControl
             List<byte> configFile = new List<byte>();
             try
             {
-                var s = baseRackModule.OrderingCode;
                 List<byte> mainPowerSupplyBytes = null;
                 List<byte> reducndanctPowerSupplyBytes = null;
-                List<byte> redBytes = null;
+                List<byte> adapterBytes = null;
                 List<byte> redundantHeaderBytes = null;
                 List<byte> baseRackBytes = BuildBaseRackConfig(baseRackModule);
                 if (mainPSModule != null && mainPSModule is IOModuleModel)
@@ -55,7 +54,7 @@ namespace IXRIFEN.MIO.DataControl
                 }
                 // Passes the I/O module count so the header records how many modules follow on the
                 // rack.
-                List<byte> mainHeaderBytes = BuildHeaderConfig((HeaderModel)mainHeader, baseRackModule.IOModuleCollection.Count, 131);
+                List<byte> mainHeaderBytes = BuildHeaderConfig(mainHeader, baseRackModule.IOModuleCollection.Count, 131);
                 if (redundantheader != null)
                 {
                     if (redundantheader is HeaderModel)
@@ -66,7 +65,7 @@ namespace IXRIFEN.MIO.DataControl
 
                 if (adapterModule != null && adapterModule is IOModuleModel)
                 {
-                    redBytes = BuildAdapterConfig(adapterModule as IOModuleModel, 133);
+                    adapterBytes = BuildAdapterConfig(adapterModule as IOModuleModel, 133);
                 }
 
                 List<byte> ioModuleBytes = new List<byte>();
@@ -100,8 +99,8 @@ namespace IXRIFEN.MIO.DataControl
                 if (redundantHeaderBytes != null)
                     assemblySize += redundantHeaderBytes.Count;
 
-                if (redBytes != null)
-                    assemblySize += redBytes.Count;
+                if (adapterBytes != null)
+                    assemblySize += adapterBytes.Count;
                 if (ioModuleBytes != null)
                     assemblySize += ioModuleBytes.Count;
 
@@ -156,9 +155,9 @@ namespace IXRIFEN.MIO.DataControl
                         headerChecksum += b;
                     }
                 }
-                if (redBytes != null)
+                if (adapterBytes != null)
                 {
-                    foreach (var b in redBytes)
+                    foreach (var b in adapterBytes)
                     {
                         headerChecksum += b;
                     }
@@ -219,9 +218,9 @@ namespace IXRIFEN.MIO.DataControl
                 {
                     configFile.AddRange(redundantHeaderBytes);
                 }
-                if (redBytes != null)
+                if (adapterBytes != null)
                 {
-                    configFile.AddRange(redBytes);
+                    configFile.AddRange(adapterBytes);
                 }
                 if (ioModuleBytes != null)
                 {
@@ -766,8 +765,7 @@ namespace IXRIFEN.MIO.DataControl
             try
             {
                 byte[] _fieldValue = new byte[noOfBytesAllowed];
-                int _actualByteLength = 0;
-                Array.Copy(fieldName, 0, _fieldValue, _actualByteLength, fieldName.Length);
+                Array.Copy(fieldName, 0, _fieldValue, 0, fieldName.Length);
                 return _fieldValue;
             }
             catch (Exception)

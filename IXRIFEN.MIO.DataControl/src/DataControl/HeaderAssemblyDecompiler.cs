@@ -1322,7 +1322,7 @@ namespace IXRIFEN.MIO.DataControl
 
                             List<byte> paramDataResult = paramDataForWriteParameters.Skip(i).Take(PlistParameterOffsetCount).ToList();
 
-                            int index = Convert.ToInt32(paramDataResult[0]);
+                            int moduleNo = Convert.ToInt32(paramDataResult[0]);
                             byte[] bytesAfterParameterIndexDataArray = paramDataResult.Skip(1).Take(4).ToArray();
 
                             // After the bytes 1..4 are reversed to b4 b3 b2 b1, the first two are
@@ -1346,7 +1346,7 @@ namespace IXRIFEN.MIO.DataControl
                             ParameterModel param = new ParameterModel(paramater, false, parameterDataInt.ToString());
                             param.OnlineValue = parameterDataInt.ToString();
                             param.ParameterOnlineState = (WriteValueState)valueWriteState;
-                            result.Add(new KeyValuePair<int, ParameterModel>(index, param));
+                            result.Add(new KeyValuePair<int, ParameterModel>(moduleNo, param));
                         }
                     }
                 }
@@ -1586,15 +1586,15 @@ namespace IXRIFEN.MIO.DataControl
 
                 for (int i = 0; i < header.IOModuleCollection.Count; i++)
                 {
-                    DiagnosticInfo context = new DiagnosticInfo();
+                    DiagnosticInfo moduleDiagnosticInfo = new DiagnosticInfo();
 
                     if (header.IOModuleCollection[i].SlotNo == null)
                     {
-                        context.SlotNo = "x";
+                        moduleDiagnosticInfo.SlotNo = "x";
                     }
                     else
                     {
-                        context.SlotNo = header.IOModuleCollection[i].SlotNo.ToString();
+                        moduleDiagnosticInfo.SlotNo = header.IOModuleCollection[i].SlotNo.ToString();
                     }
 
                     if (header.IOModuleCollection[i].HasID)
@@ -1609,28 +1609,28 @@ namespace IXRIFEN.MIO.DataControl
                                 byte[] vendorBytes = slotDiagnosticBytes.Skip(slotDiagnosticMaxSize + (slotDiagnosticMaxSize * MethodOffset) + parameter.DiagOffset).Take(parameter.Size).ToArray();
                                 if (parameter.DataType.ToLower() == ChannelAndParameterDataType.WORD.ToString().ToLower())
                                 {
-                                    context.Vendor = BitConverter.ToInt16(vendorBytes, 0).ToString();
+                                    moduleDiagnosticInfo.Vendor = BitConverter.ToInt16(vendorBytes, 0).ToString();
                                 }
                                 else if (parameter.DataType.ToLower() == ChannelAndParameterDataType.DWORD.ToString().ToLower())
                                 {
-                                    context.Vendor = BitConverter.ToInt32(vendorBytes, 0).ToString();
+                                    moduleDiagnosticInfo.Vendor = BitConverter.ToInt32(vendorBytes, 0).ToString();
                                 }
                                 else if (parameter.DataType.ToLower() == ChannelAndParameterDataType.INT.ToString().ToLower())
                                 {
-                                    context.Vendor = BitConverter.ToUInt16(vendorBytes, 0).ToString();
+                                    moduleDiagnosticInfo.Vendor = BitConverter.ToUInt16(vendorBytes, 0).ToString();
                                 }
                                 else if (parameter.DataType.ToLower() == ChannelAndParameterDataType.DINT.ToString().ToLower())
                                 {
-                                    context.Vendor = BitConverter.ToUInt32(vendorBytes, 0).ToString();
+                                    moduleDiagnosticInfo.Vendor = BitConverter.ToUInt32(vendorBytes, 0).ToString();
                                 }
                                 else if (parameter.DataType.ToLower() == ChannelAndParameterDataType.STRING.ToString().ToLower())
                                 {
                                     var value = Encoding.UTF8.GetString(vendorBytes);
-                                    context.Vendor = value.Replace("\0", string.Empty);
+                                    moduleDiagnosticInfo.Vendor = value.Replace("\0", string.Empty);
                                 }
                                 else if (parameter.DataType.ToLower() == ChannelAndParameterDataType.BYTE.ToString().ToLower())
                                 {
-                                    context.Vendor = Convert.ToInt32(vendorBytes[0]).ToString();
+                                    moduleDiagnosticInfo.Vendor = Convert.ToInt32(vendorBytes[0]).ToString();
                                 }
                             }
                             else if (parameter.Name.ToString() == "Configured module")
@@ -1638,28 +1638,28 @@ namespace IXRIFEN.MIO.DataControl
                                 byte[] configuredBytes = slotDiagnosticBytes.Skip(slotDiagnosticMaxSize + (slotDiagnosticMaxSize * MethodOffset) + parameter.DiagOffset).Take(parameter.Size).ToArray();
                                 if (parameter.DataType.ToLower() == ChannelAndParameterDataType.WORD.ToString().ToLower())
                                 {
-                                    context.ConfiguredModule = BitConverter.ToInt16(configuredBytes, 0).ToString();
+                                    moduleDiagnosticInfo.ConfiguredModule = BitConverter.ToInt16(configuredBytes, 0).ToString();
                                 }
                                 else if (parameter.DataType.ToLower() == ChannelAndParameterDataType.DWORD.ToString().ToLower())
                                 {
-                                    context.ConfiguredModule = BitConverter.ToInt32(configuredBytes, 0).ToString();
+                                    moduleDiagnosticInfo.ConfiguredModule = BitConverter.ToInt32(configuredBytes, 0).ToString();
                                 }
                                 else if (parameter.DataType.ToLower() == ChannelAndParameterDataType.INT.ToString().ToLower())
                                 {
-                                    context.ConfiguredModule = BitConverter.ToUInt16(configuredBytes, 0).ToString();
+                                    moduleDiagnosticInfo.ConfiguredModule = BitConverter.ToUInt16(configuredBytes, 0).ToString();
                                 }
                                 else if (parameter.DataType.ToLower() == ChannelAndParameterDataType.DINT.ToString().ToLower())
                                 {
-                                    context.ConfiguredModule = BitConverter.ToUInt32(configuredBytes, 0).ToString();
+                                    moduleDiagnosticInfo.ConfiguredModule = BitConverter.ToUInt32(configuredBytes, 0).ToString();
                                 }
                                 else if (parameter.DataType.ToLower() == ChannelAndParameterDataType.STRING.ToString().ToLower())
                                 {
                                     var value = Encoding.UTF8.GetString(configuredBytes);
-                                    context.ConfiguredModule = value.Replace("\0", string.Empty);
+                                    moduleDiagnosticInfo.ConfiguredModule = value.Replace("\0", string.Empty);
                                 }
                                 else if (parameter.DataType.ToLower() == ChannelAndParameterDataType.BYTE.ToString().ToLower())
                                 {
-                                    context.ConfiguredModule = Convert.ToInt32(configuredBytes[0]).ToString();
+                                    moduleDiagnosticInfo.ConfiguredModule = Convert.ToInt32(configuredBytes[0]).ToString();
                                 }
                             }
                             else if (parameter.Name.ToString() == "Present Module")
@@ -1667,28 +1667,28 @@ namespace IXRIFEN.MIO.DataControl
                                 byte[] presentBytes = slotDiagnosticBytes.Skip(slotDiagnosticMaxSize + (slotDiagnosticMaxSize * MethodOffset) + parameter.DiagOffset).Take(parameter.Size).ToArray();
                                 if (parameter.DataType.ToLower() == ChannelAndParameterDataType.WORD.ToString().ToLower())
                                 {
-                                    context.PresentdModule = BitConverter.ToInt16(presentBytes, 0).ToString();
+                                    moduleDiagnosticInfo.PresentdModule = BitConverter.ToInt16(presentBytes, 0).ToString();
                                 }
                                 else if (parameter.DataType.ToLower() == ChannelAndParameterDataType.DWORD.ToString().ToLower())
                                 {
-                                    context.PresentdModule = BitConverter.ToInt32(presentBytes, 0).ToString();
+                                    moduleDiagnosticInfo.PresentdModule = BitConverter.ToInt32(presentBytes, 0).ToString();
                                 }
                                 else if (parameter.DataType.ToLower() == ChannelAndParameterDataType.INT.ToString().ToLower())
                                 {
-                                    context.PresentdModule = BitConverter.ToUInt16(presentBytes, 0).ToString();
+                                    moduleDiagnosticInfo.PresentdModule = BitConverter.ToUInt16(presentBytes, 0).ToString();
                                 }
                                 else if (parameter.DataType.ToLower() == ChannelAndParameterDataType.DINT.ToString().ToLower())
                                 {
-                                    context.PresentdModule = BitConverter.ToUInt32(presentBytes, 0).ToString();
+                                    moduleDiagnosticInfo.PresentdModule = BitConverter.ToUInt32(presentBytes, 0).ToString();
                                 }
                                 else if (parameter.DataType.ToLower() == ChannelAndParameterDataType.STRING.ToString().ToLower())
                                 {
                                     var value = Encoding.UTF8.GetString(presentBytes);
-                                    context.PresentdModule = value.Replace("\0", string.Empty);
+                                    moduleDiagnosticInfo.PresentdModule = value.Replace("\0", string.Empty);
                                 }
                                 else if (parameter.DataType.ToLower() == ChannelAndParameterDataType.BYTE.ToString().ToLower())
                                 {
-                                    context.PresentdModule = Convert.ToInt32(presentBytes[0]).ToString();
+                                    moduleDiagnosticInfo.PresentdModule = Convert.ToInt32(presentBytes[0]).ToString();
                                 }
                             }
                             else if (parameter.Name.ToString() == "Ver. Configured Module")
@@ -1698,7 +1698,7 @@ namespace IXRIFEN.MIO.DataControl
                                 var minorVersion = ByteArrayToInt(versionBytes.Skip(1).Take(1).ToArray());
                                 var buildVersion = ByteArrayToInt(versionBytes.Skip(2).Take(1).ToArray());
                                 var revision = ByteArrayToInt(versionBytes.Skip(3).Take(1).ToArray());
-                                context.ConfiguredModuleVersion = VersionJoiner(majorVersion, minorVersion, buildVersion, revision);
+                                moduleDiagnosticInfo.ConfiguredModuleVersion = VersionJoiner(majorVersion, minorVersion, buildVersion, revision);
                             }
                             else if (parameter.Name.ToString() == "Ver. Present Module")
                             {
@@ -1707,7 +1707,7 @@ namespace IXRIFEN.MIO.DataControl
                                 var minorVersion = ByteArrayToInt(versionBytes.Skip(1).Take(1).ToArray());
                                 var buildVersion = ByteArrayToInt(versionBytes.Skip(2).Take(1).ToArray());
                                 var revision = ByteArrayToInt(versionBytes.Skip(3).Take(1).ToArray());
-                                context.PresentModuleVersion = VersionJoiner(majorVersion, minorVersion, buildVersion, revision);
+                                moduleDiagnosticInfo.PresentModuleVersion = VersionJoiner(majorVersion, minorVersion, buildVersion, revision);
                             }
                             else if (parameter.Name.ToString() == "HW Ver.")
                             {
@@ -1716,7 +1716,7 @@ namespace IXRIFEN.MIO.DataControl
                                 var minorVersion = ByteArrayToInt(versionBytes.Skip(1).Take(1).ToArray());
                                 var buildVersion = ByteArrayToInt(versionBytes.Skip(2).Take(1).ToArray());
                                 var revision = ByteArrayToInt(versionBytes.Skip(3).Take(1).ToArray());
-                                context.HardwareVersion = VersionJoiner(majorVersion, minorVersion, buildVersion, revision);
+                                moduleDiagnosticInfo.HardwareVersion = VersionJoiner(majorVersion, minorVersion, buildVersion, revision);
                             }
                             else if (parameter.Name.ToString() == "FW Ver.")
                             {
@@ -1725,7 +1725,7 @@ namespace IXRIFEN.MIO.DataControl
                                 var minorVersion = ByteArrayToInt(versionBytes.Skip(1).Take(1).ToArray());
                                 var buildVersion = ByteArrayToInt(versionBytes.Skip(2).Take(1).ToArray());
                                 var revision = ByteArrayToInt(versionBytes.Skip(3).Take(1).ToArray());
-                                context.FirmwareVersion = VersionJoiner(majorVersion, minorVersion, buildVersion, revision);
+                                moduleDiagnosticInfo.FirmwareVersion = VersionJoiner(majorVersion, minorVersion, buildVersion, revision);
                             }
                             else if (parameter.Name.ToString() == "Backplane Ver.")
                             {
@@ -1734,7 +1734,7 @@ namespace IXRIFEN.MIO.DataControl
                                 var minorVersion = ByteArrayToInt(versionBytes.Skip(1).Take(1).ToArray());
                                 var buildVersion = ByteArrayToInt(versionBytes.Skip(2).Take(1).ToArray());
                                 var revision = ByteArrayToInt(versionBytes.Skip(3).Take(1).ToArray());
-                                context.BackplaneBusVersion = VersionJoiner(majorVersion, minorVersion, buildVersion, revision);
+                                moduleDiagnosticInfo.BackplaneBusVersion = VersionJoiner(majorVersion, minorVersion, buildVersion, revision);
                             }
                             else if (parameter.Name.ToString() == "Error")
                             {
@@ -1742,38 +1742,38 @@ namespace IXRIFEN.MIO.DataControl
 
                                 if (parameter.DataType.ToLower() == ChannelAndParameterDataType.WORD.ToString().ToLower())
                                 {
-                                    context.SlotErrorCode = BitConverter.ToInt16(errorBytes, 0).ToString();
+                                    moduleDiagnosticInfo.SlotErrorCode = BitConverter.ToInt16(errorBytes, 0).ToString();
                                 }
                                 else if (parameter.DataType.ToLower() == ChannelAndParameterDataType.DWORD.ToString().ToLower())
                                 {
-                                    context.SlotErrorCode = BitConverter.ToInt32(errorBytes, 0).ToString();
+                                    moduleDiagnosticInfo.SlotErrorCode = BitConverter.ToInt32(errorBytes, 0).ToString();
                                 }
                                 else if (parameter.DataType.ToLower() == ChannelAndParameterDataType.INT.ToString().ToLower())
                                 {
-                                    context.SlotErrorCode = BitConverter.ToUInt16(errorBytes, 0).ToString();
+                                    moduleDiagnosticInfo.SlotErrorCode = BitConverter.ToUInt16(errorBytes, 0).ToString();
                                 }
                                 else if (parameter.DataType.ToLower() == ChannelAndParameterDataType.DINT.ToString().ToLower())
                                 {
-                                    context.SlotErrorCode = BitConverter.ToUInt32(errorBytes, 0).ToString();
+                                    moduleDiagnosticInfo.SlotErrorCode = BitConverter.ToUInt32(errorBytes, 0).ToString();
                                 }
                                 else if (parameter.DataType.ToLower() == ChannelAndParameterDataType.STRING.ToString().ToLower())
                                 {
                                     var value = Encoding.UTF8.GetString(errorBytes);
-                                    context.SlotErrorCode = value.Replace("\0", string.Empty);
+                                    moduleDiagnosticInfo.SlotErrorCode = value.Replace("\0", string.Empty);
                                 }
                                 else if (parameter.DataType.ToLower() == ChannelAndParameterDataType.BYTE.ToString().ToLower())
                                 {
-                                    context.SlotErrorCode = Convert.ToInt32(errorBytes[0]).ToString();
+                                    moduleDiagnosticInfo.SlotErrorCode = Convert.ToInt32(errorBytes[0]).ToString();
                                 }
 
                                 int hexErrorInt;
-                                if (!int.TryParse(context.SlotErrorCode, out hexErrorInt))
+                                if (!int.TryParse(moduleDiagnosticInfo.SlotErrorCode, out hexErrorInt))
                                 {
                                     hexErrorInt = 0;
                                 }
-                                context.SlotErrorCode = (!string.IsNullOrEmpty(context.SlotErrorCode) ? hexErrorInt.ToString("X4") : string.Empty);
+                                moduleDiagnosticInfo.SlotErrorCode = (!string.IsNullOrEmpty(moduleDiagnosticInfo.SlotErrorCode) ? hexErrorInt.ToString("X4") : string.Empty);
                             }
-                            context.Description = header.IOModuleCollection[i].Description;
+                            moduleDiagnosticInfo.Description = header.IOModuleCollection[i].Description;
                         }
                         // Advances only for modules with an ID, so modules without one do not take
                         // a record.
@@ -1781,18 +1781,18 @@ namespace IXRIFEN.MIO.DataControl
                     }
                     else
                     {
-                        context.Vendor = "x";
-                        context.ConfiguredModule = header.IOModuleCollection[i].OrderingCode;
-                        context.PresentdModule = "x";
-                        context.ConfiguredModuleVersion = "x";
-                        context.PresentModuleVersion = "x";
-                        context.HardwareVersion = "x";
-                        context.FirmwareVersion = "x";
-                        context.BackplaneBusVersion = "x";
-                        context.SlotErrorCode = "x";
-                        context.Description = header.IOModuleCollection[i].Description;
+                        moduleDiagnosticInfo.Vendor = "x";
+                        moduleDiagnosticInfo.ConfiguredModule = header.IOModuleCollection[i].OrderingCode;
+                        moduleDiagnosticInfo.PresentdModule = "x";
+                        moduleDiagnosticInfo.ConfiguredModuleVersion = "x";
+                        moduleDiagnosticInfo.PresentModuleVersion = "x";
+                        moduleDiagnosticInfo.HardwareVersion = "x";
+                        moduleDiagnosticInfo.FirmwareVersion = "x";
+                        moduleDiagnosticInfo.BackplaneBusVersion = "x";
+                        moduleDiagnosticInfo.SlotErrorCode = "x";
+                        moduleDiagnosticInfo.Description = header.IOModuleCollection[i].Description;
                     }
-                    diagnosticInfoList.Add(context);
+                    diagnosticInfoList.Add(moduleDiagnosticInfo);
                 }
 
                 return diagnosticInfoList;
@@ -1943,13 +1943,13 @@ namespace IXRIFEN.MIO.DataControl
                         {
                             // The slot label is the position in the module collection plus one,
                             // not the SlotNo value.
-                            Tuple<string, string, string> context = new Tuple<string, string, string>(Convert.ToString(i + 1), errorcode, hexValue);
-                            codes.Add(context);
+                            Tuple<string, string, string> moduleErrorCode = new Tuple<string, string, string>(Convert.ToString(i + 1), errorcode, hexValue);
+                            codes.Add(moduleErrorCode);
                         }
                         else
                         {
-                            Tuple<string, string, string> context = new Tuple<string, string, string>("x", errorcode, hexValue);
-                            codes.Add(context);
+                            Tuple<string, string, string> moduleErrorCode = new Tuple<string, string, string>("x", errorcode, hexValue);
+                            codes.Add(moduleErrorCode);
                         }
                     }
                 }

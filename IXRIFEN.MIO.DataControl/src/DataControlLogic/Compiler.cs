@@ -155,7 +155,7 @@ namespace IXRIFEN.MIO.DataControlLogic
             byte[] ModuleOffsetIX, ModuleOffsetSizeIX, ModuleOffsetIW, ModuleOffsetSizeIW, ModuleOffsetQX, ModuleOffsetSizeQX,
                 ModuleOffsetQW, ModuleOffsetSizeQW, reserved7;
             byte[] reserved5;
-            byte[] offset152, size152, reserved8, reserved9;
+            byte[] statusBytesOffset, statusBytesSize, reserved8, parameterCountBytes;
 
             //Write M
             byte[] moduleNodeSpecificCharacter = BuildByteArray("M", (int)BufferSize.OneByte);
@@ -299,20 +299,20 @@ namespace IXRIFEN.MIO.DataControlLogic
                     {
                         if (item.Name == "Status Bytes (SB)")
                         {
-                            offset152 = BuildByteArray(item.Offset, (int)BufferSize.FourBytes);
-                            allBytes.AddRange(offset152);
+                            statusBytesOffset = BuildByteArray(item.Offset, (int)BufferSize.FourBytes);
+                            allBytes.AddRange(statusBytesOffset);
                             // A disabled status area keeps its offset but has its size written as
                             // zero.
                             if (selectedHeader.SBDisabled)
                             {
                                 // The size is stored in two bytes, although the offset uses four.
-                                size152 = BuildByteArray(item.Size - item.Size, (int)BufferSize.TwoBytes);
-                                allBytes.AddRange(size152);
+                                statusBytesSize = BuildByteArray(item.Size - item.Size, (int)BufferSize.TwoBytes);
+                                allBytes.AddRange(statusBytesSize);
                             }
                             else
                             {
-                                size152 = BuildByteArray(item.Size, (int)BufferSize.TwoBytes);
-                                allBytes.AddRange(size152);
+                                statusBytesSize = BuildByteArray(item.Size, (int)BufferSize.TwoBytes);
+                                allBytes.AddRange(statusBytesSize);
                             }
                             break;
                         }
@@ -340,8 +340,8 @@ namespace IXRIFEN.MIO.DataControlLogic
             {
                 // The count is written before the records and has to match the number of records
                 // that follow, one per item.
-                reserved9 = BuildByteArray(selectedHeader.DownloadableParameters.Count, (int)BufferSize.TwoBytes);
-                allBytes.AddRange(reserved9);
+                parameterCountBytes = BuildByteArray(selectedHeader.DownloadableParameters.Count, (int)BufferSize.TwoBytes);
+                allBytes.AddRange(parameterCountBytes);
 
                 List<byte> Sample = new List<byte>();
                 // Parameters are written in ascending Number order. The sorted list is also stored
@@ -451,7 +451,7 @@ namespace IXRIFEN.MIO.DataControlLogic
                             case EditMethodName.STRING:
                                 // The STRING value field is exactly Size bytes, zero-padded or
                                 // cut.
-                                sampleValue = BuildByteArray(value, (int)item.Size);
+                                sampleValue = BuildByteArray(value, item.Size);
                                 break;
                             case EditMethodName.REAL:
                                 // REAL values use float.Parse, which follows the current culture
@@ -476,8 +476,8 @@ namespace IXRIFEN.MIO.DataControlLogic
             }
             else
             {
-                reserved9 = BuildByteArray(Constants.ZERO, (int)BufferSize.TwoBytes);
-                allBytes.AddRange(reserved9);
+                parameterCountBytes = BuildByteArray(Constants.ZERO, (int)BufferSize.TwoBytes);
+                allBytes.AddRange(parameterCountBytes);
             }
 
             //Specific Data size
@@ -517,8 +517,8 @@ namespace IXRIFEN.MIO.DataControlLogic
                     byte[] requireDataType = new byte[10];
                     // The header channel type is upper-cased before parsing and accepts eight
                     // types. Anything else throws.
-                    ChannelAndParameterDataType e = (ChannelAndParameterDataType)Enum.Parse(typeof(ChannelAndParameterDataType), item.DataType.ToUpper());
-                    switch ((e))
+                    ChannelAndParameterDataType dataType = (ChannelAndParameterDataType)Enum.Parse(typeof(ChannelAndParameterDataType), item.DataType.ToUpper());
+                    switch ((dataType))
                     {
                         case ChannelAndParameterDataType.BOOL:
                             requireDataType = BuildByteArray((int)ChannelAndParameterDataType.BOOL, (int)BufferSize.TwoBytes);
@@ -925,7 +925,7 @@ namespace IXRIFEN.MIO.DataControlLogic
         /// <param name="module">IO module.</param>
         /// <param name="nodeId">Node id of the module.</param>
         /// <returns>Byte List For The Given Module</returns>
-        public static List<byte> BuildModuleConfiguration(IOModuleModel module, uint nodeId = (uint)0)
+        public static List<byte> BuildModuleConfiguration(IOModuleModel module, uint nodeId = 0)
         {
             List<byte> ModuleData = new List<byte>();
 
@@ -1058,7 +1058,7 @@ namespace IXRIFEN.MIO.DataControlLogic
             reserveds1 = BuildByteArray(43690, (int)BufferSize.TwoBytes);
             ModuleData.AddRange(reserveds1);
 
-            byte[] modules, modulesSize, reserveds2, specificDataSizes;
+            byte[] statusBytesOffset, statusBytesSize, reserveds2, specificDataSizes;
             if (module.DeviceMemoryInfo != null)
             {
                 if (module.DeviceMemoryInfo.Count != 0)
@@ -1070,17 +1070,17 @@ namespace IXRIFEN.MIO.DataControlLogic
                         // property, not from the list entry.
                         if (item.Name == "Status Bytes (SB)")
                         {
-                            modules = BuildByteArray(module.ModuleOffsetSB, (int)BufferSize.FourBytes);
-                            ModuleData.AddRange(modules);
+                            statusBytesOffset = BuildByteArray(module.ModuleOffsetSB, (int)BufferSize.FourBytes);
+                            ModuleData.AddRange(statusBytesOffset);
                             if (module.SBDisabled)
                             {
-                                modulesSize = BuildByteArray(item.Size - item.Size, (int)BufferSize.TwoBytes);
-                                ModuleData.AddRange(modulesSize);
+                                statusBytesSize = BuildByteArray(item.Size - item.Size, (int)BufferSize.TwoBytes);
+                                ModuleData.AddRange(statusBytesSize);
                             }
                             else
                             {
-                                modulesSize = BuildByteArray(item.Size, (int)BufferSize.TwoBytes);
-                                ModuleData.AddRange(modulesSize);
+                                statusBytesSize = BuildByteArray(item.Size, (int)BufferSize.TwoBytes);
+                                ModuleData.AddRange(statusBytesSize);
                             }
                             break;
                         }
@@ -1517,7 +1517,7 @@ namespace IXRIFEN.MIO.DataControlLogic
                 //following bytes : data
                 if (length >= 0)
                 {
-                    var lenByte = BuildByteArray(length, 2);
+                    var lenByte = BuildByteArray(length, (int)BufferSize.TwoBytes);
                     sdoParameters.AddRange(lenByte);
                 }
                 // Data bytes are appended unchanged and are not checked against the length.
@@ -1637,8 +1637,7 @@ namespace IXRIFEN.MIO.DataControlLogic
             try
             {
                 byte[] allBytes = new byte[noOfBytesAllowed];
-                int value = 0;
-                Array.Copy(fieldName, 0, allBytes, value, fieldName.Length);
+                Array.Copy(fieldName, 0, allBytes, 0, fieldName.Length);
                 return allBytes;
             }
             catch (Exception)

@@ -166,16 +166,16 @@ namespace IXRIFEN.MIO.DataControl.Models
 
             if (baseRackInfo == null)
             {
-                var prop = BaseRackReposiratory.BaseRackDescriptionCollection.FirstOrDefault(m => m.General.OrderingCode.Equals(this.baseRack.OrderingCode));
-                if (prop == null)
+                var baseRackDescription = BaseRackReposiratory.BaseRackDescriptionCollection.FirstOrDefault(m => m.General.OrderingCode.Equals(this.baseRack.OrderingCode));
+                if (baseRackDescription == null)
                 {
                     return;
                 }
 
-                this.VersionInfo = prop.General.Version;
-                this.ModuleType = prop.General.ModuleType;
+                this.VersionInfo = baseRackDescription.General.Version;
+                this.ModuleType = baseRackDescription.General.ModuleType;
 
-                this.Description = prop.General.Description.ToString();
+                this.Description = baseRackDescription.General.Description.ToString();
             }
         }
 
@@ -879,8 +879,8 @@ namespace IXRIFEN.MIO.DataControl.Models
         public void SystemPowerConsumptionCheckBeforeAdding(BaseRackModel parentHeader, IOModuleModel iOModuleToBeAdded, ref bool checkStatus, ref float maxPower, ref float powerAfterAdding, int moduleCount)
         {
             int systemPowerMarginSum = 0;                                   //Variable to save system power margin
-            int reservedModuleCount = 0;
-            int notMeInModuleCollection = 0;
+            int segmentStartIndex = 0;
+            int lastModuleIndex = 0;
             // A module that extends system power always passes, and the out values are reset to 0.
             if (iOModuleToBeAdded.ExtendsSystemPower)
             {
@@ -902,16 +902,16 @@ namespace IXRIFEN.MIO.DataControl.Models
                 //Checking that module is extending the system power or not
                 if (parentHeader.IOModuleCollection[modCnt].ExtendsSystemPower)
                 {
-                    reservedModuleCount = modCnt;
+                    segmentStartIndex = modCnt;
                     break;
                 }
-                reservedModuleCount = modCnt;                  //Count for number of reserved modules
+                segmentStartIndex = modCnt;
             }
 
-            notMeInModuleCollection = parentHeader.IOModuleCollection.Count - 1;
+            lastModuleIndex = parentHeader.IOModuleCollection.Count - 1;
 
             //Summation of system power margin in  IO module collection
-            for (int modCnt = reservedModuleCount; modCnt <= notMeInModuleCollection; modCnt++)
+            for (int modCnt = segmentStartIndex; modCnt <= lastModuleIndex; modCnt++)
             {
                 // Positive consumption values add to maxPower. Negative values count as demand and
                 // reduce the margin.
@@ -921,7 +921,7 @@ namespace IXRIFEN.MIO.DataControl.Models
             }
 
             //Considering primary header SPP
-            if (reservedModuleCount == 0 && (parentHeader.IOModuleCollection.Count == 0 || !parentHeader.IOModuleCollection[0].ExtendsSystemPower))
+            if (segmentStartIndex == 0 && (parentHeader.IOModuleCollection.Count == 0 || !parentHeader.IOModuleCollection[0].ExtendsSystemPower))
             {
                 systemPowerMarginSum = systemPowerMarginSum + parentHeader.PrimaryHeader.SystemCurrentConsumption;
                 maxPower = maxPower + parentHeader.PrimaryHeader.SystemCurrentConsumption;

@@ -42,10 +42,10 @@ namespace IXRIFEN.MIO.DataControl.Models
 
             if (parentChannel.DataType.ToLower().Equals("array_of_word"))
             {
-                // For "array_of_word" parents the limits come from the edit rule. The cast to long
-                // drops any fraction. A null EditMethod or Rule throws here.
-                this.MinValue = (long)this.channelBit.EditMethod.Rule.Min;
-                this.MaxValue = (long)this.channelBit.EditMethod.Rule.Max;
+                // For "array_of_word" parents the limits come from the edit rule. A null
+                // EditMethod or Rule throws here.
+                this.MinValue = this.channelBit.EditMethod.Rule.Min;
+                this.MaxValue = this.channelBit.EditMethod.Rule.Max;
             }
 
         }
@@ -66,7 +66,7 @@ namespace IXRIFEN.MIO.DataControl.Models
                 RaisePropertyChanged(nameof(text));
             }
         }
-        #region Re-created property to store value from Codesystys
+        #region Re-created property to store value from CODESYS
 
         public string LocalAddressDisplay { get; set; }
         private string masterAddress;
@@ -376,30 +376,30 @@ namespace IXRIFEN.MIO.DataControl.Models
 
             try
             {
-                BitArray bitArray, bitArrayMask; int data = 0;
+                BitArray bitArray, bitArrayMask; int byteLength = 0;
                 string type = ParentChannel.DataType.ToLower();
                 switch (type)
                 {
                     case "byte":
 
-                        data = 1;
+                        byteLength = 1;
                         break;
 
                     case "word":
                     case "int":
 
-                        data = 2;
+                        byteLength = 2;
                         break;
 
                     case "dword":
-                        data = 4;
+                        byteLength = 4;
                         break;
                     default:
-                        data = 1;
+                        byteLength = 1;
                         break;
                 }
-                bitArray = new BitArray(data * 8);
-                bitArrayMask = new BitArray(data * 8);
+                bitArray = new BitArray(byteLength * 8);
+                bitArrayMask = new BitArray(byteLength * 8);
                 for (int i = 0; i < ParentChannel.ChannelBits.Length; i++)
                 {
 
@@ -419,19 +419,19 @@ namespace IXRIFEN.MIO.DataControl.Models
                 // Copying a BitArray of at most 32 bits into one int fills the low bits from index
                 // 0. For example, bit 0 forced TRUE and bit 2 forced FALSE give a value of 1 and a
                 // mask of 5.
-                int[] s = new int[1]; bitArray.CopyTo(s, 0);
-                int[] s2 = new int[1]; bitArrayMask.CopyTo(s2, 0);
+                int[] forcedValueBits = new int[1]; bitArray.CopyTo(forcedValueBits, 0);
+                int[] pendingMaskBits = new int[1]; bitArrayMask.CopyTo(pendingMaskBits, 0);
 
-                ParentChannel.PendingMask = s2[0];
+                ParentChannel.PendingMask = pendingMaskBits[0];
                 // A zero mask means no child bit is forced, so the parent's forced value is
                 // cleared to null instead of being set to 0.
-                if (s2[0] == 0)
+                if (pendingMaskBits[0] == 0)
                 {
                     this.ParentChannel.ForcedValue = null;
                 }
                 else
                 {
-                    this.ParentChannel.ForcedValue = Convert.ToDouble((uint)s[0]);
+                    this.ParentChannel.ForcedValue = Convert.ToDouble((uint)forcedValueBits[0]);
                 }
             }
             catch (Exception)

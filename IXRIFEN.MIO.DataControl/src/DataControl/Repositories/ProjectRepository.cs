@@ -178,9 +178,9 @@ namespace IXRIFEN.MIO.DataControl.Repositories
                 // FilePath can be a folder or a ".mio" file path. In both cases the export lands
                 // next to it as "<ProjectName>.expio". For example, "D:\Cfg\Line1.mio" gives
                 // "D:\Cfg\Line1.expio".
-                string path = Path.GetExtension(projectPath);
+                string extension = Path.GetExtension(projectPath);
                 string filePath=string.Empty;
-                if (string.IsNullOrEmpty(path))
+                if (string.IsNullOrEmpty(extension))
                 {
                     filePath = Path.Combine(projectPath, projectModel.ProjectName + ".expio");
                 }
@@ -685,7 +685,7 @@ namespace IXRIFEN.MIO.DataControl.Repositories
                             #region MIO_1Version
                             // The index of the owning base rack selects the same position in both
                             // HeaderCollection and Project.Headers.
-                            int index = project.HeaderCollection.IndexOf((HeaderModel)headerModel.BaseRack);
+                            int index = project.HeaderCollection.IndexOf(headerModel.BaseRack);
                             #endregion MIO_1Version
                             // Identity and placement are copied from the old header so the
                             // replacement sits in the same rack slot under the same name.
@@ -725,7 +725,7 @@ namespace IXRIFEN.MIO.DataControl.Repositories
 
                                 //Retrieve the Buddy Primary Header model.
                                 newHeaderModel.ProcessDataChannels = headerModel.BaseRack.AssemblyModules.FirstOrDefault(h => h.GetType().Equals(typeof(HeaderModel)) &&
-                                ((HeaderModel)h).IsPrimaryHeader).ProcessDataChannels;
+                                h.IsPrimaryHeader).ProcessDataChannels;
                                 newHeaderModel.FieldBusId = headerModel.FieldBusId;
                             }
                             // Retrieve the old header from its base rack.
@@ -876,7 +876,7 @@ namespace IXRIFEN.MIO.DataControl.Repositories
                                 ioModuleModel = new IOModuleModel(IOModuleReposiratory.IOModulerDeviceDescriptionCollection.FirstOrDefault(h => h.General.OrderingCode.Equals(ioModule.OrderingCode) && h.General.Version.Equals(updatedVersion)));
                             var project = baseRackModel.Project;
 
-                            int index = baseRackModel.Project.HeaderCollection.IndexOf((HeaderModel)baseRackModel);
+                            int index = baseRackModel.Project.HeaderCollection.IndexOf(baseRackModel);
                             // The new module takes over name, parents, position and slot numbers,
                             // so it occupies the same spot.
                             ioModuleModel.UserName = ioModule1.UserName;
@@ -1060,7 +1060,7 @@ namespace IXRIFEN.MIO.DataControl.Repositories
                         if (modbusParameters != null)
                         {
                             int differenceAIValue = 0;
-                            int diffAI = 0;
+                            int queryAddress = 0;
                             int diffAO = 0;
 
                             // Each serial module must have exactly one word input channel ("IW")
@@ -1079,7 +1079,7 @@ namespace IXRIFEN.MIO.DataControl.Repositories
                                 // others follow the output channel.
                                 var strArr = param.ModbusValue.Split(' ');
                                 int queryID = Convert.ToInt32(strArr[4]);
-                                diffAI = Convert.ToInt32(strArr[8]);
+                                queryAddress = Convert.ToInt32(strArr[8]);
                                 if (queryID < 5)
                                 {
                                     // The shift is taken once, from the first query of each kind,
@@ -1088,13 +1088,13 @@ namespace IXRIFEN.MIO.DataControl.Repositories
                                     // addresses 12 and 14 become 20 and 22.
                                     if (!checkAI)
                                     {
-                                        differenceAIValue = analogInChannel - diffAI;
+                                        differenceAIValue = analogInChannel - queryAddress;
                                         checkAI = true;
                                     }
                                     if (differenceAIValue != 0)
                                     {
                                         strArr = param.ModbusValue.Split(' ');
-                                        strArr[8] = (diffAI + differenceAIValue).ToString();
+                                        strArr[8] = (queryAddress + differenceAIValue).ToString();
                                         // Value and ModbusValue are kept identical.
                                         param.Value = param.ModbusValue = string.Join(" ", strArr);
                                     }
@@ -1103,13 +1103,13 @@ namespace IXRIFEN.MIO.DataControl.Repositories
                                 {
                                     if (!checkAO)
                                     {
-                                        diffAO = analogOutChannel - diffAI;
+                                        diffAO = analogOutChannel - queryAddress;
                                         checkAO = true;
                                     }
                                     if (diffAO != 0)
                                     {
                                         strArr = param.ModbusValue.Split(' ');
-                                        strArr[8] = (diffAI + diffAO).ToString();
+                                        strArr[8] = (queryAddress + diffAO).ToString();
                                         param.Value = param.ModbusValue = string.Join(" ", strArr);
                                     }
                                 }
@@ -1152,16 +1152,16 @@ namespace IXRIFEN.MIO.DataControl.Repositories
                 // logging for each.
                 if (selectedheader.RequiresHeaderAssembly || selectedheader.GetType().Equals(typeof(BaseRackModel)))
                 {
-                    foreach (var archive in importedheader.IOModuleCollection)
+                    foreach (var importedModule in importedheader.IOModuleCollection)
                     {
-                        AddIOModule((BaseRackModel)selectedheader, archive);
+                        AddIOModule((BaseRackModel)selectedheader, importedModule);
                     }
                 }
                 else
                 {
-                    foreach (var archive in importedheader.IOModuleCollection)
+                    foreach (var importedModule in importedheader.IOModuleCollection)
                     {
-                        AddIOModule(selectedheader, archive);
+                        AddIOModule(selectedheader, importedModule);
                     }
                 }
             }

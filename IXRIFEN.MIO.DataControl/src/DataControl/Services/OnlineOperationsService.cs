@@ -306,9 +306,9 @@ namespace IXRIFEN.MIO.DataControl.Services
                     // TargetHeaderAndVersionCheck strips them before comparing.
                     var headerOrderCode = Encoding.UTF8.GetString(orderId.ToArray());
 
-                    var v_Long = ByteArrayToInt(vendorId.Take(1).ToArray());
-                    var v_Short = ByteArrayToInt(vendorId.Skip(1).Take(1).ToArray());
-                    var vendorIdJoined = Decompiler.VendorIDJoiner(v_Long, v_Short);
+                    var vendorIdLow = ByteArrayToInt(vendorId.Take(1).ToArray());
+                    var vendorIdHigh = ByteArrayToInt(vendorId.Skip(1).Take(1).ToArray());
+                    var vendorIdJoined = Decompiler.VendorIDJoiner(vendorIdLow, vendorIdHigh);
 
 
                     // The version block holds three four-byte groups in order: device version,

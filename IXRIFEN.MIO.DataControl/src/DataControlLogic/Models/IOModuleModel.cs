@@ -119,8 +119,8 @@ namespace IXRIFEN.MIO.DataControlLogic.Models
                             // Mismatch images come from the module's own folder, named after its
                             // ordering code.
                             var imagePath = Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.CommonApplicationData), "IXRIFEN", "IOConfigurator", "IOModules", ioModule?.OrderingCode);
-                            IconPath = Path.Combine(imagePath, ioModule.OrderingCode + "_Icon_Mismatch.png");
-                            ImagePath = Path.Combine(imagePath, ioModule.OrderingCode + "_Image_Mismatch.png");
+                            IconPath = Path.Combine(imagePath, ioModule.OrderingCode + Infrastructure.Constants.VersionMismatchedModuleIcon);
+                            ImagePath = Path.Combine(imagePath, ioModule.OrderingCode + Infrastructure.Constants.VersionMismatchedModuleImage);
                             ErrorCodeList = new List<ErrorCode>();
                             DeviceMemoryInfo = new List<DeviceMemoryTypeModel>();
                             ProcessDataChannels = new List<ChannelModel>();

@@ -282,8 +282,8 @@ namespace IXRIFEN.MIO.DataControlLogic.Models
             model = mInfo.ModelName;
             fbDeviceName = fbMT.Name;
             mDeviceName = fbMT.MasterMemoryTypes;
-            minimumValue = (long)fbMT.EditMethod.Rule.Min;
-            maximumValue = (long)fbMT.EditMethod.Rule.Max;
+            minimumValue = fbMT.EditMethod.Rule.Min;
+            maximumValue = fbMT.EditMethod.Rule.Max;
             settingRange = fbMT.SettingUnit;
         }
     }

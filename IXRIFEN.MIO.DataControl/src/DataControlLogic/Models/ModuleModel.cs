@@ -791,7 +791,7 @@ namespace IXRIFEN.MIO.DataControlLogic.Models
                 }
                 // Download event 1 keeps a queued entry even after the value returns to its
                 // default, and only syncs the value.
-                if (senderParameter.DownloadEvent == 1)
+                if (senderParameter.DownloadEvent == ParameterEvent.DownLoad)
                 {
                    
                     if (DownloadableParameters == null)

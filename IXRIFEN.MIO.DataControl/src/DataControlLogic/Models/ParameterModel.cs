@@ -44,7 +44,7 @@ namespace IXRIFEN.MIO.DataControlLogic.Models
 				this.originalOnlineValue = string.IsNullOrEmpty(originalOnlineValue) ? parameter.Value : originalOnlineValue;
 			}
 
-			IsParameterCCIEF(parameter);
+			SetIncrementByForCCIEF(parameter);
 		}
 
 		private bool IsParameterIpAddress(Parameter parameter)
@@ -60,7 +60,7 @@ namespace IXRIFEN.MIO.DataControlLogic.Models
 		/// <summary>
 		/// Sets the step size used by the value editor; Name must be non-null for index 0xA000.
 		/// </summary>
-		private void IsParameterCCIEF(Parameter parameter)
+		private void SetIncrementByForCCIEF(Parameter parameter)
 		{
 			if (parameter.Index == 0xA000)
 			{
