@@ -393,10 +393,10 @@ namespace IXRIFEN.MIO.View.TreeView
                         // is a new string array holding the icon path and the ordering code.
                         // Because arrays are compared by reference, lookups by key only find the
                         // same array instance.
-                        foreach (IGrouping<string, HeaderViewModel> orderingCode in
+                        foreach (IGrouping<string, HeaderViewModel> orderingCodeGroup in
                                                     downloadHeaderGroupList.GroupBy(m => m.OrderingCode).Distinct().ToList())
                         {
-                            List<HeaderViewModel> categoryList = orderingCode.ToList();
+                            List<HeaderViewModel> categoryList = orderingCodeGroup.ToList();
                             if (categoryList != null && categoryList.Count > 0)
                             {
                                 string[] data = new string[2];
@@ -407,7 +407,7 @@ namespace IXRIFEN.MIO.View.TreeView
                                 // from this ordering code, so every entry in a group shares one
                                 // icon.
                                 data[0] = downloadHeaderGroupList[0].IconPath;
-                                data[1] = orderingCode.Key;
+                                data[1] = orderingCodeGroup.Key;
                                 headerList.Add(data,categoryList);
                             }
                         }
@@ -455,7 +455,7 @@ namespace IXRIFEN.MIO.View.TreeView
             }
             // Requires a letter as the first character; only letters, digits, '_', '-' and '.' are
             // allowed. The last character must be a letter or digit, or an underscore not preceded
-            // by '-' or '.'. The check at 403 caps the length at 32 characters. For example
+            // by '-' or '.'. An earlier check caps the length at 32 characters. For example
             // "Ahh_2" passes, while "2Ahh", "Ahh-" and "Ahh-_" fail.
             if (!Regex.IsMatch(UserName, @"^(?=[a-zA-Z])[-\w.]{0,32}([a-zA-Z\d]|(?<![-.])_)$"))
             {

@@ -109,13 +109,13 @@ namespace IXRIFEN.MIO.View.TreeView
                     return;
                 }
 
-                var textBlockType = texBlock.DataContext.GetType();
+                var dataContextType = texBlock.DataContext.GetType();
                 // Throws if this control's DataContext is not a ProjectOrganiserViewModel.
                 var viewModel = (ProjectOrganiserViewModel)DataContext;
 
                 // Exact type equality is used, so each view-model type only reaches its own
                 // branch.
-                if (textBlockType.Equals(typeof(ProjectViewModel)))
+                if (dataContextType.Equals(typeof(ProjectViewModel)))
                 {
                     viewModel.ChosenProject = (ProjectViewModel)texBlock.DataContext;
                     viewModel.ChosenProject.IsSelected = true;
@@ -123,7 +123,7 @@ namespace IXRIFEN.MIO.View.TreeView
                     viewModel.ChosenBaseRack = null;
                     viewModel.ChosenIOModule = null;
                 }
-                else if (textBlockType.Equals(typeof(BaseRackViewModel)))
+                else if (dataContextType.Equals(typeof(BaseRackViewModel)))
                 {
                     viewModel.ChosenBaseRack = (BaseRackViewModel)texBlock.DataContext;
                     viewModel.ChosenProject = viewModel.ChosenBaseRack.Project;
@@ -133,7 +133,7 @@ namespace IXRIFEN.MIO.View.TreeView
                     viewModel.ChosenIOModule = null;
                     viewModel.ChosenBaseRack.IsSelected = true;
                 }
-                else if (textBlockType.Equals(typeof(HeaderViewModel)))
+                else if (dataContextType.Equals(typeof(HeaderViewModel)))
                 {
                     viewModel.ChosenHeader = (HeaderViewModel)texBlock.DataContext;
                     viewModel.ChosenHeader.IsSelected = true;
@@ -153,7 +153,7 @@ namespace IXRIFEN.MIO.View.TreeView
 
                     viewModel.ChosenIOModule = null;
                 }
-                else if (textBlockType.Equals(typeof(IOModuleViewModel)))
+                else if (dataContextType.Equals(typeof(IOModuleViewModel)))
                 {
                     viewModel.ChosenIOModule = (IOModuleViewModel)texBlock.DataContext;
                     viewModel.ChosenIOModule.IsSelected = true;
@@ -221,10 +221,10 @@ namespace IXRIFEN.MIO.View.TreeView
                     return;
                 }
 
-                var textBlockType = image.DataContext.GetType();
+                var dataContextType = image.DataContext.GetType();
                 var viewModel = (ProjectOrganiserViewModel)DataContext;
 
-                if (textBlockType.Equals(typeof(ProjectViewModel)))
+                if (dataContextType.Equals(typeof(ProjectViewModel)))
                 {
                     viewModel.ChosenProject = (ProjectViewModel)image.DataContext;
                     viewModel.ChosenProject.IsSelected = true;
@@ -232,7 +232,7 @@ namespace IXRIFEN.MIO.View.TreeView
                     viewModel.ChosenBaseRack = null;
                     viewModel.ChosenIOModule = null;
                 }
-                else if (textBlockType.Equals(typeof(BaseRackViewModel)))
+                else if (dataContextType.Equals(typeof(BaseRackViewModel)))
                 {
                     viewModel.ChosenBaseRack = (BaseRackViewModel)image.DataContext;
                     viewModel.ChosenProject = viewModel.ChosenBaseRack.Project;
@@ -240,7 +240,7 @@ namespace IXRIFEN.MIO.View.TreeView
                     viewModel.ChosenHeader = (BaseRackViewModel)image.DataContext;
                     viewModel.ChosenIOModule = null;
                 }
-                else if (textBlockType.Equals(typeof(HeaderViewModel)))
+                else if (dataContextType.Equals(typeof(HeaderViewModel)))
                 {
                     viewModel.ChosenHeader = (HeaderViewModel)image.DataContext;
                     viewModel.ChosenHeader.IsSelected = true;
@@ -258,7 +258,7 @@ namespace IXRIFEN.MIO.View.TreeView
 
                     viewModel.ChosenIOModule = null;
                 }
-                else if (textBlockType.Equals(typeof(IOModuleViewModel)))
+                else if (dataContextType.Equals(typeof(IOModuleViewModel)))
                 {
                     viewModel.ChosenIOModule = (IOModuleViewModel)image.DataContext;
                     viewModel.ChosenIOModule.IsSelected = true;

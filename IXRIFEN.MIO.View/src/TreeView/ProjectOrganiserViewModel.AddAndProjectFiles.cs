@@ -436,7 +436,7 @@ namespace IXRIFEN.MIO.View.TreeView
 
                         if (IOLMasterModulesList.Count > 0)
                         {
-                            foreach (IOModuleViewModel IOLMasterModules in IOLMasterModulesList)
+                            foreach (IOModuleViewModel ioLinkMasterModule in IOLMasterModulesList)
                             {
                                 // Offsets restart at zero for each IO-Link master module, so they
                                 // are relative to that module rather than to the header.
@@ -445,21 +445,21 @@ namespace IXRIFEN.MIO.View.TreeView
                                 // Only the input and output data length entries of port 1 are
                                 // matched. Both the index and the exact parameter name must agree,
                                 // so a renamed parameter yields an empty list.
-                                var objModuleInformationParameter = IOLMasterModules.ParametersList.Where(pInfo => pInfo.Index == 8490 && (pInfo.Name == "Process I/P data length" || pInfo.Name == "Process O/P data length")).ToList();
+                                var objModuleInformationParameter = ioLinkMasterModule.ParametersList.Where(pInfo => pInfo.Index == 8490 && (pInfo.Name == "Process I/P data length" || pInfo.Name == "Process O/P data length")).ToList();
                                 // The four IO-Link ports are read in order from parameter indices
                                 // 8490 to 8493 and passed as ports 1 to 4. IWOffset and QWOffset
                                 // are passed by ref and build up across the four calls, so each
                                 // port's offset depends on the ports before it. Reordering or
                                 // skipping a call shifts every later port.
-                                IOLMasterModules.SlaveAddressToParameter(objModuleInformationParameter, 1, ref IWOffset, ref QWOffset);
-                                objModuleInformationParameter = IOLMasterModules.ParametersList.Where(pInfo => pInfo.Index == 8491 && (pInfo.Name == "Process I/P data length" || pInfo.Name == "Process O/P data length")).ToList();
-                                IOLMasterModules.SlaveAddressToParameter(objModuleInformationParameter, 2, ref IWOffset, ref QWOffset);
-                                objModuleInformationParameter = IOLMasterModules.ParametersList.Where(pInfo => pInfo.Index == 8492 && (pInfo.Name == "Process I/P data length" || pInfo.Name == "Process O/P data length")).ToList();
-                                IOLMasterModules.SlaveAddressToParameter(objModuleInformationParameter, 3, ref IWOffset, ref QWOffset);
-                                objModuleInformationParameter = IOLMasterModules.ParametersList.Where(pInfo => pInfo.Index == 8493 && (pInfo.Name == "Process I/P data length" || pInfo.Name == "Process O/P data length")).ToList();
-                                IOLMasterModules.SlaveAddressToParameter(objModuleInformationParameter, 4, ref IWOffset, ref QWOffset);
+                                ioLinkMasterModule.SlaveAddressToParameter(objModuleInformationParameter, 1, ref IWOffset, ref QWOffset);
+                                objModuleInformationParameter = ioLinkMasterModule.ParametersList.Where(pInfo => pInfo.Index == 8491 && (pInfo.Name == "Process I/P data length" || pInfo.Name == "Process O/P data length")).ToList();
+                                ioLinkMasterModule.SlaveAddressToParameter(objModuleInformationParameter, 2, ref IWOffset, ref QWOffset);
+                                objModuleInformationParameter = ioLinkMasterModule.ParametersList.Where(pInfo => pInfo.Index == 8492 && (pInfo.Name == "Process I/P data length" || pInfo.Name == "Process O/P data length")).ToList();
+                                ioLinkMasterModule.SlaveAddressToParameter(objModuleInformationParameter, 3, ref IWOffset, ref QWOffset);
+                                objModuleInformationParameter = ioLinkMasterModule.ParametersList.Where(pInfo => pInfo.Index == 8493 && (pInfo.Name == "Process I/P data length" || pInfo.Name == "Process O/P data length")).ToList();
+                                ioLinkMasterModule.SlaveAddressToParameter(objModuleInformationParameter, 4, ref IWOffset, ref QWOffset);
 
-                                List<DataControl.Models.ChannelModel> listIWChannels = IOLMasterModules.ProcessDataChannels.Where(pInfo => pInfo.Type == "IW").ToList();
+                                List<DataControl.Models.ChannelModel> listIWChannels = ioLinkMasterModule.ProcessDataChannels.Where(pInfo => pInfo.Type == "IW").ToList();
                                 int iChannelSizeBytes = 0;
                                 foreach (DataControl.Models.ChannelModel channel in listIWChannels)
                                 {
@@ -475,17 +475,17 @@ namespace IXRIFEN.MIO.View.TreeView
                                         iChannelSizeBytes += (channel.SizeoftheChannel + 1);
                                     }
                                 }
-                                IOLMasterModules.IOModule.ModuleChannelSizes.IWSize = iChannelSizeBytes;
+                                ioLinkMasterModule.IOModule.ModuleChannelSizes.IWSize = iChannelSizeBytes;
 
                                 // SingleOrDefault throws when more than one memory entry has
                                 // "(IW)" in its name. The exception reaches the rethrow below.
-                                var deviceMemoryInstance = IOLMasterModules.DeviceMemoryInfo.Where(mInfo => mInfo.Name.Contains("(IW)")).SingleOrDefault();
+                                var deviceMemoryInstance = ioLinkMasterModule.DeviceMemoryInfo.Where(mInfo => mInfo.Name.Contains("(IW)")).SingleOrDefault();
                                 // The memory entry receives the padded total, so it always matches
                                 // ModuleChannelSizes.IWSize set above.
                                 deviceMemoryInstance.Size = iChannelSizeBytes;
                                 deviceMemoryInstance.Offset = IWOffset;
 
-                                List<DataControl.Models.ChannelModel> listQWChannels = IOLMasterModules.ProcessDataChannels.Where(pInfo => pInfo.Type == "QW").ToList();
+                                List<DataControl.Models.ChannelModel> listQWChannels = ioLinkMasterModule.ProcessDataChannels.Where(pInfo => pInfo.Type == "QW").ToList();
                                 // The running total is reset here so the output size does not
                                 // include the input channels.
                                 iChannelSizeBytes = 0;
@@ -500,11 +500,11 @@ namespace IXRIFEN.MIO.View.TreeView
                                         iChannelSizeBytes += (channel.SizeoftheChannel + 1);
                                     }
                                 }
-                                IOLMasterModules.IOModule.ModuleChannelSizes.QWSize = iChannelSizeBytes;
+                                ioLinkMasterModule.IOModule.ModuleChannelSizes.QWSize = iChannelSizeBytes;
 
                                 // This matches the input lookup: SingleOrDefault throws when more
                                 // than one entry contains "(QW)".
-                                deviceMemoryInstance = IOLMasterModules.DeviceMemoryInfo.Where(mInfo => mInfo.Name.Contains("(QW)")).SingleOrDefault();
+                                deviceMemoryInstance = ioLinkMasterModule.DeviceMemoryInfo.Where(mInfo => mInfo.Name.Contains("(QW)")).SingleOrDefault();
                                 deviceMemoryInstance.Size = iChannelSizeBytes;
                                 deviceMemoryInstance.Offset = QWOffset;
                             }

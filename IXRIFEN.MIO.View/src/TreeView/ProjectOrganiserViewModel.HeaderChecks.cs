@@ -145,7 +145,7 @@ namespace IXRIFEN.MIO.View.TreeView
                             {
                                 this.mismatchModule = h;
                             }
-                            this.messageRepository.AddNewMessage(string.Format(Resources.UnrecognizedAssemblyModuleVersionDetectedForModule, h.OrderingCode, ((ModuleModel)h.Header).VersionInfo), MessageTypes.Warning);
+                            this.messageRepository.AddNewMessage(string.Format(Resources.UnrecognizedAssemblyModuleVersionDetectedForModule, h.OrderingCode, h.Header.VersionInfo), MessageTypes.Warning);
                         }
                         foreach (var io in h.IOModuleCollection.Where(io => io.IOModule.IsVersionMismatched))
                         {
@@ -218,15 +218,15 @@ namespace IXRIFEN.MIO.View.TreeView
                         if (e.NewItems[0] is BaseRackModel)
                         {
                             // add another rack to project in case add rack 
-                            BaseRackViewModel bAs = new BaseRackViewModel((BaseRackModel)e.NewItems[0], Projects[0]) { IsSelected = true };
-                            bAs.PrimaryHeader.IsSelected = true; // select primary header
-                            Projects[0].HeaderCollection.Add(bAs);
+                            BaseRackViewModel newBaseRack = new BaseRackViewModel((BaseRackModel)e.NewItems[0], Projects[0]) { IsSelected = true };
+                            newBaseRack.PrimaryHeader.IsSelected = true; // select primary header
+                            Projects[0].HeaderCollection.Add(newBaseRack);
                             // Racks subscribe to both AssemblyModules and IOModuleCollection,
                             // while plain headers subscribe only to IOModuleCollection. The
                             // Replace branch unsubscribes the same pair, so the two must stay
                             // matched.
-                            bAs.BaseRackModel.AssemblyModules.CollectionChanged += AssemblyModules_CollectionChanged;
-                            bAs.BaseRackModel.IOModuleCollection.CollectionChanged += IOModuleCollection_CollectionChanged;
+                            newBaseRack.BaseRackModel.AssemblyModules.CollectionChanged += AssemblyModules_CollectionChanged;
+                            newBaseRack.BaseRackModel.IOModuleCollection.CollectionChanged += IOModuleCollection_CollectionChanged;
                         }
                         else
                         {
@@ -291,11 +291,11 @@ namespace IXRIFEN.MIO.View.TreeView
                         oldBasemodel.IOModuleCollection.CollectionChanged -= IOModuleCollection_CollectionChanged;
                         oldBasemodel.AssemblyModules.CollectionChanged -= AssemblyModules_CollectionChanged;
 
-                        BaseRackViewModel bB = new BaseRackViewModel((BaseRackModel)e.NewItems[0], Projects[0]);
+                        BaseRackViewModel newBaseRack = new BaseRackViewModel((BaseRackModel)e.NewItems[0], Projects[0]);
                         // The new view model is placed at the model's index, which relies on the
                         // tree and model collections having the same order. Handlers are then
                         // attached through the stored entry.
-                        Projects[0].HeaderCollection[e.NewStartingIndex] = bB;
+                        Projects[0].HeaderCollection[e.NewStartingIndex] = newBaseRack;
                         ((BaseRackViewModel)Projects[0].HeaderCollection[e.NewStartingIndex]).BaseRackModel.IOModuleCollection.CollectionChanged += IOModuleCollection_CollectionChanged;
                         ((BaseRackViewModel)Projects[0].HeaderCollection[e.NewStartingIndex]).BaseRackModel.AssemblyModules.CollectionChanged += AssemblyModules_CollectionChanged;
 
@@ -305,8 +305,8 @@ namespace IXRIFEN.MIO.View.TreeView
                     {
                         HeaderModel oldModel = (HeaderModel)e.OldItems[0];
                         oldModel.IOModuleCollection.CollectionChanged -= IOModuleCollection_CollectionChanged;
-                        HeaderViewModel b = new HeaderViewModel((HeaderModel)e.NewItems[0], Projects[0]);
-                        Projects[0].HeaderCollection[e.NewStartingIndex] = b;
+                        HeaderViewModel newHeader = new HeaderViewModel((HeaderModel)e.NewItems[0], Projects[0]);
+                        Projects[0].HeaderCollection[e.NewStartingIndex] = newHeader;
                         Projects[0].HeaderCollection[e.NewStartingIndex].Header.IOModuleCollection.CollectionChanged += IOModuleCollection_CollectionChanged;
                         projects[0].HeaderCollection[e.NewStartingIndex].IsSelected = true;
                     }

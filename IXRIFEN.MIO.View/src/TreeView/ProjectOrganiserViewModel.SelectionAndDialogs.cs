@@ -68,7 +68,7 @@ namespace IXRIFEN.MIO.View.TreeView
                         // A header that needs a header assembly, or a selected base rack, keeps
                         // its I/O modules on the base rack model, so the import targets that
                         // model. Any other header takes the modules directly.
-                        if (((ModuleModel)ChosenHeader.Header).RequiresHeaderAssembly || ChosenHeader.GetType().Equals(typeof(BaseRackViewModel)))
+                        if (ChosenHeader.Header.RequiresHeaderAssembly || ChosenHeader.GetType().Equals(typeof(BaseRackViewModel)))
                         {
                             projectManagementService.ImportIOModuleCollection((HeaderModel)ChosenBaseRack?.BaseRackModel, filePath);
                         }
@@ -101,7 +101,7 @@ namespace IXRIFEN.MIO.View.TreeView
                 bool isEmpty = true;
                 // For a header inside an assembly the modules are counted on its base rack, the
                 // same target the import uses, so the check and the import look at one collection.
-                if (((ModuleModel)ChosenHeader.Header).RequiresHeaderAssembly)
+                if (ChosenHeader.Header.RequiresHeaderAssembly)
                 {
                     if (((HeaderModel)ChosenHeader.BaseRack.BaseRackModel).IOModuleCollection.Count() > 0)
                     {
@@ -416,14 +416,14 @@ namespace IXRIFEN.MIO.View.TreeView
                     MessengerInstance.Send<string>("ClearDynamicTab", "Token_AddTabs");
                     Messenger.Default.Send<bool>(IsProjectLocked, "ProjectLockedStatusChanged");
                     MessengerInstance.Send<bool>(IsOnline, "NotifyOnlineStateToModules");
-                    Messenger.Default.Send((-1, true,(HeaderViewModel) ChosenHeader,(IOModuleModel)null), "UpdateSelectedPosition");
+                    Messenger.Default.Send((-1, true,ChosenHeader,(IOModuleModel)null), "UpdateSelectedPosition");
                 }
                 else if (selectedNodeType.Equals(typeof(HeaderViewModel)))
                 {
                     ChosenHeader = ((HeaderViewModel)((C1TreeViewItem)e.AddedItems[0]).DataContext);
                     // A standalone header owns its project and module index. A header within an
                     // assembly selects its base rack instead.
-                    if (!((ModuleModel)ChosenHeader.Header).RequiresHeaderAssembly)
+                    if (!ChosenHeader.Header.RequiresHeaderAssembly)
                     {
                         chosenProject = ChosenHeader?.Project;
                         if (ChosenHeader.Header.SecuritySettings != null)
@@ -443,11 +443,11 @@ namespace IXRIFEN.MIO.View.TreeView
                         // other standalone header sends true.
                         if (chosenHeader.OrderingCode.Equals("B-CCB-LCI01"))
                         {
-                            Messenger.Default.Send((-1, false, (HeaderViewModel)ChosenHeader, (IOModuleModel)null), "UpdateSelectedPosition");
+                            Messenger.Default.Send((-1, false, ChosenHeader, (IOModuleModel)null), "UpdateSelectedPosition");
                         }
                         else
                         {
-                            Messenger.Default.Send((-1, true, (HeaderViewModel)ChosenHeader,(IOModuleModel)null), "UpdateSelectedPosition");
+                            Messenger.Default.Send((-1, true, ChosenHeader,(IOModuleModel)null), "UpdateSelectedPosition");
                         }
                     }
                     else
@@ -473,7 +473,7 @@ namespace IXRIFEN.MIO.View.TreeView
                     // A null data context leaves before any messages are sent or global flags
                     // updated.
                     if (ChosenIOModule == null) return;
-                    if (!((ModuleModel)ChosenIOModule.IOModule).RequiresHeaderAssembly)
+                    if (!ChosenIOModule.IOModule.RequiresHeaderAssembly)
                     {
                         chosenHeader = ChosenIOModule?.Header;
                         chosenBaseRack = ChosenIOModule?.BaseRack;
@@ -481,14 +481,14 @@ namespace IXRIFEN.MIO.View.TreeView
                         // The module index is its position in the header's collection, and -1 is
                         // clamped to 0 below.
                         choosenModuleIndex = chosenHeader.IOModuleCollection.IndexOf(ChosenIOModule);                        
-                        Messenger.Default.Send((ChosenIOModule.IOModule.Position, true, (HeaderViewModel)ChosenHeader, (IOModuleModel)ChosenIOModule.IOModule), "UpdateSelectedPosition");
+                        Messenger.Default.Send((ChosenIOModule.IOModule.Position, true, ChosenHeader, ChosenIOModule.IOModule), "UpdateSelectedPosition");
                     }
                     else
                     {
                         chosenHeader = ChosenIOModule?.Header;
                         ChosenBaseRack = ChosenIOModule.BaseRack;
                         ChosenProject = chosenBaseRack.Project;
-                        Messenger.Default.Send((-1, true, (HeaderViewModel)ChosenHeader,(IOModuleModel)ChosenIOModule.IOModule), "UpdateSelectedPosition");
+                        Messenger.Default.Send((-1, true, ChosenHeader,ChosenIOModule.IOModule), "UpdateSelectedPosition");
                     }
                     MessengerInstance.Send((IOModuleViewModel)((C1TreeViewItem)e.AddedItems[0]).DataContext, "Token_AddTabs");
                     //Send notification about module seleciton
@@ -566,7 +566,7 @@ namespace IXRIFEN.MIO.View.TreeView
             {
                 // A version-mismatch repair is offered only for known modules. Unknown ones are
                 // skipped.
-                if (!chosenHeader.IsUnknown && ((ModuleModel)chosenHeader.Header).IsVersionMismatched)
+                if (!chosenHeader.IsUnknown && chosenHeader.Header.IsVersionMismatched)
                 {
                     ExecuteMismatchForSelectedModule(chosenHeader);
                 }
@@ -575,7 +575,7 @@ namespace IXRIFEN.MIO.View.TreeView
             {
                 // The same rule applies to I/O modules: only known, mismatched modules are
                 // handled.
-                if (!chosenIOModule.IsUnknown && ((ModuleModel)chosenIOModule.IOModule).IsVersionMismatched)
+                if (!chosenIOModule.IsUnknown && chosenIOModule.IOModule.IsVersionMismatched)
                 {
                     ExecuteMismatchForSelectedModule(chosenIOModule);
                 }

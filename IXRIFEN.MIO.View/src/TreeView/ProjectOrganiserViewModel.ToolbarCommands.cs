@@ -248,11 +248,11 @@ namespace IXRIFEN.MIO.View.TreeView
                         // For a base rack, I/O modules are read from the submodule group at index
                         // 1, so that group must exist; non-IOModuleViewModel entries are filtered
                         // out before the cast.
-                        foreach (var subModuleGroup in ((BaseRackViewModel)header).SubModulesGroups[1].SubModules.Where(x => x is IOModuleViewModel).ToList())
+                        foreach (var ioModule in ((BaseRackViewModel)header).SubModulesGroups[1].SubModules.Where(x => x is IOModuleViewModel).ToList())
                         {
-                            if (subModuleGroup.OrderingCode == Constants.OneChSerialCOMOrderingCode)
+                            if (ioModule.OrderingCode == Constants.OneChSerialCOMOrderingCode)
                             {
-                                MessengerInstance.Send(new NotificationMessage<IOModuleViewModel>((IOModuleViewModel)subModuleGroup, MessengerEnums.IOModuleSelected.ToString()), MessengerEnums.IOModuleSelected.ToString());
+                                MessengerInstance.Send(new NotificationMessage<IOModuleViewModel>((IOModuleViewModel)ioModule, MessengerEnums.IOModuleSelected.ToString()), MessengerEnums.IOModuleSelected.ToString());
                             }
                                 
                         }
@@ -260,11 +260,11 @@ namespace IXRIFEN.MIO.View.TreeView
                     }
                     else
                     {
-                        foreach (var subModuleGroup in header.IOModuleCollection)
+                        foreach (var ioModule in header.IOModuleCollection)
                         {
-                            if (subModuleGroup.OrderingCode == Constants.OneChSerialCOMOrderingCode)
+                            if (ioModule.OrderingCode == Constants.OneChSerialCOMOrderingCode)
                             {
-                                MessengerInstance.Send(new NotificationMessage<IOModuleViewModel>(subModuleGroup, MessengerEnums.IOModuleSelected.ToString()), MessengerEnums.IOModuleSelected.ToString());
+                                MessengerInstance.Send(new NotificationMessage<IOModuleViewModel>(ioModule, MessengerEnums.IOModuleSelected.ToString()), MessengerEnums.IOModuleSelected.ToString());
                             }
                         }
                     }

@@ -347,8 +347,8 @@ namespace IXRIFEN.MIO.View.TreeView
                     }
                     // The index is taken of chosenHeader, not of the item passed in; index 0 is
                     // the first header, which cannot move up.
-                    int? moduleMoveDown = projects[0]?.HeaderCollection?.IndexOf(chosenHeader);
-                    if (moduleMoveDown.Value == 0)
+                    int? chosenHeaderIndex = projects[0]?.HeaderCollection?.IndexOf(chosenHeader);
+                    if (chosenHeaderIndex.Value == 0)
                     {
                         customDialogService.ShowMessageBox(Properties.Resources.CannotMoveModuleUp, Properties.Resources.ModulePositionChangeNotAllowed);
                         return;
@@ -433,10 +433,10 @@ namespace IXRIFEN.MIO.View.TreeView
                     {
                         return;
                     }
-                    int? moduleMoveDown = projects[0]?.HeaderCollection?.IndexOf(chosenHeader);
+                    int? chosenHeaderIndex = projects[0]?.HeaderCollection?.IndexOf(chosenHeader);
                     // The last header sits at index Count - 1; for 3 headers, index 2 cannot move
                     // down.
-                    if (moduleMoveDown.Value == projects[0].HeaderCollection.Count - 1)
+                    if (chosenHeaderIndex.Value == projects[0].HeaderCollection.Count - 1)
                     {
                         customDialogService.ShowMessageBox(Properties.Resources.CannotMoveHeaderDown, Properties.Resources.HeaderPositionChangeNotAllowed);
                         return;
@@ -512,7 +512,7 @@ namespace IXRIFEN.MIO.View.TreeView
             {
                 // A header that needs a header assembly is checked through the chosen base rack
                 // instead of itself.
-                if (((ModuleModel)header).RequiresHeaderAssembly == true)
+                if (header.RequiresHeaderAssembly == true)
                 {
                     MessengerInstance.Send(this.ChosenBaseRack.BaseRackModel, "CheckHeader");
                 }
@@ -533,8 +533,8 @@ namespace IXRIFEN.MIO.View.TreeView
             {
                 //reserve or  unreserve IO modulees
                 bool isPowerConsumptionPermitted = true;
-                float totalRestMa = 0;
-                float totalRestped = 0;
+                float maxPower = 0;
+                float powerAfterUnreserving = 0;
 
                 if (item?.GetType() == typeof(IOModuleViewModel))
                 {
@@ -571,7 +571,7 @@ namespace IXRIFEN.MIO.View.TreeView
                     else
                     {
                         //Check for Power Consumption Logic for the project break rack moduule b4 reserving & unreserving IO Modules
-                        headerModel.SystemPowerConsumptionCheckForModifications(ioModule.IOModule, ioModule.IOModule, ref isPowerConsumptionPermitted, ref totalRestMa, ref totalRestped, 1);
+                        headerModel.SystemPowerConsumptionCheckForModifications(ioModule.IOModule, ioModule.IOModule, ref isPowerConsumptionPermitted, ref maxPower, ref powerAfterUnreserving, 1);
                         if (isPowerConsumptionPermitted == true)
                         {
                             ioModule.IsReserved = false;
@@ -593,9 +593,9 @@ namespace IXRIFEN.MIO.View.TreeView
                         }
                         else
                         {
-                            // totalRestMa and totalRestped are filled in by the power check and
+                            // maxPower and powerAfterUnreserving are filled in by the power check and
                             // reported as the shortfall that blocks unreserving.
-                            customDialogService.ShowMessageBox(string.Format(Properties.Resources.CannotUnreservedTheModules, totalRestMa, totalRestped),
+                            customDialogService.ShowMessageBox(string.Format(Properties.Resources.CannotUnreservedTheModules, maxPower, powerAfterUnreserving),
                                     Properties.Resources.Error);
                         }
                     }
@@ -702,7 +702,7 @@ namespace IXRIFEN.MIO.View.TreeView
                 // ordering code and user name.
                 if (ChosenHeader.Header.RequiresHeaderAssembly == true)
                 {
-                    projectManagementService?.SaveIOModulesService(this.ChosenBaseRack.BaseRackModel.OrderingCode, ((ModuleModel)ChosenBaseRack.BaseRackModel).UserName);
+                    projectManagementService?.SaveIOModulesService(this.ChosenBaseRack.BaseRackModel.OrderingCode, ChosenBaseRack.BaseRackModel.UserName);
                 }
                 else
                 {
@@ -739,9 +739,9 @@ namespace IXRIFEN.MIO.View.TreeView
         /// <returns>Selected Header Module has Adapters or not</returns>
         private bool IsFieldBusMatchHeaderInterface(ModuleInfo mInfo)
         {
-            // True when the module has any adapter with role 2 whose product type and interface
-            // both match an adapter of the chosen header.
-            return mInfo.General.Adapters.Any(IOAdapter => chosenHeader.Header.Adapters.Any(HAdapter => HAdapter.ProductType == IOAdapter.ProductType && HAdapter.Interface == IOAdapter.Interface && IOAdapter.Role == 2));
+            // True when the module has any adapter with the I/O module role whose product type and
+            // interface both match an adapter of the chosen header.
+            return mInfo.General.Adapters.Any(IOAdapter => chosenHeader.Header.Adapters.Any(HAdapter => HAdapter.ProductType == IOAdapter.ProductType && HAdapter.Interface == IOAdapter.Interface && IOAdapter.Role == Role.IOModule));
         }
     }
 }

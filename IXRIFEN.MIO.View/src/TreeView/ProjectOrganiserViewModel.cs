@@ -500,13 +500,13 @@ namespace IXRIFEN.MIO.View.TreeView
 						// The new header view model is built from the replacing model but keeps
 						// the user name of the model it replaces, so the tree label does not
 						// change on replacement.
-						HeaderViewModel oldHdrVM = new HeaderViewModel((HeaderModel)e.NewItems[0], this.Projects[0]);
-						oldHdrVM.UserName = oldHdrItem.UserName;
-						oldHdrVM.BaseRack = this.Projects[0].HeaderCollection[baseRackInd] as BaseRackViewModel;
+						HeaderViewModel newHeaderVM = new HeaderViewModel((HeaderModel)e.NewItems[0], this.Projects[0]);
+						newHeaderVM.UserName = oldHdrItem.UserName;
+						newHeaderVM.BaseRack = this.Projects[0].HeaderCollection[baseRackInd] as BaseRackViewModel;
 						// The replacement goes into the same slot as in the model
 						// (NewStartingIndex), keeping the assembly group in step with
 						// AssemblyModules.
-						AssemblyModulesCollection.SubModules[e.NewStartingIndex] = oldHdrVM;
+						AssemblyModulesCollection.SubModules[e.NewStartingIndex] = newHeaderVM;
 						AssemblyModulesCollection.SubModules[e.NewStartingIndex].IsSelected = true;
 					}
 					else
@@ -514,8 +514,8 @@ namespace IXRIFEN.MIO.View.TreeView
 						IOModuleModel iomodel = (IOModuleModel)e.OldItems[0];
 						var baseRackInd = this.Projects[0].Project.HeaderCollection.IndexOf(iomodel.BaseRack);
 						var AssemblyModulesCollection = ((BaseRackViewModel)this.Projects[0].HeaderCollection[baseRackInd]).SubModulesGroups.FirstOrDefault(sm => sm.ModuleGroupName.Equals("Assembly Modules"));
-						IOModuleViewModel oldHdrVM = new IOModuleViewModel((IOModuleModel)e.NewItems[0], this.Projects[0].HeaderCollection[baseRackInd] as BaseRackViewModel);
-						AssemblyModulesCollection.SubModules[e.NewStartingIndex] = oldHdrVM;
+						IOModuleViewModel newIOModuleVM = new IOModuleViewModel((IOModuleModel)e.NewItems[0], this.Projects[0].HeaderCollection[baseRackInd] as BaseRackViewModel);
+						AssemblyModulesCollection.SubModules[e.NewStartingIndex] = newIOModuleVM;
 						AssemblyModulesCollection.SubModules[e.NewStartingIndex].IsSelected = true;
 					}
 					break;

@@ -688,12 +688,12 @@ namespace IXRIFEN.MIO.View.ViewModel
                     return null;
                 }
 
-                string isFile = Path.GetExtension(path);
+                string extension = Path.GetExtension(path);
                 string fileName = string.Empty;
                 // A path without an extension is treated as a folder, and a path with one as a
                 // file whose folder is used. Example: project "P", user "H" and path "C:\x\p.prj"
                 // give "C:\x\P_H.xlsx".
-                if (string.IsNullOrEmpty(isFile))
+                if (string.IsNullOrEmpty(extension))
                 {
                     fileName = Path.Combine(path, (projectName + "_" + chosenHeader.UserName + ".xlsx"));
                 }
@@ -848,20 +848,20 @@ namespace IXRIFEN.MIO.View.ViewModel
                                     }
                                     else
                                     {
-                                        StringBuilder dsc = new StringBuilder();
+                                        StringBuilder overlapLines = new StringBuilder();
                                         foreach (var item in Overlaps)
                                         {
                                             string  fieldName = item.Item1;
                                             string masterDeviceName = item.Item2;
-                                            dsc.AppendLine(string.Format(Resources.MasterDeviceFieldDevice, fieldName, masterDeviceName));
+                                            overlapLines.AppendLine(string.Format(Resources.MasterDeviceFieldDevice, fieldName, masterDeviceName));
                                         }
-                                        new CustomDialogService().ShowMessageBox(string.Format(Resources.OverlapInMasterAddress, dsc.ToString()), Resources.Error, MIOMessageBoxButtons.OK, false);
+                                        new CustomDialogService().ShowMessageBox(string.Format(Resources.OverlapInMasterAddress, overlapLines.ToString()), Resources.Error, MIOMessageBoxButtons.OK, false);
                                         EnableUpdateButton = true;
                                     }
                                 }
                                 else
                                 {
-                                    new CustomDialogService().ShowMessageBox(string.Format(Resources.FollowingEndAddressCalculated, AddressOverflowingStr.ToString()), Resources.Error, MIOMessageBoxButtons.OK, false);
+                                    new CustomDialogService().ShowMessageBox(string.Format(Resources.FollowingEndAddressCalculated, AddressOverflowingStr), Resources.Error, MIOMessageBoxButtons.OK, false);
                                     EnableUpdateButton = true;
                                 }
                             }

@@ -56,7 +56,7 @@ namespace IXRIFEN.MIO.View.ViewModel
             set { Set(() => CloseSignal, ref closeSignal, value); }
         }
 
-        public ChangeVersionViewModel(ModuleViewModel module, IList<string> availableVersions, IProjectManagementService projetManagementService, ICustomDialogService customDialogService, ProjectOrganiserViewModel projectOrganiserViewModel, bool flag = false)
+        public ChangeVersionViewModel(ModuleViewModel module, IList<string> availableVersions, IProjectManagementService projetManagementService, ICustomDialogService customDialogService, ProjectOrganiserViewModel projectOrganiserViewModel, bool isInvokedFromCM = false)
         {
             // With no dialog service or version list the constructor stops early, leaving commands
             // null and properties unset.
@@ -71,7 +71,7 @@ namespace IXRIFEN.MIO.View.ViewModel
             this.projetManagementService = projetManagementService;
             this.customDialogService = customDialogService;
             this.projectOrganiserViewModel = projectOrganiserViewModel;
-            this.IsInvokedFromCM = flag;
+            this.IsInvokedFromCM = isInvokedFromCM;
             if (module is HeaderViewModel)
             {
                 moduleVM = (HeaderViewModel)module;

@@ -267,12 +267,12 @@ namespace IXRIFEN.MIO.View.ViewModel
             try
             {
                 var nics = NetworkInterface.GetAllNetworkInterfaces();
-                foreach (var adap in nics)
+                foreach (var networkInterface in nics)
                 {
                     // Only Ethernet-type interfaces are offered; each is keyed by its description.
-                    if (adap.NetworkInterfaceType == NetworkInterfaceType.Ethernet)
+                    if (networkInterface.NetworkInterfaceType == NetworkInterfaceType.Ethernet)
                     {
-                        EthernetAdapters.Add(new KeyValuePair<string, NetworkInterface>(adap.Description, adap));
+                        EthernetAdapters.Add(new KeyValuePair<string, NetworkInterface>(networkInterface.Description, networkInterface));
                     }
                 }
             }

@@ -366,8 +366,6 @@ namespace IXRIFEN.MIO.View.ViewModel
 
             try
             {
-                int length = configData.Length;
-
                 // The short await yields to the dispatcher so the step text and progress set above
                 // can render before the transfer begins.
                 await Task.Delay(10);

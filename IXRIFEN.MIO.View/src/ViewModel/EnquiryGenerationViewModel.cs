@@ -222,10 +222,10 @@ namespace IXRIFEN.MIO.View.ViewModel
                     // Row numbers start at 1 and follow the order in which ordering codes first
                     // appear.
                     rowCount = 1;
-                    foreach (IGrouping<string, ModuleViewModel> modulesCount in modulesCountList)
+                    foreach (IGrouping<string, ModuleViewModel> orderingCodeGroup in modulesCountList)
                     {
-                        List<ModuleViewModel> moduleList = modulesCount.ToList();
-                        generatedEnquiry.Add(new Tuple<int, string, string, int>(rowCount, modulesCount.Key, moduleList[0].Description, moduleList.Count));
+                        List<ModuleViewModel> moduleList = orderingCodeGroup.ToList();
+                        generatedEnquiry.Add(new Tuple<int, string, string, int>(rowCount, orderingCodeGroup.Key, moduleList[0].Description, moduleList.Count));
                         rowCount++;
                     }
                 }
@@ -254,13 +254,13 @@ namespace IXRIFEN.MIO.View.ViewModel
                 header.Add("Description");
                 header.Add("Quantity");
                 csvLines.Add(header);
-                foreach (Tuple<int, string, string, int> modulesCount in GeneratedEnquiry)
+                foreach (Tuple<int, string, string, int> enquiryRow in GeneratedEnquiry)
                 {
                     CsvLine line = new CsvLine();
-                    line.Add(modulesCount.Item1.ToString() ?? string.Empty);
-                    line.Add(modulesCount.Item2 ?? string.Empty);
-                    line.Add(modulesCount.Item3 ?? string.Empty);
-                    line.Add(modulesCount.Item4.ToString() ?? string.Empty);
+                    line.Add(enquiryRow.Item1.ToString() ?? string.Empty);
+                    line.Add(enquiryRow.Item2 ?? string.Empty);
+                    line.Add(enquiryRow.Item3 ?? string.Empty);
+                    line.Add(enquiryRow.Item4.ToString() ?? string.Empty);
 
                     csvLines.Add(line);
                 }
@@ -283,12 +283,12 @@ namespace IXRIFEN.MIO.View.ViewModel
                         sheet[row, 2].Value = Resources.Description;
                         sheet[row, 3].Value = Resources.Quantity;
                         ++row;
-                        foreach (Tuple<int, string, string, int> modulesCount in GeneratedEnquiry)
+                        foreach (Tuple<int, string, string, int> enquiryRow in GeneratedEnquiry)
                         {
-                            sheet[row, 0].Value = modulesCount.Item1.ToString();
-                            sheet[row, 1].Value = modulesCount.Item2.ToString();
-                            sheet[row, 2].Value = modulesCount.Item3.ToString();
-                            sheet[row, 3].Value = modulesCount.Item4.ToString();
+                            sheet[row, 0].Value = enquiryRow.Item1.ToString();
+                            sheet[row, 1].Value = enquiryRow.Item2.ToString();
+                            sheet[row, 2].Value = enquiryRow.Item3.ToString();
+                            sheet[row, 3].Value = enquiryRow.Item4.ToString();
 
                             row++;
                         }

@@ -103,7 +103,7 @@ namespace IXRIFEN.MIO.View.ViewModel
 
                 // Headers that need an assembly show two tabs, H1 and H2. Other headers show one
                 // tab with the generic header label, and TabName_H2 is left null.
-                if (((ModuleModel)headerViewModel.Header).RequiresHeaderAssembly)
+                if (headerViewModel.Header.RequiresHeaderAssembly)
                 {
                     TabName_H1 = "H1";
                     TabName_H2 = "H2";
@@ -130,7 +130,7 @@ namespace IXRIFEN.MIO.View.ViewModel
                     // When a header needs an assembly, it sits in the first submodule group of its
                     // base rack. So the whole rack, all its submodules and every USB-connected
                     // header in it are taken offline, not just this header.
-                    if (((ModuleModel)header.Header).RequiresHeaderAssembly)
+                    if (header.Header.RequiresHeaderAssembly)
                     {
                         header.BaseRack.IsOnline = false;
                         header.BaseRack.SubModulesGroups[0].SubModules.ToList().ForEach(s => s.IsOnline = false);
@@ -230,7 +230,7 @@ namespace IXRIFEN.MIO.View.ViewModel
 
                 if (header.GetType().Equals(typeof(HeaderViewModel)))
                 {
-                    if (((ModuleModel)header.Header).RequiresHeaderAssembly)
+                    if (header.Header.RequiresHeaderAssembly)
                     {
                         header.BaseRack.IsOnline = false;
                         header.BaseRack.SubModulesGroups[0].SubModules.ToList().ForEach(s => s.IsOnline = false);
@@ -299,18 +299,18 @@ namespace IXRIFEN.MIO.View.ViewModel
                     else if (diag.DataType == "CUSTOM2")
                     {
                         var param2 = values.Skip(0).Take(1).ToArray();
-                        var major_Rev = Decompiler.ByteArrayToInt(param2);
+                        var octet1 = Decompiler.ByteArrayToInt(param2);
 
                         var param3 = values.Skip(1).Take(1).ToArray();
-                        var minor_Rev = Decompiler.ByteArrayToInt(param3);
+                        var octet2 = Decompiler.ByteArrayToInt(param3);
 
                         var param4 = values.Skip(2).Take(1).ToArray();
-                        var middle_Rev = Decompiler.ByteArrayToInt(param4);
+                        var octet3 = Decompiler.ByteArrayToInt(param4);
 
                         var param5 = values.Skip(3).Take(1).ToArray();
-                        var mcu_Version = Decompiler.ByteArrayToInt(param5);
+                        var octet4 = Decompiler.ByteArrayToInt(param5);
 
-                        diag.Value = Decompiler.IPAddressJoiner(major_Rev, minor_Rev, middle_Rev, mcu_Version);
+                        diag.Value = Decompiler.IPAddressJoiner(octet1, octet2, octet3, octet4);
                     }
                     else if (diag.DataType == "CUSTOM3")
                     {
@@ -338,25 +338,24 @@ namespace IXRIFEN.MIO.View.ViewModel
                     }
                     else if (diag.DataType == "CUSTOM4")
                     {
-                        string hex = BitConverter.ToString(values);
-                        diag.Value = hex;
+                        diag.Value = BitConverter.ToString(values);
                     }
                     else if (diag.DataType == "CUSTOM5")
                     {
-                        string hexToF8 = null;
+                        string hexText = null;
                         // The bytes are copied into a fixed four-byte buffer so that ToInt32
                         // always has four bytes to read, even when Size is 1 or 2. The unused high
                         // bytes stay zero.
-                        byte[] bt = new byte[4];
+                        byte[] paddedBytes = new byte[4];
                         int k = 0;
                         try
                         {
-                            // If values holds more than four bytes, writing bt[4] throws, the
+                            // If values holds more than four bytes, writing paddedBytes[4] throws, the
                             // empty catch below swallows it, and the value is shown with whatever
                             // hex was built before, or with none.
                             foreach (var i in values)
                             {
-                                bt[k] = values[k];
+                                paddedBytes[k] = values[k];
                                 k++;
                             }
                             // The format width follows Size, not the number of bytes actually
@@ -365,26 +364,26 @@ namespace IXRIFEN.MIO.View.ViewModel
                             // other Size gives at least two digits.
                             if (diag.Size == 4)
                             {
-                                int num = BitConverter.ToInt32(bt, 0);
-                                hexToF8 = num.ToString("X8");
+                                int num = BitConverter.ToInt32(paddedBytes, 0);
+                                hexText = num.ToString("X8");
                             }
                             else if (diag.Size == 2)
                             {
-                                int num = BitConverter.ToInt32(bt, 0);
-                                hexToF8 = num.ToString("X4");
+                                int num = BitConverter.ToInt32(paddedBytes, 0);
+                                hexText = num.ToString("X4");
                             }
                             else
                             {
-                                int num = BitConverter.ToInt32(bt, 0);
-                                hexToF8 = num.ToString("X2");
+                                int num = BitConverter.ToInt32(paddedBytes, 0);
+                                hexText = num.ToString("X2");
                             }
                         }
                         catch (Exception)
                         {
                         }
-                        // The "16# " prefix is added even when formatting failed and hexToF8 is
+                        // The "16# " prefix is added even when formatting failed and hexText is
                         // still null, so the cell then shows only the prefix.
-                        diag.Value = "16# " + hexToF8;
+                        diag.Value = "16# " + hexText;
                     }
                     else if (diag.DataType.ToLower() == ChannelAndParameterDataType.INT_16.ToString().ToLower())
                     {
@@ -409,10 +408,10 @@ namespace IXRIFEN.MIO.View.ViewModel
                     }
                     else if (diag.DataType.ToLower() == ChannelAndParameterDataType.STRING.ToString().ToLower())
                     {
-                        string sParam = System.Text.Encoding.UTF8.GetString(values);
+                        string text = System.Text.Encoding.UTF8.GetString(values);
                         // NUL padding from the fixed-size field is removed so that only the text
                         // is shown.
-                        diag.Value = sParam.Replace("\0", string.Empty);
+                        diag.Value = text.Replace("\0", string.Empty);
                     }
                     // The per-bit values are filled for every type except the two four-byte
                     // joiners, so a CUSTOM3 entry that is bit-splittable gets both the combined
@@ -458,7 +457,7 @@ namespace IXRIFEN.MIO.View.ViewModel
                 {
                     fileName = GenerateFileName(((BaseRackViewModel)header).UserName, ((BaseRackViewModel)header).BaseRackModel.Project.FilePath);
                 }
-                else if (((ModuleModel)header.Header).RequiresHeaderAssembly)
+                else if (header.Header.RequiresHeaderAssembly)
                 {
                     fileName = GenerateFileName(header.BaseRack.UserName, header.BaseRack.Project.Project.FilePath);
                 }
@@ -657,13 +656,12 @@ namespace IXRIFEN.MIO.View.ViewModel
         {
             if (HeaderDiagnosticList != null)
             {
-                // The loop variable hides the header field only inside this loop.
-                foreach (var header in HeaderDiagnosticList)
+                foreach (var diagnosticParameter in HeaderDiagnosticList)
                 {
-                    header.Value = string.Empty;
-                    if(header.DiagBits != null)
+                    diagnosticParameter.Value = string.Empty;
+                    if(diagnosticParameter.DiagBits != null)
                     {
-                        foreach (var bit in header.DiagBits)
+                        foreach (var bit in diagnosticParameter.DiagBits)
                         {
                             bit.Value = string.Empty;
                         }

@@ -148,7 +148,7 @@ namespace IXRIFEN.MIO.View.ViewModel
                                 // the module's error code list. If no entry matches, the error is
                                 // null and the message is logged without detail text. If two
                                 // entries share the code, SingleOrDefault throws.
-                                var error = ((ModuleModel)projectOrganiserViewModel.ChosenHeader.Header).ErrorCodeList.SingleOrDefault(err => err.Value == BitConverter.ToInt16(errorResponse, 0))?.Text;
+                                var error = projectOrganiserViewModel.ChosenHeader.Header.ErrorCodeList.SingleOrDefault(err => err.Value == BitConverter.ToInt16(errorResponse, 0))?.Text;
                                 messageRepository.AddNewMessage(string.Format(Resources.SaveCalibrationValuesErrorResponseReceived + error?.ToString()),
                                                                                                     MessageTypes.Error);
                             }
@@ -164,7 +164,7 @@ namespace IXRIFEN.MIO.View.ViewModel
                         // Only the two status bytes are passed on, so the error code is decoded
                         // the same way as for the save reply.
                         byte[] errorResp = response.Take(2).ToArray();
-                        var error = ((ModuleModel)projectOrganiserViewModel.ChosenHeader.Header).ErrorCodeList.SingleOrDefault(err => err.Value == BitConverter.ToInt16(errorResp, 0))?.Text;
+                        var error = projectOrganiserViewModel.ChosenHeader.Header.ErrorCodeList.SingleOrDefault(err => err.Value == BitConverter.ToInt16(errorResp, 0))?.Text;
                         messageRepository.AddNewMessage(string.Format(Resources.ReadCalibrationValuesErrorResponseReceived + error?.ToString()),
                                                                                                     MessageTypes.Error);
                     }

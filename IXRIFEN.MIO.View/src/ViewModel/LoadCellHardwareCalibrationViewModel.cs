@@ -128,9 +128,9 @@ namespace IXRIFEN.MIO.View.ViewModel
                     messageRepository.AddNewMessage(string.Format(Resources.CalibrationModeExitInitiated), MessageTypes.Normal);
                     try
                     {
-                        // This is the same exit request as ExecuteExitCalibration, arguments 4 and
-                        // 0, sent without a slot number from ChosenHeader.
-                        var exitCalibrationResponse = await this.onlineOperationsService.ExecuteSwitchOrExitCalibrationModeServiceAsync(4, 0);
+                        // This is the same exit request as ExecuteExitCalibration, with slot 0,
+                        // sent without a slot number from ChosenHeader.
+                        var exitCalibrationResponse = await this.onlineOperationsService.ExecuteSwitchOrExitCalibrationModeServiceAsync((byte)CalibrationModeOperation.Exit, 0);
                         // A two-byte reply is a status word: both bytes zero means success,
                         // anything else is an error code.
                         if (exitCalibrationResponse != null && exitCalibrationResponse.Length == 2)
@@ -157,7 +157,7 @@ namespace IXRIFEN.MIO.View.ViewModel
                                 // and only the prefix is logged; two entries with the same code
                                 // make SingleOrDefault throw, which reaches the catch below and is
                                 // logged.
-                                var error = ((ModuleModel)projectOrganiserViewModel.ChosenHeader.Header).ErrorCodeList.SingleOrDefault(err => err.Value == BitConverter.ToInt16(exitCalibrationResponse, 0))?.Text;
+                                var error = projectOrganiserViewModel.ChosenHeader.Header.ErrorCodeList.SingleOrDefault(err => err.Value == BitConverter.ToInt16(exitCalibrationResponse, 0))?.Text;
                                 this.messageRepository.AddNewMessage(string.Format(Resources.CalibrationModeExitErrorResponseReceived + error), MessageTypes.Error);
 
                             }
@@ -319,7 +319,7 @@ namespace IXRIFEN.MIO.View.ViewModel
                     }
                     else
                     {
-                        var error = ((ModuleModel)projectOrganiserViewModel.ChosenHeader.Header).ErrorCodeList.SingleOrDefault(err => err.Value == BitConverter.ToInt16(switchCalibrationResponse, 0))?.Text;
+                        var error = projectOrganiserViewModel.ChosenHeader.Header.ErrorCodeList.SingleOrDefault(err => err.Value == BitConverter.ToInt16(switchCalibrationResponse, 0))?.Text;
                         this.messageRepository.AddNewMessage(string.Format(Resources.SwitchToCalibrationModeErrorResponseReceived + error), MessageTypes.Error);
                     }
                 }
@@ -341,7 +341,7 @@ namespace IXRIFEN.MIO.View.ViewModel
             {
                 messageRepository.AddNewMessage(string.Format(Resources.CalibrateZeroInitiated), MessageTypes.Normal);
                 var calibrateZeroResponse = await
-                 this.onlineOperationsService.ExecuteRecordCalibrationPointServiceAsync(this.ZeroWeight, (byte)projectOrganiserViewModel.ChosenHeader?.SlotNo, 1);
+                 this.onlineOperationsService.ExecuteRecordCalibrationPointServiceAsync(this.ZeroWeight, (byte)projectOrganiserViewModel.ChosenHeader?.SlotNo, (byte)CalibrateMode.Zero);
 
                 // The reply is six bytes: a two-byte status followed by a four-byte signed raw
                 // reading.
@@ -362,7 +362,7 @@ namespace IXRIFEN.MIO.View.ViewModel
                         // would still read bytes 0 and 1, but the trimmed array keeps the intent
                         // explicit.
                         var errorResponse = calibrateZeroResponse.Take(2).ToArray();
-                        var error = ((ModuleModel)projectOrganiserViewModel.ChosenHeader.Header).ErrorCodeList.SingleOrDefault(err => err.Value == BitConverter.ToInt16(errorResponse, 0))?.Text;
+                        var error = projectOrganiserViewModel.ChosenHeader.Header.ErrorCodeList.SingleOrDefault(err => err.Value == BitConverter.ToInt16(errorResponse, 0))?.Text;
                         this.messageRepository.AddNewMessage(string.Format(Resources.CalibrateZeroErrorResponseReceived + error), MessageTypes.Error);
                     }
                 }
@@ -384,7 +384,7 @@ namespace IXRIFEN.MIO.View.ViewModel
             {
                 messageRepository.AddNewMessage(string.Format(Resources.CalibrateSpan1Initiated), MessageTypes.Normal);
                 var calibrateSpanResponse = await
-                 this.onlineOperationsService.ExecuteRecordCalibrationPointServiceAsync(this.SpanWeight, (byte)projectOrganiserViewModel.ChosenHeader?.SlotNo, 2);
+                 this.onlineOperationsService.ExecuteRecordCalibrationPointServiceAsync(this.SpanWeight, (byte)projectOrganiserViewModel.ChosenHeader?.SlotNo, (byte)CalibrateMode.Span1);
 
                 // This uses the same six-byte layout as the zero reply: status, then the raw
                 // reading for the span weight.
@@ -401,7 +401,7 @@ namespace IXRIFEN.MIO.View.ViewModel
                     else
                     {
                         var errorResponse = calibrateSpanResponse.Skip(0).Take(2).ToArray();
-                        var error = ((ModuleModel)projectOrganiserViewModel.ChosenHeader.Header).ErrorCodeList.SingleOrDefault(err => err.Value == BitConverter.ToInt16(errorResponse, 0))?.Text;
+                        var error = projectOrganiserViewModel.ChosenHeader.Header.ErrorCodeList.SingleOrDefault(err => err.Value == BitConverter.ToInt16(errorResponse, 0))?.Text;
                         this.messageRepository.AddNewMessage(string.Format(Resources.CalibrateSpan1ErrorResponseReceived + error), MessageTypes.Error);
                     }
                 }
@@ -436,7 +436,7 @@ namespace IXRIFEN.MIO.View.ViewModel
                     }
                     else
                     {
-                        var error = ((ModuleModel)projectOrganiserViewModel.ChosenHeader.Header).ErrorCodeList.SingleOrDefault(err => err.Value == BitConverter.ToInt16(saveCalibrationValuesResponse, 0))?.Text;
+                        var error = projectOrganiserViewModel.ChosenHeader.Header.ErrorCodeList.SingleOrDefault(err => err.Value == BitConverter.ToInt16(saveCalibrationValuesResponse, 0))?.Text;
                         this.messageRepository.AddNewMessage(string.Format(Resources.SaveCalibrationValuesErrorResponseReceived + error), MessageTypes.Error);
                     }
                 }
@@ -465,7 +465,7 @@ namespace IXRIFEN.MIO.View.ViewModel
                 {
                     messageRepository.AddNewMessage(string.Format(Resources.CalibrationModeExitInitiated), MessageTypes.Normal);
 
-                    var exitCalibrationResponse = await this.onlineOperationsService.ExecuteSwitchOrExitCalibrationModeServiceAsync(4, 0);
+                    var exitCalibrationResponse = await this.onlineOperationsService.ExecuteSwitchOrExitCalibrationModeServiceAsync((byte)CalibrationModeOperation.Exit, 0);
                     if (exitCalibrationResponse != null && exitCalibrationResponse.Length == 2)
                     {
                         if (exitCalibrationResponse[0] == 0 && exitCalibrationResponse[1] == 0)
@@ -489,7 +489,7 @@ namespace IXRIFEN.MIO.View.ViewModel
                         }
                         else
                         {
-                            var error = ((ModuleModel)projectOrganiserViewModel.ChosenHeader.Header).ErrorCodeList.SingleOrDefault(err => err.Value == BitConverter.ToInt16(exitCalibrationResponse, 0))?.Text;
+                            var error = projectOrganiserViewModel.ChosenHeader.Header.ErrorCodeList.SingleOrDefault(err => err.Value == BitConverter.ToInt16(exitCalibrationResponse, 0))?.Text;
                             this.messageRepository.AddNewMessage(string.Format(Resources.CalibrationModeExitErrorResponseReceived + error), MessageTypes.Error);
 
                         }
@@ -574,14 +574,13 @@ namespace IXRIFEN.MIO.View.ViewModel
         {
             get
             {
-                var steps = new ObservableCollection<UserCalibrationStep>
+                return new ObservableCollection<UserCalibrationStep>
                 {
                     new UserCalibrationStep(1, Resources.SwitchToCalibrationMode, false, Resources.ClickToSwitchToHardwareCalibration, ""),
                     new UserCalibrationStep(2, Resources.ZeroCalibration, false, "", Resources.ClickNextToProceed),
                     new UserCalibrationStep(3, Resources.SpanCalibration, false, "", Resources.ClickNextToProceed),
                     new UserCalibrationStep(4, Resources.SaveCalibrationValues, false, Resources.ClickSaveButtonToSaveCalibrationValues, "")
                 };
-                return steps;
             }
         }
 

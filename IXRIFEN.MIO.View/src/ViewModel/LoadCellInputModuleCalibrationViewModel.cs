@@ -514,7 +514,7 @@ namespace IXRIFEN.MIO.View.ViewModel
             CalibrateSpanWithoutWeightCommand = new RelayCommand(ExecuteCalibrateSpanWithoutWeight, () => SelectedCalibrationMethod == CalibrationMethod.WithoutWeight, false);
             SaveCalibrationValuesCommand = new RelayCommand(ExecuteSaveCalibrationValues, false);
             SelectCalibrationMethodCommand = new RelayCommand(ExecuteSelectCalibrationMethod, false);
-            MessengerInstance.Register<string>(this, "OnlineModeDeactivated", delegate (string m) { OnOnlineModeDeactivatedAsync(m); }, false);
+            MessengerInstance.Register<string>(this, "OnlineModeDeactivated", delegate (string m) { OnOnlineModeDeactivated(m); }, false);
             Messenger.Default.Register<string>("ApplicationLanguageChange", UpdateCalibrationSettingCollection, false);
         }
 
@@ -752,23 +752,23 @@ namespace IXRIFEN.MIO.View.ViewModel
         {
             try
             {
-                ChannelModel channelname;
+                ChannelModel grossWeightChannel;
                 // The wizard numbers channels from 1 and the module from 0: CH_1 reads "CH0 gross
                 // weight", and any other selection reads "CH1 gross weight".
                 if (SelectedChannel == CalibrationChannel.CH_1) 
                 {
-                    channelname = moduleChannels.SingleOrDefault(ch => ch.Channel.Name.DefaultText == "CH0 gross weight");
+                    grossWeightChannel = moduleChannels.SingleOrDefault(ch => ch.Channel.Name.DefaultText == "CH0 gross weight");
                 }
                 else
                 {
-                    channelname = moduleChannels.SingleOrDefault(ch => ch.Channel.Name.DefaultText == "CH1 gross weight");
+                    grossWeightChannel = moduleChannels.SingleOrDefault(ch => ch.Channel.Name.DefaultText == "CH1 gross weight");
                 }
-                if (channelname != null)
+                if (grossWeightChannel != null)
                 {
                     // The first four bytes of the channel are read as a signed 32-bit count. The
                     // channel size must be at least 4 bytes, or ToInt32 throws and the exception
                     // is logged.
-                    GrossWeight = BitConverter.ToInt32(await onlineOperationsService.ReadMemoryServiceAsync(MemoryType.Input, channelname.ChannelWordOffset, (short)channelname.SizeoftheChannel), 0);
+                    GrossWeight = BitConverter.ToInt32(await onlineOperationsService.ReadMemoryServiceAsync(MemoryType.Input, grossWeightChannel.ChannelWordOffset, (short)grossWeightChannel.SizeoftheChannel), 0);
                 }
             }
             catch (Exception ex)
@@ -925,7 +925,7 @@ namespace IXRIFEN.MIO.View.ViewModel
         /// <summary>
         /// Stops the polling task on online mode deactivation.
         /// </summary>
-        private void OnOnlineModeDeactivatedAsync(string m)
+        private void OnOnlineModeDeactivated(string m)
         {
             try
             {

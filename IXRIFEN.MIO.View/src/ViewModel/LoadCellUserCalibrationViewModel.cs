@@ -321,7 +321,7 @@ namespace IXRIFEN.MIO.View.ViewModel
                                     // The two error bytes are read as a 16-bit code and looked up
                                     // in the module's error list. An unknown code gives null text,
                                     // so only the fixed message is logged.
-                                    var errorText = ((ModuleModel)projectOrganiserViewModel.ChosenHeader.Header).ErrorCodeList.SingleOrDefault(err => err.Value == BitConverter.ToInt16(errorResponse, 0))?.Text;
+                                    var errorText = projectOrganiserViewModel.ChosenHeader.Header.ErrorCodeList.SingleOrDefault(err => err.Value == BitConverter.ToInt16(errorResponse, 0))?.Text;
                                     //log error message with description in errorCode if error response received
                                     messageRepository.AddNewMessage(string.Format(Properties.Resources.CalibrationModeExitErrorResponseReceived + errorText), MessageTypes.Error);
                                 }
@@ -659,7 +659,7 @@ namespace IXRIFEN.MIO.View.ViewModel
                             }
                             else
                             {
-                                var errorText = ((ModuleModel)projectOrganiserViewModel.ChosenHeader.Header).ErrorCodeList.SingleOrDefault(err => err.Value == BitConverter.ToInt16(errorResponse, 0))?.Text;
+                                var errorText = projectOrganiserViewModel.ChosenHeader.Header.ErrorCodeList.SingleOrDefault(err => err.Value == BitConverter.ToInt16(errorResponse, 0))?.Text;
                                 //log error message with description in errorCode if error response received
                                 messageRepository.AddNewMessage(string.Format(Properties.Resources.CalibrationModeExitErrorResponseReceived + errorText), MessageTypes.Error);
                             }
@@ -815,10 +815,10 @@ namespace IXRIFEN.MIO.View.ViewModel
                 byte[] errorResponse = response.Take(2).ToArray();
 
                 //split message from 3 to response length
-                byte[] calibrationSettings = response.Skip(2).Take(response.Length - 2).ToArray();
+                byte[] settingsPayload = response.Skip(2).Take(response.Length - 2).ToArray();
 
                 //If received load cell calibration settings print success message & enable next button for next calibration step
-                if (calibrationSettings != null && calibrationSettings.Length > 0 && calibrationSettings.Length >= 13)
+                if (settingsPayload != null && settingsPayload.Length > 0 && settingsPayload.Length >= 13)
                 {
                     if (errorResponse[0] == 0x0 && errorResponse[1] == 0x0)
                     {
@@ -832,14 +832,14 @@ namespace IXRIFEN.MIO.View.ViewModel
                         // byte 11 the decimal-point code and byte 12 the unit code. BitConverter
                         // reads in the machine's byte order, which is little-endian on x86
                         // Windows.
-                        UInt32 loadcellRatedCapacity = BitConverter.ToUInt32(calibrationSettings.Take(4).ToArray(), 0);
-                        byte loadcellRatedoutput = calibrationSettings[4];
-                        byte numberOfLoadcellsInConnections = calibrationSettings[5];
+                        UInt32 loadcellRatedCapacity = BitConverter.ToUInt32(settingsPayload.Take(4).ToArray(), 0);
+                        byte loadcellRatedoutput = settingsPayload[4];
+                        byte numberOfLoadcellsInConnections = settingsPayload[5];
 
-                        Int32 loadcellMaximumWeighingCapacity = BitConverter.ToInt32(calibrationSettings.Skip(6).Take(4).ToArray(), 0);
-                        byte minimumDivision = calibrationSettings[10];
-                        byte decimalPointPosition = calibrationSettings[11];
-                        byte stepUnit = calibrationSettings[12];
+                        Int32 loadcellMaximumWeighingCapacity = BitConverter.ToInt32(settingsPayload.Skip(6).Take(4).ToArray(), 0);
+                        byte minimumDivision = settingsPayload[10];
+                        byte decimalPointPosition = settingsPayload[11];
+                        byte stepUnit = settingsPayload[12];
 
                         CalibrationSettings[0].Value = loadcellRatedCapacity.ToString();
                         CalibrationSettings[1].Value = GetFormattedLoadcellRatedOutput(loadcellRatedoutput);
@@ -875,7 +875,7 @@ namespace IXRIFEN.MIO.View.ViewModel
                     }
                     else
                     {
-                        var errorText = ((ModuleModel)projectOrganiserViewModel.ChosenHeader.Header).ErrorCodeList.SingleOrDefault(err => err.Value == BitConverter.ToInt16(errorResponse, 0))?.Text;
+                        var errorText = projectOrganiserViewModel.ChosenHeader.Header.ErrorCodeList.SingleOrDefault(err => err.Value == BitConverter.ToInt16(errorResponse, 0))?.Text;
                         //log error message with description in errorCode if error response received
                         messageRepository.AddNewMessage(string.Format(Properties.Resources.ConfirmLoadCellConfigurationErrorResponseReceived + errorText), MessageTypes.Error);
                     }
@@ -931,7 +931,7 @@ namespace IXRIFEN.MIO.View.ViewModel
                     else
                     {
                         IsNextButtonEnabled = false;
-                        var errorText = ((ModuleModel)projectOrganiserViewModel.ChosenHeader.Header).ErrorCodeList.SingleOrDefault(err => err.Value == BitConverter.ToInt16(errorResponse, 0))?.Text;
+                        var errorText = projectOrganiserViewModel.ChosenHeader.Header.ErrorCodeList.SingleOrDefault(err => err.Value == BitConverter.ToInt16(errorResponse, 0))?.Text;
                         //log error message with description in errorCode if error response received
                         messageRepository.AddNewMessage(string.Format(Properties.Resources.SwitchToCalibrationModeErrorResponseReceived + errorText), MessageTypes.Error);
                     }
@@ -964,7 +964,7 @@ namespace IXRIFEN.MIO.View.ViewModel
                 messageRepository.AddNewMessage(string.Format(Properties.Resources.SetCalibrationMethodInitiated, selectedMethod), MessageTypes.Information);
                 bool methodSet = false;
                 // service to set calibration method
-                var errorResponse = await onlineOperationsService.ExecuteSetCalibrationMethodServiceAsync((byte)(int)projectOrganiserViewModel.ChosenHeader?.SlotNo, (byte)(int)selectedCalibrationMethod);
+                var errorResponse = await onlineOperationsService.ExecuteSetCalibrationMethodServiceAsync((byte)projectOrganiserViewModel.ChosenHeader?.SlotNo, (byte)selectedCalibrationMethod);
                 //if received error response print success message
                 if (errorResponse != null && errorResponse.Length >= 2)
                 {
@@ -974,7 +974,7 @@ namespace IXRIFEN.MIO.View.ViewModel
                     }
                     else
                     {
-                        var errorText = ((ModuleModel)projectOrganiserViewModel.ChosenHeader.Header).ErrorCodeList.SingleOrDefault(err => err.Value == BitConverter.ToInt16(errorResponse, 0))?.Text;
+                        var errorText = projectOrganiserViewModel.ChosenHeader.Header.ErrorCodeList.SingleOrDefault(err => err.Value == BitConverter.ToInt16(errorResponse, 0))?.Text;
                         //log error message with description in errorCode if error response received
                         messageRepository.AddNewMessage(string.Format(Properties.Resources.SetCalibrationMethodErrorResponseReceived + selectedMethod + errorText), MessageTypes.Error);
                     }
@@ -1052,7 +1052,7 @@ namespace IXRIFEN.MIO.View.ViewModel
                     }
                     else
                     {
-                        var errorText = ((ModuleModel)projectOrganiserViewModel.ChosenHeader.Header).ErrorCodeList.SingleOrDefault(err => err.Value == BitConverter.ToInt16(calibrateZeroErrorResponse, 0))?.Text;
+                        var errorText = projectOrganiserViewModel.ChosenHeader.Header.ErrorCodeList.SingleOrDefault(err => err.Value == BitConverter.ToInt16(calibrateZeroErrorResponse, 0))?.Text;
                         //log error message with description in errorCode if error response received
                         messageRepository.AddNewMessage(string.Format(Properties.Resources.CalibrateZeroErrorResponseReceived + errorText), MessageTypes.Error);
                         calibrateZeroDone = false;
@@ -1123,7 +1123,7 @@ namespace IXRIFEN.MIO.View.ViewModel
                     }
                     else
                     {
-                        var errorText = ((ModuleModel)projectOrganiserViewModel.ChosenHeader.Header).ErrorCodeList.SingleOrDefault(err => err.Value == BitConverter.ToInt16(errorResponse, 0))?.Text;
+                        var errorText = projectOrganiserViewModel.ChosenHeader.Header.ErrorCodeList.SingleOrDefault(err => err.Value == BitConverter.ToInt16(errorResponse, 0))?.Text;
                         //log error message with description in errorCode if error response received
                         messageRepository.AddNewMessage(string.Format(Properties.Resources.CalibrateSpan1ErrorResponseReceived + errorText), MessageTypes.Error);
                         // Next stays enabled after a device error so span 1 can be skipped.
@@ -1188,7 +1188,7 @@ namespace IXRIFEN.MIO.View.ViewModel
                     }
                     else
                     {
-                        var errorText = ((ModuleModel)projectOrganiserViewModel.ChosenHeader.Header).ErrorCodeList.SingleOrDefault(err => err.Value == BitConverter.ToInt16(errorResponse, 0))?.Text;
+                        var errorText = projectOrganiserViewModel.ChosenHeader.Header.ErrorCodeList.SingleOrDefault(err => err.Value == BitConverter.ToInt16(errorResponse, 0))?.Text;
                         //log error message with description in errorCode if error response received
                         messageRepository.AddNewMessage(string.Format(Properties.Resources.CalibrateSpan2ErrorResponseReceived + errorText), MessageTypes.Error);
                         // Next stays enabled after a device error so span 2 can be skipped.
@@ -1230,27 +1230,27 @@ namespace IXRIFEN.MIO.View.ViewModel
                     // read failure.
                     IsReadServiceSuccessful = false;
                     // Service to read Factory calibration data
-                    var errorResponse = await onlineOperationsService.ExecuteReadCalibrationDataServiceAsync((byte)projectOrganiserViewModel.ChosenHeader?.SlotNo, (byte)CalibrationDataTableType.FactoryCalibrationDataTable);
+                    var factoryCalibrationResponse = await onlineOperationsService.ExecuteReadCalibrationDataServiceAsync((byte)projectOrganiserViewModel.ChosenHeader?.SlotNo, (byte)CalibrationDataTableType.FactoryCalibrationDataTable);
                     //If received load cell calibration settings print success message and save value
-                    if (errorResponse != null && errorResponse.Length == 27)
+                    if (factoryCalibrationResponse != null && factoryCalibrationResponse.Length == 27)
                     {
-                        if (errorResponse[0] == 0x0 && errorResponse[1] == 0x0)
+                        if (factoryCalibrationResponse[0] == 0x0 && factoryCalibrationResponse[1] == 0x0)
                         {
                             // The 27-byte factory table is two error bytes, one byte at index 2
                             // that is not read here, then six 4-byte fields starting at offsets 3,
                             // 7, 11, 15, 19 and 23. The last field ends at 23 + 4 = 27, so each
                             // read stays inside the array.
-                            SaveZeroWeight = BitConverter.ToUInt32(errorResponse, 3);
-                            ZeroPointRawCount = BitConverter.ToInt32(errorResponse, 7);
-                            SaveSpan1Weight = BitConverter.ToUInt32(errorResponse, 11);
-                            Span1PointRawCount = BitConverter.ToInt32(errorResponse, 15);
-                            SaveSpan2Weight = BitConverter.ToUInt32(errorResponse, 19);
-                            Span2PointRawCount = BitConverter.ToInt32(errorResponse, 23);
+                            SaveZeroWeight = BitConverter.ToUInt32(factoryCalibrationResponse, 3);
+                            ZeroPointRawCount = BitConverter.ToInt32(factoryCalibrationResponse, 7);
+                            SaveSpan1Weight = BitConverter.ToUInt32(factoryCalibrationResponse, 11);
+                            Span1PointRawCount = BitConverter.ToInt32(factoryCalibrationResponse, 15);
+                            SaveSpan2Weight = BitConverter.ToUInt32(factoryCalibrationResponse, 19);
+                            Span2PointRawCount = BitConverter.ToInt32(factoryCalibrationResponse, 23);
                         }
                         else
                         {
-                            byte[] errorResp = errorResponse.Take(2).ToArray();
-                            var errorText = ((ModuleModel)projectOrganiserViewModel.ChosenHeader.Header).ErrorCodeList.SingleOrDefault(err => err.Value == BitConverter.ToInt16(errorResp, 0))?.Text;
+                            byte[] errorResp = factoryCalibrationResponse.Take(2).ToArray();
+                            var errorText = projectOrganiserViewModel.ChosenHeader.Header.ErrorCodeList.SingleOrDefault(err => err.Value == BitConverter.ToInt16(errorResp, 0))?.Text;
                             //log error message with description in errorCode if error response received
                             messageRepository.AddNewMessage(string.Format(Properties.Resources.ReadFactoryCalibrationValuesErrorResponseReceived + errorText), MessageTypes.Error);
                         }
@@ -1292,7 +1292,7 @@ namespace IXRIFEN.MIO.View.ViewModel
                         }
                         else
                         {
-                            var errorText = ((ModuleModel)projectOrganiserViewModel.ChosenHeader.Header).ErrorCodeList.SingleOrDefault(err => err.Value == BitConverter.ToInt16(errorResponse, 0))?.Text;
+                            var errorText = projectOrganiserViewModel.ChosenHeader.Header.ErrorCodeList.SingleOrDefault(err => err.Value == BitConverter.ToInt16(errorResponse, 0))?.Text;
                             //log error message with description in errorCode if error response received
                             messageRepository.AddNewMessage(string.Format(Properties.Resources.SaveCalibrationValuesErrorResponseReceived + errorText), MessageTypes.Error);
                         }
@@ -1345,16 +1345,16 @@ namespace IXRIFEN.MIO.View.ViewModel
         /// <summary>
         /// This function returns formatted Minimum Division
         /// </summary>
-        /// <param name="step5Value">step5 value</param>
+        /// <param name="minimumDivisionCode">step5 value</param>
         /// <returns> step5 value formatted string</returns>
-        private string GetFormattedMinimumDivision(byte step5Value)
+        private string GetFormattedMinimumDivision(byte minimumDivisionCode)
         {
             try
             {
                 string val = null;
                 // The device sends a code, not the division itself: 0 to 5 map to 1, 2, 5, 10, 20
                 // and 50. Any other code gives null.
-                switch (step5Value)
+                switch (minimumDivisionCode)
                 {
                     case 0x0:
                         val = "1";

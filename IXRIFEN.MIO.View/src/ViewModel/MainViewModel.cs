@@ -447,12 +447,12 @@ namespace IXRIFEN.MIO.View.ViewModel
             }
         }
 
-        private void ExecuteCheckForTabVisibility(NotificationMessage<TabSetting> channel)
+        private void ExecuteCheckForTabVisibility(NotificationMessage<TabSetting> tabSettingMessage)
         {
             // The result goes to the shared Constants.bIsTabVisible flag instead of being
             // returned. A null message, a duplicate or missing parameter, or an empty value hides
             // the tab, and no conditions shows it.
-            if (channel == null)
+            if (tabSettingMessage == null)
             {
                 Constants.bIsTabVisible = false;
                 return;
@@ -460,7 +460,7 @@ namespace IXRIFEN.MIO.View.ViewModel
 
             try
             {
-                var conditions = channel.Content.Visible?.Conditions;
+                var conditions = tabSettingMessage.Content.Visible?.Conditions;
                 if (conditions == null || conditions.Length <= 0)
                 {
                     Constants.bIsTabVisible = true;
@@ -919,8 +919,8 @@ namespace IXRIFEN.MIO.View.ViewModel
                 string errMessage = string.Empty;
                 int connectedHeaderID = 0;
                 BaseRackModel tempBaseRackModel = null;
-                string tempVersion = "";
-                string tempOrderingCode = "";
+                string configuredHeaderVersion = "";
+                string configuredHeaderOrderingCode = "";
 
                 // An already open session is closed first, so the connect sequence always starts
                 // from an offline state.
@@ -1000,17 +1000,17 @@ namespace IXRIFEN.MIO.View.ViewModel
                     Tuple<bool, bool, bool, bool, bool, byte[]> connectStatus = null;
                     if (ProjectOrganiserViewModel.ChosenHeader.GetType().Equals(typeof(BaseRackViewModel)))
                     {
-                        tempVersion = ((BaseRackViewModel)ProjectOrganiserViewModel?.ChosenHeader).BaseRackModel.PrimaryHeader.Header.VersionInfo;
-                        tempOrderingCode = ((BaseRackViewModel)ProjectOrganiserViewModel?.ChosenHeader).BaseRackModel.PrimaryHeader.Header.OrderingCode;
+                        configuredHeaderVersion = ((BaseRackViewModel)ProjectOrganiserViewModel?.ChosenHeader).BaseRackModel.PrimaryHeader.Header.VersionInfo;
+                        configuredHeaderOrderingCode = ((BaseRackViewModel)ProjectOrganiserViewModel?.ChosenHeader).BaseRackModel.PrimaryHeader.Header.OrderingCode;
                     }
                     else
                     {
-                        tempVersion = ProjectOrganiserViewModel.ChosenHeader.Header.VersionInfo;
-                        tempOrderingCode = ProjectOrganiserViewModel.ChosenHeader.OrderingCode;
+                        configuredHeaderVersion = ProjectOrganiserViewModel.ChosenHeader.Header.VersionInfo;
+                        configuredHeaderOrderingCode = ProjectOrganiserViewModel.ChosenHeader.OrderingCode;
 
                     }
 
-                    connectStatus = await onlineOperationsService.ConnectService(tempOrderingCode, tempVersion);
+                    connectStatus = await onlineOperationsService.ConnectService(configuredHeaderOrderingCode, configuredHeaderVersion);
                     // A null result or a false first item means no session was opened. The project
                     // is marked offline and nothing else changes.
                     if (connectStatus == null || !connectStatus.Item1)
@@ -1082,18 +1082,18 @@ namespace IXRIFEN.MIO.View.ViewModel
                             bool? result = customDialogService.ShowMessageBox(message, title, MIOMessageBoxButtons.YesNo, false);
                             if (result != null && (bool)result)
                             {
-                                string targetDeviceversion = (await onlineOperationsService.RequestHeaderInfoService()).DeviceVersion;
+                                string targetDeviceVersionText = (await onlineOperationsService.RequestHeaderInfoService()).DeviceVersion;
                                 // Versions are parsed with System.Version, which throws on an
                                 // empty or malformed string; the outer catch reports that as a
                                 // communication error. Only the major parts are compared.
-                                Version configuredVersion = new Version(tempVersion);
-                                Version targetDeviceVersion = new Version(targetDeviceversion);
+                                Version configuredVersion = new Version(configuredHeaderVersion);
+                                Version targetDeviceVersion = new Version(targetDeviceVersionText);
                                 if (configuredVersion.Major < targetDeviceVersion.Major)
                                 {
-                                    bool? resultNew1 = customDialogService.ShowMessageBox(string.Format(Resources.ConfiguredDeviceVersionLowerThanTargetDeviceVersion + Resources.AdditionalSupportedFunctionWithDefaultSeting, ProjectOrganiserViewModel.ChosenHeader.Header.VersionInfo, targetDeviceversion), Resources.Info, MIOMessageBoxButtons.YesNo, false);
+                                    bool? continueWithNewerDevice = customDialogService.ShowMessageBox(string.Format(Resources.ConfiguredDeviceVersionLowerThanTargetDeviceVersion + Resources.AdditionalSupportedFunctionWithDefaultSeting, ProjectOrganiserViewModel.ChosenHeader.Header.VersionInfo, targetDeviceVersionText), Resources.Info, MIOMessageBoxButtons.YesNo, false);
                                     // The connect is abandoned only on an explicit No. A closed
                                     // dialog (null) continues with the download.
-                                    if (resultNew1 != null && (bool)!resultNew1)
+                                    if (continueWithNewerDevice != null && (bool)!continueWithNewerDevice)
                                     {
                                         await onlineOperationsService.DisconnectService();
                                         return;
@@ -1126,19 +1126,19 @@ namespace IXRIFEN.MIO.View.ViewModel
 
                                 try
                                 {
-                                    string targetProjectName =  "" ;
+                                    string targetHeaderName =  "" ;
 
                                     if (projectOrganiserViewModel.ChosenHeader.GetType().Equals(typeof(BaseRackViewModel)))
                                     {
-                                        targetProjectName = ((BaseRackViewModel)ProjectOrganiserViewModel.ChosenHeader).PrimaryHeader.UserName;
+                                        targetHeaderName = ((BaseRackViewModel)ProjectOrganiserViewModel.ChosenHeader).PrimaryHeader.UserName;
                                     }
                                     else
                                     {
-                                        targetProjectName = ProjectOrganiserViewModel.ChosenHeader.UserName;
+                                        targetHeaderName = ProjectOrganiserViewModel.ChosenHeader.UserName;
                                     }
 
 
-                                    using (DownloadConfigurationViewModel downloadConfigurationViewModel = new DownloadConfigurationViewModel(onlineOperationsService, messageDialogService, customDialogService, messageRepository, configData, targetProjectName , tempOrderingCode ))
+                                    using (DownloadConfigurationViewModel downloadConfigurationViewModel = new DownloadConfigurationViewModel(onlineOperationsService, messageDialogService, customDialogService, messageRepository, configData, targetHeaderName , configuredHeaderOrderingCode ))
                                     {
                                         bool? dialogResult = customDialogService.ShowDialog(typeof(DownloadConfigurationView), new object[] { downloadConfigurationViewModel });
                                         customDialogService.CloseDialog();
@@ -1282,7 +1282,7 @@ namespace IXRIFEN.MIO.View.ViewModel
                         //validate gxworks target project against highforward
                         if (configurationInformation.Length == 8 && (configurationInformation[4] == 0xFF && configurationInformation[5] == 0xFF && configurationInformation[6] == 0xFF && configurationInformation[7] == 0xFF))
                         {
-                            bool? resultNew1 = false;
+                            bool? foreignToolConfirmed = false;
                             switch (operation.ToLower())
                             {
                                 case "download":
@@ -1300,16 +1300,16 @@ namespace IXRIFEN.MIO.View.ViewModel
                                             return false;
                                         }
                                     }
-                                    resultNew1 = customDialogService.ShowMessageBox(string.Format(Resources.TheHeaderConfigurationIsDownloadedFromanotherSoftwareTool), "Info", MIOMessageBoxButtons.YesNo, false);
-                                    if (resultNew1 != null && !((bool)resultNew1))
+                                    foreignToolConfirmed = customDialogService.ShowMessageBox(string.Format(Resources.TheHeaderConfigurationIsDownloadedFromanotherSoftwareTool), "Info", MIOMessageBoxButtons.YesNo, false);
+                                    if (foreignToolConfirmed != null && !((bool)foreignToolConfirmed))
                                             { 
                                                 return false; 
                                             }
 
                                     break;
                                 case "upload":
-                                    resultNew1 = customDialogService.ShowMessageBox(string.Format(Resources.UploadedHeaderConfigurationIsCreatedUsingAnotherSoftwareTool), "Info", MIOMessageBoxButtons.YesNo, false);
-                                    if (resultNew1 != null && !((bool)resultNew1))
+                                    foreignToolConfirmed = customDialogService.ShowMessageBox(string.Format(Resources.UploadedHeaderConfigurationIsCreatedUsingAnotherSoftwareTool), "Info", MIOMessageBoxButtons.YesNo, false);
+                                    if (foreignToolConfirmed != null && !((bool)foreignToolConfirmed))
                                     { 
                                         return false; 
                                     }
@@ -1330,16 +1330,16 @@ namespace IXRIFEN.MIO.View.ViewModel
                         {
                             case "download":
                             case "connect":
-                                bool? resultNew = customDialogService.ShowMessageBox(string.Format(Resources.ExistingProjectOnTargetHeaderTypeNotMatchingWithBusBypeConfiguredInProject, fieldBuses == null ? Resources.Unknown : fieldBuses), "Info", MIOMessageBoxButtons.YesNo, false);
-                                if (resultNew != null && (bool)resultNew)
+                                bool? busMismatchConfirmed = customDialogService.ShowMessageBox(string.Format(Resources.ExistingProjectOnTargetHeaderTypeNotMatchingWithBusBypeConfiguredInProject, fieldBuses == null ? Resources.Unknown : fieldBuses), "Info", MIOMessageBoxButtons.YesNo, false);
+                                if (busMismatchConfirmed != null && (bool)busMismatchConfirmed)
                                 {
                                     status = true;
                                 }
                                 // If the Highforward message bus type matches the highforwad type , so validate the target against GxWorks highforwad data. If OK then return true
                                 if (configurationInformation.Length == 8 && status && (configurationInformation[4] == 0xFF && configurationInformation[5] == 0xFF && configurationInformation[6] == 0xFF && configurationInformation[7] == 0xFF))
                                 {
-                                    bool? resultNew1 = customDialogService.ShowMessageBox(string.Format(Resources.TheHeaderConfigurationIsDownloadedFromanotherSoftwareTool), "Info", MIOMessageBoxButtons.YesNo, false);
-                                    if (resultNew1 != null && !((bool)resultNew1))
+                                    bool? foreignToolConfirmed = customDialogService.ShowMessageBox(string.Format(Resources.TheHeaderConfigurationIsDownloadedFromanotherSoftwareTool), "Info", MIOMessageBoxButtons.YesNo, false);
+                                    if (foreignToolConfirmed != null && !((bool)foreignToolConfirmed))
                                     {
                                         status = false;
                                     }
@@ -1509,17 +1509,17 @@ namespace IXRIFEN.MIO.View.ViewModel
                 HeaderVersionInfo headerVersionInfo = await onlineOperationsService.RequestHeaderInfoService();
                 string deviceVersion = headerVersionInfo.DeviceVersion;
                 string targetOrderingCode = headerVersionInfo.HeaderOrderingCode.Replace("\0", string.Empty);
-                string tempOrderingCode = string.Empty;
-                string tempVersion = string.Empty;
+                string configuredHeaderOrderingCode = string.Empty;
+                string configuredHeaderVersion = string.Empty;
                 if (ProjectOrganiserViewModel.ChosenHeader.GetType().Equals(typeof(BaseRackViewModel)))
                 {
-                    tempOrderingCode = ((BaseRackViewModel)ProjectOrganiserViewModel.ChosenHeader).PrimaryHeader.Header.OrderingCode;
-                    tempVersion = ((BaseRackViewModel)ProjectOrganiserViewModel.ChosenHeader).PrimaryHeader.Header.VersionInfo;
+                    configuredHeaderOrderingCode = ((BaseRackViewModel)ProjectOrganiserViewModel.ChosenHeader).PrimaryHeader.Header.OrderingCode;
+                    configuredHeaderVersion = ((BaseRackViewModel)ProjectOrganiserViewModel.ChosenHeader).PrimaryHeader.Header.VersionInfo;
                 }
                 else
                 {
-                    tempOrderingCode = ProjectOrganiserViewModel.ChosenHeader.OrderingCode;
-                    tempVersion = ProjectOrganiserViewModel.ChosenHeader.Header.VersionInfo;
+                    configuredHeaderOrderingCode = ProjectOrganiserViewModel.ChosenHeader.OrderingCode;
+                    configuredHeaderVersion = ProjectOrganiserViewModel.ChosenHeader.Header.VersionInfo;
                 }
 
                 int headerID = 0;
@@ -1529,7 +1529,7 @@ namespace IXRIFEN.MIO.View.ViewModel
 
                     if (assemblyConfiguration == null)
                     {
-                        messageRepository.AddNewMessage(string.Format(Resources.TargetHeaderIsDifferentThanConfiguredHeaderInProject, targetOrderingCode, deviceVersion, tempOrderingCode, tempVersion), MessageTypes.Error);
+                        messageRepository.AddNewMessage(string.Format(Resources.TargetHeaderIsDifferentThanConfiguredHeaderInProject, targetOrderingCode, deviceVersion, configuredHeaderOrderingCode, configuredHeaderVersion), MessageTypes.Error);
                         return;
                     }
 
@@ -1570,8 +1570,7 @@ namespace IXRIFEN.MIO.View.ViewModel
                 string errMessage = string.Empty;
                 if (ProjectOrganiserViewModel.ChosenHeader.Header.RequiresHeaderAssembly || ProjectOrganiserViewModel.ChosenHeader.GetType().Equals(typeof(BaseRackViewModel)))
                 {
-                    BaseRackModel primaryHeader = ProjectOrganiserViewModel?.ChosenBaseRack.BaseRackModel;
-                    offlineOperationsService.ValidateConfigurationService(primaryHeader, out status, out configData, out errMessage);
+                    offlineOperationsService.ValidateConfigurationService(ProjectOrganiserViewModel?.ChosenBaseRack.BaseRackModel, out status, out configData, out errMessage);
                 }                    
                 else
                     offlineOperationsService.ValidateConfigurationService(ProjectOrganiserViewModel?.ChosenHeader.Header, out status, out configData, out errMessage);
@@ -1587,41 +1586,39 @@ namespace IXRIFEN.MIO.View.ViewModel
                     ConnectAs();
 
                     bool connected = false;
-                    string targetProjectName = string.Empty;
-                    BaseRackModel affectedPrimaryHeader = null;
+                    string targetHeaderName = string.Empty;
+                    BaseRackModel affectedBaseRack = null;
 
                     if (ProjectOrganiserViewModel.ChosenHeader.GetType().Equals(typeof(BaseRackViewModel)))
                     {
-                        HeaderViewModel headerViewModel = ProjectOrganiserViewModel?.ChosenHeader;
-                        affectedPrimaryHeader = ((BaseRackViewModel)headerViewModel).BaseRackModel;
-                        targetProjectName = ((BaseRackViewModel)ProjectOrganiserViewModel.ChosenHeader).PrimaryHeader.UserName;
+                        affectedBaseRack = ((BaseRackViewModel)ProjectOrganiserViewModel?.ChosenHeader).BaseRackModel;
+                        targetHeaderName = ((BaseRackViewModel)ProjectOrganiserViewModel.ChosenHeader).PrimaryHeader.UserName;
                     }
                     else
                     {
                         if (ProjectOrganiserViewModel.ChosenHeader.Header.RequiresHeaderAssembly)
                         {
-                            BaseRackModel affectedSecondaryHeader = ProjectOrganiserViewModel?.ChosenHeader?.BaseRack.BaseRackModel;
-                            affectedPrimaryHeader = affectedSecondaryHeader;
+                            affectedBaseRack = ProjectOrganiserViewModel?.ChosenHeader?.BaseRack.BaseRackModel;
                         }
-                        targetProjectName = ProjectOrganiserViewModel.ChosenHeader.UserName;
+                        targetHeaderName = ProjectOrganiserViewModel.ChosenHeader.UserName;
                     }
 
                     deviceVersion = headerVersionInfo.DeviceVersion;
-                    Version configuredVersion = new Version(tempVersion);
+                    Version configuredVersion = new Version(configuredHeaderVersion);
                     Version targetDeviceVersion = new Version(deviceVersion);
                     if (configuredVersion.Major < targetDeviceVersion.Major)
                     {
-                        bool? resultNew1 = customDialogService.ShowMessageBox(string.Format(Resources.ConfiguredDeviceVersionLowerThanTargetDeviceVersion + Resources.AdditionalSupportedFunctionWithDefaultSeting, tempVersion, deviceVersion), "Info", MIOMessageBoxButtons.YesNo, false);
+                        bool? continueWithNewerDevice = customDialogService.ShowMessageBox(string.Format(Resources.ConfiguredDeviceVersionLowerThanTargetDeviceVersion + Resources.AdditionalSupportedFunctionWithDefaultSeting, configuredHeaderVersion, deviceVersion), "Info", MIOMessageBoxButtons.YesNo, false);
                         // Unlike connect, download also stops when the version dialog is closed
                         // without an answer.
-                        if (resultNew1 == null || (bool)!resultNew1)
+                        if (continueWithNewerDevice == null || (bool)!continueWithNewerDevice)
                         {
                             return;
                         }
 
                     }
 
-                    Tuple<bool, bool, bool, bool, bool, byte[]> connectStatus = await onlineOperationsService.ConnectService(tempOrderingCode, tempVersion);
+                    Tuple<bool, bool, bool, bool, bool, byte[]> connectStatus = await onlineOperationsService.ConnectService(configuredHeaderOrderingCode, configuredHeaderVersion);
                     bool configurationDataWithHeader = connectStatus.Item1;
                     configDataInvalid = connectStatus.Item2;
                     outputTestModeEnabled = connectStatus.Item3;
@@ -1633,12 +1630,12 @@ namespace IXRIFEN.MIO.View.ViewModel
 
                     if (ProjectOrganiserViewModel.ChosenHeader.Header.RequiresHeaderAssembly || ProjectOrganiserViewModel.ChosenHeader.GetType().Equals(typeof(BaseRackViewModel)))
                     {
-                        affectedPrimaryHeader.ConfigDataInvalid = configDataInvalid;
-                        affectedPrimaryHeader.ForcedOutputDetected = forcedOutputDetected;
-                        affectedPrimaryHeader.DynamicParamswithValueDetected = dynamicParamswithValueDetected;
-                        affectedPrimaryHeader.PrimaryHeader.ConfigDataInvalid = configDataInvalid;
-                        affectedPrimaryHeader.PrimaryHeader.ForcedOutputDetected = forcedOutputDetected;
-                        affectedPrimaryHeader.PrimaryHeader.DynamicParamswithValueDetected = dynamicParamswithValueDetected;
+                        affectedBaseRack.ConfigDataInvalid = configDataInvalid;
+                        affectedBaseRack.ForcedOutputDetected = forcedOutputDetected;
+                        affectedBaseRack.DynamicParamswithValueDetected = dynamicParamswithValueDetected;
+                        affectedBaseRack.PrimaryHeader.ConfigDataInvalid = configDataInvalid;
+                        affectedBaseRack.PrimaryHeader.ForcedOutputDetected = forcedOutputDetected;
+                        affectedBaseRack.PrimaryHeader.DynamicParamswithValueDetected = dynamicParamswithValueDetected;
                     }
                     else
                     {
@@ -1658,7 +1655,7 @@ namespace IXRIFEN.MIO.View.ViewModel
                     await onlineOperationsService.ClearForcedOutputListService(0, new byte[0]);
                     await onlineOperationsService.ClearOnlineWriteParameterListService(0, new byte[0]);
 
-                    DownloadConfigurationViewModel downloadConfigurationViewModel = new DownloadConfigurationViewModel(onlineOperationsService, messageDialogService, customDialogService, messageRepository, configData, targetProjectName, tempOrderingCode );
+                    DownloadConfigurationViewModel downloadConfigurationViewModel = new DownloadConfigurationViewModel(onlineOperationsService, messageDialogService, customDialogService, messageRepository, configData, targetHeaderName, configuredHeaderOrderingCode );
                     customDialogService.ShowDialog(typeof(DownloadConfigurationView), new object[] { downloadConfigurationViewModel });
                     customDialogService.CloseDialog();
                     downloadConfigurationViewModel.Dispose();
@@ -1667,15 +1664,15 @@ namespace IXRIFEN.MIO.View.ViewModel
                     // Download always ends by closing the session, whatever the dialog result was.
                     await onlineOperationsService.DisconnectService();
                     connected = false;
-                    affectedPrimaryHeader = null;
+                    affectedBaseRack = null;
                 }
                 else
                 {
                     messageRepository.AddNewMessage(Resources.ConfigurationNotValidConnectionToHeaderAborted, MessageTypes.Error);
                 }
 
-                tempOrderingCode = null;
-                tempVersion = null;               
+                configuredHeaderOrderingCode = null;
+                configuredHeaderVersion = null;               
                 configData = null;
             }
             catch (HeaderISConnectedToAnotherInstanceViaUSBException ex)
@@ -1718,8 +1715,7 @@ namespace IXRIFEN.MIO.View.ViewModel
                 // online, nothing happens.
                 if (ProjectOrganiserViewModel.Projects[0].HeaderCollection?.Count > 0)
                 {
-                    var onlineheaderCollection = ProjectOrganiserViewModel.Projects[0].HeaderCollection;
-                    onlineHeader = onlineheaderCollection.FirstOrDefault(h => h.IsOnline);
+                    onlineHeader = ProjectOrganiserViewModel.Projects[0].HeaderCollection.FirstOrDefault(h => h.IsOnline);
                 }
             }
 
@@ -1772,9 +1768,9 @@ namespace IXRIFEN.MIO.View.ViewModel
 
         private async Task ExecuteUploadConfiguration(string message)
         {
-            bool? forceUpload = true;
-            string tempOrderingCode = "";
-            string tempVersion = "";
+            bool? configDataInvalid = true;
+            string configuredHeaderOrderingCode = "";
+            string configuredHeaderVersion = "";
             if (isServiceStarted) //Return; if the request is already in process, so ignoring subsequent requests in case user clicks on connect button after short interval
                 return;
             else
@@ -1791,13 +1787,13 @@ namespace IXRIFEN.MIO.View.ViewModel
                 ConnectAs();
                 if (ProjectOrganiserViewModel.ChosenHeader.GetType().Equals(typeof(BaseRackViewModel)))
                 {
-                    tempOrderingCode = ((BaseRackViewModel)ProjectOrganiserViewModel.ChosenHeader).PrimaryHeader.OrderingCode;
-                    tempVersion = ((BaseRackViewModel)ProjectOrganiserViewModel.ChosenHeader).PrimaryHeader.VersionInfo;                                                         
+                    configuredHeaderOrderingCode = ((BaseRackViewModel)ProjectOrganiserViewModel.ChosenHeader).PrimaryHeader.OrderingCode;
+                    configuredHeaderVersion = ((BaseRackViewModel)ProjectOrganiserViewModel.ChosenHeader).PrimaryHeader.VersionInfo;                                                         
                 }
                 else
                 {
-                    tempOrderingCode = ProjectOrganiserViewModel.ChosenHeader.OrderingCode;
-                    tempVersion = ProjectOrganiserViewModel.ChosenHeader.Header.VersionInfo;
+                    configuredHeaderOrderingCode = ProjectOrganiserViewModel.ChosenHeader.OrderingCode;
+                    configuredHeaderVersion = ProjectOrganiserViewModel.ChosenHeader.Header.VersionInfo;
                 }
 
 
@@ -1805,15 +1801,15 @@ namespace IXRIFEN.MIO.View.ViewModel
                 if (!isConfigurationInfoRequested)
                     return;
 
-                Tuple<bool, bool, bool, bool, bool, byte[]> connectStatus = await onlineOperationsService.ConnectService(tempOrderingCode, tempVersion);
+                Tuple<bool, bool, bool, bool, bool, byte[]> connectStatus = await onlineOperationsService.ConnectService(configuredHeaderOrderingCode, configuredHeaderVersion);
                 bool configurationDataWithHeader = connectStatus.Item1;
                 // The second item of the connect result is the invalid-configuration flag; when it
                 // is set, the upload is cancelled and the session is closed.
-                forceUpload = connectStatus.Item2;
+                configDataInvalid = connectStatus.Item2;
 
                 if (configurationDataWithHeader)
                 {
-                    if ((bool)forceUpload)
+                    if ((bool)configDataInvalid)
                     {
                         //UI: Message
                         messageRepository.AddNewMessage(string.Format(Resources.InvalidConfigurationDataDetectedUploadCancelled), MessageTypes.Error);
@@ -1925,9 +1921,9 @@ namespace IXRIFEN.MIO.View.ViewModel
             }
         }
 
-        private void CheckBoxValueChanged(NotificationMessage<bool> changedRowData)
+        private void CheckBoxValueChanged(NotificationMessage<bool> checkBoxMessage)
         {
-            bDoNotShowMsg = changedRowData.Content;
+            bDoNotShowMsg = checkBoxMessage.Content;
         }
 
         private void ConnectAs()
@@ -2043,7 +2039,7 @@ namespace IXRIFEN.MIO.View.ViewModel
             // A null argument passes this check and then throws on e.AddedItems.
             if (e != null && e.AddedItems?.Count <= 0)
                 return;
-            Messenger.Default.Send(Convert.ToString(((System.Windows.FrameworkElement)((C1TabItem)e.AddedItems[0])).Tag), "TabChanged");
+            Messenger.Default.Send(Convert.ToString(((C1TabItem)e.AddedItems[0]).Tag), "TabChanged");
         }
 
         /// <summary>

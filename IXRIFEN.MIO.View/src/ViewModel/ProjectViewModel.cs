@@ -175,7 +175,7 @@ namespace IXRIFEN.MIO.View.ViewModel
 
                     // Asks listeners to load the user manual for each module type found in the
                     // project.
-                    MessengerInstance.Send(((HeaderModel)item).OrderingCode, "LoadUserManual");
+                    MessengerInstance.Send(item.OrderingCode, "LoadUserManual");
                 }
                 else if (item.GetType().Equals(typeof(IXRIFEN.MIO.DataControl.Models.BaseRackModel)))
                 {

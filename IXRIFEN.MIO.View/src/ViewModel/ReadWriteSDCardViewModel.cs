@@ -207,7 +207,7 @@ namespace IXRIFEN.MIO.View.ViewModel
         /// </summary>
         private static bool IsOfFieldBus(HeaderModel header, int fieldBusId)
         {
-            Parameter fieldBusParameter = ((ModuleModel)header)?.ProjectParameters?.FirstOrDefault(p => p.Index == 0x1100 && p.SubIndex == 255);
+            Parameter fieldBusParameter = header?.ProjectParameters?.FirstOrDefault(p => p.Index == 0x1100 && p.SubIndex == 255);
             if (fieldBusParameter != null)
             {
                 return fieldBusParameter.Value == fieldBusId.ToString();

@@ -356,8 +356,8 @@ namespace IXRIFEN.MIO.View.ViewModel
                 // button stays disabled and the button text stays on Cancel.
                 if (ProjectOrganiserViewModel?.ChosenHeader?.Header != null)
                 {
-                    string matchingProjectOrderingCode = string.Empty;
-                    string matchingProjectVersionInfo = string.Empty;
+                    string targetHeaderOrderingCode = string.Empty;
+                    string targetHeaderVersion = string.Empty;
                     string configuredHeaderOrderingCode = string.Empty;
                     string configuredHeaderVersion = string.Empty;
                     CurrentProgress = 10;
@@ -365,8 +365,8 @@ namespace IXRIFEN.MIO.View.ViewModel
                     var response = await this.onlineOperationsService.RequestHeaderInfoService();
                     // The device pads the ordering code with zero characters, which must be
                     // removed before it is compared with the configured code.
-                    matchingProjectOrderingCode = response.HeaderOrderingCode.Replace("\0", "");
-                    matchingProjectVersionInfo = response.DeviceVersion;
+                    targetHeaderOrderingCode = response.HeaderOrderingCode.Replace("\0", "");
+                    targetHeaderVersion = response.DeviceVersion;
                     // For a base rack, the configured code and version come from its primary
                     // header. For a plain header, they come from the header model.
                     if (ProjectOrganiserViewModel.ChosenHeader.GetType().Equals(typeof(BaseRackViewModel)))
@@ -377,7 +377,7 @@ namespace IXRIFEN.MIO.View.ViewModel
                     else
                     {
                         configuredHeaderOrderingCode = ProjectOrganiserViewModel.ChosenHeader.OrderingCode;
-                        configuredHeaderVersion = ((ModuleModel)ProjectOrganiserViewModel.ChosenHeader.Header).VersionInfo;
+                        configuredHeaderVersion = ProjectOrganiserViewModel.ChosenHeader.Header.VersionInfo;
                     }
 
                     int slotNumber = 0;
@@ -390,8 +390,8 @@ namespace IXRIFEN.MIO.View.ViewModel
                         // reset so it can be started again.
                         if (result == null)
                         {
-                            customDialogService.ShowMessageBox(String.Format(Properties.Resources.ConfiguredHeaderAndTargetHeaderMismatch, configuredHeaderOrderingCode, configuredHeaderVersion, matchingProjectOrderingCode, matchingProjectVersionInfo), String.Empty, MIOMessageBoxButtons.OK);
-                            messageRepository?.AddNewMessage(String.Format(Properties.Resources.ConfiguredHeaderAndTargetHeaderMismatch, configuredHeaderOrderingCode, configuredHeaderVersion, matchingProjectOrderingCode, matchingProjectVersionInfo), MessageTypes.Error);
+                            customDialogService.ShowMessageBox(String.Format(Properties.Resources.ConfiguredHeaderAndTargetHeaderMismatch, configuredHeaderOrderingCode, configuredHeaderVersion, targetHeaderOrderingCode, targetHeaderVersion), String.Empty, MIOMessageBoxButtons.OK);
+                            messageRepository?.AddNewMessage(String.Format(Properties.Resources.ConfiguredHeaderAndTargetHeaderMismatch, configuredHeaderOrderingCode, configuredHeaderVersion, targetHeaderOrderingCode, targetHeaderVersion), MessageTypes.Error);
                             CurrentProgress = 0;
                             StartScanningEnabled = true;
                             AddModulesToProjectEnabled = false;
@@ -437,9 +437,9 @@ namespace IXRIFEN.MIO.View.ViewModel
 
                     // The scan runs only if the ordering code matches exactly and the version
                     // check passes.
-                    if (configuredHeaderOrderingCode == matchingProjectOrderingCode)
+                    if (configuredHeaderOrderingCode == targetHeaderOrderingCode)
                     {
-                        if (FileUtility.CompareVersion(configuredHeaderVersion, matchingProjectVersionInfo))
+                        if (FileUtility.CompareVersion(configuredHeaderVersion, targetHeaderVersion))
                         {
                             var result = await this.onlineOperationsService.ScanIOModulesService();
                             CurrentProgress = 100;
@@ -453,8 +453,8 @@ namespace IXRIFEN.MIO.View.ViewModel
                                 // Byte 2 holds the number of 22-byte records that follow. Record 0
                                 // is the header itself, so a count of 4 means one header and three
                                 // IO modules.
-                                var length = ByteArrayToInt(result.Skip(2).Take(1).ToArray());
-                                NumberOfModulesDetected = length;
+                                var recordCount = ByteArrayToInt(result.Skip(2).Take(1).ToArray());
+                                NumberOfModulesDetected = recordCount;
 
                                 // The module list is rebuilt on every scan, so a rescan replaces
                                 // the previous results instead of adding to them.
@@ -463,48 +463,48 @@ namespace IXRIFEN.MIO.View.ViewModel
                                 // ordering code and the next 4 bytes are the version, leaving one
                                 // byte of each record unread. For example, record 2 starts at 47,
                                 // and its version bytes are 64 to 67.
-                                for (int i = 0; i < length; i++)
+                                for (int i = 0; i < recordCount; i++)
                                 {
                                     if (i == 0)
                                     {
-                                        var s = result.Skip(3 + (i * 22)).Take(17).ToArray();
+                                        var orderingCodeBytes = result.Skip(3 + (i * 22)).Take(17).ToArray();
 
                                         // The ordering code ends at its first zero byte, and the
                                         // padding after it is dropped.
-                                        var str = s.TakeWhile(bt => bt != 0).ToArray();
+                                        var trimmedOrderingCodeBytes = orderingCodeBytes.TakeWhile(bt => bt != 0).ToArray();
 
-                                        header.OrderingCode = ByteArrayToString(str);
+                                        header.OrderingCode = ByteArrayToString(trimmedOrderingCodeBytes);
 
-                                        var versionStr = result.Skip(3 + (i * 22) + 17).Take(4).ToArray();
+                                        var versionBytes = result.Skip(3 + (i * 22) + 17).Take(4).ToArray();
 
-                                        var v1 = ByteArrayToInt(versionStr.Skip(0).Take(1).ToArray());
-                                        var v2 = ByteArrayToInt(versionStr.Skip(1).Take(1).ToArray());
-                                        var v3 = ByteArrayToInt(versionStr.Skip(2).Take(1).ToArray());
-                                        var v4 = ByteArrayToInt(versionStr.Skip(3).Take(1).ToArray());
+                                        var major = ByteArrayToInt(versionBytes.Skip(0).Take(1).ToArray());
+                                        var minor = ByteArrayToInt(versionBytes.Skip(1).Take(1).ToArray());
+                                        var patch = ByteArrayToInt(versionBytes.Skip(2).Take(1).ToArray());
+                                        var build = ByteArrayToInt(versionBytes.Skip(3).Take(1).ToArray());
                                         // Each of the four version bytes is widened to an int
                                         // separately and then joined, so the bytes 1, 2, 0, 5
                                         // become four values from 0 to 255.
-                                        header.VersionInfo = Decompiler.VersionJoiner(v1, v2, v3, v4);
+                                        header.VersionInfo = Decompiler.VersionJoiner(major, minor, patch, build);
                                         // The header record always takes slot 0. The IO modules
                                         // that follow take Position 1 to count-1.
                                         header.SlotNo = 0;
                                     }
                                     else
                                     {
-                                        var s = result.Skip(3 + (i * 22)).Take(17).ToArray();
+                                        var orderingCodeBytes = result.Skip(3 + (i * 22)).Take(17).ToArray();
 
-                                        var str = s.TakeWhile(bt => bt != 0).ToArray();
-                                        var versionStr = result.Skip(3 + (i * 22) + 17).Take(4).ToArray();
+                                        var trimmedOrderingCodeBytes = orderingCodeBytes.TakeWhile(bt => bt != 0).ToArray();
+                                        var versionBytes = result.Skip(3 + (i * 22) + 17).Take(4).ToArray();
 
-                                        var v1 = ByteArrayToInt(versionStr.Skip(0).Take(1).ToArray());
-                                        var v2 = ByteArrayToInt(versionStr.Skip(1).Take(1).ToArray());
-                                        var v3 = ByteArrayToInt(versionStr.Skip(2).Take(1).ToArray());
-                                        var v4 = ByteArrayToInt(versionStr.Skip(3).Take(1).ToArray());
+                                        var major = ByteArrayToInt(versionBytes.Skip(0).Take(1).ToArray());
+                                        var minor = ByteArrayToInt(versionBytes.Skip(1).Take(1).ToArray());
+                                        var patch = ByteArrayToInt(versionBytes.Skip(2).Take(1).ToArray());
+                                        var build = ByteArrayToInt(versionBytes.Skip(3).Take(1).ToArray());
 
                                         var iomodule = new IOModule()
                                         {
-                                            OrderingCode = ByteArrayToString(str),
-                                            VersionInfo = Decompiler.VersionJoiner(v1, v2, v3, v4),
+                                            OrderingCode = ByteArrayToString(trimmedOrderingCodeBytes),
+                                            VersionInfo = Decompiler.VersionJoiner(major, minor, patch, build),
                                             Position = i,
                                         };
 
@@ -538,16 +538,16 @@ namespace IXRIFEN.MIO.View.ViewModel
                         }
                         else
                         {
-                            customDialogService.ShowMessageBox(String.Format(Properties.Resources.IncompatibleModuleVersionDetected, configuredHeaderVersion, matchingProjectVersionInfo), String.Empty, MIOMessageBoxButtons.OK);
-                            messageRepository?.AddNewMessage(String.Format(Properties.Resources.IncompatibleModuleVersionDetected, configuredHeaderVersion, matchingProjectVersionInfo), MessageTypes.Error);
+                            customDialogService.ShowMessageBox(String.Format(Properties.Resources.IncompatibleModuleVersionDetected, configuredHeaderVersion, targetHeaderVersion), String.Empty, MIOMessageBoxButtons.OK);
+                            messageRepository?.AddNewMessage(String.Format(Properties.Resources.IncompatibleModuleVersionDetected, configuredHeaderVersion, targetHeaderVersion), MessageTypes.Error);
                             CurrentProgress = 0;
                             StartScanningEnabled = true;
                         }
                     }
                     else
                     {
-                        customDialogService.ShowMessageBox(String.Format(Properties.Resources.ConfiguredHeaderAndTargetHeaderMismatch, configuredHeaderOrderingCode, configuredHeaderVersion, matchingProjectOrderingCode, matchingProjectVersionInfo), String.Empty, MIOMessageBoxButtons.OK);
-                        messageRepository?.AddNewMessage(String.Format(Properties.Resources.ConfiguredHeaderAndTargetHeaderMismatch, configuredHeaderOrderingCode, configuredHeaderVersion, matchingProjectOrderingCode, matchingProjectVersionInfo), MessageTypes.Error);
+                        customDialogService.ShowMessageBox(String.Format(Properties.Resources.ConfiguredHeaderAndTargetHeaderMismatch, configuredHeaderOrderingCode, configuredHeaderVersion, targetHeaderOrderingCode, targetHeaderVersion), String.Empty, MIOMessageBoxButtons.OK);
+                        messageRepository?.AddNewMessage(String.Format(Properties.Resources.ConfiguredHeaderAndTargetHeaderMismatch, configuredHeaderOrderingCode, configuredHeaderVersion, targetHeaderOrderingCode, targetHeaderVersion), MessageTypes.Error);
                         CurrentProgress = 0;
                         StartScanningEnabled = true;
                         AddModulesToProjectEnabled = false;
@@ -564,22 +564,22 @@ namespace IXRIFEN.MIO.View.ViewModel
                     OkEnabled = true;
                     await onlineOperationsService.DisconnectService();
 
-                    matchingProjectOrderingCode = null;
-                    matchingProjectVersionInfo = null;
+                    targetHeaderOrderingCode = null;
+                    targetHeaderVersion = null;
                     configuredHeaderOrderingCode = null;
                     configuredHeaderVersion = null;
                 }
             }
-            catch (HeaderISConnectedToAnotherInstanceViaUSBException ac)
+            catch (HeaderISConnectedToAnotherInstanceViaUSBException ex)
             {
-                messageRepository.AddNewMessage(ac.Message, MessageTypes.Error);
+                messageRepository.AddNewMessage(ex.Message, MessageTypes.Error);
                 CurrentProgress = 0;
                 StartScanningEnabled = true;
                 AddModulesToProjectEnabled = false;
             }
-            catch (HeaderISConnectedToAnotherInstanceViaEthernetException ab)
+            catch (HeaderISConnectedToAnotherInstanceViaEthernetException ex)
             {
-                messageRepository.AddNewMessage(ab.Message, MessageTypes.Error);
+                messageRepository.AddNewMessage(ex.Message, MessageTypes.Error);
                 CurrentProgress = 0;
                 StartScanningEnabled = true;
                 AddModulesToProjectEnabled = false;
@@ -616,9 +616,9 @@ namespace IXRIFEN.MIO.View.ViewModel
         {
             if (ba != null && ba.Length < 4)
             {
-                byte[] test = new byte[4];
-                ba.CopyTo(test, 0);
-                return BitConverter.ToInt32(test, 0);
+                byte[] paddedBytes = new byte[4];
+                ba.CopyTo(paddedBytes, 0);
+                return BitConverter.ToInt32(paddedBytes, 0);
             }
             return BitConverter.ToInt32(ba, 0);
         }

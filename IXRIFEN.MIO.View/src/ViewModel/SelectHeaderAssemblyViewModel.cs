@@ -218,7 +218,7 @@ namespace IXRIFEN.MIO.View.ViewModel
             // The cast only succeeds because NotificationMessage<string> derives from
             // GenericMessage<string>. With a null message the code is null and the name ends in a
             // bare "HeaderAssembly-".
-            string orderingcode = ((GenericMessage<string>)message)?.Content;
+            string orderingcode = message?.Content;
 
             // When editing, the existing name is kept even after a different rack is picked, so
             // the rename check in ValidateData still matches the original.

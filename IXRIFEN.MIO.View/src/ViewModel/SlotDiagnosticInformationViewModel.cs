@@ -45,7 +45,7 @@ namespace IXRIFEN.MIO.View.ViewModel
         CancellationTokenSource processDataCancellationTokenSource;
         CancellationToken processDataCancellationToken;
         private List<DeviceMemoryTypeModel> deviceMemoryInfo;
-        private HeaderModel tempHeader;
+        private HeaderModel diagnosticHeader;
         private bool excelSaved;
 
         public SlotDiagnosticInformationViewModel(List<DiagnosticParameter> slotDiagnosticList,
@@ -79,7 +79,7 @@ namespace IXRIFEN.MIO.View.ViewModel
             // header path. A base rack takes its title from the primary header's user name.
             if (header.GetType().Equals(typeof(BaseRackViewModel)))
             {
-                Title = string.Format(Resources.SlotDiagnosticInformation, ((BaseRackViewModel)(object)header).PrimaryHeader.UserName);
+                Title = string.Format(Resources.SlotDiagnosticInformation, ((BaseRackViewModel)header).PrimaryHeader.UserName);
             }
             else
             {
@@ -101,11 +101,11 @@ namespace IXRIFEN.MIO.View.ViewModel
                     // A header that needs an assembly is online through its base rack, so the rack
                     // and every submodule in its first group go offline, and their USB flags are
                     // cleared too.
-                    if (((ModuleModel)header.Header).RequiresHeaderAssembly)
+                    if (header.Header.RequiresHeaderAssembly)
                     {
                         header.BaseRack.IsOnline = false;
                         header.BaseRack.SubModulesGroups[0].SubModules.ToList().ForEach(s => s.IsOnline = false);
-                        header.BaseRack.SubModulesGroups[0].SubModules.Where(x => x.GetType().Equals(typeof(HeaderViewModel)) && ((HeaderViewModel)(object)x).IsConnectedToUsb).ToList().ForEach(x => ((HeaderViewModel)(object)x).IsConnectedToUsb = false);
+                        header.BaseRack.SubModulesGroups[0].SubModules.Where(x => x.GetType().Equals(typeof(HeaderViewModel)) && ((HeaderViewModel)x).IsConnectedToUsb).ToList().ForEach(x => ((HeaderViewModel)x).IsConnectedToUsb = false);
                     }
                     else
                     {
@@ -114,9 +114,9 @@ namespace IXRIFEN.MIO.View.ViewModel
                 }
                 else
                 {
-                    ((BaseRackViewModel)(object)header).BaseRackModel.PrimaryHeader.IsOnline = false;
-                    ((BaseRackViewModel)(object)header).SubModulesGroups[0].SubModules.ToList().ForEach(s => s.IsOnline = false);
-                    ((BaseRackViewModel)(object)header).SubModulesGroups[0].SubModules.Where(x => x.GetType().Equals(typeof(HeaderViewModel)) && ((HeaderViewModel)(object)x).IsConnectedToUsb).ToList().ForEach(x => ((HeaderViewModel)(object)x).IsConnectedToUsb = false);
+                    ((BaseRackViewModel)header).BaseRackModel.PrimaryHeader.IsOnline = false;
+                    ((BaseRackViewModel)header).SubModulesGroups[0].SubModules.ToList().ForEach(s => s.IsOnline = false);
+                    ((BaseRackViewModel)header).SubModulesGroups[0].SubModules.Where(x => x.GetType().Equals(typeof(HeaderViewModel)) && ((HeaderViewModel)x).IsConnectedToUsb).ToList().ForEach(x => ((HeaderViewModel)x).IsConnectedToUsb = false);
                 }
                 header.IsOnline = false;
                 // The rows are cleared before closing, so no stale diagnostics stay bound once the
@@ -159,7 +159,7 @@ namespace IXRIFEN.MIO.View.ViewModel
         {
             if (header.GetType().Equals(typeof(BaseRackViewModel)))
             {
-                deviceMemoryInfo = ((ModuleModel)((BaseRackViewModel)(object)header).BaseRackModel.PrimaryHeader).DeviceMemoryInfo;
+                deviceMemoryInfo = ((ModuleModel)((BaseRackViewModel)header).BaseRackModel.PrimaryHeader).DeviceMemoryInfo;
             }
             else
             {
@@ -182,17 +182,17 @@ namespace IXRIFEN.MIO.View.ViewModel
             // size of zero.
             if (header.GetType().Equals(typeof(BaseRackViewModel)))
             {
-                tempHeader = ((BaseRackViewModel)(object)header).BaseRackModel;
+                diagnosticHeader = ((BaseRackViewModel)header).BaseRackModel;
                 headerSlotDiagnosticSize = ((slotDiagnostic?.MaxSize ?? 0) * 5);
             }
-            else if (((ModuleModel)header.Header).RequiresHeaderAssembly)
+            else if (header.Header.RequiresHeaderAssembly)
             {
-                tempHeader = header.BaseRack.BaseRackModel;
+                diagnosticHeader = header.BaseRack.BaseRackModel;
                 headerSlotDiagnosticSize = ((slotDiagnostic?.MaxSize ?? 0) * 5);
             }
             else
             {
-                tempHeader = header.Header;
+                diagnosticHeader = header.Header;
                 headerSlotDiagnosticSize = slotDiagnostic?.MaxSize ?? 0;
             }
 
@@ -206,37 +206,37 @@ namespace IXRIFEN.MIO.View.ViewModel
                     // (initially empty) byte array is processed again on each pass.
                     if (slotDiagnostic != null)
                     {
-                        int sslotDiagnosticSizes = 0;
+                        int slotDiagnosticReadSize = 0;
 
                         slotDiagnosticMaxSize = slotDiagnostic.MaxSize;
 
                         // With no I/O modules only the header part is read. Otherwise one MaxSize
                         // block is added for each module that has an ID; modules without an ID add
                         // nothing.
-                        if ((tempHeader.IOModuleCollection == null || tempHeader.IOModuleCollection.Count == 0))
+                        if ((diagnosticHeader.IOModuleCollection == null || diagnosticHeader.IOModuleCollection.Count == 0))
                         {
-                            sslotDiagnosticSizes = headerSlotDiagnosticSize;
+                            slotDiagnosticReadSize = headerSlotDiagnosticSize;
                         }
                         else
                         {
                             //Getting the no. of modules with Id
-                            sslotDiagnosticSizes = (headerSlotDiagnosticSize + (slotDiagnostic.MaxSize * tempHeader.IOModuleCollection.Where(m => m.HasID).ToList().Count));
+                            slotDiagnosticReadSize = (headerSlotDiagnosticSize + (slotDiagnostic.MaxSize * diagnosticHeader.IOModuleCollection.Where(m => m.HasID).ToList().Count));
                         }
 
                         // The byte count is cast to short, so the total read must stay within a
                         // short. For example, with MaxSize 20 and three modules with an ID on a
                         // rack, this reads 100 + 60 = 160 bytes from offset 0.
-                        slotDiagnosticBytes = await onlineOperationsService.ReadMemoryServiceAsync(MemoryType.SAVED_MODULE_CONFIG, 0, (short)sslotDiagnosticSizes);
+                        slotDiagnosticBytes = await onlineOperationsService.ReadMemoryServiceAsync(MemoryType.SAVED_MODULE_CONFIG, 0, (short)slotDiagnosticReadSize);
                     }
 
                     if (header.IsOnline)
                     {
-                        if (header.GetType().Equals(typeof(BaseRackViewModel)) || ((ModuleModel)header.Header).RequiresHeaderAssembly)
+                        if (header.GetType().Equals(typeof(BaseRackViewModel)) || header.Header.RequiresHeaderAssembly)
                         {
                             // The same collection instance is passed on every pass, so the service
                             // can update rows in place instead of the view getting a new list
                             // every 500 ms.
-                            DiagnosticInfoList = offlineOperationsService.ProcessSlotDiagnotics(slotDiagnosticBytes, MemoryType.SAVED_MODULE_CONFIG, tempHeader, slotDiagnosticMaxSize, diagnosticInfoList);
+                            DiagnosticInfoList = offlineOperationsService.ProcessSlotDiagnotics(slotDiagnosticBytes, MemoryType.SAVED_MODULE_CONFIG, diagnosticHeader, slotDiagnosticMaxSize, diagnosticInfoList);
                         }
                         else
                         {
@@ -266,11 +266,11 @@ namespace IXRIFEN.MIO.View.ViewModel
                 // and then the loop is cancelled.
                 if (header.GetType().Equals(typeof(HeaderViewModel)))
                 {
-                    if (((ModuleModel)header.Header).RequiresHeaderAssembly)
+                    if (header.Header.RequiresHeaderAssembly)
                     {
                         header.BaseRack.IsOnline = false;
                         header.BaseRack.SubModulesGroups[0].SubModules.ToList().ForEach(s => s.IsOnline = false);
-                        header.BaseRack.SubModulesGroups[0].SubModules.Where(x => x.GetType().Equals(typeof(HeaderViewModel)) && ((HeaderViewModel)(object)x).IsConnectedToUsb).ToList().ForEach(x => ((HeaderViewModel)(object)x).IsConnectedToUsb = false);
+                        header.BaseRack.SubModulesGroups[0].SubModules.Where(x => x.GetType().Equals(typeof(HeaderViewModel)) && ((HeaderViewModel)x).IsConnectedToUsb).ToList().ForEach(x => ((HeaderViewModel)x).IsConnectedToUsb = false);
                     }
                     else
                     {
@@ -279,9 +279,9 @@ namespace IXRIFEN.MIO.View.ViewModel
                 }
                 else
                 {
-                    ((BaseRackViewModel)(object)header).BaseRackModel.PrimaryHeader.IsOnline = false;
-                    ((BaseRackViewModel)(object)header).SubModulesGroups[0].SubModules.ToList().ForEach(s => s.IsOnline = false);
-                    ((BaseRackViewModel)(object)header).SubModulesGroups[0].SubModules.Where(x => x.GetType().Equals(typeof(HeaderViewModel)) && ((HeaderViewModel)(object)x).IsConnectedToUsb).ToList().ForEach(x => ((HeaderViewModel)(object)x).IsConnectedToUsb = false);
+                    ((BaseRackViewModel)header).BaseRackModel.PrimaryHeader.IsOnline = false;
+                    ((BaseRackViewModel)header).SubModulesGroups[0].SubModules.ToList().ForEach(s => s.IsOnline = false);
+                    ((BaseRackViewModel)header).SubModulesGroups[0].SubModules.Where(x => x.GetType().Equals(typeof(HeaderViewModel)) && ((HeaderViewModel)x).IsConnectedToUsb).ToList().ForEach(x => ((HeaderViewModel)x).IsConnectedToUsb = false);
                 }
 
                 header.IsOnline = false;
@@ -401,9 +401,9 @@ namespace IXRIFEN.MIO.View.ViewModel
 
                 if (header.GetType().Equals(typeof(BaseRackViewModel)))
                 {
-                    filePath = GenerateFileName(((BaseRackViewModel)(object)header).UserName, ((HeaderModel)((BaseRackViewModel)(object)header).BaseRackModel).Project.FilePath);
+                    filePath = GenerateFileName(((BaseRackViewModel)header).UserName, ((HeaderModel)((BaseRackViewModel)header).BaseRackModel).Project.FilePath);
                 }
-                else if (((ModuleModel)header.Header).RequiresHeaderAssembly)
+                else if (header.Header.RequiresHeaderAssembly)
                 {
                     filePath = GenerateFileName(header.BaseRack.UserName, header.BaseRack.Project.Project.FilePath);
                 }
@@ -433,9 +433,9 @@ namespace IXRIFEN.MIO.View.ViewModel
                     styleStationInfo.BorderLeft = XLLineStyleEnum.Thin;
                     styleStationInfo.BorderRight = XLLineStyleEnum.Thin;
                     styleStationInfo.AlignHorz = XLAlignHorzEnum.Center;
-                    for (int clmn = 1; clmn <= 11; clmn++)
+                    for (int columnIndex = 1; columnIndex <= 11; columnIndex++)
                     {
-                        sheet[1, clmn].Style = styleStationInfo;
+                        sheet[1, columnIndex].Style = styleStationInfo;
                     }
 
                     XLStyle styleModuleName = new XLStyle(book);
@@ -468,9 +468,9 @@ namespace IXRIFEN.MIO.View.ViewModel
                     sheet[2, 9].Value = Resources.BackplaneVersion;
                     sheet[2, 10].Value = Resources.Error;
                     sheet[2, 11].Value = Resources.Description;
-                    for (int clmn = 1; clmn <= 11; clmn++)
+                    for (int columnIndex = 1; columnIndex <= 11; columnIndex++)
                     {
-                        sheet[2, clmn].Style = styleList;
+                        sheet[2, columnIndex].Style = styleList;
                     }
 
                     int row = 3, column = 0;
@@ -488,9 +488,9 @@ namespace IXRIFEN.MIO.View.ViewModel
                             sheet[row, column + 8].Value = DiagnosticInfoList[i].FirmwareVersion; ;
                             sheet[row, column + 9].Value = DiagnosticInfoList[i].BackplaneBusVersion; ;
                             sheet[row, column + 10].Value = DiagnosticInfoList[i].SlotErrorCode; ;
-                            for (int clmn = 1; clmn <= 10; clmn++)
+                            for (int columnIndex = 1; columnIndex <= 10; columnIndex++)
                             {
-                                sheet[row, column + clmn].Style = styleModuleName;
+                                sheet[row, column + columnIndex].Style = styleModuleName;
                             }
 
                             // Show description
@@ -511,7 +511,7 @@ namespace IXRIFEN.MIO.View.ViewModel
                                 // The error texts come from the matching configured I/O module's
                                 // list, or from the header's own list when no module matches.
                                 IOModule ioModule = FindConfiguredIOModule(DiagnosticInfoList[i]);
-                                foreach (ErrorCode err in (ioModule != null ? ioModule.ErrorCodeList : ((ModuleModel)header.Header).ErrorCodeList))
+                                foreach (ErrorCode err in (ioModule != null ? ioModule.ErrorCodeList : header.Header.ErrorCodeList))
                                 {
                                     // The slot error code is read as hex text, so "1A" gives 26,
                                     // and that value is compared with each error code's Value.
@@ -539,8 +539,7 @@ namespace IXRIFEN.MIO.View.ViewModel
                     Mouse.OverrideCursor = null;
                     if (excelSaved)
                     {
-                        CustomDialogService customDlgService = new CustomDialogService();
-                        customDlgService.ShowMessageBox(Resources.ValuesHaveBeenExportedInExcel, Resources.Info, MIOMessageBoxButtons.OK, false);
+                        new CustomDialogService().ShowMessageBox(Resources.ValuesHaveBeenExportedInExcel, Resources.Info, MIOMessageBoxButtons.OK, false);
                     }
                 }
             }
@@ -619,7 +618,7 @@ namespace IXRIFEN.MIO.View.ViewModel
         {
             if (header.GetType().Equals(typeof(BaseRackViewModel)))
             {
-                foreach (IOModule h in ((Header)((BaseRackViewModel)(object)header).BaseRackModel.BaseRack).IOModules)
+                foreach (IOModule h in ((Header)((BaseRackViewModel)header).BaseRackModel.BaseRack).IOModules)
                 {
                     if (h.OrderingCode == info.ConfiguredModule && h.VersionInfo == info.ConfiguredModuleVersion)
                     {
@@ -627,7 +626,7 @@ namespace IXRIFEN.MIO.View.ViewModel
                     }
                 }
             }
-            else if (((ModuleModel)header.Header).RequiresHeaderAssembly)
+            else if (header.Header.RequiresHeaderAssembly)
             {
                 foreach (IOModule h in ((Header)header.BaseRack.BaseRackModel.BaseRack).IOModules)
                 {
@@ -676,14 +675,14 @@ namespace IXRIFEN.MIO.View.ViewModel
 
         private void ShowDescription(Object obj)
         {
-            DiagnosticInfo diaginfor = (DiagnosticInfo)obj;
+            DiagnosticInfo diagnosticInfo = (DiagnosticInfo)obj;
             // Slots 0, H1 and H2 are head stations, so their code is looked up in the head error
             // list. On a base rack this is the primary header's list.
-            if (diaginfor.SlotNo == "0" || diaginfor.SlotNo == "H1" || diaginfor.SlotNo == "H2")
+            if (diagnosticInfo.SlotNo == "0" || diagnosticInfo.SlotNo == "H1" || diagnosticInfo.SlotNo == "H2")
             {
                 if (header.GetType().Equals(typeof(BaseRackViewModel)))
                 {
-                    ShowDescriptionViewModel showDescViewModel = new ShowDescriptionViewModel(diaginfor.SlotErrorCode, ((ModuleModel)((BaseRackViewModel)(object)header).PrimaryHeader.Header).ErrorCodeList);
+                    ShowDescriptionViewModel showDescViewModel = new ShowDescriptionViewModel(diagnosticInfo.SlotErrorCode, ((ModuleModel)((BaseRackViewModel)header).PrimaryHeader.Header).ErrorCodeList);
                     // ShowDialog is modal here, and CloseDialog then releases the dialog service's
                     // current dialog.
                     customDialogService.ShowDialog(typeof(ShowDescriptionView), new object[] { showDescViewModel });
@@ -692,20 +691,20 @@ namespace IXRIFEN.MIO.View.ViewModel
                 }
                 else
                 {
-                    ShowDescriptionViewModel showDescViewModel = new ShowDescriptionViewModel(diaginfor.SlotErrorCode, ((ModuleModel)header.Header).ErrorCodeList);
+                    ShowDescriptionViewModel showDescViewModel = new ShowDescriptionViewModel(diagnosticInfo.SlotErrorCode, header.Header.ErrorCodeList);
                     customDialogService.ShowDialog(typeof(ShowDescriptionView), new object[] { showDescViewModel });
                     customDialogService.CloseDialog();
                     showDescViewModel = null;
                 }
             }
-            else if (diaginfor.SlotNo == "x")
+            else if (diagnosticInfo.SlotNo == "x")
             {
-                ShowDescriptionViewModel showDescViewModel = new ShowDescriptionViewModel(diaginfor.Description);
+                ShowDescriptionViewModel showDescViewModel = new ShowDescriptionViewModel(diagnosticInfo.Description);
                 customDialogService.ShowDialog(typeof(ShowDescriptionView), new object[] { showDescViewModel });
                 customDialogService.CloseDialog();
                 showDescViewModel = null;
             }
-            else if (diaginfor.SlotNo == "R" || diaginfor.SlotNo == "P1" || diaginfor.SlotNo == "P2" || diaginfor.SlotNo == "ADP")
+            else if (diagnosticInfo.SlotNo == "R" || diagnosticInfo.SlotNo == "P1" || diagnosticInfo.SlotNo == "P2" || diagnosticInfo.SlotNo == "ADP")
             {
                 // No error for the master
                 ShowDescriptionViewModel showDescViewModel = new ShowDescriptionViewModel(Resources.NoErrorSlot);
@@ -719,12 +718,12 @@ namespace IXRIFEN.MIO.View.ViewModel
                 // and the first match wins. When no module matches, no dialog opens.
                 if (header.GetType().Equals(typeof(BaseRackViewModel)))
                 {
-                    foreach (IOModule h in ((Header)((BaseRackViewModel)(object)header).BaseRackModel.BaseRack).IOModules)
+                    foreach (IOModule h in ((Header)((BaseRackViewModel)header).BaseRackModel.BaseRack).IOModules)
                     {
-                        if (h.OrderingCode == diaginfor.ConfiguredModule && h.VersionInfo == diaginfor.ConfiguredModuleVersion)
+                        if (h.OrderingCode == diagnosticInfo.ConfiguredModule && h.VersionInfo == diagnosticInfo.ConfiguredModuleVersion)
                         {
                             // Error Code
-                            ShowDescriptionViewModel showDescViewModel = new ShowDescriptionViewModel(diaginfor.SlotErrorCode, h.ErrorCodeList);
+                            ShowDescriptionViewModel showDescViewModel = new ShowDescriptionViewModel(diagnosticInfo.SlotErrorCode, h.ErrorCodeList);
                             customDialogService.ShowDialog(typeof(ShowDescriptionView), new object[] { showDescViewModel });
                             customDialogService.CloseDialog();
                             showDescViewModel = null;
@@ -732,14 +731,14 @@ namespace IXRIFEN.MIO.View.ViewModel
                         }
                     }
                 }
-                else if (((ModuleModel)header.Header).RequiresHeaderAssembly)
+                else if (header.Header.RequiresHeaderAssembly)
                 {
                     foreach (IOModule h in ((Header)header.BaseRack.BaseRackModel.BaseRack).IOModules)
                     {
-                        if (h.OrderingCode == diaginfor.ConfiguredModule && h.VersionInfo == diaginfor.ConfiguredModuleVersion)
+                        if (h.OrderingCode == diagnosticInfo.ConfiguredModule && h.VersionInfo == diagnosticInfo.ConfiguredModuleVersion)
                         {
                             // Error Code
-                            ShowDescriptionViewModel showDescViewModel = new ShowDescriptionViewModel(diaginfor.SlotErrorCode, h.ErrorCodeList);
+                            ShowDescriptionViewModel showDescViewModel = new ShowDescriptionViewModel(diagnosticInfo.SlotErrorCode, h.ErrorCodeList);
                             customDialogService.ShowDialog(typeof(ShowDescriptionView), new object[] { showDescViewModel });
                             customDialogService.CloseDialog();
                             showDescViewModel = null;
@@ -751,10 +750,10 @@ namespace IXRIFEN.MIO.View.ViewModel
                 {
                     foreach (IOModule h in header.Header.Header.IOModules)
                     {
-                        if (h.OrderingCode == diaginfor.ConfiguredModule && h.VersionInfo == diaginfor.ConfiguredModuleVersion)
+                        if (h.OrderingCode == diagnosticInfo.ConfiguredModule && h.VersionInfo == diagnosticInfo.ConfiguredModuleVersion)
                         {
                             // Error Code
-                            ShowDescriptionViewModel showDescViewModel = new ShowDescriptionViewModel(diaginfor.SlotErrorCode, h.ErrorCodeList);
+                            ShowDescriptionViewModel showDescViewModel = new ShowDescriptionViewModel(diagnosticInfo.SlotErrorCode, h.ErrorCodeList);
                             customDialogService.ShowDialog(typeof(ShowDescriptionView), new object[] { showDescViewModel });
                             customDialogService.CloseDialog();
                             showDescViewModel = null;

@@ -284,12 +284,12 @@ namespace IXRIFEN.MIO.View.ViewModel
                 }
                 UploadStep = Resources.CreatingProject;
 
-                var currentFileName = string.Empty;
+                var currentHeaderName = string.Empty;
                 var headerIndex = -1;
                 if ((ProjectOrganiserViewModel.ChosenHeader.Header as ModuleModel).RequiresHeaderAssembly 
                     || ProjectOrganiserViewModel.ChosenHeader.GetType().Equals(typeof(BaseRackViewModel)))
                 {
-                    currentFileName = ProjectOrganiserViewModel.ChosenBaseRack.UserName;
+                    currentHeaderName = ProjectOrganiserViewModel.ChosenBaseRack.UserName;
                     
                     headerIndex = ProjectOrganiserViewModel.ChosenProject.HeaderCollection.IndexOf(ProjectOrganiserViewModel.ChosenBaseRack);         
                     var receivedHeaderFromUpload = HeaderAssemblyDecompiler.CreateProjectFromConfiguration(receivedBytes.ToArray(), ProjectOrganiserViewModel.ChosenProject.Project.FieldBusId);
@@ -305,14 +305,14 @@ namespace IXRIFEN.MIO.View.ViewModel
                     // Parameter 0x1100 sub-index 255 holds the device's fieldbus ID.
                     // SingleOrDefault throws if more than one entry matches, and that also ends in
                     // the outer catch.
-                    Parameter taswParam = ((ModuleModel)headerNodeModel).ProjectParameters.SingleOrDefault(p => p.Index == 0x1100 && p.SubIndex == 255);
-                    if (taswParam != null)
+                    Parameter fieldBusIdParameter = headerNodeModel.ProjectParameters.SingleOrDefault(p => p.Index == 0x1100 && p.SubIndex == 255);
+                    if (fieldBusIdParameter != null)
                     {
                         // The stored value is compared as a string with the project's
                         // FieldBusId.ToString(). For example, a stored "5" matches ID 5, but " 5"
                         // or "05" does not. Both a mismatch and a missing parameter are reported
                         // as a fieldbus ID mismatch.
-                        if (((ModuleModel)headerNodeModel).ProjectParameters.SingleOrDefault(p => (p.Index == 0x1100) && (p.SubIndex == 255)).Value == ProjectOrganiserViewModel.ChosenProject.Project.FieldBusId.ToString())
+                        if (headerNodeModel.ProjectParameters.SingleOrDefault(p => (p.Index == 0x1100) && (p.SubIndex == 255)).Value == ProjectOrganiserViewModel.ChosenProject.Project.FieldBusId.ToString())
                         {
                             // A name clash counts only when another header in the project already
                             // uses the received name. Keeping the same name as the rack being
@@ -333,7 +333,7 @@ namespace IXRIFEN.MIO.View.ViewModel
                             // Takes the slot layout of the first rack description with the
                             // received ordering code. ToList()[0] throws when no description
                             // matches, which ends in the outer catch.
-                            var availableSlots = BaseRackReposiratory.BaseRackDescriptionCollection.Where(rack => rack.General.OrderingCode == receivedHeaderFromUpload.OrderingCode).Select(sysNo => sysNo.SlotConfig).
+                            var availableSlots = BaseRackReposiratory.BaseRackDescriptionCollection.Where(rack => rack.General.OrderingCode == receivedHeaderFromUpload.OrderingCode).Select(rack => rack.SlotConfig).
                                 ToList()[0].RackSlots;
                             // Copies each described slot's SystemModuleSlotNo onto the assembly
                             // module in the same slot. Modules in slots the description does not
@@ -380,7 +380,7 @@ namespace IXRIFEN.MIO.View.ViewModel
                 }
                 else
                 {
-                    currentFileName = ProjectOrganiserViewModel.ChosenHeader.Header.UserName;
+                    currentHeaderName = ProjectOrganiserViewModel.ChosenHeader.Header.UserName;
                     headerIndex = ProjectOrganiserViewModel.ChosenProject.HeaderCollection.IndexOf(ProjectOrganiserViewModel.ChosenHeader);
                     
                     var receivedHeaderFromUpload = Decompiler.CreateProjectFromConfiguration(receivedBytes.ToArray(), ProjectOrganiserViewModel.ChosenProject.Project.FieldBusId);

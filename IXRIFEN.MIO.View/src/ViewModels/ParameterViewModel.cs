@@ -447,7 +447,7 @@ namespace IXRIFEN.MIO.View.ViewModels
                             size = 1;
                             break;
                     }
-                    return new System.Collections.BitArray((int)(size * 8));
+                    return new System.Collections.BitArray(size * 8);
                 }
                 return this.byteValue;
             }
