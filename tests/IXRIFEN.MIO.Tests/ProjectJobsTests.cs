@@ -5,6 +5,7 @@ using IXRIFEN.MIO.DataControl.Models;
 using IXRIFEN.MIO.DataControl.Repositories;
 using IXRIFEN.MIO.DataControlLogic;
 using IXRIFEN.MIO.DataControlLogic.Models;
+using IXRIFEN.MIO.View.Localization;
 using IXRIFEN.MIO.View.Services;
 using Xunit;
 
@@ -398,7 +399,15 @@ namespace IXRIFEN.MIO.Tests
 
             string description = Module("M-DI8").General.Description.identifier;
             Assert.Equal("8点デジタル入力、24 V DC、3 ms フィルタ", AppLanguage.GetLanguageStringForModule("M-DI8").Single(s => s.identifier == description).text);
-            SystemSettings.SetAppLanguage(SystemSettings.SystemSetting.SupportedLanguages.Single(l => l.LanguageName == "English"));
+            LanguageHandler.ChangeApplicationLangauge(japanese);
+            Assert.Equal("日本語", japanese.DisplayLanguageName);
+
+            // Back to English as the language dialog does it: the catalogues are read again, then the language changes.
+            HeaderReposiratory.LoadReposiratory();
+            IOModuleReposiratory.LoadReposiratory();
+            BaseRackReposiratory.LoadReposiratory();
+            LanguageHandler.ChangeApplicationLangauge(SystemSettings.SystemSetting.SupportedLanguages.Single(l => l.LanguageName == "English"));
+            Assert.Equal(new[] { "English", "Japanese" }, SystemSettings.SystemSetting.SupportedLanguages.Select(l => l.DisplayLanguageName));
         }
 
         [Fact]

@@ -52,15 +52,14 @@ namespace IXRIFEN.MIO.View.Localization
                 // Second, update the application localization
                 
                 UpdateApplicationCultureInfo();
-                // English skips reloading, so texts already translated into another language stay
-                // in the models until something else resets them. Only culture and the saved
-                // setting change for English.
+                // English has no language file: the catalogues' own texts are English, so the
+                // caller reloads them, and only the language names are set back here.
                 if(language.LanguageName != "English")
                 {
                     AppLanguage.ReadLanguageFile(selectedLanguage);
                     UpdateAllModulesLangauge();
-                    UpdateDisplayLanguageName(selectedLanguage);
                 }
+                UpdateDisplayLanguageName(selectedLanguage);
                                 
             }
             catch (Exception)
