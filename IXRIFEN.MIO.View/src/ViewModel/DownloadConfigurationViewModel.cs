@@ -132,7 +132,7 @@ namespace IXRIFEN.MIO.View.ViewModel
         {
             this.OkCommand = new RelayCommand(() => {
 
-                DialogResult = true;
+                DialogResult = DownloadComplete;
                 CloseSignal = true;
             });
 
@@ -414,15 +414,16 @@ namespace IXRIFEN.MIO.View.ViewModel
                 }
                 else
                 {
-                    // A failed verification is only logged; the dialog stays open with OK enabled.
+                    // A failed verification is logged; the dialog stays open with OK enabled, and OK
+                    // then gives a false result.
                     messageRepository?.AddNewMessage(Resources.ConfigurationDataDownloadAborted, MessageTypes.Error);
                     
                 }
 
-                // Closes automatically with a true result whether verification passed or failed.
+                // Closes automatically with the verification result as the dialog result.
                 if (CloseOnCompletion)
                 {
-                    DialogResult = true;
+                    DialogResult = verifyConfigurationData;
                     CloseSignal = true;
 
                 }
