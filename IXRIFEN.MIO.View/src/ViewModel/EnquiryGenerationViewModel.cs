@@ -286,8 +286,8 @@ namespace IXRIFEN.MIO.View.ViewModel
                         foreach (Tuple<int, string, string, int> enquiryRow in GeneratedEnquiry)
                         {
                             sheet[row, 0].Value = enquiryRow.Item1.ToString();
-                            sheet[row, 1].Value = enquiryRow.Item2.ToString();
-                            sheet[row, 2].Value = enquiryRow.Item3.ToString();
+                            sheet[row, 1].Value = enquiryRow.Item2 ?? string.Empty;
+                            sheet[row, 2].Value = enquiryRow.Item3 ?? string.Empty;
                             sheet[row, 3].Value = enquiryRow.Item4.ToString();
 
                             row++;
