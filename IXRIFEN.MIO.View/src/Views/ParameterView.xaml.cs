@@ -107,9 +107,9 @@ namespace IXRIFEN.MIO.View.Views
 
                     !parameter.Parameter.Group.DefaultText.ToLower().Equals("Mapping parameters".ToLower()) &&
                     !parameter.Parameter.Group.DefaultText.ToLower().Equals("PORT 1 Device Details".ToLower()) &&
-                    !parameter.Group.ToLower().Equals("PORT 2 Device Details".ToLower()) &&
+                    !parameter.Parameter.Group.DefaultText.ToLower().Equals("PORT 2 Device Details".ToLower()) &&
                     !parameter.Parameter.Group.DefaultText.ToLower().Equals("PORT 3 Device Details".ToLower()) &&
-                    !parameter.Group.ToLower().Equals("PORT 4 Device Details".ToLower()) &&
+                    !parameter.Parameter.Group.DefaultText.ToLower().Equals("PORT 4 Device Details".ToLower()) &&
 
                     !parameter.Parameter.Group.DefaultText.ToLower().Equals("Modbus Query".ToLower()) &&
                     !parameter.Parameter.Group.DefaultText.ToLower().Equals("Modbus Query Editor".ToLower()) &&
@@ -251,11 +251,12 @@ namespace IXRIFEN.MIO.View.Views
                                             {
                                                 if (currentRow < this.grdParam.Rows.Count - 5)
                                                 {
-                                                    this.grdParam.Selection.Add(grdParam[(currentRow + 6), 0]);
+                                                    this.grdParam.Selection.Add(grdParam[(currentRow + 5), 0]);
                                                 }
                                                 else
                                                 {
-                                                    this.grdParam.Selection.Add(grdParam[(currentRow + 5), 0]);
+                                                    // The hidden rows run to the last row, as past the last cell.
+                                                    this.grdParam.MoveFocus(new TraversalRequest(FocusNavigationDirection.Next));
                                                 }
                                             }
                                             else
