@@ -344,7 +344,7 @@ namespace IXRIFEN.MIO.View.Views
 							if ((item as C1.WPF.C1TabItem).Tag.ToString().Contains(specialSetting.FunctionName))
 							{
 								var tabContent = (item as C1.WPF.C1TabItem).Content as UserControl;
-								var hitTestVisible = tabContent.DataContext as IHitTestVisible;
+								var hitTestVisible = tabContent?.DataContext as IHitTestVisible;
 								if (hitTestVisible != null)
 									hitTestVisible.IsHitTestVisible = false;
 							}
