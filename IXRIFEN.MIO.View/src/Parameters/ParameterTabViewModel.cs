@@ -1836,9 +1836,9 @@ namespace IXRIFEN.MIO.View.Parameters
 
                 List<ParameterModel> headerOnlineWrittenParameters = onlineWrittenParameters.Where(p => p.Key == 0).Select(p => p.Value).ToList();
 
-                // Returning here when no header parameters were written also skips every module
-                // update below.
-                if ((headerOnlineWrittenParameters?.Count <= 0) || (ProjectOrganiserViewModel.ChosenHeader.ParametersList?.Count <= 0))
+                // With no header parameters written, no header parameter matches below and the
+                // modules are still updated.
+                if (ProjectOrganiserViewModel.ChosenHeader.ParametersList?.Count <= 0)
                     return;
 
                 // Update Header Parameters
